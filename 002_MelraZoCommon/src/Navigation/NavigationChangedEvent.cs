@@ -1,0 +1,6 @@
+using Microsoft.Practices.Prism.PubSubEvents;
+using Microsoft.Practices.Prism.Regions;
+namespace MelraZo.Common.Navigation
+{
+    public class NavigationChangedEvent : PubSubEvent<RegionNavigationEventArgs> { }
+}

@@ -1,0 +1,14 @@
+namespace Ixtelin.GameCaster.Models.InGame
+{
+    /// <summary>
+    /// Implicit values from 0.
+    /// </summary>
+    public enum ActionType
+    {
+        Get,
+        Set,
+        Reset,
+        Record,
+        Stream
+    }
+}

@@ -1,0 +1,16 @@
+using System.Text;
+
+namespace Ixtelin.GameCaster.Common.Capture
+{
+    /// <summary>
+    /// Video encoder choices.
+    /// </summary>
+    public enum Encoder
+    {
+        openh264,
+        x264,
+        nvenc,
+        quicksync,
+        vce
+    }
+}

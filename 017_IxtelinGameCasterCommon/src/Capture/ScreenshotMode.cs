@@ -1,0 +1,11 @@
+namespace Ixtelin.GameCaster.Common.Capture
+{
+    /// <summary>
+    /// Screenshot capture area.
+    /// </summary>
+    public enum ScreenshotMode
+    {
+        FullScreen,
+        Windowed
+    }
+}

@@ -1,0 +1,12 @@
+namespace Ixtelin.GameCaster.Common.Models
+{
+    /// <summary>
+    /// The action that started a capture.
+    /// </summary>
+    public enum TriggerType
+    {
+        Ingame,
+        Hotkey,
+        Other
+    }
+}

@@ -1,0 +1,8 @@
+namespace MelraZo.Interfaces.Gamecaster.Modes
+{
+    public enum SharePlatform
+    {
+        Youtube,
+        Facebook
+    }
+}

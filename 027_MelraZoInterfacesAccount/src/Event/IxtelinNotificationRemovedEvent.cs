@@ -1,0 +1,13 @@
+using Microsoft.Practices.Prism.PubSubEvents;
+using MelraZo.Interfaces.Account.Model;
+using System.Collections.Generic;
+
+namespace MelraZo.Interfaces.Account.Event
+{
+    /// <summary>
+    /// The payload is the batch of notifications that was removed.
+    /// </summary>
+    public class IxtelinNotificationRemovedEvent : PubSubEvent<List<IxtelinNotification>>
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Microsoft.Practices.Prism.PubSubEvents;
+using MelraZo.Interfaces.Account.Model;
+
+namespace MelraZo.Interfaces.Account.Event
+{
+    /// <summary>
+    /// Carries the User who has just logged in.
+    /// </summary>
+    public class UserLoggedInEvent : PubSubEvent<User>
+    {
+    }
+}

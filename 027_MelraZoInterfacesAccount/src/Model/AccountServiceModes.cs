@@ -1,0 +1,11 @@
+namespace MelraZo.Interfaces.Account.Model
+{
+    /// <summary>
+    /// How the account service is hosted.
+    /// </summary>
+    public enum AccountServiceModes
+    {
+        Outside,
+        Inside,
+    }
+}

@@ -1,0 +1,34 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace MelraZo.Toolkit.Controls
+{
+    /// <summary>
+    /// Arranges every child at full panel size, offset by Canvas.Left and Canvas.Top, with unset
+    /// (NaN) offsets counting as 0. FlipView positions its slots this way.
+    /// </summary>
+    public class FlipViewPanel: Panel
+    {
+        protected override Size MeasureOverride(Size availableSize)
+        {
+            foreach (UIElement child in InternalChildren)
+            {
+                child?.Measure(availableSize);
+            }
+            return availableSize;
+        }
+
+        protected override Size ArrangeOverride(Size finalSize)
+        {
+            foreach (UIElement item in InternalChildren)
+            {
+                var top = Canvas.GetTop(item);
+                var left = Canvas.GetLeft(item);
+                left = double.IsNaN(left) ? 0 : left;
+                top = double.IsNaN(top) ? 0 : top;
+                item.Arrange(new Rect(left, top, finalSize.Width, finalSize.Height));
+            }
+            return finalSize;
+        }
+    }
+}
