@@ -1,9 +1,6 @@
 using Ixtelin.GoogleAnalytics.Core;
-using Ixtelin.GoogleAnalytics.Core.ApplicationData;
-using Ixtelin.GoogleAnalytics.Core.Extension;
 using Ixtelin.GoogleAnalytics.Core.Parameters;
 using Ixtelin.GoogleAnalytics.Core.PayloadData;
-using Ixtelin.GoogleAnalytics.Core.Utilities;
 
 namespace MelraZo.GoogleAnalytics
 {

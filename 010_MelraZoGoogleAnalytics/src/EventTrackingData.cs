@@ -1,5 +1,4 @@
 using Ixtelin.GoogleAnalytics.Core;
-using Ixtelin.GoogleAnalytics.Core.ApplicationData;
 using Ixtelin.GoogleAnalytics.Core.Parameters;
 using Ixtelin.GoogleAnalytics.Core.PayloadData;
 
@@ -11,9 +10,9 @@ namespace MelraZo.GoogleAnalytics
     /// </summary>
     public enum EventCategory : byte
     {
-        Lifecycle = 0,
-        GameBooster,
-        GameLauncher,
+        System = 0,
+        Boost,
+        Game,
         Gamecaster,
         Deals,
         Rewards,

@@ -675,7 +675,7 @@ namespace Ixtelin.GameCaster
             if (encoderList!=null)
             {
                 isPro = isPro && encoderList.Exists(m => m == Encoder.x264);
-                isBasic = isBasic && encoderList.Exists(m => m == Encoder.OpenH264);
+                isBasic = isBasic && encoderList.Exists(m => m == Encoder.openh264);
             }
             
             var xmlData = string.Format(@"<configuration><pingtest enable=""1"" maxcount=""4"" maxerrors=""10"" maxduration=""2500"" threshold720=""100"" repeat=""1"" /><bwtest enable=""0"" duration=""5000"" params="""" /><cputest duration=""5000"" /><codec x264=""{0}"" quicksync=""1"" nvenc=""1"" vce=""1"" openh264=""{1}"" /></configuration>",
@@ -835,15 +835,15 @@ namespace Ixtelin.GameCaster
             // The name is derived from the enum, e.g. Resolution720 becomes "720". The two large
             // sizes and Original need explicit values, which the engine expects in "w,h" form.
             var result = resolution.ToString().ToLower().Replace("resolution", "");
-            if (resolution == Resolution.ResolutionUlraHigh)
+            if (resolution == Resolution.Resolution1440p)
             {
                 result = "2560,1440";
             }
-            else if (resolution == Resolution.Resolution4K)
+            else if (resolution == Resolution.Resolution2160p)
             {
                 result = "3840,2160";
             }
-            else if (resolution == Resolution.ResolutionOriginal)
+            else if (resolution == Resolution.Original)
             {
                 result = "original";
             }
@@ -859,12 +859,12 @@ namespace Ixtelin.GameCaster
         {
             var result = quality.ToString().ToLower();
             // The engine expects camel case for the two-word levels, so plain lower-casing would
-            // give "qualityultrahigh".
-            if (quality == Quality.QualityUltraHigh)
+            // give "ultrahigh".
+            if (quality == Quality.UltraHigh)
             {
                 result = "ultraHigh";
             }
-            if (quality == Quality.QualityVeryHigh)
+            if (quality == Quality.VeryHigh)
             { 
                 result = "veryHigh";
             }
@@ -1097,11 +1097,11 @@ namespace Ixtelin.GameCaster
         internal async Task SetStreamingQualityAsync(Quality quality)
         {
             var temp = quality.ToString().ToLower();
-            if (quality== Quality.QualityUltraHigh)
+            if (quality== Quality.UltraHigh)
             {
                 temp = "ultraHigh";
             }
-            if (quality== Quality.QualityVeryHigh)
+            if (quality== Quality.VeryHigh)
             {              
                 temp = "veryHigh";
             }
@@ -2354,7 +2354,7 @@ namespace Ixtelin.GameCaster
             switch (imageType)
             {
                 case ImageType.BMP: bitmapEncoder = new BmpBitmapEncoder(); break;
-                case ImageType.JPG: bitmapEncoder = new JpegBitmapEncoder(); break;
+                case ImageType.JPEG: bitmapEncoder = new JpegBitmapEncoder(); break;
                 case ImageType.PNG: bitmapEncoder = new PngBitmapEncoder(); break;
             }
             var frame = BitmapFrame.Create(imageSource);

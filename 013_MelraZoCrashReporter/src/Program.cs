@@ -69,7 +69,7 @@ namespace MelraZo.CrashReporter
 					Console.WriteLine("Send exception to crash account failed, unkown error.");
 			}
 
-			result = CortexGAHitsTracker.Instance.SendExceptionHitAsync(exceptionString, BooleanFlag.VALUE_TRUE).Result;
+			result = CortexGAHitsTracker.Instance.SendExceptionHitAsync(exceptionString, BooleanFlag.True).Result;
 			if (!result.Success)
 			{
 				if (result.Exception != null)

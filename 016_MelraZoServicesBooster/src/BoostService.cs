@@ -1,10 +1,8 @@
 using Microsoft.Practices.Prism.PubSubEvents;
 using Microsoft.Win32;
 using Ixtelin.Common.Hotkey;
-using Ixtelin.Common.Security;
 using Ixtelin.Common.Storage;
 using MelraZo.Common.Common;
-using MelraZo.Common.Common.Global;
 using MelraZo.Common.Events;
 using MelraZo.Common.Logging;
 using MelraZo.Interfaces.Booster;
@@ -458,7 +456,7 @@ namespace MelraZo.Services.Booster
             {
                 // Only an Idle service starts a boost. Calls in any other state return without an
                 // error.
-                if (state != TaskStates.Idle)
+                if (state != TaskStates.Ready)
                 {
                     return;
                 }
@@ -513,7 +511,7 @@ namespace MelraZo.Services.Booster
                         try
                         {
                             var boosterStartBoostEvent = EventService.GetEvent<BoosterStartBoostEvent>();
-                            boosterStartBoostEvent?.Publish(new BoostStartData() { Trigger = BoostActionTriggerSources.MainPage });
+                            boosterStartBoostEvent?.Publish(new BoostStartData() { Trigger = BoostActionTriggerSources.Auto });
                         }
                         catch (Exception ex)
                         {
@@ -560,7 +558,7 @@ namespace MelraZo.Services.Booster
                     {
                         // Restore runs only from Boosted. Idle, Boosting or Restoring requests are
                         // ignored without an error.
-                        if (state != TaskStates.Boosted)
+                        if (state != TaskStates.Completed)
                         {
                             return;
                         }
@@ -586,7 +584,7 @@ namespace MelraZo.Services.Booster
                         Tuple<NativeOperateResult, NativeBoostState> restoreResult = this.RestoreFromBoost();
                         if (restoreResult.Item1 != NativeOperateResult.Success)
                         {
-                            this.SetState(TaskStates.Boosted);
+                            this.SetState(TaskStates.Completed);
                             LogService.Error(string.Format("start restore failed : code:{0},{1}",
                                 restoreResult.Item1.ToString(), restoreResult.Item2.ToString()));
                             return;
@@ -633,7 +631,7 @@ namespace MelraZo.Services.Booster
                         // Holds the Restoring state for one second before Idle. Idle shows the
                         // main window again and re-enables the boost hotkey.
                         await Task.Delay(1000);                        
-                        this.SetState(TaskStates.Idle);
+                        this.SetState(TaskStates.Ready);
                     }
                 }
                 else
@@ -688,14 +686,14 @@ namespace MelraZo.Services.Booster
                             await this.SaveBoostConfig();
                         }
                         break;
-                    case BoostHotkeyTypes.StartRestore:
+                    case BoostHotkeyTypes.Restore:
                         if (this.boostConfig != null && this.boostConfig.StartResoteHotkey != key)
                         {
                             this.boostConfig.StartResoteHotkey = key;
                             await this.SaveBoostConfig();
                         }
                         break;
-                    case BoostHotkeyTypes.StartBoost:
+                    case BoostHotkeyTypes.Start:
                         if (this.boostConfig != null && this.boostConfig.StartBoostHotkey != key)
                         {
                             this.boostConfig.StartBoostHotkey = key;
@@ -749,12 +747,12 @@ namespace MelraZo.Services.Booster
                     {
                         // The state is checked again after Init, since another start may have
                         // begun during the wait in StartBoost.
-                        if (state != TaskStates.Idle)
+                        if (state != TaskStates.Ready)
                         {
                             return;
                         }
 
-                        this.SetState(TaskStates.Boosting);
+                        this.SetState(TaskStates.Processing);
                         Tuple<NativeOperateResult, NativeBoostState> boostResult = this.LibStartBoost();
                         // A Busy reply is retried up to three more times, 300 ms apart, about 900
                         // ms at most. Any other result ends the retries at once.
@@ -771,7 +769,7 @@ namespace MelraZo.Services.Booster
 
                         if (boostResult.Item1 != NativeOperateResult.Success)
                         {
-                            this.SetState(TaskStates.Idle);
+                            this.SetState(TaskStates.Ready);
                             throw new Exception(string.Format("code:{0},{1}",
                                 boostResult.Item1.ToString(), boostResult.Item2.ToString()));
                         }
@@ -794,7 +792,7 @@ namespace MelraZo.Services.Booster
                     }
                     finally
                     {
-                        this.SetState(TaskStates.Boosted);
+                        this.SetState(TaskStates.Completed);
                         this.currentGamePid = string.Empty;
                     }
                 }
@@ -822,7 +820,7 @@ namespace MelraZo.Services.Booster
                             // State is reset to Idle before the module starts, and raised to
                             // Boosted only if the native side reports an existing boost. This lets
                             // a boost that survived an app restart be restored.
-                            this.state = TaskStates.Idle;
+                            this.state = TaskStates.Ready;
                             try
                             {
                                 NativeOperateResult result = this.InitModule(CommonPaths.ConfigDirectory, this._boostProgressChangedCallback, this._nativeDllCrashedCallback);
@@ -854,7 +852,7 @@ namespace MelraZo.Services.Booster
                                     this.isInit = true;
                                     if (this.CheckIsBoosted())
                                     {
-                                        this.SetState(TaskStates.Boosted);
+                                        this.SetState(TaskStates.Completed);
                                     }
                                 }
                                 else
@@ -907,7 +905,7 @@ namespace MelraZo.Services.Booster
                     // exit-desktop keys are active only while Boosted.
                     this.hotkeyService.UnregisterAllHotkey();
 
-                    if (!string.IsNullOrEmpty(this.boostConfig.ExitVisualDesktopHotkey) && this.state == TaskStates.Boosted)
+                    if (!string.IsNullOrEmpty(this.boostConfig.ExitVisualDesktopHotkey) && this.state == TaskStates.Completed)
                     {
                         // The exit-desktop hotkey is registered only while the game desktop is
                         // actually enabled. A saved key alone is not enough.
@@ -919,12 +917,12 @@ namespace MelraZo.Services.Booster
                         }
                     }
 
-                    if (!string.IsNullOrEmpty(this.boostConfig.StartBoostHotkey) && this.state == TaskStates.Idle)
+                    if (!string.IsNullOrEmpty(this.boostConfig.StartBoostHotkey) && this.state == TaskStates.Ready)
                     {
                         this.hotkeyService.RegisterHotkey(this.boostConfig.StartBoostHotkey, false);
                     }
 
-                    if (!string.IsNullOrEmpty(this.boostConfig.StartResoteHotkey) && this.state == TaskStates.Boosted)
+                    if (!string.IsNullOrEmpty(this.boostConfig.StartResoteHotkey) && this.state == TaskStates.Completed)
                     {
                         this.hotkeyService.RegisterHotkey(this.boostConfig.StartResoteHotkey, false);
                     }
@@ -946,14 +944,14 @@ namespace MelraZo.Services.Booster
                 // When the service returns to Idle, the main window is shown again only if it was
                 // visible when the boost began. Topmost is toggled on and off to bring it to the
                 // front without pinning it there.
-                if (state == TaskStates.Idle)
+                if (state == TaskStates.Ready)
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         if (Application.Current.MainWindow == null) return;
                         if (BoosterServiceModule.IsMainWinVisible && !Application.Current.MainWindow.IsVisible)
                         {
-                            ShellData.SetOpenTrigger(Application.Current.MainWindow, ShellOpenTriggers.BackToNormalState);
+                            ShellData.SetOpenTrigger(Application.Current.MainWindow, ShellOpenTriggers.BoosterRestore);
                             Application.Current.MainWindow.Show();
                             Application.Current.MainWindow.Topmost = true;
                             Application.Current.MainWindow.Topmost = false;
@@ -1501,7 +1499,7 @@ namespace MelraZo.Services.Booster
             // Each action also checks the state, because a key press can arrive between a state
             // change and the asynchronous hotkey rebuild.
             if (HotkeyService.IsSameKey(this.boostConfig.StartBoostHotkey, e.ModifierKeys, e.Key)
-                && state == TaskStates.Idle)
+                && state == TaskStates.Ready)
             {
                 try
                 {
@@ -1519,7 +1517,7 @@ namespace MelraZo.Services.Booster
             }
 
             if (HotkeyService.IsSameKey(this.boostConfig.StartResoteHotkey, e.ModifierKeys, e.Key)
-                && state == TaskStates.Boosted)
+                && state == TaskStates.Completed)
             {
                 try
                 {

@@ -1,7 +1,5 @@
-using Ixtelin.Common;
 using MelraZo.Common.Events;
 using MelraZo.Interfaces.Booster.Event;
-using MelraZo.Interfaces.Booster.Service;
 
 namespace MelraZo.Services.Booster
 {

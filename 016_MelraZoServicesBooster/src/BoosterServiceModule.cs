@@ -23,7 +23,7 @@ namespace MelraZo.Services.Booster
         [ImportingConstructor]
         public BoosterServiceModule(IDefragService defrageService,ITweakService tweakService,IBoostService boostService)
         {
-            LogService.Info();
+            LogService.Info("");
         }
         public void Initialize()
         {
@@ -99,7 +99,7 @@ namespace MelraZo.Services.Booster
             var states = boostService.GetState();
             // A tray click acts only in Start (begin a boost) or Complete (restore); during
             // Boosting or Restoring it does nothing.
-            if (states == TaskStates.Start)
+            if (states == TaskStates.Ready)
             {
                 // A failure while publishing the notification is only logged, so the boost still
                 // starts.
@@ -107,7 +107,7 @@ namespace MelraZo.Services.Booster
                 {
                     EventService.GetEvent<BoosterStartBoostEvent>()?.Publish(new BoostStartData()
                     {
-                        Trigger =  BoostActionTriggerSources.Systray
+                        Trigger =  BoostActionTriggerSources.SystemTray
                     });
                 }
                 catch (Exception ex)
@@ -116,12 +116,12 @@ namespace MelraZo.Services.Booster
                 }
                 boostService.StartBoost();
             } 
-            else if (states == TaskStates.Complete)  //If Boost Status is complete 
+            else if (states == TaskStates.Completed)  //If Boost Status is complete 
             {
                 // As with boosting, a publish failure must not block the restore.
                 try
                 {
-                    EventService.GetEvent<BoosterStartRestoreEvent>()?.Publish(BoostActionTriggerSources.Systray);
+                    EventService.GetEvent<BoosterStartRestoreEvent>()?.Publish(BoostActionTriggerSources.SystemTray);
                 }
                 catch (Exception ex)
                 {
@@ -154,11 +154,11 @@ namespace MelraZo.Services.Booster
                 {
                     // Complete and Boosting show the indicator as boosted; every other state,
                     // including any state not listed here, shows it as not boosted.
-                    case TaskStates.Complete:
-                    case TaskStates.Boosting:
+                    case TaskStates.Completed:
+                    case TaskStates.Processing:
                         await ixtelinCenterService.SetBoostStatus(true);
                         break;
-                    case TaskStates.Start:
+                    case TaskStates.Ready:
                     case TaskStates.Restoring:
                     default:
                         await ixtelinCenterService.SetBoostStatus(false);

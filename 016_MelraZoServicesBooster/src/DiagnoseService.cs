@@ -50,7 +50,7 @@ namespace MelraZo.Services.Booster
 				// Cleared before the run so GetCurrentMessages returns only findings from this
 				// run.
 				messages.Clear();
-				SetState(TaskStates.Running);
+				SetState(TaskStates.Processing);
 				try
 				{
 					NativeOperateResult val = await Task.Run(() => StartDiagnose(_reportDiagnoseItemCallback));
@@ -68,7 +68,7 @@ namespace MelraZo.Services.Booster
 				{
 					// Runs on failure too, so a failed or faulted run still reports Success to
 					// listeners.
-					SetState(TaskStates.Success);
+					SetState(TaskStates.Completed);
 				}
 			}
 			else

@@ -66,7 +66,7 @@ namespace MelraZo.Services.Booster
         public TweakService()
         {
             this.items = new List<TweakItem>();
-            this.State = TaskStates.PendingConfiguration;
+            this.State = TaskStates.Ready;
             // The task is not awaited. Initialisation runs in the background, and every public
             // entry point awaits Init again.
             this.Init();
@@ -155,7 +155,7 @@ namespace MelraZo.Services.Booster
                 {
                     LogService.Error("record import tweak falied" + ex.Message + ex.StackTrace, "ImportTweakConfiguration", "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\Services\\MelraZo.Services.Booster\\TweakService.cs", 105);
                 }
-                SetTaskState(TaskStates.Preparing);
+                SetTaskState(TaskStates.Processing);
                 try
                 {
                     TweakInfomation information = UtilityHelper.Deserialize<TweakInfomation>(inStream);
@@ -192,7 +192,7 @@ namespace MelraZo.Services.Booster
                     // This runs on every path after Preparing, including the error results.
                     // SetTaskState turns Queued into PendingConfiguration if any item is not
                     // tweaked.
-                    this.SetTaskState(TaskStates.Queued);
+                    this.SetTaskState(TaskStates.Completed);
                 }
             }
             else
@@ -277,13 +277,13 @@ namespace MelraZo.Services.Booster
                 {
                     LogService.Error("record RevertToIxtelinDefault tweak falied" + ex.Message + ex.StackTrace, "RestoreToIxtelinDefault", "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\Services\\MelraZo.Services.Booster\\TweakService.cs", 221);
                 }
-                this.SetTaskState(TaskStates.Preparing);
+                this.SetTaskState(TaskStates.Processing);
                 // The native result is ignored here. The list is reloaded whatever the restore
                 // returned, and a reload failure faults the task with the state left at Preparing.
                 this.LibRestoreToIxtelinDefault();
                 this.InnerGetTweakItems();
                 await Task.Delay(1000);
-                this.SetTaskState(TaskStates.Queued);
+                this.SetTaskState(TaskStates.Completed);
             });
         }
 
@@ -306,11 +306,11 @@ namespace MelraZo.Services.Booster
                 // Windows-default restore reports Running, while the other operations report
                 // Preparing. The final PendingConfiguration is turned into Queued if every item
                 // still counts as tweaked.
-                this.SetTaskState(TaskStates.Running);
+                this.SetTaskState(TaskStates.Restoring);
                 this.LibRestoreToWindowsDefault();
                 this.InnerGetTweakItems();
                 await Task.Delay(1000);
-                this.SetTaskState(TaskStates.PendingConfiguration);
+                this.SetTaskState(TaskStates.Ready);
             });
         }
 
@@ -326,7 +326,7 @@ namespace MelraZo.Services.Booster
         {
             return System.Threading.Tasks.Task.Run(async () =>
             {
-                this.SetTaskState(TaskStates.Preparing);
+                this.SetTaskState(TaskStates.Processing);
                 try
                 {
                     var startEvent = MelraZo.Common.Events.EventService.GetEvent<TweakStartEvent>();
@@ -393,7 +393,7 @@ namespace MelraZo.Services.Booster
                 // published for at least a second, even on failure. The exception is held back
                 // until the state has been reset to Queued, then rethrown to fault the task.
                 await Task.Delay(1000);
-                this.SetTaskState(TaskStates.Queued);
+                this.SetTaskState(TaskStates.Completed);
                 if (tmpException != null)
                 {
                     throw tmpException;
@@ -431,7 +431,7 @@ namespace MelraZo.Services.Booster
                             updateItem.HasBeenTweaked = false;
                             // This state is not kept as PendingConfiguration when every item is
                             // already tweaked; SetTaskState turns it into Queued.
-                            this.SetTaskState(TaskStates.PendingConfiguration);
+                            this.SetTaskState(TaskStates.Ready);
                             this.RaiseItemSettingChangedEvent(updateItem);
                         }
                         else
@@ -463,7 +463,7 @@ namespace MelraZo.Services.Booster
                         // This only changes the selection flag in memory. The native library is
                         // not called until StartTweak.
                         updateItem.IsSelectedForTweak = item.IsSelectedForTweak;
-                        this.SetTaskState(TaskStates.PendingConfiguration);
+                        this.SetTaskState(TaskStates.Ready);
                         this.RaiseItemSettingChangedEvent(updateItem);
                     }
                 };
@@ -500,7 +500,7 @@ namespace MelraZo.Services.Booster
                         item.HasBeenTweaked = item.ValueDefault == item.RecommendValue;
                     }
                 }
-                this.SetTaskState(TaskStates.PendingConfiguration);
+                this.SetTaskState(TaskStates.Ready);
             }
         }
 
@@ -533,7 +533,7 @@ namespace MelraZo.Services.Booster
                             {
                                 //从库中获取已经实现的优化项目
                                 this.InnerGetTweakItems();
-                                this.SetTaskState(TaskStates.PendingConfiguration);
+                                this.SetTaskState(TaskStates.Ready);
                                 this.IsInit = true;
                             }
                             else
@@ -563,16 +563,16 @@ namespace MelraZo.Services.Booster
             // Queued and PendingConfiguration are never stored as asked. Both become Queued when
             // every item has HasBeenTweaked set, and PendingConfiguration otherwise. An empty item
             // list always gives Queued. Preparing and Running are stored unchanged.
-            if (state == TaskStates.PendingConfiguration || state == TaskStates.Queued)
+            if (state == TaskStates.Ready || state == TaskStates.Completed)
             {
-                TaskStates needAutoChangeState = TaskStates.Queued;
+                TaskStates needAutoChangeState = TaskStates.Completed;
                 //检查是否是所有项目都已经加速
                 foreach (TweakItem item in items)
                 {
                     if (!item.HasBeenTweaked)
                     {
                         //如果发现未加速项就设置应该加速
-                        needAutoChangeState = TaskStates.PendingConfiguration;
+                        needAutoChangeState = TaskStates.Ready;
                         break;
                     }
                 }

@@ -3,7 +3,6 @@ using Ixtelin.GameCaster.Common.Configs;
 using Ixtelin.GameCaster.Common.Device;
 using Ixtelin.GameCaster.Common.InputInterface;
 using Ixtelin.GameCaster.Common.Models;
-using Ixtelin.GameCaster.Common.Share;
 using Ixtelin.GameCaster.Common.Stream;
 using System;
 using System.Collections.Generic;

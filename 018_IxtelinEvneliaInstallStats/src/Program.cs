@@ -2,6 +2,7 @@ using Microsoft.Win32;
 using Ixtelin.GoogleAnalytics.Core;
 using MelraZo.GoogleAnalytics;
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
@@ -17,7 +18,7 @@ namespace Ixtelin.Evnelia.InstallStats
         /// <summary>
         /// Baseline URL where the stats are to be sent.
         /// </summary>
-        static readonly string StatsBaseURL = @"https://install-stats.example";
+        static readonly string StatsBaseURL = ConfigurationManager.AppSettings["StatsBaseURL"] ?? @"https://install-stats.example";
 
         /// <summary>
         ///  Main method for making the stats call

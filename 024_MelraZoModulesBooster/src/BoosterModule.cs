@@ -78,7 +78,7 @@ namespace MelraZo.Modules.Booster
         {
             // Only a boost left in the Restoring state is restored on shutdown, and the
             // unsubscribes wait until that restore completes.
-            if (boostService != null && boostService.GetState() == TaskStates.Restoring)
+            if (boostService != null && boostService.GetState() == TaskStates.Completed)
             {
                 await boostService.StartRestore();
             }
@@ -195,7 +195,7 @@ namespace MelraZo.Modules.Booster
         {
             // Finished and Error get the same notification; a tray-style message when the main
             // window is hidden or minimised, otherwise an inline dialog.
-            if (e == TaskStates.Finished || e == TaskStates.Error)
+            if (e == TaskStates.Processing || e == TaskStates.Restoring)
             {
                 //若Cortex窗口最小化
                 if (Application.Current.MainWindow.WindowState == WindowState.Minimized || !Application.Current.MainWindow.IsVisible)
@@ -212,7 +212,7 @@ namespace MelraZo.Modules.Booster
             }
 
             //若是Booster.Boost完成，并且退出游戏桌面功能打开，则显示退出游戏桌面的按钮
-            if (e == TaskStates.Restoring)
+            if (e == TaskStates.Completed)
             {
                 var enabled = await boostService.GetGameDesktopEnabled();
                 if (enabled)
@@ -242,7 +242,7 @@ namespace MelraZo.Modules.Booster
                 }
             }
             //刷新booster boost item列表
-            if (e == TaskStates.Initialized)
+            if (e == TaskStates.Ready)
             {
                 // A return to Initialized recounts the items so the next completed figures match
                 // the current system.
@@ -264,7 +264,7 @@ namespace MelraZo.Modules.Booster
         private void OnTweakTaskStateChanged(TaskStates e)
         {
             // Shows the success box once per tweak run, after Finished has armed the flag.
-            if (e == TaskStates.Restoring && !hasShownTweakTip)
+            if (e == TaskStates.Completed && !hasShownTweakTip)
             {
                 hasShownTweakTip = true;
 
@@ -280,7 +280,7 @@ namespace MelraZo.Modules.Booster
                 }));
             }
 
-            if (e == TaskStates.Finished)
+            if (e == TaskStates.Processing)
             {
                 hasShownTweakTip = false;
             }

@@ -16,7 +16,7 @@ namespace MelraZo.Interfaces.Account
         /// <param name="platform"></param>
         /// <param name="ShareResultCallback"></param>
         /// <returns></returns>
-        Task SharePicture(string path, ThirdpartPlatforms platform, Action<bool> ShareResultCallback);
+        Task SharePicture(string path, ThirdpartPlatforms platform, Action<bool> ShareResultCallback = null);
 
         /// <summary>
         /// 分享视频
@@ -25,7 +25,7 @@ namespace MelraZo.Interfaces.Account
         /// <param name="platform"></param>
         /// <param name="ShareResultCallback"></param>
         /// <returns></returns>
-        Task ShareVideo(string path, ThirdpartPlatforms platform, Action<bool> ShareResultCallback);
+        Task ShareVideo(string path, ThirdpartPlatforms platform, Action<bool> ShareResultCallback = null);
 
         /// <summary>
         /// 分享Media
@@ -34,6 +34,6 @@ namespace MelraZo.Interfaces.Account
         /// <param name="platform"></param>
         /// <param name="ShareResultCallback"></param>
         /// <returns></returns>
-        Task ShareMedia(object mediaInfo, ThirdpartPlatforms platform, Action<bool> ShareResultCallback);
+        Task ShareMedia(object mediaInfo, ThirdpartPlatforms platform, Action<bool> ShareResultCallback = null);
     }
 }

@@ -56,7 +56,7 @@ namespace Ixtelin.GameCaster.Handler
             // account. Other platforms go on with a trigger type instead.
             if (parameter == default(object))
             {
-                if (acount == null || acount.Platform == StreamingPlatform.youtube)
+                if (acount == null || acount.Platform == StreamingPlatform.Youtube)
                 {
                     return new HandleResult(false, null);
                 }

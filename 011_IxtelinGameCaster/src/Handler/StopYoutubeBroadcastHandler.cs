@@ -33,7 +33,7 @@ namespace Ixtelin.GameCaster.Handler
             return Task.Run<Ixtelin.GameCaster.Models.HandleResult>(()=> {
                 HandleResult ret = null;
                 // Does nothing when no YouTube wrapper is registered or it is another type.
-                var wrapper = SingletonBase<FPSService>.Instance.GetStreamingWrapper(StreamingPlatform.youtube) as YoutubeWrapper;
+                var wrapper = SingletonBase<FPSService>.Instance.GetStreamingWrapper(StreamingPlatform.Youtube) as YoutubeWrapper;
                 if(wrapper == default(YoutubeWrapper))
                 {
                     return ret;

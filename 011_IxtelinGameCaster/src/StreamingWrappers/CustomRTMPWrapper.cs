@@ -15,7 +15,7 @@ namespace Ixtelin.GameCaster.StreamingWrappers
         /// <summary>
         /// Virtual, but DouyuWrapper hides it with new instead of overriding it.
         /// </summary>
-        public virtual StreamingPlatform Plaform { get { return StreamingPlatform.RawRtmp; } }
+        public virtual StreamingPlatform Plaform { get { return StreamingPlatform.CustomRTMP; } }
 
         public string ShareLink { get; private set; }
 

@@ -11,6 +11,8 @@ namespace Ixtelin.GameCaster.Common.Capture
         x264,
         nvenc,
         quicksync,
-        vce
+        vce,
+        H264,
+        HEVC
     }
 }

@@ -6,6 +6,7 @@ namespace Ixtelin.GameCaster.Common.Capture
     public enum ScreenshotMode
     {
         FullScreen,
-        Windowed
+        Windowed,
+        ApplyWatermarkAndOverlay
     }
 }

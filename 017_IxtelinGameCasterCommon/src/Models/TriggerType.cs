@@ -7,6 +7,10 @@ namespace Ixtelin.GameCaster.Common.Models
     {
         Ingame,
         Hotkey,
-        Other
+        Other,
+        CORTEX,
+        System,
+        Duration,
+        Webcam
     }
 }

@@ -12,6 +12,7 @@ namespace Ixtelin.GameCaster.Common.Stream
         Hitbox,
         Douyu,
         PandaTV,
-        CustomRTMP
+        CustomRTMP,
+        Picarto
     }
 }

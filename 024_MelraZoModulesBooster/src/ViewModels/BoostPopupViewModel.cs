@@ -211,7 +211,7 @@ namespace MelraZo.Modules.Booster.ViewModels
 			// If the boost already ended before the popup opened, no state event will arrive to
 			// close it, so it closes itself here.
 			var state = service.GetState();
-			if (state == TaskStates.Failed || state == TaskStates.Finish)
+			if (state == TaskStates.Ready || state == TaskStates.Completed)
 			{
 				this.CloseInner();
 			}
@@ -352,7 +352,7 @@ namespace MelraZo.Modules.Booster.ViewModels
 		{
 			// Progress events in any state other than InProgress or Restoring are ignored. This
 			// handler is subscribed without a thread option, so it may run off the UI thread.
-			if (this.BoostState == TaskStates.InProgress)
+			if (this.BoostState == TaskStates.Processing)
 			{
 				this.BoostRealseStorage = e.FreedRAM;
 				// The freed RAM is kept on the module so a popup opened later during restoring can
@@ -410,7 +410,7 @@ namespace MelraZo.Modules.Booster.ViewModels
 		private void OnBoostTaskStateChanged(TaskStates e)
 		{
 			this.BoostState = e;
-			if (this.BoostState == TaskStates.Failed || this.BoostState == TaskStates.Finish)
+			if (this.BoostState == TaskStates.Ready || this.BoostState == TaskStates.Completed)
 			{
 				// Listeners are told of the final state before the delayed close begins.
 				this.RaiseStateChanged(e);

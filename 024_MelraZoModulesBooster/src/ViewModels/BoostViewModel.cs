@@ -206,7 +206,7 @@ namespace MelraZo.Modules.Booster.ViewModels
                 // when the service call fails.
                 try
                 {
-                    boostService.SetHotkey(BoostHotkeyTypes.EnableBoost, value);
+                    boostService.SetHotkey(BoostHotkeyTypes.Start, value);
                 }
                 catch (Exception ex)
                 {

@@ -803,7 +803,7 @@ namespace MelraZo.Modules.Booster.ViewModels
         private bool CanStopDefrag()
         {
             // Stop is offered only while defragmenting has started.
-            return !_isDuringStopDefrag && DefragState == TaskStates.Started;
+            return !_isDuringStopDefrag && DefragState == TaskStates.Processing;
         }
 
         private void SetIsDuringStopDefrag(bool isDuring)
@@ -850,7 +850,7 @@ namespace MelraZo.Modules.Booster.ViewModels
                 {
                     // A failure to publish the start record is logged and swallowed so that it
                     // never prevents the boost itself.
-                    EventService.GetEvent<BoosterStartBoostEvent>()?.Publish(new BoostStartData() { Trigger = BoostActionTriggerSources.manualButton });
+                    EventService.GetEvent<BoosterStartBoostEvent>()?.Publish(new BoostStartData() { Trigger = BoostActionTriggerSources.MainUI });
                 }
                 catch (Exception ex)
                 {
@@ -918,7 +918,7 @@ namespace MelraZo.Modules.Booster.ViewModels
                 BoostedItemCount = BoostItemCount;
                 try
                 {
-                    EventService.GetEvent<BoosterStartRestoreEvent>()?.Publish(BoostActionTriggerSources.manualButton);
+                    EventService.GetEvent<BoosterStartRestoreEvent>()?.Publish(BoostActionTriggerSources.MainUI);
                 }
                 catch (Exception ex)
                 {
@@ -1163,7 +1163,7 @@ namespace MelraZo.Modules.Booster.ViewModels
                                 }
                             }
                         }
-                        if (DefragState == TaskStates.Started)
+                        if (DefragState == TaskStates.Processing)
                         {
                             // Percentage of supported items already finished, such as 3 of 4
                             // giving 75. The divisor is a double, so with zero supported items
@@ -1204,11 +1204,11 @@ namespace MelraZo.Modules.Booster.ViewModels
         {
             // A failure sets the bar to full so that later failure progress reports can count it
             // back down.
-            if (e == TaskStates.Fail)
+            if (e == TaskStates.Restoring)
             {
                 BoostProcess = 100;
             }
-            else if (e == TaskStates.Started)
+            else if (e == TaskStates.Processing)
             {
                 BoostProcess = 0;
                 BoostedItemCount = 0;
@@ -1244,7 +1244,7 @@ namespace MelraZo.Modules.Booster.ViewModels
             RaiseStopDefragCanExecuteChanged();
             // Progress is reset after the recount has been started. That recount runs on a
             // background thread and may set DefragProcess again after this line.
-            if (e == TaskStates.Started)
+            if (e == TaskStates.Processing)
             {
                 DefragProcess = 0;
             }
@@ -1266,7 +1266,7 @@ namespace MelraZo.Modules.Booster.ViewModels
 
         private void OnDefragItemSettingChanged(DefragItem e)
         {
-            if (DefragState == TaskStates.Started)
+            if (DefragState == TaskStates.Processing)
             {
                 double allSupportedDefragCount = 0;
                 DefragedItem = 0;
@@ -1305,7 +1305,7 @@ namespace MelraZo.Modules.Booster.ViewModels
 
         private void OnTweakTaskStateChanged(TaskStates e)
         {
-            if (e == TaskStates.Started)
+            if (e == TaskStates.Processing)
             {
                 // The bar animates from its current value up to 100 in steps of about 10 ms. It
                 // does not follow the service's real progress.
@@ -1318,7 +1318,7 @@ namespace MelraZo.Modules.Booster.ViewModels
                     }
                 });
             }
-            else if (e == TaskStates.Fail)
+            else if (e == TaskStates.Restoring)
             {
                 // On failure the bar animates back down to 0 in the same way.
                 Task.Run(async () =>
@@ -1361,7 +1361,7 @@ namespace MelraZo.Modules.Booster.ViewModels
         {
             // Progress reports are handled only while boosting has started or failed. Any other
             // state ignores them.
-            if (BoostState == TaskStates.Started)
+            if (BoostState == TaskStates.Processing)
             {
                 // The freed amount is also stored module-wide so that the page can show it again
                 // after being recreated or revisited.
@@ -1372,7 +1372,7 @@ namespace MelraZo.Modules.Booster.ViewModels
                 BoostedItemCount = (int)(BoostItemCount / 100.0 * e.MainProgress);
                 BoostProcess = e.MainProgress;
             }
-            else if (BoostState == TaskStates.Fail)
+            else if (BoostState == TaskStates.Restoring)
             {
                 // After a failure the bar counts back down as the service reports progress. At 30
                 // percent the bar shows 70.

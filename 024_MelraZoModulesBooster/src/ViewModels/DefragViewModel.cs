@@ -93,7 +93,7 @@ namespace MelraZo.Modules.Booster.ViewModels
         public const string StatePropertyName = "State";
 
         // 当前任务状态
-        private TaskStates _state = TaskStates.Stop;
+        private TaskStates _state = TaskStates.Ready;
 
         /// <summary>
         /// 获取或设置的State
@@ -193,7 +193,7 @@ namespace MelraZo.Modules.Booster.ViewModels
             // A single item can be started whenever the task is not playing. That includes states
             // other than Stop, whereas DefragAll requires exactly Stop and at least one supported
             // item.
-            return !_isDuringDefrag && State != TaskStates.Play;
+            return !_isDuringDefrag && State != TaskStates.Processing;
         }
 
         /// <summary>
@@ -294,7 +294,7 @@ namespace MelraZo.Modules.Booster.ViewModels
         {
             // canDefragCount is 0 until the first UpdateCanDefagCount call. Until the page has
             // loaded items, DefragAll stays disabled.
-            return !_isDuringDefragAll && State == TaskStates.Stop && canDefragCount > 0;
+            return !_isDuringDefragAll && State == TaskStates.Ready && canDefragCount > 0;
         }
 
         /// <summary>
@@ -391,7 +391,7 @@ namespace MelraZo.Modules.Booster.ViewModels
         /// <returns></returns>
         private bool CanStopDefrag(DefragItem e)
         {
-            return !_isDuringStopDefrag && State == TaskStates.Play;
+            return !_isDuringStopDefrag && State == TaskStates.Processing;
         }
 
         /// <summary>
@@ -487,7 +487,7 @@ namespace MelraZo.Modules.Booster.ViewModels
         /// <returns></returns>
         private bool CanStopAll()
         {
-            return !_isDuringStopAll && State == TaskStates.Play;
+            return !_isDuringStopAll && State == TaskStates.Processing;
         }
 
         /// <summary>

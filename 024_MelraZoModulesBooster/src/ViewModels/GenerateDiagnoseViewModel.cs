@@ -178,7 +178,7 @@ namespace MelraZo.Modules.Booster.ViewModels
         {
             // Both checks are needed: _isDuringStart covers the gap before the service's state
             // event arrives.
-            return !this._isDuringStart && DiagnoseState != TaskStates.InProgress;
+            return !this._isDuringStart && DiagnoseState != TaskStates.Processing;
         }
 
         private void SetIsDuringStart(bool isDuring)
@@ -247,7 +247,7 @@ namespace MelraZo.Modules.Booster.ViewModels
         {
             // Stop is offered only while a run is in progress, so it stays disabled before the
             // first state event.
-            return !_isDuringStop && DiagnoseState == TaskStates.InProgress;
+            return !_isDuringStop && DiagnoseState == TaskStates.Processing;
         }
 
         private void SetIsDuringStop(bool isDuring)
@@ -474,7 +474,7 @@ namespace MelraZo.Modules.Booster.ViewModels
             SubscribeDiagnoseTaskStateChangedEvent();
             // Rebuilds only when there is something to show; NotStarted and other states leave
             // Report unchanged.
-            if (DiagnoseState == TaskStates.InProgress || DiagnoseState == TaskStates.Completed)
+            if (DiagnoseState == TaskStates.Processing || DiagnoseState == TaskStates.Completed)
             {
                 GenerateReportHeader();
                 // Held across the replay so a message event arriving now waits and is appended
@@ -607,7 +607,7 @@ namespace MelraZo.Modules.Booster.ViewModels
         private void OnDiagnoseTaskState(TaskStates e)
         {
             DiagnoseState = e;
-            if (e == TaskStates.InProgress)
+            if (e == TaskStates.Processing)
             {
                 GenerateReportHeader();
             }

@@ -98,7 +98,7 @@ namespace MelraZo.Modules.Booster.ViewModels
             this.service = service;
 
             this.Datas = new ObservableCollection<TweakItem>();
-            this.State = TaskStates.Stopped;
+            this.State = TaskStates.Ready;
             this.IsCustom = false;
         }
 
@@ -270,7 +270,7 @@ namespace MelraZo.Modules.Booster.ViewModels
         private bool CanImport()
         {
             // Import is blocked while one is already open and while a tweak task reports Running.
-            return !this._isDuringImport && this.State != TaskStates.Running;
+            return !this._isDuringImport && this.State != TaskStates.Processing;
         }
 
         /// <summary>
@@ -365,7 +365,7 @@ namespace MelraZo.Modules.Booster.ViewModels
         private bool CanExport()
         {
             return !this._isDuringExport
-                && this.State != TaskStates.Running
+                && this.State != TaskStates.Processing
                 && this.Datas.Count > 0;
         }
 
@@ -433,7 +433,7 @@ namespace MelraZo.Modules.Booster.ViewModels
         private bool CanUndoIxtelinTweaks()
         {
             return !this._isDuringUndoIxtelinTweaks
-                && this.State != TaskStates.Running
+                && this.State != TaskStates.Processing
                 && this.isOptimized;
         }
 
@@ -494,7 +494,7 @@ namespace MelraZo.Modules.Booster.ViewModels
         private bool CanRestoreWindowsSetting()
         {
             return !this._isDuringRestoreWindowsSetting
-                && this.State != TaskStates.Running;
+                && this.State != TaskStates.Processing;
         }
 
         private void SetIsDuringRestoreWindowsSetting(bool isDuring)
@@ -574,7 +574,7 @@ namespace MelraZo.Modules.Booster.ViewModels
             }
 
             return !this._isDuringTweak
-                && this.State != TaskStates.Running
+                && this.State != TaskStates.Processing
                 && this.Datas.Count > 0
                 && hasChanges;
         }
@@ -622,7 +622,7 @@ namespace MelraZo.Modules.Booster.ViewModels
 
                 // A null item, or a running task, skips the save, but the other commands are still
                 // requeried.
-                if (e != null && this.State != TaskStates.Running)
+                if (e != null && this.State != TaskStates.Processing)
                 {
                     await this.service.UpdateTweakItem(e);
                 }
@@ -685,7 +685,7 @@ namespace MelraZo.Modules.Booster.ViewModels
             {
                 this.SetIsDuringSwitchSelectedState(true);
 
-                if (e != null && this.State != TaskStates.Running)
+                if (e != null && this.State != TaskStates.Processing)
                 {
                     // The local flag is flipped before the service is told, so the bound row
                     // updates even if the service call throws.

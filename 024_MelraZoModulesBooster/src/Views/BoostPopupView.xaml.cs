@@ -49,12 +49,12 @@ namespace MelraZo.Modules.Booster.Views
             // change never crashes the popup.
             try
             {
-                if (e == TaskStates.Stopping)
+                if (e == TaskStates.Completed)
                 {
                     var ani = FindResource("BoostProcessingCloseStoryboard") as Storyboard;
                     if (ani != null) ani.Begin();
                 }
-                else if (e == TaskStates.Idle)
+                else if (e == TaskStates.Ready)
                 {
                     var ani = FindResource("BoostRestoringCloseStoryboard") as Storyboard;
                     if (ani != null) ani.Begin();
@@ -74,7 +74,7 @@ namespace MelraZo.Modules.Booster.Views
         {
             try
             {
-                if (vm.BoostState == TaskStates.Starting)
+                if (vm.BoostState == TaskStates.Processing)
                 {
                     var ani = FindResource("BoostProcessingStoryboard") as Storyboard;
                     if (ani != null) ani.Begin();

@@ -42,12 +42,12 @@ namespace MelraZo.Modules.Booster.Views
         /// </summary>
         private void Vm_StateChanged(object sender, TaskStates e)
         {
-            if (e == TaskStates.Stopping)
+            if (e == TaskStates.Completed)
             {
                 var ani = FindResource("BoostProcessingCloseStoryboard") as Storyboard;
                 if (ani != null) ani.Begin();
             }
-            else if (e == TaskStates.Idle)
+            else if (e == TaskStates.Ready)
             {
                 var ani = FindResource("BoostRestoringCloseStoryboard") as Storyboard;
                 if (ani != null) ani.Begin();
@@ -60,7 +60,7 @@ namespace MelraZo.Modules.Booster.Views
         /// </summary>
         private void BoostPopupView_Loaded(object sender, RoutedEventArgs e)
         {
-            if (vm.BoostState == TaskStates.Starting)
+            if (vm.BoostState == TaskStates.Processing)
             {
                 var ani = FindResource("BoostProcessingStoryboard") as Storyboard;
                 if (ani != null) ani.Begin();

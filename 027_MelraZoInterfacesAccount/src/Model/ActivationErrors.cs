@@ -13,7 +13,7 @@ namespace MelraZo.Interfaces.Account.Model
         #endregion
 
         #region Http错误
-        Http = 1,
+        HttpError = 1,
         #endregion
 
         #region 错误的KEY
@@ -21,23 +21,27 @@ namespace MelraZo.Interfaces.Account.Model
         #endregion
 
         #region 系统错误
-        System = 3,
+        SystemException = 3,
         #endregion
 
         #region KEY已经被使用过
-        UsedKey = 4,
+        KeyUsed = 4,
         #endregion
 
         #region 终生版KEY
-        LifeTimeKey = 5,
+        LifeTimeKeyExpired = 5,
         #endregion
 
         #region 到期时间，需要重新激活
-        BeyondTime = 6,
+        Beyond365DaysAfter = 6,
         #endregion
 
         #region 按正常的月份来，在一个月以内，但是使用我填写的天数，是在超时
-        BeyondTimeMonth = 7,
+        Beyond31DaysAfter = 7,
         #endregion
+
+        ActiveFailedCardSuspended = 8,
+        ActiveFailed_ThreeYearLimits_SingleMac = 9,
+        ActiveFailed_ThreeYearLimits_PerMac = 10,
     }
 }

@@ -12,14 +12,17 @@ namespace MelraZo.Interfaces.Account.Model
         /// <summary>
         /// 一般
         /// </summary>
-        General = 1,
+        Other = 1,
         /// <summary>
         /// 特性请求
         /// </summary>
-        FeatureRequest = 2,
+        Suggestion = 2,
         /// <summary>
         /// bug报告
         /// </summary>
-        BugReport = 3,
+        Problem = 3,
+        GameClient = 4,
+        CrashReport = 5,
+        ZsilverCategory = 6,
     }
 }

@@ -1,0 +1,151 @@
+// Stands in for Prism 5 Microsoft.Practices.Prism.Commands (in the Mvvm assembly); written from its callers.
+using System;
+using System.Threading;
+using System.Windows.Input;
+
+namespace Microsoft.Practices.Prism.Commands
+{
+    /// <summary>
+    /// Runs delegates for ICommand. CanExecuteChanged is raised on the synchronization context the
+    /// command was created on (the UI thread for view models), or directly when there is none.
+    /// </summary>
+    public abstract class DelegateCommandBase : ICommand, IActiveAware
+    {
+        private readonly Action<object> _executeMethod;
+        private readonly Func<object, bool> _canExecuteMethod;
+        private readonly SynchronizationContext _context = SynchronizationContext.Current;
+        private bool _isActive;
+
+        protected DelegateCommandBase(Action<object> executeMethod, Func<object, bool> canExecuteMethod)
+        {
+            if (executeMethod == null || canExecuteMethod == null)
+            {
+                throw new ArgumentNullException("executeMethod");
+            }
+            _executeMethod = executeMethod;
+            _canExecuteMethod = canExecuteMethod;
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        public event EventHandler IsActiveChanged;
+
+        public bool IsActive
+        {
+            get { return _isActive; }
+            set
+            {
+                if (_isActive != value)
+                {
+                    _isActive = value;
+                    EventHandler handler = IsActiveChanged;
+                    if (handler != null)
+                    {
+                        handler(this, EventArgs.Empty);
+                    }
+                }
+            }
+        }
+
+        public void RaiseCanExecuteChanged()
+        {
+            OnCanExecuteChanged();
+        }
+
+        protected virtual void OnCanExecuteChanged()
+        {
+            EventHandler handler = CanExecuteChanged;
+            if (handler == null)
+            {
+                return;
+            }
+            if (_context != null && _context != SynchronizationContext.Current)
+            {
+                _context.Post(_ => handler(this, EventArgs.Empty), null);
+            }
+            else
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
+
+        bool ICommand.CanExecute(object parameter)
+        {
+            return CanExecute(parameter);
+        }
+
+        void ICommand.Execute(object parameter)
+        {
+            Execute(parameter);
+        }
+
+        protected bool CanExecute(object parameter)
+        {
+            return _canExecuteMethod(parameter);
+        }
+
+        protected void Execute(object parameter)
+        {
+            _executeMethod(parameter);
+        }
+    }
+
+    public class DelegateCommand : DelegateCommandBase
+    {
+        public DelegateCommand(Action executeMethod)
+            : this(executeMethod, () => true)
+        {
+        }
+
+        public DelegateCommand(Action executeMethod, Func<bool> canExecuteMethod)
+            : base(o => executeMethod(), o => canExecuteMethod())
+        {
+            if (executeMethod == null || canExecuteMethod == null)
+            {
+                throw new ArgumentNullException("executeMethod");
+            }
+        }
+
+        public void Execute()
+        {
+            Execute(null);
+        }
+
+        public bool CanExecute()
+        {
+            return CanExecute(null);
+        }
+    }
+
+    public class DelegateCommand<T> : DelegateCommandBase
+    {
+        public DelegateCommand(Action<T> executeMethod)
+            : this(executeMethod, o => true)
+        {
+        }
+
+        public DelegateCommand(Action<T> executeMethod, Func<T, bool> canExecuteMethod)
+            : base(o => executeMethod(Cast(o)), o => canExecuteMethod(Cast(o)))
+        {
+            if (executeMethod == null || canExecuteMethod == null)
+            {
+                throw new ArgumentNullException("executeMethod");
+            }
+        }
+
+        public void Execute(T parameter)
+        {
+            base.Execute(parameter);
+        }
+
+        public bool CanExecute(T parameter)
+        {
+            return base.CanExecute(parameter);
+        }
+
+        private static T Cast(object parameter)
+        {
+            return parameter == null ? default(T) : (T)parameter;
+        }
+    }
+}

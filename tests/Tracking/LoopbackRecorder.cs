@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Threading.Tasks;
+
+namespace MelraZo.Tests.Tracking
+{
+    /// <summary>Records what the programs send to a port on this machine, and runs their exes.</summary>
+    internal sealed class LoopbackRecorder : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+        public readonly List<string> Requests = new List<string>();
+
+        public LoopbackRecorder(int port)
+        {
+            _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            _listener.Start();
+            Task.Run(() => Loop());
+        }
+
+        private void Loop()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = _listener.GetContext(); }
+                catch (Exception) { return; }
+                string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                lock (Requests)
+                    Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery + " " + context.Request.Headers["Authorization"] + " " + body);
+                context.Response.StatusCode = 200;
+                context.Response.Close();
+            }
+        }
+
+        public void Dispose()
+        {
+            _listener.Close();
+        }
+
+        public static string ProjectOutput(string folder)
+        {
+            string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", ".."));
+            return Path.Combine(root, folder, "bin", "Debug");
+        }
+
+        public static void Run(string exe, string args, string workingDirectory)
+        {
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            var info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + args : args)
+            {
+                WorkingDirectory = workingDirectory,
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            };
+            using (var process = Process.Start(info))
+            {
+                process.StandardOutput.ReadToEnd();
+                process.WaitForExit(30000);
+            }
+        }
+
+        public static string CopyOutput(string folder)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "melrazo-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            foreach (var file in Directory.GetFiles(ProjectOutput(folder)))
+                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            return dir;
+        }
+    }
+}
