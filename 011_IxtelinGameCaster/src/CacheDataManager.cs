@@ -1,3 +1,4 @@
+using Ixtelin.GameCaster.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+using Ixtelin.GameCaster.Common;
 using Ixtelin.GameCaster.Common.Configs;
 using Ixtelin.GameCaster.Common.Serializer;
 using Ixtelin.GameCaster.Common.Stream;

@@ -1128,7 +1128,7 @@ namespace Ixtelin.GameCaster
             _loger?.PrintLog("SetStreamingCopyToLocalAsync:"+copy);
         }
 
-        internal async Task<bool> StartStreaming(XsplitGame xsplitGame, string videoSaveDirectory, Resolution? resolution)
+        internal async Task<bool> StartStreaming(XsplitGame xsplitGame, string videoSaveDirectory, Resolution? resolution = null)
         {
             try
             {

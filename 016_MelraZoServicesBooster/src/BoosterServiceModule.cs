@@ -38,6 +38,7 @@ namespace MelraZo.Services.Booster
             // UI thread.
             EventService.GetEvent<BoostTaskStateChangedEvent>().Subscribe(OnBoostTaskStateChanged, Microsoft.Practices.Prism.PubSubEvents.ThreadOption.BackgroundThread);
             EventService.GetEvent<SystrayBoostEvent>().Subscribe(OnSystrayBoost, Microsoft.Practices.Prism.PubSubEvents.ThreadOption.UIThread);
+            EventService.GetEvent<BoostNativeDllCrashedEvent>().Subscribe(OnBoostNativeDllCrashed, Microsoft.Practices.Prism.PubSubEvents.ThreadOption.BackgroundThread);
             // Subscriptions are made before the state check runs, so a state change during startup
             // still reaches the tray.
             return Task.Run(() =>
@@ -72,6 +73,7 @@ namespace MelraZo.Services.Booster
             // Unsubscribing the initialized handler is harmless if it already removed itself.
             EventService.GetEvent<BoostTaskStateChangedEvent>().Unsubscribe(OnBoostTaskStateChanged);
             EventService.GetEvent<SystrayBoostEvent>().Unsubscribe(OnSystrayBoost);
+            EventService.GetEvent<BoostNativeDllCrashedEvent>().Unsubscribe(OnBoostNativeDllCrashed);
             EventService.GetEvent<IxtelinCenterServiceInitializedEvent>().Unsubscribe(OnIxtelinCenterServiceInitialized);
             return Task.FromResult((object)null);
         }
@@ -129,6 +131,17 @@ namespace MelraZo.Services.Booster
                 }
                 boostService.StartRestore();
             }
+        }
+
+        /// <summary>
+        /// A native booster dll (Boost, Tweaks, Defrag, Diagnose) crashed and saved a minidump:
+        /// it is logged and sent through the crash reporter.
+        /// </summary>
+        private void OnBoostNativeDllCrashed(string minidumpFilePath)
+        {
+            string message = "Booster native dll crashed, minidump: " + minidumpFilePath;
+            LogService.Error(message);
+            CrashReporter.Default.SendReport(new Exception(message), false);
         }
 
         private void OnBoostTaskStateChanged(TaskStates status)

@@ -225,7 +225,7 @@ namespace MelraZo
                         {
                             ixtelinCenter.Initialize();
                         }
-                        ixtelinCenter.OpenFeedback(UserFeedbackCategories.GameClient);
+                        ixtelinCenter.OpenFeedback(UserFeedbackCategories.CrashReport);
                     }
                 }
                 else

@@ -81,7 +81,7 @@ namespace MelraZo
       LogService.Info("Initialize langauge service", nameof (CreateShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 112);
       try
       {
-        LanguageService.Initialize("/Languages", LanguageLocateModes.Local);
+        LanguageService.Initialize("/Languages", LanguageLocateModes.File);
         if (((IEnumerable<string>) new string[10]
         {
           "de",
@@ -137,7 +137,7 @@ namespace MelraZo
       LogService.Info("Login with Natasha", nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 176);
       IAccountService accountService = this.Container.GetExportedValue<IAccountService>();
       User user = (User) null;
-      if (accountService.GetServiceMode() == AccountServiceModes.Natasha)
+      if (accountService.GetServiceMode() == AccountServiceModes.Outside)
       {
         try
         {
@@ -293,7 +293,7 @@ namespace MelraZo
       else
       {
         if (isStartedFromSystray)
-          ShellData.SetOpenTrigger((DependencyObject) shell, ShellOpenTriggers.TrayIcon);
+          ShellData.SetOpenTrigger((DependencyObject) shell, ShellOpenTriggers.Systray);
         shell.Show();
         shell.Activate();
       }
@@ -305,7 +305,7 @@ namespace MelraZo
       NavigationService.Initialize(regionManager, regionManager.Regions["Main"], regionManager.Regions["FirstNavigationBar"], regionManager.Regions["SecondNavigationBar"], regionManager.Regions["FirstToolbar"], regionManager.Regions["SecondToolbar"]);
       LogService.Info("Load modules in ModuleManager", nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 409);
       ModuleService.Default.LoadModules();
-      if (accountService.GetServiceMode() == AccountServiceModes.Local)
+      if (accountService.GetServiceMode() == AccountServiceModes.Inside)
       {
         EventService.GetEvent<UserLoggedInEvent>().Subscribe(new Action<User>(((MelraZoBootstrapper) this).OnUserFirstLoggedIn));
       }

@@ -331,8 +331,8 @@ namespace MelraZo
                     // The trigger is recorded before Show so that Window_IsVisibleChanged can
                     // publish why the shell opened.
                     ShellOpenTriggers trigger = App.WParamIsFromSystray(wParameter.ToInt32())
-                                                    ? ShellOpenTriggers.ClickSystrayIcon
-                                                    : ShellOpenTriggers.OpenByActiveWindowMessage;
+                                                    ? ShellOpenTriggers.Systray
+                                                    : ShellOpenTriggers.External;
                     ShellData.SetOpenTrigger(this, trigger);
 
                     Show();
@@ -356,8 +356,8 @@ namespace MelraZo
                 ShellOpenTriggers trigger = ShellData.GetOpenTrigger(this);
                 EventService.GetEvent<ShellOpenEvent>().Publish(trigger);
                 // The trigger is reset after publishing so a later show with no recorded cause
-                // reports Unkown rather than a stale trigger.
-                ShellData.SetOpenTrigger(this, ShellOpenTriggers.Unkown);
+                // reports Other rather than a stale trigger.
+                ShellData.SetOpenTrigger(this, ShellOpenTriggers.Other);
             }
             else
             {

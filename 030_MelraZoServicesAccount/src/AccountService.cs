@@ -20,6 +20,7 @@ using MelraZo.Interfaces.Account.Model;
 
 using CommonPaths = MelraZo.Common.Common.CommonPaths;
 using IniFileHelper = MelraZo.Common.Common.IniFileHelper;
+using UserProfile = MelraZo.Interfaces.Account.Model.UserProfile;
 
 
 namespace MelraZo.Services.Account {
@@ -140,13 +141,13 @@ namespace MelraZo.Services.Account {
 
                 switch (theme) {
                     case UiTheme.Day:
-                        return ThemeNames.DayTheme;
+                        return ThemeNames.Light;
                     case UiTheme.Night:
-                        return ThemeNames.NightTheme;
+                        return ThemeNames.Dark;
                     default:
                         // Any theme other than Night, including values added later, is reported as
                         // the day theme.
-                        return ThemeNames.DayTheme;
+                        return ThemeNames.Light;
                 }
             } catch (Exception e) {
                 LogService.Warn(string.Format("Get UITheme failed.\r\n{0}", e.ToString()));
@@ -158,7 +159,7 @@ namespace MelraZo.Services.Account {
         /// retrieve AccountServiceMode
         /// </summary>
         public AccountServiceModes GetServiceMode() {
-            return AccountServiceModes.NORMAL;
+            return AccountServiceModes.Natasha;
         }
 
         /// <summary>
@@ -178,7 +179,7 @@ namespace MelraZo.Services.Account {
 
             // A session that is already online is adopted directly, and the login event is raised
             // here because no LoginComplete callback will arrive for it.
-            if (tempUser != null && tempUser.OnlineState == UserOnlineStates.Online) {
+            if (tempUser != null && tempUser.OnlineState == UserOnlineStates.Online_Connected) {
                 this.CurrentUser = tempUser;
                 LogService.Info(string.Format("Get logged user:{0}", tempUser));
 
@@ -359,10 +360,10 @@ namespace MelraZo.Services.Account {
             UiTheme themeToSet = UiTheme.Day;
 
             switch (theme) {
-                case ThemeNames.DayTheme:
+                case ThemeNames.Light:
                     themeToSet = UiTheme.Day;
                     break;
-                case ThemeNames.NightTheme:
+                case ThemeNames.Dark:
                     themeToSet = UiTheme.Night;
                     break;
             }
@@ -433,7 +434,7 @@ namespace MelraZo.Services.Account {
         }
 
         public Task<bool> SetUserSettingAsync(UserSetting setting) {
-            return SetUserSettingAsync(setting, UserSettingSavePolicies.SaveLocalRemote);
+            return SetUserSettingAsync(setting, UserSettingSavePolicies.Server);
         }
 
         public Task<bool> SyncUserSettingAsync() {
@@ -966,14 +967,14 @@ namespace MelraZo.Services.Account {
 
         private void _accountManagerClient_UIThemeChanged(object sender, UIThemeChangedEventArgs e) {
             // Themes other than Night are published as the day theme.
-            ThemeNames theme = ThemeNames.DayTheme;
+            ThemeNames theme = ThemeNames.Light;
 
             switch (e.NewTheme) {
                 case UiTheme.Day:
-                    theme = ThemeNames.DayTheme;
+                    theme = ThemeNames.Light;
                     break;
                 case UiTheme.Night:
-                    theme = ThemeNames.NightTheme;
+                    theme = ThemeNames.Dark;
                     break;
             }
 

@@ -143,8 +143,8 @@ namespace MelraZo.Services.Account
             {
                 verificationFilePath = Common.Common.CommonPaths.VerificationFilePath;
                 _verificationFilePath = Common.Common.CommonPaths._VerificationFilePath;
-                activationData = new ActivationData() { IsPro = false, Error = ActivationErrors.NoError, IsProSuspended = false, IsTemporaryState = false };
-                tempActivationData = new ActivationData() { IsPro = true, Error = ActivationErrors.NoError, IsProSuspended = false, IsTemporaryState = true };
+                activationData = new ActivationData() { IsPro = false, Error = ActivationErrors.None, IsProSuspended = false, IsTemporaryState = false };
+                tempActivationData = new ActivationData() { IsPro = true, Error = ActivationErrors.None, IsProSuspended = false, IsTemporaryState = true };
             }
 
             public void SetUserName(string userName, Func<string> GetTokenfunc)
@@ -163,7 +163,7 @@ namespace MelraZo.Services.Account
                         LogService.Error("get verifyManager falied:" + ex.Message + ex.StackTrace);
                     }
 
-                    activationData = new ActivationData { IsPro = false, Error = ActivationErrors.NoError, IsProSuspended = false, };
+                    activationData = new ActivationData { IsPro = false, Error = ActivationErrors.None, IsProSuspended = false, };
                     PrintLog("Set User:" + userName);
                 }
             }
@@ -209,11 +209,11 @@ namespace MelraZo.Services.Account
             {
                 InitService();
                 var activeReuslt = false;
-                activationData.Error = ActivationErrors.NoError;
+                activationData.Error = ActivationErrors.None;
 
                 if (LicenseService == null)
                 {
-                    activationData.Error = ActivationErrors.ActiveFailedInvalidKey;
+                    activationData.Error = ActivationErrors.WrongKey;
                     return false;
                 }
 
@@ -249,7 +249,7 @@ namespace MelraZo.Services.Account
                     }
                     else
                     {
-                        activationData.Error = ActivationErrors.ActiveFailedInvalidKey;
+                        activationData.Error = ActivationErrors.WrongKey;
                         PrintLog("Active error : null result");
                     }
                 }
@@ -260,7 +260,7 @@ namespace MelraZo.Services.Account
                 catch (Exception ex)
                 {
                     PrintLog("Active http error : " + ex.Message + ex.StackTrace);
-                    activationData.Error = ActivationErrors.ActiveFailedNetError;
+                    activationData.Error = ActivationErrors.HttpError;
                     return false;
                 }
 
@@ -411,7 +411,7 @@ namespace MelraZo.Services.Account
                     }
                     else
                     {
-                        PrintLog("VerifyOnLine system error :  error Code:" + ex.ErrorCode + " uuid :" + Common.Common.CommonPaths.CurrentUserID + " service code: 0320 appID:YOUR_APP_ID server :" + "https://license-server.example");
+                        PrintLog("VerifyOnLine system error :  error Code:" + ex.ErrorCode + " uuid :" + Common.Common.CommonPaths.CurrentUserID + " service code: 0320 appID:YOUR_APP_ID server :" + Properties.Settings.Default.LicenseServer);
                     }
                 }
                 else
@@ -435,7 +435,7 @@ namespace MelraZo.Services.Account
                         {
                             case 5:
                                 {
-                                    activationData.Error = ActivationErrors.ActiveFailedKeyExpired;
+                                    activationData.Error = ActivationErrors.Beyond365DaysAfter;
                                     // suspend
                                     SuspendedPro();
                                     return false;
@@ -444,18 +444,18 @@ namespace MelraZo.Services.Account
                             case -5:
                             case -7:
                                 {
-                                    activationData.Error = ActivationErrors.ActiveFailedInvalidKey;
+                                    activationData.Error = ActivationErrors.WrongKey;
                                     return false;
                                 }
                             case -3:
                             case -6:
                                 {
-                                    activationData.Error = ActivationErrors.ActiveFailedKeyIsUsed;
+                                    activationData.Error = ActivationErrors.KeyUsed;
                                     return false;
                                 }
                             case -2:
                                 {
-                                    activationData.Error = ActivationErrors.ActiveFailedKeyExpired;
+                                    activationData.Error = ActivationErrors.Beyond365DaysAfter;
                                     return false;
                                 }
                             case -21:
@@ -465,7 +465,7 @@ namespace MelraZo.Services.Account
                                 }
                             case -24:
                                 {
-                                    activationData.Error = ActivationErrors.ActiveFailedKeyIsUsed;
+                                    activationData.Error = ActivationErrors.KeyUsed;
                                     return false;
                                 }
                             case -51:
@@ -482,13 +482,13 @@ namespace MelraZo.Services.Account
                         return true;
                     }
 
-                    activationData.Error = ActivationErrors.ActiveFailedInvalidKey;
-                    PrintLog("Active system error :  error Code:" + ex.ErrorCode + " uuid :" + Common.Common.CommonPaths.CurrentUserID + " service code: 0320 appID:YOUR_APP_ID server :" + "https://license-server.example");
+                    activationData.Error = ActivationErrors.WrongKey;
+                    PrintLog("Active system error :  error Code:" + ex.ErrorCode + " uuid :" + Common.Common.CommonPaths.CurrentUserID + " service code: 0320 appID:YOUR_APP_ID server :" + Properties.Settings.Default.LicenseServer);
                     return false;
                 }
 
                 PrintLog("Active error : http error");
-                activationData.Error = ActivationErrors.ActiveFailedNetError;
+                activationData.Error = ActivationErrors.HttpError;
                 return false;
             }
 
@@ -737,7 +737,7 @@ namespace MelraZo.Services.Account
                     return;
                 }
                 licenseService = new IxtelinLicenseClient();
-                licenseService.ServerUrl = "https://license-server.example";
+                licenseService.ServerUrl = Properties.Settings.Default.LicenseServer;
                 licenseService.AppID = "YOUR_APP_ID";
                 licenseService.ServiceCode = "0320";
                 licenseService.UserUUID = Common.Common.CommonPaths.CurrentUserID ?? string.Empty;

@@ -64,7 +64,7 @@ namespace MelraZo.Services.Account
             catch (Exception ex)
             {
                 LogService.Error("Download component error, init failed:" + component.ToString() + " " + ex.StackTrace + ex.Message);
-                RaiseDownloadInfoChangedEvent(0, component, ComponentDownloadStatus.Fail);
+                RaiseDownloadInfoChangedEvent(0, component, ComponentDownloadStatus.Failed);
                 return;
             }
             var info = dicInfos[component];
@@ -76,7 +76,7 @@ namespace MelraZo.Services.Account
                 if (o.Status == ComponentsDiagnoser.DownloadStatus.FailCompleted)
                 {
                     LogService.Error("DownloadComponent error: filePath:" + component.ToString() + " error: " + o.Downlist[0].Error.ToString());
-                    RaiseDownloadInfoChangedEvent(0, component, ComponentDownloadStatus.Fail);
+                    RaiseDownloadInfoChangedEvent(0, component, ComponentDownloadStatus.Failed);
                 }
                 if(o.Status == ComponentsDiagnoser.DownloadStatus.SuccessCompleted)
                 {
@@ -108,7 +108,7 @@ namespace MelraZo.Services.Account
             catch (Exception ex)
             {
                 LogService.Error("DownloadDll failed" + ex.Message + ex.StackTrace);
-                RaiseDownloadInfoChangedEvent(0, component, ComponentDownloadStatus.Fail);
+                RaiseDownloadInfoChangedEvent(0, component, ComponentDownloadStatus.Failed);
             }
         }
 

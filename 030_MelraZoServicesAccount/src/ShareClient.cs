@@ -149,7 +149,7 @@ namespace MelraZo.Services.Account
 
             try
             {
-                if (platform == ThirdpartPlatforms.FaceBook)
+                if (platform == ThirdpartPlatforms.Facebook)
                 {
                     return Task.Run(() =>
                     {
@@ -232,14 +232,14 @@ namespace MelraZo.Services.Account
                 throw new Exception("not init, has no platform");
             }
 
-            if (platform == ThirdpartPlatforms.FaceBook)
+            if (platform == ThirdpartPlatforms.Facebook)
             {
                 return Task.Run(() =>
                 {
                     client.PostVideoBinaryAsync(FullPath, title, description);
                 });
             }
-            else if (platform == ThirdpartPlatforms.Youtube)
+            else if (platform == ThirdpartPlatforms.YouTube)
             {
                 return Task.Run(() =>
                 {
@@ -261,10 +261,10 @@ namespace MelraZo.Services.Account
             this.platform = platform;
             switch (platform)
             {
-                case ThirdpartPlatforms.Youtube:
+                case ThirdpartPlatforms.YouTube:
                     this.client = new YoutubeClient();
                     break;
-                case ThirdpartPlatforms.FaceBook:
+                case ThirdpartPlatforms.Facebook:
                     this.client = new FacebookClient();
                     break;
                 case ThirdpartPlatforms.Twitter:

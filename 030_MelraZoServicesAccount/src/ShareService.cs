@@ -43,7 +43,7 @@ namespace MelraZo.Services.Account
             {
                 switch (platform)
                 {
-                    case ThirdpartPlatforms.Youtube:
+                    case ThirdpartPlatforms.YouTube:
                         return ShareYoutube(mediaInfo as MediaFileInfo, ShareResultCallback);
                     case ThirdpartPlatforms.Facebook:
                         return ShareFacebook(mediaInfo as MediaFileInfo, ShareResultCallback);
@@ -82,7 +82,7 @@ namespace MelraZo.Services.Account
         private async Task ShareYoutube(MediaFileInfo media, Action<bool> ShareResultCallback)
         {
             ShareClient client = new ShareClient(_service);
-            client.Init(ThirdpartPlatforms.Youtube);
+            client.Init(ThirdpartPlatforms.YouTube);
             // The callback fires only when the client raises ShareCompleted. If login fails or the
             // dialog is cancelled, ShareResultCallback is never invoked.
             client.ShareCompleted += (o, s) => {
@@ -122,7 +122,7 @@ namespace MelraZo.Services.Account
             if (n.IsOk)
             {
                 UploadingNotification n1 = new UploadingNotification();
-                n1.UploadingObject = new UploadingObject(n.ShareClient, media, ThirdpartPlatforms.Youtube, notification.ResultDesc, notification.ResultCategory, notification.ResultTitlte);
+                n1.UploadingObject = new UploadingObject(n.ShareClient, media, ThirdpartPlatforms.YouTube, notification.ResultDesc, notification.ResultCategory, notification.ResultTitlte);
 
                 n1.Title = LanguageService.GetText("Upload");
                 await DialogService.Show<UploadingNotification>(typeof(UploadingView), System.Windows.WindowStartupLocation.CenterOwner, n1);

@@ -195,6 +195,9 @@ namespace MelraZo.Services.Account
             Permissions.Add(ThirdpartPlatforms.YouNow, new List<string>());
             Permissions.Add(ThirdpartPlatforms.MyCamSolo, new List<string>());
             Permissions.Add(ThirdpartPlatforms.MyCamDuo, new List<string>());
+            Permissions.Add(ThirdpartPlatforms.Twitter, new List<string>());
+            Permissions.Add(ThirdpartPlatforms.Steam, new List<string>());
+            Permissions.Add(ThirdpartPlatforms.Battlenet, new List<string>());
         }
 
         /// <summary>
@@ -255,7 +258,7 @@ namespace MelraZo.Services.Account
         }
 
         /// <summary>
-        /// Local credentials sit in the roaming folder as XML, in a file named after the platform
+        /// Local credentials sit in the third-party folder as XML, in a file named after the platform
         /// enum, for example "Douyu". Read or parse errors are logged and give null, the same as no
         /// account.
         /// </summary>
@@ -265,7 +268,7 @@ namespace MelraZo.Services.Account
             {
                 try
                 {
-                    string locationAccount = StorageService.GetFile(StorageFolders.Roaming, platform.ToString());
+                    string locationAccount = StorageService.GetFile(StorageFolders.Thirdpart, platform.ToString());
 
                     if (locationAccount != null)
                     {
@@ -310,6 +313,7 @@ namespace MelraZo.Services.Account
                 }
                 catch (Exception ex)
                 {
+                    _loginResetEvent.Set();
                     var errorMsg = string.Format("paltform:{0}  ", platform) + "Thirdpart account StartLogin error: ";
                     LogService.Error(errorMsg + ex.Message + ex.StackTrace);
                     throw new AccountSDKException(errorMsg, ex);
@@ -368,7 +372,7 @@ namespace MelraZo.Services.Account
                                     }
                                     // Marks this opening as triggered from inside the app before
                                     // the window is shown.
-                                    ShellData.SetOpenTrigger(window, ShellOpenTriggers.Internal);
+                                    ShellData.SetOpenTrigger(window, ShellOpenTriggers.ThirdpartyAccountLogin);
 
                                     window.Show();
                                     window.Activate();
@@ -412,6 +416,7 @@ namespace MelraZo.Services.Account
                         }
                         catch (Exception ex)
                         {
+                            _logoutResetEvent.Set();
                             throw new AccountSDKException(ex);
                         }
                     }
@@ -447,7 +452,7 @@ namespace MelraZo.Services.Account
             {
                 try
                 {
-                    StorageService.DeleteFile(StorageFolders.Roaming, string.Empty, platform.ToString());
+                    StorageService.DeleteFile(StorageFolders.Thirdpart, string.Empty, platform.ToString());
                 }
                 catch (Exception ex)
                 {
@@ -481,6 +486,7 @@ namespace MelraZo.Services.Account
                 }
                 catch (Exception ex)
                 {
+                    _refreshTokenResetEvent.Set();
                     var errorMsg = "refresh token failed: ";
                     LogService.Error(errorMsg + ex.Message + ex.StackTrace);
                     throw new AccountSDKException(errorMsg, ex);

@@ -102,7 +102,7 @@ namespace MelraZo.Services.Account
 
             // Only the first upload per platform opens a notice; later ones return here and reuse
             // it until that platform's last upload is removed.
-            if (notification.UploadingObject.Platform == ThirdpartPlatforms.YOUTUBE)
+            if (notification.UploadingObject.Platform == ThirdpartPlatforms.YouTube)
             {
                 if (_youtubeNotificationResult != null)
                 {
@@ -111,7 +111,7 @@ namespace MelraZo.Services.Account
                 appNotification.Content = LanguageService.GetText("AppBar_UploadingToYouTube");
                 _youtubeNotificationResult = AppNotificationService.Show(null, appNotification, ClickCallBack);
             }
-            else if (notification.UploadingObject.Platform == ThirdpartPlatforms.FACEBOOK)
+            else if (notification.UploadingObject.Platform == ThirdpartPlatforms.Facebook)
             {
                 if (_facebookNotificationResult != null)
                 {
@@ -120,7 +120,7 @@ namespace MelraZo.Services.Account
                 appNotification.Content = LanguageService.GetText("AppBar_UploadingToFacebook");
                 _facebookNotificationResult = AppNotificationService.Show(null, appNotification, ClickCallBack);
             }
-            else if (notification.UploadingObject.Platform == ThirdpartPlatforms.TWITTER)
+            else if (notification.UploadingObject.Platform == ThirdpartPlatforms.Twitter)
             {
                 if (_twitterNotificationResult != null)
                 {
@@ -201,7 +201,7 @@ namespace MelraZo.Services.Account
 
             if (_facebookNotificationResult != null)
             {
-                if (UploadingObjects.Count(m => m.Platform == ThirdpartPlatforms.FACEBOOK) == 0)
+                if (UploadingObjects.Count(m => m.Platform == ThirdpartPlatforms.Facebook) == 0)
                 {
                     _facebookNotificationResult.FinishInteraction();
                     _facebookNotificationResult = null;
@@ -210,7 +210,7 @@ namespace MelraZo.Services.Account
 
             if (_youtubeNotificationResult != null)
             {
-                if (UploadingObjects.Count(m => m.Platform == ThirdpartPlatforms.YOUTUBE) == 0)
+                if (UploadingObjects.Count(m => m.Platform == ThirdpartPlatforms.YouTube) == 0)
                 {
                     _youtubeNotificationResult.FinishInteraction();
                     _youtubeNotificationResult = null;
@@ -219,7 +219,7 @@ namespace MelraZo.Services.Account
 
             if (_twitterNotificationResult != null)
             {
-                if (UploadingObjects.Count(m => m.Platform == ThirdpartPlatforms.TWITTER) == 0)
+                if (UploadingObjects.Count(m => m.Platform == ThirdpartPlatforms.Twitter) == 0)
                 {
                     _twitterNotificationResult.FinishInteraction();
                     _twitterNotificationResult = null;

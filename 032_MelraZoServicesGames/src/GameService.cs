@@ -223,14 +223,14 @@ namespace MelraZo.Services.Games
 
                     try
                     {
-                        if (game.Cover.CoverType == GameCoverTypes.Customized)
+                        if (game.Cover.CoverType == GameCoverTypes.CustomCover)
                         {
                             // Bitmaps and brushes are frozen because they were made on the UI
                             // thread and are used here on a worker thread.
                             customCover.Freeze();
                             await this.ModifyGameCustomCover(addedGame, customCover);
                         }
-                        else if(game.Cover.CoverType == GameCoverTypes.None)
+                        else if(game.Cover.CoverType == GameCoverTypes.Icon)
                         {
                             game.Cover.IconBackground.Freeze();
                             await this.ModifyGameIconBackground(addedGame, game.Cover.IconBackground);
@@ -731,12 +731,12 @@ namespace MelraZo.Services.Games
                         string defaultGameCoverPath = string.Format("{0}\\{1}.png", CommonPaths.DefaultGameCoverDirectory, gameCoverName);
                         if (File.Exists(defaultGameCoverPath))
                         {
-                            cachedGame.Cover.CoverType = GameCoverTypes.Default;
+                            cachedGame.Cover.CoverType = GameCoverTypes.DefaultCover;
                             cachedGame.Cover.DefaultCover = defaultGameCoverPath;
                         }
                         else
                         {
-                            cachedGame.Cover.CoverType = GameCoverTypes.None;
+                            cachedGame.Cover.CoverType = GameCoverTypes.Icon;
                         }
                     }
                 }
@@ -748,7 +748,7 @@ namespace MelraZo.Services.Games
                     });
 
                     cachedGame.Cover.CustomCover = customGameCoverPath;
-                    cachedGame.Cover.CoverType = GameCoverTypes.Customized;
+                    cachedGame.Cover.CoverType = GameCoverTypes.CustomCover;
                 }
 
                 this.RaiseGameSettingChangedEvent(cachedGame, Interfaces.Games.Models.Game.CoverPropertyName);
@@ -1479,7 +1479,7 @@ namespace MelraZo.Services.Games
                 string customGameCoverPath = string.Format("{0}\\{1}.png", CommonPaths.CustomGameCoverDirectory, gameCoverName);
                 if (System.IO.File.Exists(customGameCoverPath))
                 {
-                    cover.CoverType = GameCoverTypes.Customized;
+                    cover.CoverType = GameCoverTypes.CustomCover;
                     cover.CustomCover = customGameCoverPath;
                     return cover;
                 }
@@ -1504,7 +1504,7 @@ namespace MelraZo.Services.Games
                     try
                     {
                         System.IO.File.Move(match, customGameCoverPath);
-                        cover.CoverType = GameCoverTypes.Customized;
+                        cover.CoverType = GameCoverTypes.CustomCover;
                         cover.CustomCover = customGameCoverPath;
                         return cover;
                     }
@@ -1518,13 +1518,13 @@ namespace MelraZo.Services.Games
                 var defaultCoverPath = string.Format("{0}\\{1}.png", CommonPaths.DefaultGameCoverDirectory, gameCoverName);
                 if (File.Exists(defaultCoverPath))
                 {
-                    cover.CoverType = GameCoverTypes.Default;
+                    cover.CoverType = GameCoverTypes.DefaultCover;
                     cover.DefaultCover = defaultCoverPath;
                     return cover;
                 }
             }
 
-            cover.CoverType = GameCoverTypes.None;
+            cover.CoverType = GameCoverTypes.Icon;
             return cover;
         }
 
@@ -1693,7 +1693,7 @@ namespace MelraZo.Services.Games
                     {
                         game.LaunchPath = launchHelpers[0];
                     }
-                    else if (game.Platform == GamePlatforms.UPlay)
+                    else if (game.Platform == GamePlatforms.Uplay)
                     {
                         game.LaunchPath = gameSignature.LaunchUrl;
                     }
@@ -2142,10 +2142,10 @@ namespace MelraZo.Services.Games
                 Game cachedGame = GetCachedGame(game);
                 // A downloaded default cover never replaces a custom cover; it is only recorded as
                 // the default path and type when no custom cover is set.
-                if (cachedGame != null && cachedGame.Cover.CoverType != GameCoverTypes.Customized)
+                if (cachedGame != null && cachedGame.Cover.CoverType != GameCoverTypes.CustomCover)
                 {
                     cachedGame.Cover.DefaultCover = defaultCoverPath;
-                    cachedGame.Cover.CoverType = GameCoverTypes.Default;
+                    cachedGame.Cover.CoverType = GameCoverTypes.DefaultCover;
                     this.RaiseGameSettingChangedEvent(cachedGame, Game.CoverPropertyName);
                 }
             }

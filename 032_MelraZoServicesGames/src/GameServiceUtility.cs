@@ -25,25 +25,25 @@ namespace MelraZo.Services.Games
                 case GameSourceEx.Steam:
                     return GamePlatforms.Steam;
                 case GameSourceEx.Battlenet:
-                    return GamePlatforms.Battlenet;
+                    return GamePlatforms.BattleNet;
                 case GameSourceEx.Uplay:
                     return GamePlatforms.Uplay;
                 case GameSourceEx.Windows:
-                    return GamePlatforms.Windows;
+                    return GamePlatforms.Direct;
                 case GameSourceEx.Utorrent:
                     return GamePlatforms.Utorrent;
                 case GameSourceEx.GOG:
-                    return GamePlatforms.GOG;
+                    return GamePlatforms.Goggalaxy;
                 case GameSourceEx.EpicGames:
                     return GamePlatforms.EpicGames;
                 case GameSourceEx.Empty:
-                    return GamePlatforms.Empty;
+                    return GamePlatforms.Unkown;
                 case GameSourceEx.Xbox:
                     return GamePlatforms.Xbox;
                 case GameSourceEx.Rockstar:
                     return GamePlatforms.Rockstar;
                 default:
-                    return GamePlatforms.Empty;
+                    return GamePlatforms.Unkown;
             }
         }
 
@@ -59,19 +59,19 @@ namespace MelraZo.Services.Games
                     return GameSourceEx.Origin;
                 case GamePlatforms.Steam:
                     return GameSourceEx.Steam;
-                case GamePlatforms.Battlenet:
+                case GamePlatforms.BattleNet:
                     return GameSourceEx.Battlenet;
                 case GamePlatforms.Uplay:
                     return GameSourceEx.Uplay;
-                case GamePlatforms.Windows:
+                case GamePlatforms.Direct:
                     return GameSourceEx.Windows;
                 case GamePlatforms.EpicGames:
                     return GameSourceEx.EpicGames;
                 case GamePlatforms.Utorrent:
                     return GameSourceEx.Utorrent;
-                case GamePlatforms.GOG:
+                case GamePlatforms.Goggalaxy:
                     return GameSourceEx.GOG;
-                case GamePlatforms.Empty:
+                case GamePlatforms.Unkown:
                     return GameSourceEx.Empty;
                 case GamePlatforms.Xbox:
                     return GameSourceEx.Xbox;

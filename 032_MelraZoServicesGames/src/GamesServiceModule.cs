@@ -146,7 +146,7 @@ namespace MelraZo.Services.Games
                     GameStartedFromCortexEvent ixtelinEvent = EventService.GetEvent<GameStartedFromCortexEvent>();
                     GameStartedFromCortexData eventData = new GameStartedFromCortexData();
                     eventData.GameName = (systrayGame.State as Game).Name;
-                    eventData.TriggerSource = TriggerSources.SystemTray;
+                    eventData.TriggerSource = TriggerSources.Systray;
                     ixtelinEvent?.Publish(eventData);
                 }
                 catch(Exception e)

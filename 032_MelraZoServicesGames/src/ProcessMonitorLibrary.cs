@@ -1,7 +1,7 @@
 namespace MelraZo.Services.Games
 {
 	using System.Runtime.InteropServices;
-	using MelraZo.Services.Games.ProcessMonitorModel;
+	using MelraZo.Services.Booster;
 
 	static class ProcessMonitorLibrary
 	{

@@ -15,9 +15,9 @@ namespace Ixtelin.ActionService
     {
         public event EventHandler<AppExitEventArgs> ExitApp;
 
-        public SystemTrayRoot SystemTray { get; private set; }
+        private SystemTrayRoot SystemTray { get; set; }
 
-        public FeedbackData FeedbackTemplate { get; private set; }
+        private FeedbackData FeedbackTemplate { get; set; }
 
         public void SetSystemTray(SystemTrayRoot root)
         {
@@ -43,14 +43,6 @@ namespace Ixtelin.ActionService
         public void ShowSystemTrayMessage(string title, string text, SystrayMessageIcon icon)
         {
             Trace.WriteLine(string.Format("[centre stand-in] tray message ({0}): {1} - {2}", icon, title, text));
-        }
-
-        /// <summary>
-        /// Called by the host when it closes an application.
-        /// </summary>
-        public void RequestExit(IxtelinApps application)
-        {
-            ExitApp?.Invoke(this, new AppExitEventArgs { Application = application });
         }
 
         public void Dispose()

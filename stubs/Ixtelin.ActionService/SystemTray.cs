@@ -37,14 +37,6 @@ namespace Ixtelin.ActionService
         public Bitmap DisplayImage { get; set; }
 
         public event EventHandler Clicked;
-
-        /// <summary>
-        /// Called by the host when the user picks the item.
-        /// </summary>
-        public void Click()
-        {
-            Clicked?.Invoke(this, EventArgs.Empty);
-        }
     }
 
     public class SystemTrayRoot
@@ -60,7 +52,7 @@ namespace Ixtelin.ActionService
         public string LaunchPath { get; set; }
         public string LaunchArguments { get; set; }
 
-        public IList<SystemTrayItem> Items
+        internal IList<SystemTrayItem> Items
         {
             get
             {

@@ -2,7 +2,6 @@
 // only the members the games service calls.
 using System;
 using System.Collections.Generic;
-using Ixtelin.GameScannerCommon.Common;
 
 namespace Ixtelin.GameScannerCommon.GameSignature
 {
@@ -99,12 +98,12 @@ namespace Ixtelin.GameScannerCommon
     /// </summary>
     public class GameInfo
     {
-        public GameInfo(GameSignature gameSignature)
+        public GameInfo(Common.GameSignature gameSignature)
         {
             this.GameSignature = gameSignature;
         }
 
-        public GameSignature GameSignature { get; private set; }
+        public Common.GameSignature GameSignature { get; private set; }
 
         public bool IsNullOrEmptyInfo()
         {

@@ -12,6 +12,7 @@ namespace MelraZo.Tests.Tracking
     {
         private readonly HttpListener _listener = new HttpListener();
         public readonly List<string> Requests = new List<string>();
+        public string ResponseBody = "";
 
         public LoopbackRecorder(int port)
         {
@@ -31,6 +32,8 @@ namespace MelraZo.Tests.Tracking
                 lock (Requests)
                     Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery + " " + context.Request.Headers["Authorization"] + " " + body);
                 context.Response.StatusCode = 200;
+                byte[] response = System.Text.Encoding.UTF8.GetBytes(ResponseBody);
+                context.Response.OutputStream.Write(response, 0, response.Length);
                 context.Response.Close();
             }
         }

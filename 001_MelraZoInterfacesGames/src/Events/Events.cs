@@ -87,7 +87,11 @@ namespace MelraZo.Interfaces.Games.Events
     public enum TriggerSources
     {
         Systray,
-        MainUI
+        MainUI,
+        MyGames,
+        LaunchButton,
+        MiniWindow,
+        ApplicationBar
     }
 
     public class GameStartedFromGMSEvent : PubSubEvent<Game>

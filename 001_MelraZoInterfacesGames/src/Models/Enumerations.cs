@@ -70,6 +70,10 @@ namespace MelraZo.Interfaces.Games.Models
         /// ARC
         /// </summary>
         ARC,
+        Utorrent,
+        EpicGames,
+        Xbox,
+        Rockstar,
     }
 
     /// <summary>

@@ -11,6 +11,8 @@ namespace MelraZo.Common.Common
         AutoStart,
         External,
         Systray,
-        Other
+        Other,
+        AppLaunchManual,
+        RewardsHomePageNotification
     }
 }

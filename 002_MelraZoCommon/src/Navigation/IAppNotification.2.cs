@@ -6,7 +6,7 @@ namespace MelraZo.Common.Navigation
     /// <summary>
     /// Prism interaction content shown as an in-app notification.
     /// </summary>
-    public interface IAppNotification : IInteractionRequestAware, IRelease
+    public partial interface IAppNotification : IInteractionRequestAware, IRelease
     {
         void Initialize();
     }

@@ -5,12 +5,10 @@ namespace MelraZo.Common.Navigation
     /// <summary>
     /// Interaction-aware popup content with an extra Initialize step for setup.
     /// </summary>
-    public interface IAppNotification : IInteractionRequestAware
+    public partial interface IAppNotification : IInteractionRequestAware
     {
         Action FinishInteraction { get; set; }
 
         INotification Notification { get;  }
-
-        void Initialize();
     }
 }

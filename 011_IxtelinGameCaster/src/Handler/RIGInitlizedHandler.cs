@@ -23,7 +23,7 @@ namespace Ixtelin.GameCaster.Handler
             return Task.Run<Models.HandleResult>(() =>
             {
                 FPSService.Instance.RIGInitlized();
-                return null;
+                return (Models.HandleResult)null;
             });
         }
     }

@@ -25,7 +25,7 @@ namespace Ixtelin.GameCaster.Handler
         {
             Models.HandleResult result = null;
             dynamic d = JsonHelper.JsonDeserialize<dynamic>(json);
-            string viewPortHandle = d.WindowHandle;
+            string viewPortHandle = d.ViewPortWnd;
             string outputHanle = d.OutputWnd;
             XSplitGameCasterEx.Instance.ConsoleViewPid = d.Pid;
             XSplitGameCasterEx.Instance.ConsoleViewPortHandle = d.ViewPortWnd;

@@ -1,10 +1,7 @@
 using System.ComponentModel.Composition;
 using Ixtelin.GameCaster.Common;
-using Ixtelin.GameCaster.Common.Wrappers;
-using Ixtelin.GameCaster.Common.IPC;
 using Ixtelin.GameCaster.Common.Stream;
 using Ixtelin.GameCaster.Models;
-using Ixtelin.GameCaster.Common.Widget;
 using Ixtelin.GameCaster.Common.Serializer;
 using Ixtelin.GameCaster.Common.Models;
 using System.Net.Http;

@@ -1,6 +1,4 @@
 using Ixtelin.GameCaster.Common;
-using Ixtelin.GameCaster.Common.IPC;
-using Ixtelin.GameCaster.Common.Wrappers;
 using Ixtelin.GameCaster.Models;
 using System.ComponentModel.Composition;
 

@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 using Ixtelin.GameCaster.Common;
-using Ixtelin.GameCaster.Common.Wrappers;
-using Ixtelin.GameCaster.Common.IPC;
 using Ixtelin.GameCaster.Common.Stream;
 using Ixtelin.GameCaster.Models;
 using Ixtelin.GameCaster.Common.Serializer;

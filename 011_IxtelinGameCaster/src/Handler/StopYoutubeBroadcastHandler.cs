@@ -1,7 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 using Ixtelin.GameCaster.Models;
-using Ixtelin.GameCaster.Common.Wrappers;
 using Ixtelin.GameCaster.Common.Serializer;
 using Ixtelin.GameCaster.Common.Models;
 using Ixtelin.GameCaster.StreamingWrappers;

@@ -1,7 +1,6 @@
+using Ixtelin.GameCaster.Common;
 using Newtonsoft.Json;
-using Ixtelin.GameCaster.Common.Chat;
 using Ixtelin.GameCaster.Common.Stream;
-using Ixtelin.GameCaster.Foundation;
 using Ixtelin.GameCaster.Models;
 using Ixtelin.GameCaster.Models.InGame;
 using System;

@@ -1,5 +1,4 @@
 using Ixtelin.GameCaster.Common.Stream;
-using Ixtelin.GameCaster.Foundation;
 using Ixtelin.GameCaster.Models;
 using Ixtelin.GameCaster.Models.InGame;
 using System;

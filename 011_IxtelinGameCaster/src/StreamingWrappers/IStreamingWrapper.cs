@@ -1,23 +1,12 @@
 using Ixtelin.GameCaster.Common;
 using Ixtelin.GameCaster.Common.Configs;
-using Ixtelin.GameCaster.Common.HtmlTemplates;
 using Ixtelin.GameCaster.Common.Stream;
-using Ixtelin.GameCaster.Common.Wrappers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Ixtelin.GameCaster.Models;
-using Ixtelin.GameCaster.Models.GoogleJson;
-using Ixtelin.GameCaster.Models.GoogleJson.YoutubeLiveStreaming;
 using Ixtelin.GameCaster.Models.InGame;
-using Ixtelin.GameCaster.Http;
-using Ixtelin.GameCaster.Http.GoogleOAuth2.v3;
-using Ixtelin.GameCaster.Http.GoogleOAuth2.v4;
 using System;
 using System.Threading.Tasks;
-using Ixtelin.GameCaster.Models.GoogleJson.V3Accessinfo;
-using Ixtelin.GameCaster.Models.GoogleJson.YoutubeLiveStreaming.Common;
-using Thumbnail = Ixtelin.GameCaster.Models.GoogleJson.YoutubeLiveStreaming.Common.Thumbnail;
-using Ixtelin.GameCaster.Models.YoutubeChat;
 
 namespace Ixtelin.GameCaster.StreamingWrappers
 {

@@ -1,5 +1,4 @@
 using Ixtelin.GameCaster.Common;
-using Ixtelin.GameCaster.Common.Native;
 using Ixtelin.GameCaster.Common.Stream;
 using Ixtelin.GameCaster.Models;
 using Ixtelin.GameCaster.Models.Native;

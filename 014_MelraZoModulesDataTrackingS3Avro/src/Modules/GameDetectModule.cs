@@ -94,7 +94,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         
         private IList<LaunchGame> _lanchGames = new List<LaunchGame>();
         private IList<GameInformation> _gameInfos = new List<GameInformation>();
-        private IList<GameDistributionClientInstallation> _distributionClientInstallations = new List<GameDistributionClientInstallation>();
+        private IList<ClientManager> _distributionClientInstallations = new List<ClientManager>();
         private IList<MelraZo.Modules.DataTracking.S3Avro.Models.FPSRecord> _fpsRecords = new List<MelraZo.Modules.DataTracking.S3Avro.Models.FPSRecord>();
 
         private const string LanchGameAvroFileName = @"LanchGame.avro";
@@ -115,7 +115,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
             var fpsRecordFileName = Path.Combine(Directory, FPSRecordFileName);
             LaunchGame[] lanchGames;
             GameInformation[] gameInfos;
-            GameDistributionClientInstallation[] distributionClientInstallations;
+            ClientManager[] distributionClientInstallations;
             MelraZo.Modules.DataTracking.S3Avro.Models.FPSRecord[] fpsRecords;
             // The buffers are copied into arrays under the lock so that events added while the
             // async writes run do not change the collections being serialized.
@@ -123,7 +123,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
             {
                 lanchGames = new LaunchGame[_lanchGames.Count];
                 gameInfos = new GameInformation[_gameInfos.Count];
-                distributionClientInstallations = new GameDistributionClientInstallation[_distributionClientInstallations.Count];
+                distributionClientInstallations = new ClientManager[_distributionClientInstallations.Count];
                 fpsRecords = new MelraZo.Modules.DataTracking.S3Avro.Models.FPSRecord[_fpsRecords.Count];
 
                 _lanchGames.CopyTo(lanchGames, 0);

@@ -393,7 +393,7 @@ namespace MelraZo.ViewModels
 				var service = IocService.GetInstance<IIxtelinCenterService>();
 				if (service != null && service.IsInitialized)
 				{
-					service.OpenFeedback(UserFeedbackCategories.Other);
+					service.OpenFeedback(UserFeedbackCategories.General);
 				}
 			}
 			catch (Exception e)

@@ -532,7 +532,7 @@ namespace MelraZo.ViewModels
 
                 // The flag is cleared only after the awaited OpenIxtelinCenter finishes or fails,
                 // not when it starts.
-                await _ixtelinCenterService.OpenIxtelinCenter(IxtelinCenterPageNames.UpdateCheckView);
+                await _ixtelinCenterService.OpenIxtelinCenter(IxtelinCenterPageNames.Updates);
             }
             catch(Exception ex)
             {

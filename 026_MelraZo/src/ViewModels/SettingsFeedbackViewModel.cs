@@ -49,9 +49,9 @@ namespace MelraZo.ViewModels
 		[ImportingConstructor]
 		public SettingsFeedbackViewModel(IAccountService accountService)
 		{
-			_feedbackCategories.Add(new SettingsFeedbackCategoryItem(UserFeedbackCategories.Problem, "Settings_Feedback_Problem"));
-			_feedbackCategories.Add(new SettingsFeedbackCategoryItem(UserFeedbackCategories.Suggestion, "Settings_Feedback_Suggestion"));
-			_feedbackCategories.Add(new SettingsFeedbackCategoryItem(UserFeedbackCategories.Other, "Settings_Feedback_Other"));
+			_feedbackCategories.Add(new SettingsFeedbackCategoryItem(UserFeedbackCategories.BugReport, "Settings_Feedback_Problem"));
+			_feedbackCategories.Add(new SettingsFeedbackCategoryItem(UserFeedbackCategories.FeatureRequest, "Settings_Feedback_Suggestion"));
+			_feedbackCategories.Add(new SettingsFeedbackCategoryItem(UserFeedbackCategories.General, "Settings_Feedback_Other"));
 
 			// Problem is the default selection, because it is added first.
 			_selectedFeedbackCategory = _feedbackCategories[0];
@@ -245,7 +245,7 @@ namespace MelraZo.ViewModels
 				}
 				else
 				{
-					feedback.Category = UserFeedbackCategories.Other;
+					feedback.Category = UserFeedbackCategories.General;
 				}
 
 				feedback.Title = _subject;

@@ -13,7 +13,7 @@ namespace MelraZo.Interfaces.Account.Model
         /// <summary>
         /// 未读
         /// </summary>
-        Unread = 1,
+        New = 1,
 
         /// <summary>
         /// 已读
@@ -39,5 +39,7 @@ namespace MelraZo.Interfaces.Account.Model
         /// 已过期
         /// </summary>
         Expired = 6,
+
+        Tasked = 7,
     }
 }

@@ -4,6 +4,12 @@ namespace MelraZo.Services.Games.ProcessMonitorModel
 	using System.ComponentModel.Composition;
 	using System.Runtime.InteropServices;
 
+	/// <summary>
+	/// Called by PMManager.dll with a pointer to an AppletPipeData; eFPSEvent in protocol tells what it carries.
+	/// </summary>
+	[UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Unicode)]
+	public delegate void PFPSCallback(IntPtr pipeData);
+
 	public class MonitorProcess {
 		public string Pid { get; set; }
 		public string Path { get; set; }

@@ -2,11 +2,8 @@ using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 using Ixtelin.GameCaster.Common;
 using Ixtelin.GameCaster.Common.Configs;
-using Ixtelin.GameCaster.Common.Wrappers;
-using Ixtelin.GameCaster.Common.IPC;
 using Ixtelin.GameCaster.Common.Stream;
 using Ixtelin.GameCaster.Models;
-using Ixtelin.GameCaster.Common.Widget;
 using Ixtelin.GameCaster.Common.Serializer;
 using Ixtelin.GameCaster.Common.Models;
 using System.Net.Http;
@@ -35,7 +32,7 @@ namespace Ixtelin.GameCaster.Handler.ConsoleViewer
                 var consoleCfg = JsonHelper.JsonDeserialize<ConsoleViewerConfig>(json);
                 FPSConfigManager.AllConfig.ConsoleViewerConfig = consoleCfg;
 
-                return null;
+                return (HandleResult)null;
             });
         }
         #endregion
