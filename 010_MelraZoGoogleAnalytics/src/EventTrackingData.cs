@@ -55,6 +55,8 @@ namespace MelraZo.GoogleAnalytics
         InGameOverlay,
         MainUI,
         OutGameNotifcationWindow,
+        GameExit,
+        Unexplained,
     }
 
     // Types of gamecaster start trigger

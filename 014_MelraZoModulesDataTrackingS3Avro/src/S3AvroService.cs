@@ -117,9 +117,9 @@ namespace MelraZo.Modules.DataTracking.S3Avro
                 Directory.CreateDirectory(CommonPaths.S3AvroCacheFolderPath);
             }
 
-            AppConfig cfg = new AppConfig
+            Ixtelin.DCS.AppConfig cfg = new Ixtelin.DCS.AppConfig
             {
-                Host = "https://data-upload.example/"
+                Host = Properties.Settings.Default.S3AvroUploadHost
                 ,
                 S3ApiUrl = "/api/upload_uri/",
                 ClientSerect = "<CLIENT_SECRET>",
@@ -223,7 +223,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro
         {
             // Example: module Game under directory id g gives "l_g\m_Game"; the "l_" prefix is
             // what upload and move use to recognise and exclude the current directory.
-            string directory = string.Format("l_{0}\\m_{1}", currentDirectoryID.ToString(), item.Id);
+            string directory = Path.Combine("l_" + currentDirectoryID.ToString(), "m_" + item.Id);
             directory = Path.Combine(CommonPaths.S3AvroCacheFolderPath, directory);
             if (!Directory.Exists(directory))
             {
@@ -419,6 +419,8 @@ namespace MelraZo.Modules.DataTracking.S3Avro
             foreach (var classDirectoryPath in subDirectories) // 遍历数据Class目录
             {
                 DirectoryInfo classDirectory = new DirectoryInfo(classDirectoryPath);
+                // The uid lookup deletes module folders that hold no file.
+                if (!classDirectory.Exists) continue;
                 string mergedClassDirectory = Path.Combine(mergeSaveDirectory, classDirectory.Name);
                 if (!Directory.Exists(mergedClassDirectory)) Directory.CreateDirectory(mergedClassDirectory);
 
@@ -445,7 +447,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro
                     while (mergedAvroFileExist)
                     {
                         appendCount++;
-                        fileName = string.Format("{0}{1}", fileInfo, appendCount);
+                        fileName = string.Format("{0}{1}", fileInfo.Name, appendCount);
                         mergedAvroSavePath = Path.Combine(mergedClassNameDirectory, fileName);
                         mergedAvroFileExist = File.Exists(mergedAvroSavePath);
                     }

@@ -19,9 +19,9 @@ namespace Twitch
         {
             if(String.Equals(serviceName, "Twitch", StringComparison.OrdinalIgnoreCase))
             {
-                // The method is found by name on this class and must take exactly the two storage
-                // arguments, or the call throws.
-                this.GetType().GetMethod(methodName).Invoke(this, new object[] { pParams, pResults });
+                // The method is found by name on the static class Twitch and must take exactly the
+                // two storage arguments, or the call throws.
+                typeof(Twitch).GetMethod(methodName).Invoke(null, new object[] { pParams, pResults });
             }
         }
 

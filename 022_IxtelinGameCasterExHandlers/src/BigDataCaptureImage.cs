@@ -1,4 +1,3 @@
-using Ixtelin.GameCaster.Common.CrossProcess;
 using Ixtelin.GameCaster.Common.Models;
 using Ixtelin.GameCaster.Common.Serializer;
 using Ixtelin.GameCaster.Host;

@@ -35,8 +35,8 @@ namespace MelraZo.Modules.Booster
         public static int lastReleaseRam = 0;
         public static int lastItemsCount = 0;
         /// <summary>
-        /// Starts true so no tweak tip shows until a tweak has reached Finished once; Finished arms
-        /// it and the next Restoring shows the tip and disarms it.
+        /// Starts true so no tweak tip shows until a tweak has reached Processing once; Processing
+        /// arms it and the next Completed shows the tip and disarms it.
         /// </summary>
         private bool hasShownTweakTip = true;
         [ImportingConstructor]
@@ -76,7 +76,7 @@ namespace MelraZo.Modules.Booster
 
         public async Task Release()
         {
-            // Only a boost left in the Restoring state is restored on shutdown, and the
+            // Only a boost left in the Completed state is restored on shutdown, and the
             // unsubscribes wait until that restore completes.
             if (boostService != null && boostService.GetState() == TaskStates.Completed)
             {
@@ -102,7 +102,7 @@ namespace MelraZo.Modules.Booster
         /// </summary>
         private async void IniBoostFigures()
         {
-            // Reset first so a re-count after Initialized replaces the total instead of adding to
+            // Reset first so a re-count after Ready replaces the total instead of adding to
             // it.
             lastItemsCount = 0;
             // Each source has its own try so one failing query only drops its own items; e.g. 3
@@ -193,7 +193,7 @@ namespace MelraZo.Modules.Booster
         /// <param name="e">boost任务的状态</param>
         private async void OnBoostTaskStateChanged(TaskStates e)
         {
-            // Finished and Error get the same notification; a tray-style message when the main
+            // Processing and Restoring get the same notification; a tray-style message when the main
             // window is hidden or minimised, otherwise an inline dialog.
             if (e == TaskStates.Processing || e == TaskStates.Restoring)
             {
@@ -207,7 +207,7 @@ namespace MelraZo.Modules.Booster
                 }
                 else if (NavigationService.CurrentPagePath != null && !string.Equals(NavigationService.CurrentPagePath.PageName, "Booster_Boost"))
                 {
-                    DialogService.ShowInline<Notification>("Booster_BoostPopUp", HorizontalAlignment.Center, VerticalAlignment.Center, InlineDialogStyles.Large, new Notification());
+                    DialogService.ShowInline<Notification>("Booster_BoostPopUp", HorizontalAlignment.Center, VerticalAlignment.Center, InlineDialogStyles.Large, new Notification(), null);
                 }
             }
 
@@ -244,7 +244,7 @@ namespace MelraZo.Modules.Booster
             //刷新booster boost item列表
             if (e == TaskStates.Ready)
             {
-                // A return to Initialized recounts the items so the next completed figures match
+                // A return to Ready recounts the items so the next completed figures match
                 // the current system.
                 IniBoostFigures();
             }
@@ -263,7 +263,7 @@ namespace MelraZo.Modules.Booster
 
         private void OnTweakTaskStateChanged(TaskStates e)
         {
-            // Shows the success box once per tweak run, after Finished has armed the flag.
+            // Shows the success box once per tweak run, after Processing has armed the flag.
             if (e == TaskStates.Completed && !hasShownTweakTip)
             {
                 hasShownTweakTip = true;

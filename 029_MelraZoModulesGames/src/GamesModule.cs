@@ -49,7 +49,7 @@ namespace MelraZo.Modules.Games
         [ImportingConstructor]
         public GamesModule([Import(AllowDefault = true)] IDealsService dealsService)
         {
-            LogService.Info();
+            LogService.Info(string.Empty);
 
             _dealsService = dealsService;
         }
@@ -125,7 +125,7 @@ namespace MelraZo.Modules.Games
              new Microsoft.Practices.Prism.Interactivity.InteractionRequest.Notification
              {
                  Content = new GameLaunchZSilverNotificationDialogContent(entryID)
-             });
+             }, null);
         }
 
         /// <summary>
@@ -276,9 +276,9 @@ namespace MelraZo.Modules.Games
             
                                                                 // Claim state is read once, before SendGameEnd below
                                                                 // can change it, so both branches act on the same
-                                                                // value. It stays None when there is no deals
+                                                                // value. It stays CanNot when there is no deals
                                                                 // service.
-                                                                GameClaimStates cache = GameClaimStates.None;
+                                                                GameClaimStates cache = GameClaimStates.CanNot;
                                                                 if (_dealsService != null && e != null)
                                                                 {
                                                                     cache = _dealsService.GetGameClaimState(e.ID.GameGUID);
@@ -298,7 +298,7 @@ namespace MelraZo.Modules.Games
                                                  {
                                                      // The trigger is set before Show so the window
                                                      // opening is recorded as a tray single-click.
-                                                     ShellData.SetOpenTrigger(System.Windows.Application.Current.MainWindow, ShellOpenTriggers.SYSTEM_TRAY_ICON_SINGLECLICK);
+                                                     ShellData.SetOpenTrigger(System.Windows.Application.Current.MainWindow, ShellOpenTriggers.Systray);
                                                      System.Windows.Application.Current.MainWindow.Show();
                                                  }
 
@@ -327,11 +327,11 @@ namespace MelraZo.Modules.Games
 
                                                                     if (_dealsService != null && e != null)
                                                                     {
-                                            if (cache != GameClaimStates.None)
+                                            if (cache != GameClaimStates.CanNot)
                                             {
-                                                // The game end is reported only from PreClaim; other
+                                                // The game end is reported only from NotStart; other
                                                 // claim states just get the dialog.
-                                                if (cache == GameClaimStates.PreClaim)
+                                                if (cache == GameClaimStates.NotStart)
                                                 {
                                                     _dealsService.SendGameEnd(e.ID.GameGUID);
                                                 }
@@ -357,12 +357,12 @@ namespace MelraZo.Modules.Games
                                                                 }
                                                                 else
                                                                 {
-                                                                    // cache can only differ from None when _dealsService
+                                                                    // cache can only differ from CanNot when _dealsService
                                                                     // was non-null above, so the call below never runs
                                                                     // on a null service.
-                                                                    if (cache != GameClaimStates.None)
+                                                                    if (cache != GameClaimStates.CanNot)
                                                                     {
-                                                                        ZSilverInfo zSilverInfo = _dealsService.CurrentClaimedZSilver(e.ID.GameGUID);
+                                                                        PaidZSilver zSilverInfo = _dealsService.CurrentClaimedZSilver(e.ID.GameGUID);
                                          // With a reward already counted it is shown now;
                                          // otherwise display waits for the next claim event.
                                          if (zSilverInfo.Total > 0)
@@ -396,7 +396,7 @@ namespace MelraZo.Modules.Games
                 return;
             }
 
-            ZSilverInfo zSilverInfo = _dealsService.CurrentClaimedZSilver(game.ID.GameGUID);
+            PaidZSilver zSilverInfo = _dealsService.CurrentClaimedZSilver(game.ID.GameGUID);
 
             if (zSilverInfo.Total > 0)
             {

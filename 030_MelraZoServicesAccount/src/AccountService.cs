@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 
 using Ixtelin.AccountManager;
 using Ixtelin.ActionService;
-using Ixtelin.Common.Common;
 using Ixtelin.Common.Storage;
 
 using MelraZo.Common.Common;
@@ -159,7 +158,7 @@ namespace MelraZo.Services.Account {
         /// retrieve AccountServiceMode
         /// </summary>
         public AccountServiceModes GetServiceMode() {
-            return AccountServiceModes.Natasha;
+            return AccountServiceModes.Outside;
         }
 
         /// <summary>

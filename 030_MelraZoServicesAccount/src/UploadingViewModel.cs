@@ -10,7 +10,6 @@ using Ixtelin.Toolkit.Controls;
 using Ixtelin.Toolkit.Language;
 using MelraZo.Interfaces.Account;
 using MelraZo.Interfaces.Account.Model;
-using MelraZo.Common.Controls;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using System.Collections.ObjectModel;
 using MelraZo.Interfaces.Gamecaster.Modes;

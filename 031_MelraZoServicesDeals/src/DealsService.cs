@@ -165,7 +165,7 @@ namespace MelraZo.Services.Deals
 				// A failure only resets the status if this run is still the current one. The
 				// exception is rethrown either way.
 				if (initCode == _initCode)
-					Status = DealsServiceStatuses.Uninitialized;
+					Status = DealsServiceStatuses.None;
 				throw;
 			}
 		}
@@ -174,7 +174,7 @@ namespace MelraZo.Services.Deals
 		{
 			// Clearing the token makes any in-flight InitializeAsync skip its final status update.
 			_initCode = 0;
-			Status = DealsServiceStatuses.Unininitializing;
+			Status = DealsServiceStatuses.Disposing;
 		}
 
 		/// <summary>

@@ -189,12 +189,12 @@ namespace MelraZo.Services.Deals
         }
 
 
-        private void OnGameEndEvent(Game obj)
+        private void OnGameEndEvent(MelraZo.Interfaces.Games.Models.Game obj)
         {
             (_dealsService as DealsService).GameLaunchRecorder.SendGameEnd(obj.ID.GameGUID);
         }
 
-        private void OnGameStartEvent(Game obj)
+        private void OnGameStartEvent(MelraZo.Interfaces.Games.Models.Game obj)
         {
             (_dealsService as DealsService).GameLaunchRecorder.SendGameStart(obj.Name, obj.Platform, obj.ID.GameGUID);
         }
@@ -308,6 +308,11 @@ namespace MelraZo.Services.Deals
                 {
                     playInfo = await _dealsService.SendHeartbeatAsync();
                     LogService.Info("SendHeartbeatAsync success.");
+
+                    if (playInfo != null)
+                    {
+                        (_dealsService as DealsService).GameLaunchRecorder.SetReward(playInfo);
+                    }
                 }
                 catch (Exception e)
                 {

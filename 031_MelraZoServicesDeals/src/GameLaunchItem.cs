@@ -49,7 +49,7 @@ namespace MelraZo.Services.Deals
 
         public string GetPlatformString()
         {
-            if (Platform == GamePlatforms.None || Platform == GamePlatforms.Global)
+            if (Platform == GamePlatforms.Unkown || Platform == GamePlatforms.Direct)
                 return string.Empty;
             else
                 return Platform.ToString();
@@ -140,10 +140,10 @@ namespace MelraZo.Services.Deals
         }
 
         /// <summary>
-        /// Platform starts as Global, so GetPlatformString returns an empty string until a concrete
+        /// Platform starts as Direct, so GetPlatformString returns an empty string until a concrete
         /// platform is assigned.
         /// </summary>
-        private GamePlatforms _platform = GamePlatforms.Global;
+        private GamePlatforms _platform = GamePlatforms.Direct;
         /// <summary>
         /// MinValue marks a time that was never set. IsLaunchTimeCanClaim and ShouldEarnZSilver
         /// test for it before doing any subtraction.

@@ -14,7 +14,6 @@ using MelraZo.Common;
 using MelraZo.Common.Common;
 using MelraZo.Common.Events;
 using MelraZo.Common.Logging;
-using MelraZo.Interfaces.Account.Events;
 using MelraZo.Interfaces.Deals;
 using MelraZo.Interfaces.Deals.Events;
 using MelraZo.Interfaces.Deals.Interfaces;
@@ -239,7 +238,7 @@ namespace MelraZo.Services.Deals
             }
         }
 
-        public void SendGameStart(string gameName, GamePlatforms platform, Guid entryID)
+        public void SendGameStart(string gameName, MelraZo.Interfaces.Games.Models.GamePlatforms platform, Guid entryID)
         {
             lock (_lock)
             {
@@ -442,67 +441,67 @@ namespace MelraZo.Services.Deals
             {
                 if (_isDisposed)
                 {
-                    return GameClaimStates.Unkown;
+                    return GameClaimStates.CanNot;
                 }
 
                 if (!_supportedGameEntries.Any(p => p.ContainsID(entryID)))
                 {
                     LogService.Info($"Not support game:entryID={entryID}");
-                    return GameClaimStates.Unkown;
+                    return GameClaimStates.CanNot;
                 }
 
                 PaidZSilver zSilver;
                 if (_currentClaimedZSilverCache.TryGetValue(entryID, out zSilver))
                 {
                     LogService.Info($"Game has claimed:entryID={entryID}");
-                    return zSilver.Total > 0 ? GameClaimStates.Claimed : GameClaimStates.NotGetZSilver;
+                    return zSilver.Total > 0 ? GameClaimStates.Claimed : GameClaimStates.Failed;
                 }
 
                 if (_claimItems.Any(p => p.EntryID == entryID))
                 {
                     LogService.Info($"Game is during claim:entryID={entryID}");
-                    return GameClaimStates.DuringClaim;
+                    return GameClaimStates.Claiming;
                 }
 
                 var item = _gameItems.FirstOrDefault(p => p.EntryID == entryID);
                 if (item == null)
                 {
                     LogService.Info($"Not found game start record:entryID={entryID}");
-                    return GameClaimStates.Unkown;
+                    return GameClaimStates.CanNot;
                 }
 
                 if (!_isRewardActived)
                 {
                     LogService.Info($"Game end before reward start:entryID={entryID}");
-                    return GameClaimStates.Unkown;
+                    return GameClaimStates.CanNot;
                 }
 
                 if (TodayZSilverDepleted())
                 {
                     LogService.Info($"Today zSilver is depleted: {entryID}");
-                    return GameClaimStates.Unkown;
+                    return GameClaimStates.CanNot;
                 }
 
                 if (!item.IsSendStartSuccessed)
                 {
                     LogService.Info($"Game send start failed before:{item}");
-                    return GameClaimStates.Unkown;
+                    return GameClaimStates.CanNot;
                 }
 
                 if (!item.IsLaunchTimeCanClaim())
                 {
                     LogService.Info($"Game launch time not enough:{item}");
-                    return GameClaimStates.Unkown;
+                    return GameClaimStates.CanNot;
                 }
 
                 if (!item.ShouldEarnZSilver())
                 {
                     LogService.Info($"Predicated can not earned zsilver:{item}");
-                    return GameClaimStates.Unkown;
+                    return GameClaimStates.CanNot;
                 }
 
                 LogService.Info($"Game can claim:{item}");
-                return GameClaimStates.CanClaim;
+                return GameClaimStates.NotStart;
             }
         }
 
@@ -673,14 +672,14 @@ namespace MelraZo.Services.Deals
                     foreach (var item in claimItems)
                     {
                         var needRemoveItem = false;
-                        var claimTrigger = ClaimTriggers.PredictedReward;
+                        var claimTrigger = ClaimTriggers.GameExit;
                         if (item.IsPreviousAppRun)
                         {
-                            claimTrigger = ClaimTriggers.PreviousCortexLaunch;
+                            claimTrigger = ClaimTriggers.PreviousAppRun;
                         }
                         else if (item.IsClaimFailed)
                         {
-                            claimTrigger = ClaimTriggers.RetryClaim;
+                            claimTrigger = ClaimTriggers.Retry;
                         }
 
                         // An expired item is dropped without a server call, but it is still
@@ -1330,7 +1329,7 @@ namespace MelraZo.Services.Deals
 
         /// <summary>
         /// Runs once per instance; every cached item becomes a claim item marked IsPreviousAppRun,
-        /// which DoClaim reports as a PreviousCortexLaunch claim.
+        /// which DoClaim reports as a PreviousAppRun claim.
         /// </summary>
         private void EnsureLoadPreviousLifecycleData()
         {

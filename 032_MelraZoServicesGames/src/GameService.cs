@@ -30,6 +30,8 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Game = MelraZo.Interfaces.Games.Models.Game;
+using GameCover = MelraZo.Interfaces.Games.Models.GameCover;
+using GamePlatforms = MelraZo.Interfaces.Games.Models.GamePlatforms;
 
 namespace MelraZo.Services.Games
 {
@@ -205,7 +207,7 @@ namespace MelraZo.Services.Games
                 }               
              
                 // The cover step and the game-added event need both a cached game and a cover; a
-                // customized cover is saved to disk, while a None cover only has its icon
+                // customized cover is saved to disk, while an Icon cover only has its icon
                 // background stored.
                 if (addedGame != (Game) null && game.Cover != null)
                 {
@@ -613,7 +615,7 @@ namespace MelraZo.Services.Games
                         cachedGame.IsHidden = isHidden;
                         if (isHidden)
                         {
-                            this.RaiseGameDeletedEvent(cachedGame);
+                            this.RaiseGameHidedEvent(cachedGame);
                         }
                         else
                         {
@@ -719,7 +721,7 @@ namespace MelraZo.Services.Games
             if (cachedGame != null)
             {
                 // A null cover resets to the default: the custom file is deleted and the type
-                // falls back to Default when a default file exists, otherwise to None. The change
+                // falls back to DefaultCover when a default file exists, otherwise to Icon. The change
                 // event is raised even when there was no file.
                 if (cover == null)
                 {
@@ -1874,6 +1876,12 @@ namespace MelraZo.Services.Games
 
         private void RaiseGameHidedEvent(Game game)
         {
+            Task.Run(() =>
+            {
+                this.gameMonitorService.SetMonitorGames(this.GetGames().ToList());
+                NotityGamecater();
+            });
+
             var gameHided = EventService.GetEvent<GameHidedEvent>();
             if (gameHided != null)
             {
@@ -2582,7 +2590,7 @@ namespace MelraZo.Services.Games
             {
                 var boostConfig = await this.boostService.GetBoostConfig();
                 // Auto boost starts on game start only when no boost is already running.
-                if (this.boostService.GetState() == TaskStates.Stopped && boostConfig.IsAutoBoost)
+                if (this.boostService.GetState() == TaskStates.Ready && boostConfig.IsAutoBoost)
                 {
                     #region big data record
                     try
@@ -2590,7 +2598,7 @@ namespace MelraZo.Services.Games
                         var boostStatus = EventService.GetEvent<BoosterStartBoostEvent>();
                         boostStatus?.Publish(new MelraZo.Interfaces.Booster.Event.BoostStartData()
                         {
-                            Trigger = BoostActionTriggerSources.UserInMainWindow,
+                            Trigger = BoostActionTriggerSources.Auto,
                             GameName = game.Name,
                             GameEntryID = game.ID.GameGUID
                         });
@@ -2635,7 +2643,7 @@ namespace MelraZo.Services.Games
             {
                 var oldboostState = this.boostService.GetState();
                 var boostConfig = await this.boostService.GetBoostConfig();
-                if (oldboostState == TaskStates.Running && boostConfig.IsAutoBoost)
+                if (oldboostState == TaskStates.Completed && boostConfig.IsAutoBoost)
                 {
                     // The boost is restored only when the monitor reports no running game paths
                     // left, so closing one of two games keeps the boost on.
@@ -2650,7 +2658,7 @@ namespace MelraZo.Services.Games
                     try
                     {
                         var boostStatus = EventService.GetEvent<BoosterStartRestoreEvent>();
-                        boostStatus?.Publish(BoostActionTriggerSources.UserInMainWindow);
+                        boostStatus?.Publish(BoostActionTriggerSources.Auto);
                     }
                     catch (Exception ex)
                     {

@@ -1,5 +1,4 @@
 using MelraZo.Common.Common;
-using MelraZo.Common.Services;
 using MelraZo.Interfaces.Games.Models;
 using Ixtelin.GameScannerCommon.GameSignature;
 

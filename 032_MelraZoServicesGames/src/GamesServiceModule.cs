@@ -3,7 +3,6 @@ using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.PubSubEvents;
 using MelraZo.Common.Logging;
 using MelraZo.Common.Modularity;
-using MelraZo.Interfaces.Account.Services;
 using MelraZo.Common.Common;
 using MelraZo.Common.Events;
 using MelraZo.Interfaces.Account;
@@ -38,7 +37,7 @@ namespace MelraZo.Services.Games
         [ImportingConstructor]
         public GamesServiceModule()
         {
-            LogService.Info();
+            LogService.Info(string.Empty);
         }
 
         public void Initialize()
@@ -81,6 +80,7 @@ namespace MelraZo.Services.Games
             // deletions and setting changes whether or not the initial load has happened yet.
             EventService.GetEvent<GameScanFinishedEvent>().Subscribe(OnGameScanFinished, ThreadOption.BackgroundThread);
             EventService.GetEvent<GameDeletedEvent>().Subscribe(OnGameDeletedEvent, ThreadOption.BackgroundThread);
+            EventService.GetEvent<GameHidedEvent>().Subscribe(OnGameDeletedEvent, ThreadOption.BackgroundThread);
             EventService.GetEvent<GameSettingChangedEvent>().Subscribe(OnGameSettingChangedEvent, ThreadOption.BackgroundThread);
             // Clicks are handled on the UI thread because launching may touch UI; the refresh
             // events stay on background threads since rendering covers is slow.
@@ -107,6 +107,7 @@ namespace MelraZo.Services.Games
             EventService.GetEvent<GameServiceInitializedEvent>().Unsubscribe(OnGamesServiceInitialized);
             EventService.GetEvent<GameScanFinishedEvent>().Unsubscribe(OnGameScanFinished);
             EventService.GetEvent<GameDeletedEvent>().Unsubscribe(OnGameDeletedEvent);
+            EventService.GetEvent<GameHidedEvent>().Unsubscribe(OnGameDeletedEvent);
             EventService.GetEvent<GameSettingChangedEvent>().Unsubscribe(OnGameSettingChangedEvent);
             EventService.GetEvent<SystrayGameClickEvent>().Unsubscribe(OnSystrayGameClick);
 

@@ -1,7 +1,5 @@
 using Microsoft.Practices.Prism.PubSubEvents;
 using MelraZo.Common.Common;
-using MelraZo.Common.FileSystem;
-using MelraZo.Common.Services;
 using MelraZo.Interfaces.Gamecaster;
 using System;
 using System.IO;

@@ -1,10 +1,12 @@
 // Stand-in for the maker's account manager SDK ("Natasha"), a sign-in service that cannot be had.
 // It signs in the user named by the appSettings key "AccountManager.UserName" (default: the
 // Windows user name), raises the completion events the callers wait for from inside each Start*
-// call, and never blocks. Profile, language, theme and settings live in memory for the session.
+// call, and never blocks. The UI language and theme are kept per user in a file under the local
+// application data folder (Ixtelin\AccountManager); profile and settings live in memory.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -22,7 +24,7 @@ namespace Ixtelin.AccountManager
         private IxtelinUser _user;
         private UserProfile _profile;
         private Languages _language = Languages.System;
-        private UiTheme _theme = UiTheme.Day;
+        private UiTheme _theme = UiTheme.Night;
 
         public AccountManagerClient()
         {
@@ -72,6 +74,9 @@ namespace Ixtelin.AccountManager
                 _profile = new UserProfile { NickName = name, Gender = Gender.Unspecified };
                 user = _user;
             }
+            _language = Languages.System;
+            _theme = UiTheme.Night;
+            LoadPreferences();
             LoginComplete?.Invoke(this, new LoginEventArgs { Result = LoginResult.Succeed, User = user });
         }
 
@@ -158,6 +163,7 @@ namespace Ixtelin.AccountManager
                 return;
             }
             _language = language;
+            SavePreferences();
             UILanguageChanged?.Invoke(this, new UILanguageChangedEventArgs { NewLanguage = new UILanguage { Language = language } });
         }
 
@@ -173,6 +179,7 @@ namespace Ixtelin.AccountManager
                 return;
             }
             _theme = theme;
+            SavePreferences();
             UIThemeChanged?.Invoke(this, new UIThemeChangedEventArgs { NewTheme = theme });
         }
 
@@ -243,6 +250,48 @@ namespace Ixtelin.AccountManager
         {
             System.Diagnostics.Trace.WriteLine(string.Format("[account manager stand-in] feedback not sent (no server): {0}", data?.Title));
             return 0;
+        }
+
+        private string PreferencesPath()
+        {
+            var user = GetCurrentUser();
+            if (user == null)
+            {
+                return null;
+            }
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Ixtelin", "AccountManager", user.UUID + ".txt");
+        }
+
+        private void LoadPreferences()
+        {
+            var path = PreferencesPath();
+            if (path == null || !File.Exists(path))
+            {
+                return;
+            }
+            foreach (var line in File.ReadAllLines(path))
+            {
+                var parts = line.Split(new[] { '=' }, 2);
+                if (parts.Length == 2 && parts[0] == "Language")
+                {
+                    Enum.TryParse(parts[1], out _language);
+                }
+                else if (parts.Length == 2 && parts[0] == "Theme")
+                {
+                    Enum.TryParse(parts[1], out _theme);
+                }
+            }
+        }
+
+        private void SavePreferences()
+        {
+            var path = PreferencesPath();
+            if (path == null)
+            {
+                return;
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllLines(path, new[] { "Language=" + _language, "Theme=" + _theme });
         }
 
         private static string Key(string folder, string name)

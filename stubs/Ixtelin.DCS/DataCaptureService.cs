@@ -61,7 +61,7 @@ namespace Ixtelin.DCS
             using (var writer = DataFileWriter<T>.OpenWriter(datumWriter, path))
             {
                 foreach (var meta in metas ?? new Dictionary<string, string>())
-                    writer.SetMeta(meta.Key, meta.Value);
+                    if (meta.Key != UidMetaKey) writer.SetMeta(meta.Key, meta.Value);
                 writer.SetMeta(UidMetaKey, _uid);
                 foreach (var record in records)
                     writer.Append(record);

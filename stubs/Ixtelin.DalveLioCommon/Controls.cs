@@ -6,9 +6,38 @@ namespace Ixtelin.DalveLioCommon
     using System.Windows.Controls;
     using System.Windows.Media;
 
-    /// <summary>Base of the installer's pages; its Content is the page itself.</summary>
+    /// <summary>
+    /// Base of the installer's pages; its Content is the page itself, framed by the window's title bar
+    /// (the style in Styles.xaml), since the windows have no frame of their own.
+    /// </summary>
     public class IxtelinWindowControlBase : ContentControl
     {
+        public IxtelinWindowControlBase()
+        {
+            this.SetResourceReference(StyleProperty, typeof(IxtelinWindowControlBase));
+        }
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            var titleBar = this.GetTemplateChild("PART_TitleBar") as UIElement;
+            if (titleBar != null)
+            {
+                titleBar.MouseLeftButtonDown += (s, e) => Window.GetWindow(this)?.DragMove();
+            }
+
+            var minimizeButton = this.GetTemplateChild("PART_MinimizeButton") as Button;
+            if (minimizeButton != null)
+            {
+                minimizeButton.Click += (s, e) => Window.GetWindow(this).WindowState = WindowState.Minimized;
+            }
+
+            var closeButton = this.GetTemplateChild("PART_CloseButton") as Button;
+            if (closeButton != null)
+            {
+                closeButton.Click += (s, e) => Window.GetWindow(this).Close();
+            }
+        }
     }
 
     public static class FindVisualTreeObject

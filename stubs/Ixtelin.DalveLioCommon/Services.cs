@@ -190,13 +190,14 @@ namespace Ixtelin.DalveLioCommon
         string GetDownloadPath(ModuleManifest module);
     }
 
+    /// <summary>Installs for the current user (no elevation needed), under the local application data folder.</summary>
     public class InstallFilePathFactory : IInstallFilePathFactory
     {
-        public string RegistrationFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "DalveLio", "Installed.dat");
+        public string RegistrationFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DalveLio", "Installed.dat");
 
         public string GetInstallDirectory(ProductManifest manifest)
         {
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), manifest.Name);
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Programs", manifest.Name);
         }
 
         public string GetDownloadPath(ModuleManifest module)
@@ -331,14 +332,15 @@ namespace Ixtelin.DalveLioCommon
 
     public interface ICleaner
     {
-        /// <summary>Deletes the module's files and the folders they leave empty.</summary>
-        void Remove(InstalledModule module);
+        /// <summary>Deletes the module's files and the folders they leave empty, up to the install folder.</summary>
+        void Remove(InstalledModule module, string installDirectory);
     }
 
     public class Cleaner : ICleaner
     {
-        public void Remove(InstalledModule module)
+        public void Remove(InstalledModule module, string installDirectory)
         {
+            var root = Path.GetFullPath(installDirectory);
             foreach (var file in module.Files)
             {
                 if (File.Exists(file))
@@ -347,7 +349,8 @@ namespace Ixtelin.DalveLioCommon
                 }
 
                 var directory = Path.GetDirectoryName(file);
-                while (Directory.Exists(directory) && !Directory.EnumerateFileSystemEntries(directory).Any())
+                while (directory != null && directory.StartsWith(root, StringComparison.OrdinalIgnoreCase)
+                    && Directory.Exists(directory) && !Directory.EnumerateFileSystemEntries(directory).Any())
                 {
                     Directory.Delete(directory);
                     directory = Path.GetDirectoryName(directory);

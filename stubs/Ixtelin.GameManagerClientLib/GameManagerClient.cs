@@ -268,29 +268,29 @@ namespace Ixtelin.GameManagerClientLib
             {
                 startInfo = new ProcessStartInfo(entry.LaunchExe, settings?.ATT_UserLaunchParams ?? entry.LaunchParams ?? string.Empty)
                 {
-                    UseShellExecute = false,
+                    // Shortcuts (.lnk) and documents open through the shell; programs start directly.
+                    UseShellExecute = !string.Equals(Path.GetExtension(entry.LaunchExe), ".exe", StringComparison.OrdinalIgnoreCase),
                     WorkingDirectory = string.IsNullOrEmpty(settings?.ATT_WorkingDirectory) ? entry.DefaultFolder ?? string.Empty : settings.ATT_WorkingDirectory,
                 };
             }
 
-            var process = Process.Start(startInfo);
             DateTime startTime = DateTime.Now;
-            this.GameStartedEvent?.Invoke(this, new GameSignatureEventArgs(entry));
-            if (process != null)
+            var process = new Process() { StartInfo = startInfo, EnableRaisingEvents = true };
+            process.Exited += (s, e) =>
             {
-                process.EnableRaisingEvents = true;
-                process.Exited += (s, e) =>
+                this.ChangeSettings(new GameInfo(entry), st =>
                 {
-                    this.ChangeSettings(new GameInfo(entry), st =>
-                    {
-                        st.ATT_UserTotalPlayedTime += (int)(DateTime.Now - startTime).TotalSeconds;
-                        st.ATT_UserLastInteractTime = DateTime.Now;
-                    });
-                    this.GameStoppedEvent?.Invoke(this, new GameSignatureEventArgs(entry));
-                    this.UserGameSignatureUpdatedEvent?.Invoke(this, new GameSignatureUpdatedEventArgs("LastInteractTime", entry));
-                    process.Dispose();
-                };
-            }
+                    st.ATT_UserTotalPlayedTime += (int)(DateTime.Now - startTime).TotalSeconds;
+                    st.ATT_UserLastInteractTime = DateTime.Now;
+                });
+                this.GameStoppedEvent?.Invoke(this, new GameSignatureEventArgs(entry));
+                this.UserGameSignatureUpdatedEvent?.Invoke(this, new GameSignatureUpdatedEventArgs("LastInteractTime", entry));
+                process.Dispose();
+            };
+
+            // A launch handed to an already running program (a store URL) starts no process to watch.
+            process.Start();
+            this.GameStartedEvent?.Invoke(this, new GameSignatureEventArgs(entry));
 
             return GameScannerErrorCode.Success;
         }

@@ -64,66 +64,93 @@ namespace Microsoft.Practices.Prism.Regions
     }
 
     /// <summary>
-    /// Elements with a region name wait here until a region manager is found above them (when a
-    /// manager is set, on UpdateRegions, or when the element is loaded); then their region is
-    /// created, added to that manager and joined to the element: a ContentControl shows the one
-    /// active view, an ItemsControl lists all views.
+    /// Elements with a region name are kept here. On UpdateRegions (also when a region manager is
+    /// set, when a host is loaded, and before a region is looked up by name) each host looks for
+    /// the region manager on itself or above it: a host that left the tree of its manager has its
+    /// region removed from that manager, and a host that finds one gets its region (created on
+    /// first need) added to it. A ContentControl shows the one active view, an ItemsControl lists
+    /// all views.
     /// </summary>
     internal static class RegionHosts
     {
-        private static readonly List<WeakReference> Pending = new List<WeakReference>();
-        private static readonly ConditionalWeakTable<DependencyObject, IRegion> Created = new ConditionalWeakTable<DependencyObject, IRegion>();
+        private class HostEntry
+        {
+            public WeakReference Host;
+            public IRegionManager Manager;
+        }
+
+        private static readonly List<HostEntry> Hosts = new List<HostEntry>();
+
+        // The region lives as long as its host (it refers to the host, so it is not kept in Hosts).
+        private static readonly ConditionalWeakTable<DependencyObject, IRegion> Regions = new ConditionalWeakTable<DependencyObject, IRegion>();
+        private static bool _isSubscribed;
+        private static bool _isUpdating;
 
         public static void OnHostChanged(DependencyObject host)
         {
-            IRegion existing;
-            if (Created.TryGetValue(host, out existing))
+            if (!_isSubscribed)
+            {
+                _isSubscribed = true;
+                RegionUpdates.Updating += CreatePendingRegions;
+            }
+            if (Hosts.Any(e => e.Host.Target == host))
             {
                 return;
             }
-            Pending.Add(new WeakReference(host));
+            Hosts.Add(new HostEntry { Host = new WeakReference(host) });
             var element = host as FrameworkElement;
             if (element != null)
             {
-                element.Loaded += (s, e) => TryCreate(element);
+                element.Loaded += (s, e) => CreatePendingRegions();
             }
-            TryCreate(host);
+            CreatePendingRegions();
         }
 
         public static void CreatePendingRegions()
         {
-            foreach (WeakReference reference in Pending.ToList())
-            {
-                var host = reference.Target as DependencyObject;
-                if (host == null)
-                {
-                    Pending.Remove(reference);
-                }
-                else
-                {
-                    TryCreate(host);
-                }
-            }
-        }
-
-        private static void TryCreate(DependencyObject host)
-        {
-            IRegion existing;
-            string name = RegionManager.GetRegionName(host);
-            if (string.IsNullOrEmpty(name) || Created.TryGetValue(host, out existing))
+            if (_isUpdating)
             {
                 return;
             }
-            IRegionManager manager = FindRegionManager(host);
-            if (manager == null)
+            _isUpdating = true;
+            try
             {
-                return;
+                Hosts.RemoveAll(e => !e.Host.IsAlive);
+                // Hosts of another thread (a lookup from a worker thread) wait for their own.
+                var hosts = Hosts.Select(e => new { Entry = e, Host = e.Host.Target as DependencyObject })
+                    .Where(h => h.Host != null && h.Host.CheckAccess())
+                    .Select(h => new { h.Entry, h.Host, Manager = FindRegionManager(h.Host) })
+                    .ToList();
+                foreach (var h in hosts.Where(h => h.Entry.Manager != null && h.Entry.Manager != h.Manager))
+                {
+                    IRegionManager old = h.Entry.Manager;
+                    IRegion region = Regions.GetValue(h.Host, CreateRegion);
+                    h.Entry.Manager = null;
+                    if (old.Regions.Any(r => ReferenceEquals(r, region)))
+                    {
+                        old.Regions.Remove(region.Name);
+                    }
+                }
+                foreach (var h in hosts.Where(h => h.Entry.Manager == null && h.Manager != null))
+                {
+                    string name = RegionManager.GetRegionName(h.Host);
+                    if (string.IsNullOrEmpty(name))
+                    {
+                        continue;
+                    }
+                    IRegion region = Regions.GetValue(h.Host, CreateRegion);
+                    if (region.Name == null)
+                    {
+                        region.Name = name;
+                    }
+                    h.Entry.Manager = h.Manager;
+                    h.Manager.Regions.Add(region);
+                }
             }
-            IRegion region = CreateRegion(host);
-            region.Name = name;
-            manager.Regions.Add(region);
-            Created.Add(host, region);
-            Pending.RemoveAll(r => r.Target == host);
+            finally
+            {
+                _isUpdating = false;
+            }
         }
 
         private static IRegionManager FindRegionManager(DependencyObject element)

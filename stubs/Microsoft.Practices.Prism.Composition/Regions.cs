@@ -345,6 +345,7 @@ namespace Microsoft.Practices.Prism.Regions
         {
             get
             {
+                RegionUpdates.Raise();
                 IRegion region = Find(regionName);
                 if (region == null)
                 {
@@ -389,6 +390,7 @@ namespace Microsoft.Practices.Prism.Regions
 
         public bool ContainsRegionWithName(string regionName)
         {
+            RegionUpdates.Raise();
             return Find(regionName) != null;
         }
 
@@ -511,6 +513,25 @@ namespace Microsoft.Practices.Prism.Regions
                 return;
             }
             Regions[regionName].RequestNavigate(target, navigationCallback, navigationParameters);
+        }
+    }
+
+    /// <summary>
+    /// Before a region is looked up by name, named hosts still waiting for their region get the
+    /// chance to create it (e.g. a host inside a view whose Loaded handler navigates that region).
+    /// The WPF side subscribes once a host exists, so without hosts nothing WPF runs.
+    /// </summary>
+    internal static class RegionUpdates
+    {
+        public static event Action Updating;
+
+        public static void Raise()
+        {
+            Action handler = Updating;
+            if (handler != null)
+            {
+                handler();
+            }
         }
     }
 

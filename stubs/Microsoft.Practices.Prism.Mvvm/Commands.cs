@@ -6,14 +6,16 @@ using System.Windows.Input;
 namespace Microsoft.Practices.Prism.Commands
 {
     /// <summary>
-    /// Runs delegates for ICommand. CanExecuteChanged is raised on the synchronization context the
-    /// command was created on (the UI thread for view models), or directly when there is none.
+    /// Runs delegates for ICommand. CanExecuteChanged is raised on the thread the command was
+    /// created on (the UI thread for view models): posted to its synchronization context when
+    /// raised from another thread, directly otherwise.
     /// </summary>
     public abstract class DelegateCommandBase : ICommand, IActiveAware
     {
         private readonly Action<object> _executeMethod;
         private readonly Func<object, bool> _canExecuteMethod;
         private readonly SynchronizationContext _context = SynchronizationContext.Current;
+        private readonly int _threadId = Thread.CurrentThread.ManagedThreadId;
         private bool _isActive;
 
         protected DelegateCommandBase(Action<object> executeMethod, Func<object, bool> canExecuteMethod)
@@ -59,7 +61,7 @@ namespace Microsoft.Practices.Prism.Commands
             {
                 return;
             }
-            if (_context != null && _context != SynchronizationContext.Current)
+            if (_context != null && Thread.CurrentThread.ManagedThreadId != _threadId)
             {
                 _context.Post(_ => handler(this, EventArgs.Empty), null);
             }

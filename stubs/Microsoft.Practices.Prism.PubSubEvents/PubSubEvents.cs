@@ -190,7 +190,7 @@ namespace Microsoft.Practices.Prism.PubSubEvents
                     case ThreadOption.UIThread:
                         // Without a captured UI context (no UI thread, e.g. under test), the
                         // subscriber is called on the publisher's thread.
-                        if (_context != null && _context != SynchronizationContext.Current)
+                        if (_context != null)
                         {
                             _context.Post(_ => action(payload), null);
                         }

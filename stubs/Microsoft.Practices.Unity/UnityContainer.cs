@@ -42,6 +42,13 @@ namespace Microsoft.Practices.Unity
             return container;
         }
 
+        public static IUnityContainer RegisterType<TFrom, TTo>(this IUnityContainer container, string name, params global::Unity.Injection.InjectionMember[] injectionMembers)
+            where TTo : TFrom
+        {
+            global::Unity.UnityContainerExtensions.RegisterType<TFrom, TTo>(container, name, injectionMembers);
+            return container;
+        }
+
         public static IUnityContainer RegisterType<TFrom, TTo>(this IUnityContainer container, LifetimeManager lifetimeManager, params global::Unity.Injection.InjectionMember[] injectionMembers)
             where TTo : TFrom
         {

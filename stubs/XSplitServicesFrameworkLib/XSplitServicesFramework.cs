@@ -1,7 +1,7 @@
 // Stand-in for XSplitServicesFrameworkLib, the capture engine's services framework (a host program that
 // loads service plugins such as "hitbox"/"twitch"/"youtube" and answers queries). Not shipped here: this
-// plain stand-in only lets the code run. A query keeps its named values and interfaces; QuerySync has no
-// framework behind it and answers with an empty result.
+// plain stand-in only lets the code run. A query keeps its named values (reading a name never set throws)
+// and interfaces; QuerySync has no framework behind it and answers with an empty result.
 using System;
 using System.Collections.Generic;
 
@@ -65,7 +65,15 @@ namespace XSplitServicesFrameworkLib
 
         public string this[string Name]
         {
-            get { return _properties.TryGetValue(Name, out var value) ? value : null; }
+            get
+            {
+                string value;
+                if (!_properties.TryGetValue(Name, out value))
+                {
+                    throw new KeyNotFoundException(Name);
+                }
+                return value;
+            }
             set { _properties[Name] = value; }
         }
 

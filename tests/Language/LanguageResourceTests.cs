@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Ixtelin.Language;
 using Xunit;
 
@@ -12,23 +13,31 @@ namespace MelraZo.Tests.Language
     public class LanguageResourceTests : IDisposable
     {
         // File mode trims leading '/' (pack style "/Languages" means a folder relative to the
-        // working directory), so the test folder is given relative to it.
+        // working directory), so a rooted temp folder is given relative to the working directory.
+        private readonly string _fullDir;
         private readonly string _dir;
 
         public LanguageResourceTests()
         {
-            _dir = "LangTest_" + Guid.NewGuid().ToString("N");
-            Directory.CreateDirectory(_dir);
-            File.WriteAllText(Path.Combine(_dir, "en.xml"),
+            _fullDir = Path.Combine(Path.GetTempPath(), "LangTest_" + Guid.NewGuid().ToString("N"));
+            _dir = _fullDir.StartsWith("/") ? ToRelativePath(_fullDir) : _fullDir;
+            Directory.CreateDirectory(_fullDir);
+            File.WriteAllText(Path.Combine(_fullDir, "en.xml"),
                 "<Texts><Text key=\"AppName\">Game Center</Text><Text key=\"Title\" ref=\"AppName\"/>" +
                 "<Text key=\"Loop\" ref=\"Title\"/><Text key=\"Only_En\">English only</Text></Texts>");
-            File.WriteAllText(Path.Combine(_dir, "de.xml"),
+            File.WriteAllText(Path.Combine(_fullDir, "de.xml"),
                 "<Texts><Text key=\"AppName\">Spielzentrum</Text><Text key=\"Title\" ref=\"AppName\"/></Texts>");
+        }
+
+        private static string ToRelativePath(string rootedPath)
+        {
+            int depth = Directory.GetCurrentDirectory().Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Length;
+            return string.Concat(Enumerable.Repeat("../", depth)) + rootedPath.TrimStart('/');
         }
 
         public void Dispose()
         {
-            Directory.Delete(_dir, true);
+            Directory.Delete(_fullDir, true);
         }
 
         [Fact]
@@ -59,6 +68,19 @@ namespace MelraZo.Tests.Language
             Assert.Equal("de", changedTo);
             Assert.Equal("Spielzentrum", resource["Title"]);
             Assert.Null(resource["Only_En"]);
+        }
+
+        [Fact]
+        public void EmbeddedMode_FindsTheLanguagesUnderThePackPath()
+        {
+            // The start falls back to "/MelraZo.Toolkit;component/Languages"; here the same form
+            // names this test assembly's embedded Language/Embedded/*.xml.
+            var resource = new DefaultLanguageResource("/MelraZo.Tests;component/Language/Embedded", LanguageLocateModes.Embedded);
+
+            Assert.Equal(new[] { "de", "en" }, resource.GetContainsLanguageTags().OrderBy(p => p));
+            resource.SetLanguageTag("en-US");
+            Assert.Equal("en", resource.CurrentLanguageTag);
+            Assert.Equal("Game Center", resource["Title"]);
         }
 
         [Fact]

@@ -12,7 +12,10 @@ namespace MelraZo.Tests.Tracking
     {
         private readonly HttpListener _listener = new HttpListener();
         public readonly List<string> Requests = new List<string>();
+        public readonly List<byte[]> Bodies = new List<byte[]>();
         public string ResponseBody = "";
+        public Func<string, string> Respond;
+        public int StatusCode = 200;
 
         public LoopbackRecorder(int port)
         {
@@ -28,11 +31,17 @@ namespace MelraZo.Tests.Tracking
                 HttpListenerContext context;
                 try { context = _listener.GetContext(); }
                 catch (Exception) { return; }
-                string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                var content = new MemoryStream();
+                context.Request.InputStream.CopyTo(content);
+                string body = System.Text.Encoding.UTF8.GetString(content.ToArray());
+                string request = context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery;
                 lock (Requests)
-                    Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery + " " + context.Request.Headers["Authorization"] + " " + body);
-                context.Response.StatusCode = 200;
-                byte[] response = System.Text.Encoding.UTF8.GetBytes(ResponseBody);
+                {
+                    Requests.Add(request + " " + context.Request.Headers["Authorization"] + " " + body);
+                    Bodies.Add(content.ToArray());
+                }
+                context.Response.StatusCode = StatusCode;
+                byte[] response = System.Text.Encoding.UTF8.GetBytes(Respond != null ? Respond(request) : ResponseBody);
                 context.Response.OutputStream.Write(response, 0, response.Length);
                 context.Response.Close();
             }
@@ -45,7 +54,7 @@ namespace MelraZo.Tests.Tracking
 
         public static string ProjectOutput(string folder)
         {
-            string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", ".."));
+            string root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(LoopbackRecorder).Assembly.Location), "..", "..", ".."));
             return Path.Combine(root, folder, "bin", "Debug");
         }
 

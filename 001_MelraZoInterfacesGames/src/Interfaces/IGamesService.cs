@@ -109,7 +109,7 @@ namespace MelraZo.Interfaces.Games.Interfaces
         /// Gets the FPS records.
         /// </summary>
         /// <param name="game">The game.</param>
-        /// <returns>Fps records which has been sorted desc by played time.</returns>
+        /// <returns>Fps records of the last run, sorted by played time, oldest first.</returns>
         Task<List<FPSRecord>> GetFpsRecords(Game game);
 
         /// <summary>

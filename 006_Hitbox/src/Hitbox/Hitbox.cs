@@ -498,10 +498,10 @@ XSplitPingTester tester = new XSplitPingTester();
 
 				ingests.Add (ingestTest);	
 			}
-				// Pings were started for every ingest above and are read back immediately below,
-				// with no wait between. pingDuration is only clamped here and is not used to time
-				// anything in the code shown.
+				// Pings were started for every ingest above; they run for pingDuration (at least one
+				// second) before they are read back below.
 				pingDuration = Math.Max (pingDuration, 1000);
+				System.Threading.Thread.Sleep (pingDuration);
 
 				for (int j = 0; j < ingests.Count (); j++) {
 						

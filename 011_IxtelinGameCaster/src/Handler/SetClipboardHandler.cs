@@ -26,7 +26,7 @@ namespace Ixtelin.GameCaster.Handler
                     // Clipboard failures are logged and turned into a false result instead of
                     // escaping the handler.
                     isEx = true;
-                    FPSService.Instance.PrintLog(string.Format("SetClipboard Ex:{0}", ex), appendAnalyticsLog: true);
+                    FPSService.Instance.PrintLog(string.Format("SetClipboard Ex:{0}", ex), isImportant: true);
                 }
             });
 

@@ -122,8 +122,8 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
             boostSetting.AutomaticBoost = AutomaticBoost;
             // All three hotkeys go through GetHotkeyString before storing.
             boostSetting.BoostHotkey = GetHotkeyString(BoostHotkey);
-            // Any non-custom setting is recorded as Safe mode.
-            boostSetting.BoostMode = isCustom ? BoostModes.Custom : BoostModes.Safe;
+            // Any non-custom setting is recorded as Recommend mode.
+            boostSetting.BoostMode = isCustom ? BoostModes.Custom : BoostModes.Recommend;
             // The caller's lists are stored as they are, so later changes made to them by the
             // caller can show up in records that have not yet been written.
             boostSetting.BoostProcesses = BoostProcesses;
@@ -150,7 +150,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
             boostSetting.ActionType = BoostSettingActionTypes.Changed;
             boostSetting.AutomaticBoost = AutomaticBoost;
             boostSetting.BoostHotkey = GetHotkeyString(BoostHotkey);
-            boostSetting.BoostMode = isCustom ? BoostModes.Custom : BoostModes.Safe;
+            boostSetting.BoostMode = isCustom ? BoostModes.Custom : BoostModes.Recommend;
             boostSetting.BoostProcesses = BoostProcesses;
             boostSetting.BoostServices = BoostServices;
             boostSetting.ExitGameDesktopHotkey = GetHotkeyString(ExitGameDesktopHotkey);

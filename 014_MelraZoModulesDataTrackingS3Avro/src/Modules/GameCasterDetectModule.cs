@@ -49,47 +49,47 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         // The literal file names here repeat the constants declared above, so a rename has to
         // change both places to stay in step.
         string filePath = Path.Combine(this.Directory, "GameCaster.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<GameCaster>((IEnumerable<GameCaster>) this._actions, this.S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<GameCaster>((IEnumerable<GameCaster>) this._actions, S3AvroService.Metas, filePath);
       }
       if (this._basicConfigs.Count > 0)
       {
         string filePath = Path.Combine(this.Directory, "GameCasterBasicConfig.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<GameCasterBasicConfig>((IEnumerable<GameCasterBasicConfig>) this._basicConfigs, this.S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<GameCasterBasicConfig>((IEnumerable<GameCasterBasicConfig>) this._basicConfigs, S3AvroService.Metas, filePath);
       }
       if (this._streamConfigs.Count > 0)
       {
         string filePath = Path.Combine(this.Directory, "GameCasterStreamConfig.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<GameCasterStreamConfig>((IEnumerable<GameCasterStreamConfig>) this._streamConfigs, this.S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<GameCasterStreamConfig>((IEnumerable<GameCasterStreamConfig>) this._streamConfigs, S3AvroService.Metas, filePath);
       }
       if (this._captureConfigs.Count > 0)
       {
         string filePath = Path.Combine(this.Directory, "GameCasterCaptureConfig.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<GameCasterCaptureConfig>((IEnumerable<GameCasterCaptureConfig>) this._captureConfigs, this.S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<GameCasterCaptureConfig>((IEnumerable<GameCasterCaptureConfig>) this._captureConfigs, S3AvroService.Metas, filePath);
       }
       if (this._devicesConfigs.Count > 0)
       {
         string filePath = Path.Combine(this.Directory, "GameCasterDevicesConfig.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<GameCasterDevicesConfig>((IEnumerable<GameCasterDevicesConfig>) this._devicesConfigs, this.S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<GameCasterDevicesConfig>((IEnumerable<GameCasterDevicesConfig>) this._devicesConfigs, S3AvroService.Metas, filePath);
       }
       if (this._fpsConfigs.Count > 0)
       {
         string filePath = Path.Combine(this.Directory, "GameCasterFPSConfig.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<GameCasterFPSConfig>((IEnumerable<GameCasterFPSConfig>) this._fpsConfigs, this.S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<GameCasterFPSConfig>((IEnumerable<GameCasterFPSConfig>) this._fpsConfigs, S3AvroService.Metas, filePath);
       }
       if (this._shortcutKeyConfigs.Count > 0)
       {
         string filePath = Path.Combine(this.Directory, "GameCasterShortcutKeysConfig.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<GameCasterShortcutKeyConfig>((IEnumerable<GameCasterShortcutKeyConfig>) this._shortcutKeyConfigs, this.S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<GameCasterShortcutKeyConfig>((IEnumerable<GameCasterShortcutKeyConfig>) this._shortcutKeyConfigs, S3AvroService.Metas, filePath);
       }
       if (this._simbaConfigs.Count > 0)
       {
         string filePath = Path.Combine(this.Directory, "GameCasterSimbaConfig.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<GameCasterSimbaConfig>((IEnumerable<GameCasterSimbaConfig>) this._simbaConfigs, this.S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<GameCasterSimbaConfig>((IEnumerable<GameCasterSimbaConfig>) this._simbaConfigs, S3AvroService.Metas, filePath);
       }
       if (this._simbaPlugEvents.Count > 0)
       {
         string filePath = Path.Combine(this.Directory, "SimbaPlugEvent.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<SimbaPlugEvent>((IEnumerable<SimbaPlugEvent>) this._simbaPlugEvents, this.S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<SimbaPlugEvent>((IEnumerable<SimbaPlugEvent>) this._simbaPlugEvents, S3AvroService.Metas, filePath);
       }
     }
 
@@ -124,7 +124,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
       this._actions.Add(new GameCaster()
       {
         ActionType = GameCasterActionTypes.CaptureImage,
-        Timestamp = this.S3AvroFormater.GetUtcNow(),
+        Timestamp = S3AvroFormater.GetUtcNow(),
         GameName = gameName ?? string.Empty,
         GameEntryID = gameEntryID ?? string.Empty
       });
@@ -152,7 +152,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         {
           ActionType = GameCasterActionTypes.StartRecording,
           SessionID = sessionID,
-          Timestamp = this.S3AvroFormater.GetUtcNow(),
+          Timestamp = S3AvroFormater.GetUtcNow(),
           GameName = gameName ?? string.Empty,
           GameEntryID = gameEntryID ?? string.Empty,
           ExternalDevice = deviceName ?? string.Empty
@@ -178,7 +178,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         {
           ActionType = GameCasterActionTypes.StartStreaming,
           SessionID = sessionID,
-          Timestamp = this.S3AvroFormater.GetUtcNow(),
+          Timestamp = S3AvroFormater.GetUtcNow(),
           GameName = gameName ?? string.Empty,
           GameEntryID = gameEntryID ?? string.Empty,
           ExternalDevice = deviceName ?? string.Empty,
@@ -219,7 +219,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         {
           ActionType = GameCasterActionTypes.StopRecording,
           SessionID = sessionID,
-          Timestamp = this.S3AvroFormater.GetUtcNow(),
+          Timestamp = S3AvroFormater.GetUtcNow(),
           GameName = gameName ?? string.Empty,
           GameEntryID = gameEntryID ?? string.Empty
         });
@@ -252,7 +252,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         {
           ActionType = GameCasterActionTypes.StopStreaming,
           SessionID = sessionID,
-          Timestamp = this.S3AvroFormater.GetUtcNow(),
+          Timestamp = S3AvroFormater.GetUtcNow(),
           GameName = gameName ?? string.Empty,
           GameEntryID = gameEntryID ?? string.Empty
         });
@@ -310,7 +310,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
     {
       SimbaPlugEvent simbaPlugEvent = new SimbaPlugEvent()
       {
-        Timestamp = this.S3AvroFormater.GetUtcNow(),
+        Timestamp = S3AvroFormater.GetUtcNow(),
         ActionType = actionType
       };
       this._simbaPlugEvents.Add(simbaPlugEvent);

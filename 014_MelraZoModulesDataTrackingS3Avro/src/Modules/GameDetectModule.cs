@@ -12,7 +12,7 @@ using GameCoverTypes = MelraZo.Modules.DataTracking.S3Avro.Models.GameCoverTypes
 namespace MelraZo.Modules.DataTracking.S3Avro.Modules
 {
     /// <summary>
-    /// Maps the games library platform onto the analytics distribution platform; Other and any
+    /// Maps the games library platform onto the analytics distribution platform; Unkown and any
     /// unlisted platform are both recorded as Direct.
     /// </summary>
     static class GameCategoryExtensions
@@ -21,7 +21,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         {
             switch (category)
             {
-                case GamePlatforms.Other: return GameDistributionPlatforms.Direct;
+                case GamePlatforms.Unkown: return GameDistributionPlatforms.Direct;
                 case GamePlatforms.Origin: return GameDistributionPlatforms.Origin;
                 case GamePlatforms.Steam: return GameDistributionPlatforms.Steam;
                 case GamePlatforms.GameFly: return GameDistributionPlatforms.GameFly;
@@ -70,9 +70,9 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
             {
                 case GameCoverType.Icon:
                     return GameCoverTypes.Icon;
-                case GameCoverType.Default:
+                case GameCoverType.DefaultCover:
                     return GameCoverTypes.DefaultCover;
-                case GameCoverType.Custom:
+                case GameCoverType.CustomCover:
                     return GameCoverTypes.CustomCover;
                 default:
                     return GameCoverTypes.Icon;
@@ -204,7 +204,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         /// e.g. 8-4-4-4-12 hex digits with hyphens. Cover must not be null here, because its
         /// CoverType is read directly.
         /// </summary>
-        public void AddToFavourite(Interfaces.Games.Models.Game game)
+        public void AddToFavourite(MelraZo.Interfaces.Games.Models.Game game)
         {
             AddToFavourite(
                 game.Name ?? string.Empty,
@@ -251,7 +251,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         /// <summary>
         /// Unpacks the game like AddToFavourite does, and also needs a non-null Cover.
         /// </summary>
-        public void RemoveFromFavourite(Interfaces.Games.Models.Game game)
+        public void RemoveFromFavourite(MelraZo.Interfaces.Games.Models.Game game)
         {
             RemoveFromFavourite(
                 game.Name ?? string.Empty,
@@ -298,7 +298,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         /// Unlike the favourite overloads, this one derives the group from the game's flags. Cover
         /// must not be null.
         /// </summary>
-        public void Init(Interfaces.Games.Models.Game game)
+        public void Init(MelraZo.Interfaces.Games.Models.Game game)
         {
             Init(
                 game.Name ?? string.Empty,
@@ -347,7 +347,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         /// case. The description carries the failure detail and is stored as an empty string when
         /// null.
         /// </summary>
-        public void AddManuallyFailed(Interfaces.Games.Models.Game game, string description)
+        public void AddManuallyFailed(MelraZo.Interfaces.Games.Models.Game game, string description)
         {
             var model =
                 new GameInformation
@@ -376,7 +376,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         /// <summary>
         /// Unpacks the game for the AddManually event; Cover must not be null.
         /// </summary>
-        public void AddManually(Interfaces.Games.Models.Game game)
+        public void AddManually(MelraZo.Interfaces.Games.Models.Game game)
         {
             AddManually(
                 game.Name ?? string.Empty,
@@ -423,7 +423,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         /// Records the game's current state after an edit, with the group taken from its flags.
         /// Cover must not be null.
         /// </summary>
-        public void Change(Interfaces.Games.Models.Game game)
+        public void Change(MelraZo.Interfaces.Games.Models.Game game)
         {
             Change(
                 game.Name ?? string.Empty,
@@ -468,7 +468,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         /// The cover type is passed in separately instead of read from game.Cover, so the game's
         /// Cover is never touched here.
         /// </summary>
-        public void Delete(Interfaces.Games.Models.Game game, GameCoverType coverType)
+        public void Delete(MelraZo.Interfaces.Games.Models.Game game, GameCoverType coverType)
         {
             Delete(
                 game.Name ?? string.Empty,

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
-using MelraZo.Interfaces.Common;
 using MelraZo.Modules.DataTracking.S3Avro.Interfaces;
 using MelraZo.Modules.DataTracking.S3Avro.Models;
 

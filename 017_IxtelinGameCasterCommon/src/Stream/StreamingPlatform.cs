@@ -13,6 +13,7 @@ namespace Ixtelin.GameCaster.Common.Stream
         Douyu,
         PandaTV,
         CustomRTMP,
-        Picarto
+        Picarto,
+        Unknown
     }
 }

@@ -8,6 +8,8 @@ namespace MelraZo.Interfaces.Gamecaster.Modes
         Hotkey,
         InGame,
         MainUI,
-        SystemNotification
+        SystemNotification,
+        GameExit,
+        Unexplained
     }
 }

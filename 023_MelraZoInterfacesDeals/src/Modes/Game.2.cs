@@ -27,6 +27,7 @@ namespace MelraZo.Interfaces.Deals.Modes
 	/// </summary>
 	public enum GamePlatforms
 	{
+		Unknown = 0,
 		Steam = 1,
 		GOG = 2,
 		Origin = 3,
@@ -45,6 +46,7 @@ namespace MelraZo.Interfaces.Deals.Modes
 		Chronogg = 19,
 		DorneRa = 20,
 		IxtelinGameStore = 21,
+		Standard = 100,
 	}
 
 	public enum GamePromotionTypes
@@ -60,6 +62,7 @@ namespace MelraZo.Interfaces.Deals.Modes
 
 	public enum WishlistPrivacies
 	{
+		None = -1,
 		Public = 0,
 		Private = 1,
 	}

@@ -1202,7 +1202,7 @@ namespace MelraZo.Modules.Booster.ViewModels
 
         private void OnBoostTaskStateChanged(TaskStates e)
         {
-            // A failure sets the bar to full so that later failure progress reports can count it
+            // Restoring sets the bar to full so that later restore progress reports can count it
             // back down.
             if (e == TaskStates.Restoring)
             {
@@ -1320,7 +1320,7 @@ namespace MelraZo.Modules.Booster.ViewModels
             }
             else if (e == TaskStates.Restoring)
             {
-                // On failure the bar animates back down to 0 in the same way.
+                // While reverting the bar animates back down to 0 in the same way.
                 Task.Run(async () =>
                 {
                     while (TweakProcess > 0)
@@ -1359,7 +1359,7 @@ namespace MelraZo.Modules.Booster.ViewModels
 
         private void OnBoostProcessChanged(BoostProcessData e)
         {
-            // Progress reports are handled only while boosting has started or failed. Any other
+            // Progress reports are handled only while boosting or restoring. Any other
             // state ignores them.
             if (BoostState == TaskStates.Processing)
             {
@@ -1374,7 +1374,7 @@ namespace MelraZo.Modules.Booster.ViewModels
             }
             else if (BoostState == TaskStates.Restoring)
             {
-                // After a failure the bar counts back down as the service reports progress. At 30
+                // While restoring the bar counts back down as the service reports progress. At 30
                 // percent the bar shows 70.
                 BoostProcess = 100 - e.MainProgress;
             }

@@ -804,19 +804,18 @@ namespace MelraZo.Modules.Booster.ViewModels
                         await Task.Delay(50);
                     }
                 });
-
-                // State, the event subscriptions and the count are all set up only when the
-                // service returns at least one item. With an empty or null list, this page never
-                // subscribes to DefragItemAddedEvent. State also keeps its initial Stop value.
-                this.State = this.service.GetState();
-
-                this.SubscribeDefragItemAddedEvent();
-                this.SubscribeDefragItemDeletedEvent();
-                this.SubscribeDefragItemSettingChangedEvent();
-                this.SubscribeDefragTaskStateChangedEvent();
-
-                this.UpdateCanDefagCount();
             }
+
+            // State, the event subscriptions and the count are set up with an empty list too, so
+            // the first item added on this page shows up.
+            this.State = this.service.GetState();
+
+            this.SubscribeDefragItemAddedEvent();
+            this.SubscribeDefragItemDeletedEvent();
+            this.SubscribeDefragItemSettingChangedEvent();
+            this.SubscribeDefragTaskStateChangedEvent();
+
+            this.UpdateCanDefagCount();
         }
 
         /// <summary>

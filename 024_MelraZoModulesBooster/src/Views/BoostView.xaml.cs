@@ -7,9 +7,7 @@ using System.Windows.Input;
 using MelraZo.Common.Logging;
 using MelraZo.Common.Navigation;
 using MelraZo.Interfaces.Booster.Model;
-using MelraZo.Modules.Booster.Model;
 using MelraZo.Modules.Booster.ViewModels;
-using MelraZo.Modules.Booster.ViewModels.DataModel;
 using MelraZo.Toolkit.Controls;
 
 namespace MelraZo.Modules.Booster.Views

@@ -10,7 +10,6 @@ using Microsoft.Practices.Prism.Regions;
 using Ixtelin.Common.Extensions;
 using MelraZo.Common.Common;
 using MelraZo.Common.Events;
-using MelraZo.Common.Extensions;
 using MelraZo.Common.Logging;
 using MelraZo.Common.Navigation;
 using MelraZo.Interfaces.Account;
@@ -21,7 +20,6 @@ using MelraZo.Interfaces.Deals.Interfaces;
 using MelraZo.Interfaces.Deals.Modes;
 using MelraZo.Interfaces.Games.Interfaces;
 using MelraZo.Interfaces.Games.Models;
-using MelraZo.Tasks.Models;
 using MelraZo.Toolkit.Interactivity;
 using MelraZo.Views;
 
@@ -217,7 +215,7 @@ namespace MelraZo.ViewModels
         private void OnDealsUserZSilverRewardEvent(List<ZSilverReward> rewards)
         {
             AppConfig config = AppConfig.Instance;
-            List<Game> runningGames = _gamesService.GetCurrentRunningGames();
+            List<MelraZo.Interfaces.Games.Models.Game> runningGames = _gamesService.GetCurrentRunningGames();
             // isShowNotification is computed but not read anywhere in this method.
             Boolean isShowNotification = (runningGames == null || runningGames.Count == 0) && config.SystemNotificationSettings.Enabled && config.SystemNotificationSettings.ZSilverRelatedEnabled;
 

@@ -53,7 +53,7 @@ namespace MelraZo.ViewModels
 			_feedbackCategories.Add(new SettingsFeedbackCategoryItem(UserFeedbackCategories.FeatureRequest, "Settings_Feedback_Suggestion"));
 			_feedbackCategories.Add(new SettingsFeedbackCategoryItem(UserFeedbackCategories.General, "Settings_Feedback_Other"));
 
-			// Problem is the default selection, because it is added first.
+			// BugReport is the default selection, because it is added first.
 			_selectedFeedbackCategory = _feedbackCategories[0];
 
 			_accountService = accountService;
@@ -238,7 +238,7 @@ namespace MelraZo.ViewModels
 				var feedback = new UserFeedback();
 
 				// A null selection, which Initialize can produce when no category matches, falls
-				// back to Other.
+				// back to General.
 				if (_selectedFeedbackCategory != null)
 				{
 					feedback.Category = _selectedFeedbackCategory.Value;
@@ -274,8 +274,8 @@ namespace MelraZo.ViewModels
 					feedback.Title = "Crash Report";
 				}
 
-				// An empty subject becomes the enum name, e.g. Suggestion gives the title
-				// "Suggestion".
+				// An empty subject becomes the enum name, e.g. FeatureRequest gives the title
+				// "FeatureRequest".
 				if (string.IsNullOrEmpty(feedback.Title))
 				{
 					feedback.Title = feedback.Category.ToString();
@@ -406,7 +406,7 @@ namespace MelraZo.ViewModels
 					_view.Width = Math.Max(0, feedbackNotification.ViewWidth);
 				}
 
-				// FirstOrDefault gives null when no item matches; Submit then sends Other.
+				// FirstOrDefault gives null when no item matches; Submit then sends General.
 				SelectedFeedbackCategory = _feedbackCategories.FirstOrDefault(p => p.Value == feedbackNotification.FeedbackCategory);
 				Subject = feedbackNotification.Subject ?? string.Empty;
 				Description = feedbackNotification.Description ?? string.Empty;

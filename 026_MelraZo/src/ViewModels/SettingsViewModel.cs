@@ -92,6 +92,7 @@ namespace MelraZo.ViewModels
             _marks.Add(new NavigationMark("Settings_General", "Settings_General"));
             _marks.Add(new NavigationMark("Deals", "Deals_Settings"));
             _marks.Add(new NavigationMark("Settings_Notifications", "Settings_Notification"));
+            _marks.Add(new NavigationMark("Feedback", "Settings_Feedback"));
             _marks.Add(new NavigationMark("About", "Settings_About"));
         }
         #endregion .Ctor

@@ -5,7 +5,7 @@ namespace MelraZo.Interfaces.Account.Model
     /// </summary>
     public enum AccountServiceModes
     {
-        Natasha,
-        Local,
+        Outside,
+        Inside,
     }
 }

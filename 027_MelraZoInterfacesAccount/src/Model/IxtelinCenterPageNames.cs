@@ -20,7 +20,7 @@ namespace MelraZo.Interfaces.Account.Model
         /// <summary>
         /// 更新信息页面
         /// </summary>
-        UpdateCheckView = 4,
+        Updates = 4,
         /// <summary>
         /// 反馈页面
         /// </summary>

@@ -12,17 +12,16 @@ namespace MelraZo.Interfaces.Account.Model
         /// <summary>
         /// 一般
         /// </summary>
-        Other = 1,
+        General = 1,
         /// <summary>
         /// 特性请求
         /// </summary>
-        Suggestion = 2,
+        FeatureRequest = 2,
         /// <summary>
         /// bug报告
         /// </summary>
-        Problem = 3,
-        GameClient = 4,
-        CrashReport = 5,
-        ZsilverCategory = 6,
+        BugReport = 3,
+        CrashReport = 4,
+        ZsilverCategory = 5,
     }
 }

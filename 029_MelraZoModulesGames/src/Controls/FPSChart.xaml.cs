@@ -11,7 +11,6 @@ using LiveCharts.Configurations;
 using LiveCharts.Wpf;
 using MelraZo.Common;
 using MelraZo.Common.Common;
-using MelraZo.Common.Controls;
 using MelraZo.Common.Logging;
 using MelraZo.Interfaces.Games.Models;
 

@@ -5,7 +5,6 @@ using System.Windows.Data;
 using System.Windows.Media.Imaging;
 
 using MelraZo.Interfaces.Games.Models;
-using MelraZo.Modules.Games.Common.Utils;
 
 namespace MelraZo.Modules.Games.Converters
 {
@@ -29,10 +28,10 @@ namespace MelraZo.Modules.Games.Converters
             {
                 switch (gameCoverImage.CoverType)
                 {
-                    case GameCoverTypes.Custom:
+                    case GameCoverTypes.CustomCover:
                         imgPath = gameCoverImage.CustomCover;
                         break;
-                    case GameCoverTypes.Default:
+                    case GameCoverTypes.DefaultCover:
                         imgPath = gameCoverImage.DefaultCover;
                         break;
                     case GameCoverTypes.Icon:
@@ -108,10 +107,10 @@ namespace MelraZo.Modules.Games.Converters
             {
                 switch (gameCoverImage.CoverType)
                 {
-                    case GameCoverTypes.Custom:
+                    case GameCoverTypes.CustomCover:
                         imgPath = gameCoverImage.CustomCover;
                         break;
-                    case GameCoverTypes.Default:
+                    case GameCoverTypes.DefaultCover:
                         imgPath = gameCoverImage.DefaultCover;
                         break;
                     case GameCoverTypes.Icon:
@@ -156,9 +155,9 @@ namespace MelraZo.Modules.Games.Converters
             {
                 switch (gameCoverImage.CoverType)
                 {
-                    case GameCoverTypes.Custom:
+                    case GameCoverTypes.CustomCover:
                         return gameCoverImage.CustomCoverSource;
-                    case GameCoverTypes.Default:
+                    case GameCoverTypes.DefaultCover:
                         return gameCoverImage.DefaultCoverSource;
                     default:
                         return gameCoverImage.IconSource;

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using Microsoft.Practices.Prism.Commands;
 using MelraZo.Common.Logging;
 using MelraZo.Common.Navigation;
-using MelraZo.Common.Services.ApiOperations;
 using MelraZo.Interfaces.Games.Interfaces;
 using MelraZo.Interfaces.Games.Models;
 using MelraZo.Modules.Games.Models;
@@ -409,7 +408,7 @@ namespace MelraZo.Modules.Games.ViewModels
             // The bitmap is frozen so it can be used outside the thread that created it, for
             // example when it is passed to the service in AddGame.
             source.Freeze();
-            GameCover.CoverType = GameCoverTypes.Custom;
+            GameCover.CoverType = GameCoverTypes.CustomCover;
             GameCover.CustomCoverSource = source;
             OnPropertyChanged(GameCoverPropertyName);
             hasChanged = true;

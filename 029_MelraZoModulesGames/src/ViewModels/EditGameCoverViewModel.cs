@@ -9,7 +9,6 @@ using MelraZo.Common;
 using MelraZo.Common.Common;
 using MelraZo.Common.Logging;
 using MelraZo.Common.Navigation;
-using MelraZo.Common.Services;
 using MelraZo.Interfaces.Games.Interfaces;
 using MelraZo.Interfaces.Games.Models;
 using MelraZo.Modules.Games.Models;
@@ -192,7 +191,7 @@ namespace MelraZo.Modules.Games.ViewModels
         {
             // Reset is offered only when the background differs from the default or a custom cover
             // is in use; it needs GameCover to be set.
-            return !_isDuringSetDefault && (backgroundChanged || GameCover.CoverType==GameCoverTypes.Custom);
+            return !_isDuringSetDefault && (backgroundChanged || GameCover.CoverType==GameCoverTypes.CustomCover);
         }
 
         private void SetIsDuringSetDefault(bool isDuring)
@@ -241,12 +240,12 @@ namespace MelraZo.Modules.Games.ViewModels
                 if (game != null)
                 {
                     // Uploads the custom image only when it was picked in this dialog.
-                    if (customCoverChanged && GameCover.CoverType==GameCoverTypes.Custom)
+                    if (customCoverChanged && GameCover.CoverType==GameCoverTypes.CustomCover)
                     {
                         await service.ModifyGameCustomCover(game, GameCover.CustomCoverSource);
                     }
                     // Moving away from a saved custom cover clears it by passing null.
-                    if(item.Cover.CoverType==GameCoverTypes.Custom && GameCover.CoverType!=GameCoverTypes.Custom)
+                    if(item.Cover.CoverType==GameCoverTypes.CustomCover && GameCover.CoverType!=GameCoverTypes.CustomCover)
                     {
                         await service.ModifyGameCustomCover(game, null);
                     }
@@ -335,7 +334,7 @@ namespace MelraZo.Modules.Games.ViewModels
             // Frozen for the same reason as the background brush, before being stored on the
             // cover.
             source.Freeze();
-            GameCover.CoverType = GameCoverTypes.Custom;
+            GameCover.CoverType = GameCoverTypes.CustomCover;
             GameCover.CustomCoverSource = source;
             customCoverChanged = true;
 
@@ -366,7 +365,7 @@ namespace MelraZo.Modules.Games.ViewModels
                 // Builds a thumbnail from the prescribed default file with a size argument of 600.
                 GameCover.DefaultCoverSource = FileIconHelper.CreateThumbnail(defaultCoverPath, 600);
                 GameCover.DefaultCover = defaultCoverPath;
-                GameCover.CoverType = GameCoverTypes.Default;
+                GameCover.CoverType = GameCoverTypes.DefaultCover;
             }
             else
             {

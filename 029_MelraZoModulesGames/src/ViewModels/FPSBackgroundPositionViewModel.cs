@@ -5,9 +5,7 @@ namespace MelraZo.Modules.Games.ViewModels
     using MelraZo.Common.Logging;
     using MelraZo.Common.Navigation;
     using MelraZo.Modules.Games.Models;
-    using Ixtelin.Toolkit.Windows;
     using System;
-    using Ixtelin.Toolkit.Main;
     using System.ComponentModel.Composition;
     using System.Windows;
     using System.Windows.Media.Imaging;

@@ -30,7 +30,6 @@ using Microsoft.Win32;
 using MelraZo.Interfaces.Account.Model;
 using MelraZo.Interfaces.Account;
 using MelraZo.Interfaces.Deals;
-using MelraZo.Interfaces.Services;
 using System.Windows.Media;
 
 namespace MelraZo.Modules.Games.ViewModels
@@ -789,7 +788,7 @@ namespace MelraZo.Modules.Games.ViewModels
                         var noti = new FpsBackgroundPositionNotification();
                         noti.Source = thumbnail;
                         noti.Result = false;
-                        noti.Title = LanguageService.GetText("Games_PositionBackground", TextCases.UpperCamelCase);
+                        noti.Title = LanguageService.GetText("Games_PositionBackground", TextCases.Title);
 
                         DialogService.Show<FpsBackgroundPositionNotification>("Games_FPSBackgroundPosition", WindowStartupLocation.CenterOwner, noti, n =>
                         {

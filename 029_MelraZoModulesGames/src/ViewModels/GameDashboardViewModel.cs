@@ -2113,11 +2113,13 @@ namespace MelraZo.Modules.Games.ViewModels
                         // The lines above form a header block. Each line after this is a
                         // "time,value" pair.
                         sw.WriteLine("dateTime,FPS");
-                        DateTime now = DateTime.Now;
-                        for (int i = 1; i <= 100; i++)
+                        if (FPSDatas != null)
                         {
-                            string info = now.AddSeconds(i).ToLongTimeString() + "," + i;
-                            sw.WriteLine(info);
+                            foreach (var record in FPSDatas)
+                            {
+                                string info = record.DateTime.ToLongTimeString() + "," + record.Fps;
+                                sw.WriteLine(info);
+                            }
                         }
                         sw.Close();
                         result.Stream.Close();
@@ -2528,7 +2530,7 @@ namespace MelraZo.Modules.Games.ViewModels
                 {
                     try
                     {
-                        var result = gamecasterService.GetMediaFiles(game.Name, MediaType.All);
+                        var result = gamecasterService.GetMediaFiles(game.Name, MediaType.Auto);
                         MediaFileInfo lastMedia = null;
                         // Baseline for finding the newest file. A file created at or before this
                         // time is never selected.

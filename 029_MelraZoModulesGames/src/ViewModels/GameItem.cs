@@ -333,7 +333,7 @@ namespace MelraZo.Modules.Games.ViewModels
             Source = game;
             Name = game.Name;
             Cover = new GameCover();
-            Cover.CoverType = GameCoverTypes.Default;
+            Cover.CoverType = GameCoverTypes.DefaultCover;
             Platform = game.BestDeal.Platform;
         }
 
@@ -432,7 +432,7 @@ namespace MelraZo.Modules.Games.ViewModels
             {
                 // The cover is changed in place and Cover is raised by hand, because the setter
                 // would see no change.
-                Cover.CoverType = GameCoverTypes.Default;
+                Cover.CoverType = GameCoverTypes.DefaultCover;
                 Cover.DefaultCover = filePath;
                 OnPropertyChanged("Cover");
             }
@@ -447,7 +447,7 @@ namespace MelraZo.Modules.Games.ViewModels
         public void UpdateDefaultCover(System.Windows.Media.Imaging.BitmapSource source)
         {
 
-            Cover.CoverType = GameCoverTypes.Default;
+            Cover.CoverType = GameCoverTypes.DefaultCover;
             Cover.DefaultCoverSource = source;
             OnPropertyChanged("Cover");
         }

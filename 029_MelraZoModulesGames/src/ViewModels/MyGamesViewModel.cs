@@ -752,7 +752,7 @@ namespace MelraZo.Modules.Games.ViewModels
                 ZSilverGame game = e.Source as ZSilverGame;
                 // Only deal games whose best deal is on Steam are handled; other platforms do
                 // nothing here.
-                if (game != null && game.BestDeal.Platform == GamePlatforms.Steam)
+                if (game != null && game.BestDeal.Platform == MelraZo.Interfaces.Deals.Modes.GamePlatforms.Steam)
                 {
                     if (SteamInstalled)
                     {

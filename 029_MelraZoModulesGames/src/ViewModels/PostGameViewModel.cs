@@ -491,7 +491,7 @@ namespace MelraZo.Modules.Games.ViewModels
                 {
                     try
                     {
-                        IEnumerable<MediaFileInfo> files = gamecasterService.GetMediaFiles(game.Name, MediaType.Screenshot | MediaType.Instant);
+                        IEnumerable<MediaFileInfo> files = gamecasterService.GetMediaFiles(game.Name, MediaType.Auto);
 
                         if (files.Count() > 0)
                         {
@@ -569,8 +569,8 @@ namespace MelraZo.Modules.Games.ViewModels
                     datacount++;
                     imageRecords = ScreenShotCount.ToString() + " " +
                         (ScreenShotCount == 1 ? LanguageService.GetText("Gamecaster_ScreenShot") : LanguageService.GetText("Gamecaster_Recordings_Sceenshots"));
-                    ScreenShotStr = ScreenShotCount == 1 ? LanguageService.GetText("Gamecaster_ScreenShot", Ixtelin.Toolkit.Controls.TextCases.upperCase)
-                        : LanguageService.GetText("Gamecaster_Recordings_Sceenshots", Ixtelin.Toolkit.Controls.TextCases.upperCase);
+                    ScreenShotStr = ScreenShotCount == 1 ? LanguageService.GetText("Gamecaster_ScreenShot", Ixtelin.Toolkit.Controls.TextCases.Upper)
+                        : LanguageService.GetText("Gamecaster_Recordings_Sceenshots", Ixtelin.Toolkit.Controls.TextCases.Upper);
                     datas.Add(imageRecords);
                 }
                 if (VideoCount > 0 && isShowGameData) 
@@ -580,8 +580,8 @@ namespace MelraZo.Modules.Games.ViewModels
                     datacount++;
                     videoRecords = VideoCount.ToString() + " " +
                         (VideoCount == 1 ? LanguageService.GetText("Games_Video") : LanguageService.GetText("Gamecaster_Recordings_Videos"));
-                    VideoStr = VideoCount == 1 ? LanguageService.GetText("Games_Video", Ixtelin.Toolkit.Controls.TextCases.upperCase)
-                        : LanguageService.GetText("Gamecaster_Recordings_Videos", Ixtelin.Toolkit.Controls.TextCases.upperCase);
+                    VideoStr = VideoCount == 1 ? LanguageService.GetText("Games_Video", Ixtelin.Toolkit.Controls.TextCases.Upper)
+                        : LanguageService.GetText("Gamecaster_Recordings_Videos", Ixtelin.Toolkit.Controls.TextCases.Upper);
                     datas.Add(videoRecords);
                 }
                 if (validCount != 0)
@@ -589,7 +589,7 @@ namespace MelraZo.Modules.Games.ViewModels
                     // Each of the seven texts has to have as many format placeholders as datas
                     // holds for its mask, or string.Format throws and Init falls into the close
                     // path.
-                    string desc = LanguageService.GetText(string.Format("Games_PostGameInfo{0}", validCount), Ixtelin.Toolkit.Controls.TextCases.none);
+                    string desc = LanguageService.GetText(string.Format("Games_PostGameInfo{0}", validCount), Ixtelin.Toolkit.Controls.TextCases.None);
                     Conclusion = string.Format(desc, datas.ToArray());
                 }
 

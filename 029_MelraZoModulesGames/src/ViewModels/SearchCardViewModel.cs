@@ -6,7 +6,6 @@ using MelraZo.Common.Logging;
 using MelraZo.Common.Navigation;
 using MelraZo.Interfaces.Games.Interfaces;
 using MelraZo.Interfaces.Games.Models;
-using MelraZo.Modules.Games.GameList;
 using MelraZo.Toolkit.Interactivity;
 using Ixtelin.Toolkit.Controls;
 using Ixtelin.Toolkit.Language;
@@ -64,7 +63,7 @@ namespace MelraZo.Modules.Games.ViewModels
         {
             get
             {
-                return LanguageService.GetText("Games", TextCases.titleCase);
+                return LanguageService.GetText("Games", TextCases.Title);
             }
         }
 

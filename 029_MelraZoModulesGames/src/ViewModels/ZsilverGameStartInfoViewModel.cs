@@ -8,7 +8,6 @@ using MelraZo.Interfaces.Games.Models;
 using MelraZo.Common.Common;
 using Microsoft.Practices.Prism.Commands;
 using MelraZo.Common.Logging;
-using MelraZo.Common.Services;
 
 namespace MelraZo.Modules.Games.ViewModels
 {

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using MelraZo.Modules.Games.ViewModels;
 using System.Timers;
-using MelraZo.Modules.Games.BusinessLogic;
 using System.ComponentModel.Composition;
 using MelraZo.Common.Common;
 using System.Threading.Tasks;
@@ -15,6 +14,7 @@ using System.Windows.Media.Imaging;
 using Microsoft.Practices.Prism.Regions;
 using MelraZo.Modules.Games.Models;
 using MelraZo.Toolkit;
+using MelraZo.Toolkit.Interactivity;
 using MelraZo.Interfaces.Games.Models;
 
 namespace MelraZo.Modules.Games.Views
@@ -46,6 +46,11 @@ namespace MelraZo.Modules.Games.Views
             _regionManager = regionManager;
 
             vm.OnFpsDatasLoaded += this.Vm_OnFpsDatasLoaded;
+            // The edit requests open the edit-game and edit-cover dialogs; their end calls the request back.
+            vm.ShowEditGameRequest.Raised += (s, e) =>
+                DialogService.Show(typeof(EditGameView), WindowStartupLocation.CenterOwner, (EditGameNotification)e.Context, n => e.Callback());
+            vm.ShowEditGameCoverRequest.Raised += (s, e) =>
+                DialogService.Show(typeof(EditGameCoverView), WindowStartupLocation.CenterOwner, (EditGameNotification)e.Context, n => e.Callback());
             vm.PropertyChanged += Vm_PropertyChanged;
             // Lets the view model stop playback without touching the MediaElement.
             vm.StopPlay = () => StopMedia();

@@ -9,6 +9,7 @@ using MelraZo.Common.Navigation;
 using Microsoft.Practices.Prism.PubSubEvents;
 using MelraZo.Common.Events;
 using MelraZo.Common.Common;
+using MelraZo.Toolkit.Interactivity;
 
 namespace MelraZo.Modules.Games.Views
 {
@@ -59,6 +60,10 @@ namespace MelraZo.Modules.Games.Views
 
             Loaded += MyGamesView_Loaded;
             Unloaded += MyGamesView_Unloaded;
+
+            // The add-game request opens the add-game dialog; its end calls the request back.
+            vm.ShowAddGameRequest.Raised += (s, e) =>
+                DialogService.Show(typeof(AddGameView), WindowStartupLocation.CenterOwner, (Models.AddGameNotification)e.Context, n => e.Callback());
 
         }
 

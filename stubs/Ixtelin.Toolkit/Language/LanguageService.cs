@@ -29,7 +29,9 @@ namespace Ixtelin.Toolkit.Language
         /// </summary>
         public static void Initialize(string dir, LanguageLocateModes locateMode)
         {
-            _resource = new DefaultLanguageResource(dir, locateMode);
+            var resource = new DefaultLanguageResource(dir, locateMode);
+            resource.LanguageChanged += (s, e) => Text.OnLanguageChanged();
+            _resource = resource;
         }
 
         public static bool IsSupported(string ietfLanguageTag)

@@ -1,5 +1,7 @@
 // Stand-in for Ixtelin.Toolkit.Language.Text of the maker's Ixtelin.Toolkit library: attached
 // properties that put the text of a language key into a TextBlock or ContentControl.
+using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -8,6 +10,9 @@ namespace Ixtelin.Toolkit.Language
 {
     public static class Text
     {
+        // The elements with a Key, so that a language change can put the new texts in.
+        private static readonly List<WeakReference<DependencyObject>> _keyedElements = new List<WeakReference<DependencyObject>>();
+
         /// <summary>
         /// The language key whose text the element shows.
         /// </summary>
@@ -64,7 +69,46 @@ namespace Ixtelin.Toolkit.Language
 
         private static void OnTextChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
+            if (e.Property == KeyProperty && e.OldValue == null)
+            {
+                lock (_keyedElements)
+                {
+                    _keyedElements.Add(new WeakReference<DependencyObject>(obj));
+                }
+            }
             Apply(obj);
+        }
+
+        /// <summary>
+        /// Puts the texts of the new language into every element with a Key; called by
+        /// LanguageService when the language changes.
+        /// </summary>
+        internal static void OnLanguageChanged()
+        {
+            var elements = new List<DependencyObject>();
+            lock (_keyedElements)
+            {
+                _keyedElements.RemoveAll(p =>
+                {
+                    DependencyObject obj;
+                    if (!p.TryGetTarget(out obj)) return true;
+                    elements.Add(obj);
+                    return false;
+                });
+            }
+
+            foreach (var obj in elements)
+            {
+                if (obj.CheckAccess())
+                {
+                    Apply(obj);
+                }
+                else
+                {
+                    var target = obj;
+                    obj.Dispatcher.BeginInvoke(new Action(() => Apply(target)));
+                }
+            }
         }
 
         private static void Apply(DependencyObject obj)

@@ -6,9 +6,9 @@ using MelraZo.Common.Logging;
 using MelraZo.Common.Modularity;
 using MelraZo.GoogleAnalytics;
 using MelraZo.Interfaces.Account;
-using MelraZo.Interfaces.Account.Events;
+using MelraZo.Interfaces.Account.Event;
 using MelraZo.Interfaces.Account.Model;
-using MelraZo.Interfaces.Booster.Events;
+using MelraZo.Interfaces.Booster.Event;
 using MelraZo.Interfaces.Deals.Events;
 using MelraZo.Interfaces.Games.Events;
 using MelraZo.Interfaces.Gamecaster.Events;
@@ -204,16 +204,16 @@ namespace MelraZo.Modules.DataTracking
                         triggerType = MelraZo.GoogleAnalytics.GamecasterStartTriggerType.Hotkey;
                         break;
                     }
-                case GamecasterEventTrigger.OverlayButton:
+                case GamecasterEventTrigger.InGame:
                     {
-                        triggerType = MelraZo.GoogleAnalytics.GamecasterStartTriggerType.OverlayButton;
+                        triggerType = MelraZo.GoogleAnalytics.GamecasterStartTriggerType.InGameOverlay;
                         break;
                     }
                 // This fallback also catches GameExit and Unexplained, which the start enum has no
                 // value for.
                 default:
                     {
-                        triggerType = MelraZo.GoogleAnalytics.GamecasterStartTriggerType.OverlayButton;
+                        triggerType = MelraZo.GoogleAnalytics.GamecasterStartTriggerType.InGameOverlay;
                         break;
                     }
             }
@@ -249,14 +249,14 @@ namespace MelraZo.Modules.DataTracking
                         triggerType = MelraZo.GoogleAnalytics.GamecasterStartTriggerType.Hotkey;
                         break;
                     }
-                case GamecasterEventTrigger.OverlayButton:
+                case GamecasterEventTrigger.InGame:
                     {
-                        triggerType = MelraZo.GoogleAnalytics.GamecasterStartTriggerType.OverlayButton;
+                        triggerType = MelraZo.GoogleAnalytics.GamecasterStartTriggerType.InGameOverlay;
                         break;
                     }
                 default:
                     {
-                        triggerType = MelraZo.GoogleAnalytics.GamecasterStartTriggerType.OverlayButton;
+                        triggerType = MelraZo.GoogleAnalytics.GamecasterStartTriggerType.InGameOverlay;
                         break;
                     }
             }
@@ -296,9 +296,9 @@ namespace MelraZo.Modules.DataTracking
                         triggerType = MelraZo.GoogleAnalytics.GamecasterEndTriggerType.Hotkey;
                         break;
                     }
-                case GamecasterEventTrigger.OverlayButton:
+                case GamecasterEventTrigger.InGame:
                     {
-                        triggerType = MelraZo.GoogleAnalytics.GamecasterEndTriggerType.OverlayButton;
+                        triggerType = MelraZo.GoogleAnalytics.GamecasterEndTriggerType.InGameOverlay;
                         break;
                     }
                 case GamecasterEventTrigger.GameExit:
@@ -313,7 +313,7 @@ namespace MelraZo.Modules.DataTracking
                     }
                 default:
                     {
-                        triggerType = MelraZo.GoogleAnalytics.GamecasterEndTriggerType.OverlayButton;
+                        triggerType = MelraZo.GoogleAnalytics.GamecasterEndTriggerType.InGameOverlay;
                         break;
                     }
             }
@@ -357,14 +357,14 @@ namespace MelraZo.Modules.DataTracking
                         triggerType = MelraZo.GoogleAnalytics.GamecasterStartTriggerType.Hotkey;
                         break;
                     }
-                case GamecasterEventTrigger.OverlayButton:
+                case GamecasterEventTrigger.InGame:
                     {
-                        triggerType = MelraZo.GoogleAnalytics.GamecasterStartTriggerType.OverlayButton;
+                        triggerType = MelraZo.GoogleAnalytics.GamecasterStartTriggerType.InGameOverlay;
                         break;
                     }
                 default:
                     {
-                        triggerType = MelraZo.GoogleAnalytics.GamecasterStartTriggerType.OverlayButton;
+                        triggerType = MelraZo.GoogleAnalytics.GamecasterStartTriggerType.InGameOverlay;
                         break;
                     }
             }
@@ -404,9 +404,9 @@ namespace MelraZo.Modules.DataTracking
                         triggerType = MelraZo.GoogleAnalytics.GamecasterEndTriggerType.Hotkey;
                         break;
                     }
-                case GamecasterEventTrigger.OverlayButton:
+                case GamecasterEventTrigger.InGame:
                     {
-                        triggerType = MelraZo.GoogleAnalytics.GamecasterEndTriggerType.OverlayButton;
+                        triggerType = MelraZo.GoogleAnalytics.GamecasterEndTriggerType.InGameOverlay;
                         break;
                     }
                 case GamecasterEventTrigger.GameExit:
@@ -421,7 +421,7 @@ namespace MelraZo.Modules.DataTracking
                     }
                 default:
                     {
-                        triggerType = MelraZo.GoogleAnalytics.GamecasterEndTriggerType.OverlayButton;
+                        triggerType = MelraZo.GoogleAnalytics.GamecasterEndTriggerType.InGameOverlay;
                         break;
                     }
             }
@@ -565,7 +565,7 @@ namespace MelraZo.Modules.DataTracking
 
                 // Only a taskbar click is recorded as a systray show; every other open trigger
                 // counts as an automatic show.
-                if (openTrigger == ShellOpenTriggers.TaskbarClicked)
+                if (openTrigger == ShellOpenTriggers.Systray)
                 {
                     module.ShowViaSystray();
                 }

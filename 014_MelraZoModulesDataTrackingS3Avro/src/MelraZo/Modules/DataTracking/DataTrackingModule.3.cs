@@ -7,7 +7,6 @@ namespace MelraZo.Modules.DataTracking
     using Common.Logging;
     using Common.Modularity;
 
-    using GrowthMetrics;
 
     using S3Avro;
     using S3Avro.Interfaces;
@@ -15,26 +14,19 @@ namespace MelraZo.Modules.DataTracking
 
     using Ixtelin.Common.Hotkey;
 
-    using FlightRecord;
 
-    using LocalDataTracking;
 
     using Microsoft.Practices.Prism.Modularity;
     using Microsoft.Practices.Prism.MefExtensions.Modularity;
 
     using Interfaces.Games.Events;
-    using Interfaces.Games.ValueObjects;
 
-    using Interfaces.Account.Events;
+    using Interfaces.Account.Event;
     using Interfaces.Booster.Event;
     using Interfaces.Booster.Model;
-    using Interfaces.Booster.Mode;
-    using Interfaces.Booster.EventPublisher;
 
-    using Interfaces.Deals.DataAnalysis;
     using Interfaces.Deals.Events;
 
-    using Interfaces.Gamecaster.EventPublisher;
     using Interfaces.Gamecaster.Modes;
     using Interfaces.Gamecaster;
 
@@ -91,7 +83,7 @@ namespace MelraZo.Modules.DataTracking
                 BoostTypes boostType = BoostTypes.ManuallyViaMainUI;
                 switch (e.Trigger)
                 {
-                    case BoostActionTriggerSources.Keyboard:
+                    case BoostActionTriggerSources.Hotkey:
                         boostType = BoostTypes.ManuallyViaKeyboardShortcut;
                         break;
 
@@ -99,7 +91,7 @@ namespace MelraZo.Modules.DataTracking
                         boostType = BoostTypes.AutoViaMainUI;
                         break;
 
-                    case BoostActionTriggerSources.Systray:
+                    case BoostActionTriggerSources.SystemTray:
                         boostType = BoostTypes.ManuallyViaSystray;
                         break;
                 }
@@ -154,7 +146,7 @@ namespace MelraZo.Modules.DataTracking
                 RestoreTypes restoreType = RestoreTypes.ManuallyViaMainUI;
                 switch (trigger)
                 {
-                    case BoostActionTriggerSources.Keyboard:
+                    case BoostActionTriggerSources.Hotkey:
                         restoreType = RestoreTypes.ManuallyViaKeyboardShortcut;
                         break;
 
@@ -162,7 +154,7 @@ namespace MelraZo.Modules.DataTracking
                         restoreType = RestoreTypes.Auto;
                         break;
 
-                    case BoostActionTriggerSources.Systray:
+                    case BoostActionTriggerSources.SystemTray:
                         restoreType = RestoreTypes.ManuallyViaSystray;
                         break;
                 }

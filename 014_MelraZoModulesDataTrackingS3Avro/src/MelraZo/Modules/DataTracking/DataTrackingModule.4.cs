@@ -147,7 +147,7 @@ namespace MelraZo.Modules.DataTracking
                         cfgCapture.ScreenshotCaptureMode = ScreenshotCaptureModes.FullScreen;
                         break;
 
-                    case ScreenshotMode.Window:
+                    case ScreenshotMode.Windowed:
                         cfgCapture.ScreenshotCaptureMode = ScreenshotCaptureModes.Windowed;
                         break;
                 }
@@ -156,24 +156,23 @@ namespace MelraZo.Modules.DataTracking
                 cfgCapture.VideoFPS = allCfg.VideoCaptureConfig.FPS;
                 cfgCapture.VideoResolution = allCfg.VideoCaptureConfig.VideoResolution.ToString();
 
-                // The capture Quality enum does not map by name: Low becomes Standard, Mid becomes
-                // High, High becomes VeryHigh and Ultra becomes UltraHigh. Any other Quality value
+                // The capture Quality maps by name onto VideoQualities. Any other Quality value
                 // leaves VideoQuality at the default of the new GameCasterCaptureConfig.
                 switch (allCfg.VideoCaptureConfig.Quality)
                 {
-                    case Quality.High:
+                    case Quality.VeryHigh:
                         cfgCapture.VideoQuality = VideoQualities.VeryHigh;
                         break;
 
-                    case Quality.Low:
+                    case Quality.Standard:
                         cfgCapture.VideoQuality = VideoQualities.Standard;
                         break;
 
-                    case Quality.Mid:
+                    case Quality.High:
                         cfgCapture.VideoQuality = VideoQualities.High;
                         break;
 
-                    case Quality.Ultra:
+                    case Quality.UltraHigh:
                         cfgCapture.VideoQuality = VideoQualities.UltraHigh;
                         break;
                 }
@@ -370,24 +369,9 @@ namespace MelraZo.Modules.DataTracking
                 if (module == null)
                     return;
 
-                // Cover types other than Static and Dynamic are reported as Default. game.Cover is
-                // read without a null check, so a null cover ends in the catch block and nothing
-                // is recorded.
-                GameCoverTypes coverType;
-                switch (game.Cover.CoverType)
-                {
-                    case GameCoverTypes.Static:
-                        coverType = GameCoverTypes.Static;
-                        break;
-                    case GameCoverTypes.Dynamic:
-                        coverType = GameCoverTypes.Dynamic;
-                        break;
-                    default:
-                        coverType = GameCoverTypes.Default;
-                        break;
-                }
-
-                module.Delete(game, coverType);
+                // game.Cover is read without a null check, so a null cover ends in the catch block
+                // and nothing is recorded.
+                module.Delete(game, game.Cover.CoverType);
 
                 // try write to file
                 await module.TrySerializeAvroDataToFileAync();

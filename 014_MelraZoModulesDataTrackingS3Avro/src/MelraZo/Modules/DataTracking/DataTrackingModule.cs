@@ -6,9 +6,7 @@ using System.Threading.Tasks;
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.PubSubEvents;
-using MelraZo.Common.Commands;
 using MelraZo.Common.Common;
-using MelraZo.Common.Dependencies;
 using MelraZo.Common.Events;
 using MelraZo.Common.Logging;
 using MelraZo.Common.Modularity;
@@ -24,12 +22,8 @@ using MelraZo.Interfaces.Games.Models;
 using MelraZo.Interfaces.Games.Events;
 using MelraZo.Interfaces.Gamecaster;
 using MelraZo.Interfaces.Gamecaster.Events;
-using MelraZo.Interfaces.Games.Utils;
 using MelraZo.Interfaces.Gamecaster.Modes;
 using MelraZo.Modules.DataTracking.S3Avro;
-using IxtelinGoogleAnalyticsLib;
-using IxtelinGoogleAnalyticsLib.Models.Detail;
-using Ixtelin.Avro;
 using Ixtelin.GameCaster.Common;
 using Ixtelin.GameCaster.Common.InputInterface;
 using System.Windows;
@@ -92,7 +86,7 @@ namespace MelraZo.Modules.DataTracking
 
 			// The launch trigger comes from whether the app was started with Windows, which
 			// separates automatic launches from manual ones.
-			ShellOpenTriggers wayToOpenShell = AppService.IsStartedWithWindows ? ShellOpenTriggers.AppLaunchWithWindows : ShellOpenTriggers.AppLaunchManual;
+			ShellOpenTriggers wayToOpenShell = AppService.IsStartedWithWindows ? ShellOpenTriggers.AutoStart : ShellOpenTriggers.AppLaunchManual;
 			OnShellOpenEvent( wayToOpenShell );
 
 			// These steps take one snapshot each of profile, general settings, boost settings,

@@ -57,6 +57,8 @@ namespace Ixtelin.GameCasterEx.ConcreteGameCasterService
         public NativeService()
         {
             _status = new ServiceStatus();
+            FPSService.Instance.RecordingStatusChanged += (s, e) => RaiseRecordingStatusChanged(e);
+            FPSService.Instance.StreamingStatusChanged += (s, e) => RaiseStreamingStatusChanged(e);
         }
 
         /// <summary>
@@ -202,6 +204,12 @@ namespace Ixtelin.GameCasterEx.ConcreteGameCasterService
         public override Task<bool> CheckRealsenseRuntimeInstalled()
         {
             return Task.Run(() => FPSService.Instance.CheckRealsenseRuntimeInstalled());
+        }
+
+        public override Task SetLanguageTypeAsync(LanguageType type)
+        {
+            FPSConfigManager.AllConfig.CommonConfig.LanguageType = type;
+            return FPSService.Instance.SetConsoleViewerLanguage();
         }
     }
 }

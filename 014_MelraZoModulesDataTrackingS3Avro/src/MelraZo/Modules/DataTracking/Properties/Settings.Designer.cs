@@ -21,5 +21,14 @@ namespace MelraZo.Modules.DataTracking.Properties {
                 return ((long)(this["S3AvroUploadInterval"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8794/")]
+        public string S3AvroUploadHost {
+            get {
+                return ((string)(this["S3AvroUploadHost"]));
+            }
+        }
     }
 }

@@ -1,0 +1,13 @@
+namespace MelraZo.Modules.Games.Models
+{
+    /// <summary>
+    /// Which games the library page lists.
+    /// </summary>
+    public enum GameFilters
+    {
+        AllGames,
+        InstalledGames,
+        PlayedThisWeek,
+        PtPGames,
+    }
+}

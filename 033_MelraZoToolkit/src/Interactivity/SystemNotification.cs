@@ -1,0 +1,22 @@
+using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
+
+namespace MelraZo.Toolkit.Interactivity
+{
+    /// <summary>
+    /// A notification popped up by SystemNotificationService in the corner of the screen, also when
+    /// the main window is hidden.
+    /// </summary>
+    public class SystemNotification : Notification
+    {
+        /// <summary>A click on it runs the click callback.</summary>
+        public bool IsClickEnabled { get; set; } = true;
+
+        public bool IsShowCloseButton { get; set; } = true;
+
+        /// <summary>It closes by itself after a few seconds.</summary>
+        public bool IsAutoClose { get; set; } = true;
+
+        /// <summary>A click on it also closes it.</summary>
+        public bool IsCloseByClick { get; set; } = true;
+    }
+}

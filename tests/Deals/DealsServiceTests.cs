@@ -1,0 +1,144 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using MelraZo.DealsServer;
+using MelraZo.Interfaces.Deals;
+using MelraZo.Interfaces.Deals.Modes;
+using Xunit;
+
+namespace MelraZo.Tests.Deals
+{
+    /// <summary>
+    /// 031 DealsService against the deals server stand-in on loopback.
+    /// </summary>
+    [Collection("StorageService")]
+    public class DealsServiceTests
+    {
+        [Fact]
+        public async Task SignedRequestIsAcceptedAndSetsTheServerTime()
+        {
+            using (var env = new DealsTestEnvironment())
+            {
+                var serverTime = await env.Service.GetServerTimeAsync();
+
+                Assert.True(Math.Abs((serverTime - DateTime.UtcNow).TotalMinutes) < 1);
+                // Later requests carry the server-based "time" the server checks.
+                await env.Service.GetUserSettingsAsync();
+                Assert.True(env.Requests("getUserSetting").Single().ContainsKey("time"));
+            }
+        }
+
+        [Fact]
+        public async Task WrongSignatureIsRefused()
+        {
+            using (var env = new DealsTestEnvironment(serverKey: "another key"))
+            {
+                var ex = await Assert.ThrowsAsync<DealsServerException>(() => env.Service.GetUserSettingsAsync());
+
+                Assert.Equal(DealsServer.DealsServer.CodeInvalidSignature, ex.Code);
+                Assert.Empty(env.Requests("getUserSetting"));
+            }
+        }
+
+        [Fact]
+        public async Task InitializeLogsInAndUserSettingsRoundTrip()
+        {
+            using (var env = new DealsTestEnvironment())
+            {
+                await env.Service.InitializeAsync();
+                Assert.Equal(DealsServiceStatuses.Initialized, env.Service.Status);
+
+                var settings = await env.Service.GetUserSettingsAsync();
+                settings.IsSubscribeWishlistNotification = true;
+                settings.IsSubscribeWishlistNotificationDiscount = false;
+                settings.IsSubscribeWishlistNotificationPromotion = true;
+                settings.IsSubscribeWishlistNotificationGameReleased = false;
+                settings.IsWishlistNotificationSendInstantly = false;
+                settings.IsSubscribeNewsletter = true;
+                settings.WishlistPrivacy = WishlistPrivacies.Public;
+                await env.Service.SetUserSettingsAsync(settings);
+
+                var read = await env.Service.GetUserSettingsAsync();
+                Assert.True(read.IsSubscribeWishlistNotification);
+                Assert.False(read.IsSubscribeWishlistNotificationDiscount);
+                Assert.True(read.IsSubscribeWishlistNotificationPromotion);
+                Assert.False(read.IsSubscribeWishlistNotificationGameReleased);
+                Assert.False(read.IsWishlistNotificationSendInstantly);
+                Assert.True(read.IsSubscribeNewsletter);
+                Assert.Equal(WishlistPrivacies.Public, read.WishlistPrivacy);
+            }
+        }
+
+        [Fact]
+        public async Task InitializeWithoutUserFailsAndLeavesServiceUninitialized()
+        {
+            using (var env = new DealsTestEnvironment())
+            {
+                env.Account.User = null;
+
+                await Assert.ThrowsAsync<Exception>(() => env.Service.InitializeAsync());
+                Assert.Equal(DealsServiceStatuses.None, env.Service.Status);
+            }
+        }
+
+        [Fact]
+        public async Task WishlistSyncIsAddedSwitchedAndRemoved()
+        {
+            using (var env = new DealsTestEnvironment())
+            {
+                await env.Service.ConnectToPlatformAsync(GamePlatforms.Steam, "76561190000000000");
+
+                var steam = (await env.Service.GetPlatformSyncSettingsAsync()).Single();
+                Assert.Equal(GamePlatforms.Steam, steam.Platform);
+                Assert.True(steam.IsSyncWishlist);
+                Assert.False(steam.IsSyncGames);
+                Assert.Equal(PlatformSyncStatuses.Success, (await env.Service.GetPlatformSyncWishlistProgressAsync(GamePlatforms.Steam)).Status);
+
+                await env.Service.SetPlatformIsSyncWishlistAsync(GamePlatforms.Steam, false);
+                await env.Service.SetPlatformIsSyncGamesAsync(GamePlatforms.Steam, true);
+                steam = (await env.Service.GetPlatformSyncSettingsAsync()).Single();
+                Assert.False(steam.IsSyncWishlist);
+                Assert.True(steam.IsSyncGames);
+
+                await env.Service.DisconnectFromPlatformAsync(GamePlatforms.Steam);
+                Assert.Empty(await env.Service.GetPlatformSyncSettingsAsync());
+            }
+        }
+
+        [Fact]
+        public async Task HeartbeatReturnsPlayToEarnListAndCachesIt()
+        {
+            using (var env = new DealsTestEnvironment())
+            {
+                var info = await env.Service.SendHeartbeatAsync();
+
+                Assert.Equal(7, info.ID);
+                Assert.Same(info, env.Service.GetGameLaunchReward());
+                Assert.True(info.SupportedGameEntries.Single().ContainsID(DealsTestEnvironment.ExtraEntry));
+                Assert.Equal(600, info.MinutelyZSilverRate);
+                Assert.True(info.StartTime < DateTime.Now && info.EndTime > DateTime.Now);
+            }
+        }
+
+        [Fact]
+        public async Task ClaimIsAcceptedOnceAndASecondClaimCountsAsSettled()
+        {
+            using (var env = new DealsTestEnvironment())
+            {
+                var session = Guid.NewGuid();
+                await env.Service.SendGameLaunchDataAsync("Game", DealsTestEnvironment.SupportedEntry, "steam", session, true, false);
+                await Task.Delay(1100);
+                await env.Service.SendGameLaunchDataAsync("Game", DealsTestEnvironment.SupportedEntry, "steam", session, false, false);
+
+                var first = await env.Service.ClaimGameLaunchRewardAsync(7, session, null, true);
+                var second = await env.Service.ClaimGameLaunchRewardAsync(7, session, null, true);
+
+                Assert.True(first.Total > 0);
+                Assert.Equal(first.Total, first.Normal);
+                Assert.Equal(0, second.Total);
+                var ex = await Assert.ThrowsAsync<DealsServerException>(() => env.Service.ClaimGameLaunchRewardAsync(8, session, null, true));
+                Assert.Equal(DealsServer.DealsServer.CodeUnknownReward, ex.Code);
+            }
+        }
+    }
+}

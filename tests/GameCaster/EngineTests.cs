@@ -1,0 +1,119 @@
+using System.Linq;
+using Ixtelin.GameCaster;
+using Ixtelin.GameCaster.Common;
+using Ixtelin.GameCaster.Common.Capture;
+using Ixtelin.GameCaster.Common.Configs;
+using Ixtelin.GameCaster.Common.Serializer;
+using Ixtelin.GameCaster.Common.Stream;
+using Xunit;
+
+namespace MelraZo.Tests.GameCaster
+{
+    [Collection("GameCaster")]
+    public class EngineTests
+    {
+        private static void Init(FakeActivation activation, FakeConfigManager configManager = null)
+        {
+            FPSService.Instance.InitInterface(configManager, activation, null, null, null, null, null, null, null);
+        }
+
+        [Fact]
+        public void ConfigSurvivesAJsonRoundTripAndComparesByValue()
+        {
+            var config = AllConfig.CreateDefaultConfig();
+            config.CommonConfig.MicVolume = 37;
+            config.CommonConfig.CustomSetting = "a";
+            config.VideoCaptureConfig.Encoder = Encoder.nvenc;
+            config.StreamingConfig.CurrentStreamingAccount = new StreamingAccount() { Name = "caster", Platform = StreamingPlatform.Hitbox };
+
+            var copy = JsonHelper.JsonDeserialize<AllConfig>(JsonHelper.JsonSerialize(config));
+
+            Assert.True(copy.CommonConfig == config.CommonConfig);
+            Assert.True(copy.VideoCaptureConfig == config.VideoCaptureConfig);
+            Assert.Equal(config.StreamingConfig.CurrentStreamingAccount, copy.StreamingConfig.CurrentStreamingAccount);
+            copy.CommonConfig.CustomSetting = "b";
+            Assert.True(copy.CommonConfig == config.CommonConfig);
+            copy.CommonConfig.MicVolume = 38;
+            Assert.False(copy.CommonConfig == config.CommonConfig);
+        }
+
+        [Fact]
+        public void MissingConfigGetsDefaultsAndStoredImagePathsThatAreGoneFallBack()
+        {
+            Init(new FakeActivation());
+            FPSConfigManager.DefaultBRBPath = "default_BRB.png";
+            FPSConfigManager.DefaultWatermarkPath = "default_logo.png";
+
+            FPSConfigManager.InitlizeConfig(null);
+            Assert.NotNull(FPSConfigManager.AllConfig.ConsoleViewerConfig);
+            Assert.NotNull(FPSConfigManager.AllConfig.CommonConfig.WatermarkPosition);
+            Assert.EndsWith("\\Ixtelin", FPSConfigManager.AllConfig.CommonConfig.CaptureFileSaveDirectory);
+
+            var stored = AllConfig.CreateDefaultConfig();
+            stored.CommonConfig.BRBImagePath = "/no/such/brb.png";
+            FPSConfigManager.InitlizeConfig(stored);
+            Assert.Equal("default_BRB.png", FPSConfigManager.AllConfig.CommonConfig.BRBImagePath);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ProOnlySettingsAreTakenBackFromFreeUsers(bool isPro)
+        {
+            Init(new FakeActivation() { IsPro = isPro });
+            var stored = AllConfig.CreateDefaultConfig();
+            stored.CommonConfig.IsShowWatermark = true;
+            stored.StreamingConfig.Encoder = Encoder.HEVC;
+            stored.WebcamConfig.IsChromakeyEnable = !isPro;
+            stored.WebcamConfig.IsChromakeyEnablePro = true;
+
+            FPSConfigManager.InitlizeConfig(stored);
+
+            var config = FPSConfigManager.AllConfig;
+            Assert.Equal(isPro, config.CommonConfig.IsShowWatermark);
+            Assert.Equal(isPro ? Encoder.HEVC : Encoder.H264, config.StreamingConfig.Encoder);
+            // A free user loses the chroma key; a Pro user gets back the stored Pro choice.
+            Assert.Equal(isPro, config.WebcamConfig.IsChromakeyEnable);
+        }
+
+        [Fact]
+        public void OverlayCommandGoesToTheHandlerWithThatCommandAndItsResultComesBack()
+        {
+            Init(new FakeActivation());
+            FPSConfigManager.InitlizeConfig(AllConfig.CreateDefaultConfig());
+
+            var shown = FPSService.Instance.HandleCommandAsync(1, "SetIsShowFPS", "true").Result;
+            Assert.True(shown.IsSuccess);
+            Assert.True(FPSConfigManager.AllConfig.FPSConfig.IsShowFPS);
+
+            Assert.False(FPSService.Instance.HandleCommandAsync(1, "SetIsShowFPS", "yes").Result.IsSuccess);
+            Assert.Same(FPSConfigManager.AllConfig.FPSConfig, FPSService.Instance.HandleCommandAsync(1, "RequestFPSConfig", null).Result.Data);
+            Assert.Null(FPSService.Instance.HandleCommandAsync(1, "NoSuchCommand", null).Result);
+        }
+
+        [Fact]
+        public void SettingsAreLoadedFromAndSavedThroughTheHostsConfigManager()
+        {
+            var stored = AllConfig.CreateDefaultConfig();
+            stored.CommonConfig.MicVolume = 42;
+            var configManager = new FakeConfigManager() { Stored = stored };
+            Init(new FakeActivation(), configManager);
+            try
+            {
+                FPSService.Instance.InitModule().Wait();
+                Assert.Equal(42, FPSConfigManager.AllConfig.CommonConfig.MicVolume);
+
+                Assert.True(FPSService.Instance.HandleCommandAsync(1, "SaveAllConfigToFile", null).Result.IsSuccess);
+                System.Threading.Thread.Sleep(200);
+                ConfigCarrier saved;
+                lock (configManager.Saved) saved = configManager.Saved.LastOrDefault(m => m.ConfigTypeName == "AllConfig");
+                Assert.NotNull(saved);
+                Assert.Equal(42, ((AllConfig)saved.Config).CommonConfig.MicVolume);
+            }
+            finally
+            {
+                FPSService.Instance.CleanupAsync().Wait();
+            }
+        }
+    }
+}
