@@ -1,4 +1,5 @@
 using Ixtelin.GameCaster.Common.InputInterface;
+using MMDeviceAPILib;
 using System;
 using System.Runtime.InteropServices;
 

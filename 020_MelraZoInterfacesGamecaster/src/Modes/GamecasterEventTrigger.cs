@@ -10,6 +10,7 @@ namespace MelraZo.Interfaces.Gamecaster.Modes
         MainUI,
         SystemNotification,
         GameExit,
-        Unexplained
+        Unexplained,
+        Webcam
     }
 }

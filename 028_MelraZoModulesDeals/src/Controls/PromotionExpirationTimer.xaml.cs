@@ -164,25 +164,25 @@ namespace MelraZo.Modules.Deals.Controls
 				// Each unit rounds up, so 366 days shows 2 years and 8 days shows 2 weeks.
 				if (span.TotalDays > 365)
 				{
-					var str = LanguageService.GetText("Years", Ixtelin.Toolkit.Controls.TextCases.PascalCase);
+					var str = LanguageService.GetText("Years", Ixtelin.Toolkit.Controls.TextCases.Title);
 
 					RunExpiration.Text = string.Format("{0} {1}", Math.Ceiling(span.TotalDays / 365), str);
 				}
 				else if (span.TotalDays > 30)
 				{
-					var str = LanguageService.GetText("Months", Ixtelin.Toolkit.Controls.TextCases.PascalCase);
+					var str = LanguageService.GetText("Months", Ixtelin.Toolkit.Controls.TextCases.Title);
 
 					RunExpiration.Text = string.Format("{0} {1}", Math.Ceiling(span.TotalDays / 30), str);
 				}
 				else if (span.TotalDays > 7)
 				{
-					var str = LanguageService.GetText("Weeks", Ixtelin.Toolkit.Controls.TextCases.PascalCase);
+					var str = LanguageService.GetText("Weeks", Ixtelin.Toolkit.Controls.TextCases.Title);
 
 					RunExpiration.Text = string.Format("{0} {1}", Math.Ceiling(span.TotalDays / 7), str);
 				}
 				else if (span.TotalDays > 1)
 				{
-					var str = LanguageService.GetText("Days", Ixtelin.Toolkit.Controls.TextCases.PascalCase);
+					var str = LanguageService.GetText("Days", Ixtelin.Toolkit.Controls.TextCases.Title);
 
 					RunExpiration.Text = string.Format("{0} {1}", Math.Ceiling(span.TotalDays), str);
 				}

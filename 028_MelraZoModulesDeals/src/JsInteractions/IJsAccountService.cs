@@ -1,11 +1,8 @@
-using MelraZo.Interfaces.Account.Interfaces;
 using Newtonsoft.Json.Linq;
-using MelraZo.Common.Account;
 using MelraZo.Common.Common;
 using MelraZo.Common.Logging;
 using MelraZo.Interfaces.Account.Model;
 using MelraZo.Interfaces.Deals.Interfaces;
-using MelraZo.Toolkit.Events;
 
 namespace MelraZo.Modules.Deals.JsInteractions
 {

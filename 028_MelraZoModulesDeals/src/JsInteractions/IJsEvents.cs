@@ -1,13 +1,9 @@
 using MelraZo.Common.Logging;
 using MelraZo.Common.Common;
 using MelraZo.Interfaces.Deals.Interfaces;
-using MelraZo.Interfaces.Deals.Modes.GameStates;
 using MelraZo.Interfaces.Deals.Modes;
-using MelraZo.Common.Util;
 using Newtonsoft.Json.Linq;
 using Ixtelin.Toolkit.Common;
-using MelraZo.Common.Account;
-using MelraZo.Interfaces.Account.Interfaces;
 using MelraZo.Interfaces.Account.Model;
 
 namespace MelraZo.Modules.Deals.JsInteractions

@@ -1,4 +1,3 @@
-using Ixtelin.Toolkit.Interactivity;
 using MelraZo.Common.Common;
 using MelraZo.Interfaces.Deals.Interfaces;
 using System.Windows;

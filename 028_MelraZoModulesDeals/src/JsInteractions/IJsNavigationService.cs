@@ -2,7 +2,6 @@ using Newtonsoft.Json.Linq;
 using MelraZo.Common.Common;
 using MelraZo.Common.Logging;
 using MelraZo.Interfaces.Deals.Interfaces;
-using MelraZo.Toolkit.Events;
 
 namespace MelraZo.Modules.Deals.JsInteractions
 {

@@ -7,7 +7,6 @@ using MelraZo.Common.Logging;
 using MelraZo.Interfaces.Deals.Events;
 using MelraZo.Modules.Deals.Controls;
 using MelraZo.Toolkit;
-using MelraZo.Toolkit.Reporting;
 using System.Windows.Controls;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,4 +1,3 @@
-using MelraZo.Common.Interaction;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 
 namespace MelraZo.Modules.Deals.JsInteractions

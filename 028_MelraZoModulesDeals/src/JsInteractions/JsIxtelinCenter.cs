@@ -2,7 +2,6 @@ using MelraZo.Common.Common;
 using MelraZo.Common.Logging;
 using MelraZo.Interfaces.Account;
 using MelraZo.Interfaces.Account.Model;
-using MelraZo.Toolkit.Text;
 using System;
 using MelraZo.Toolkit;
 using Newtonsoft.Json.Linq;

@@ -1,7 +1,5 @@
 using System;
 using MelraZo.Interfaces.Account.Model;
-using MelraZo.Interfaces.Account.Interfaces;
-using MelraZo.Common.Account;
 
 namespace MelraZo.Modules.Deals.JsInteractions
 {

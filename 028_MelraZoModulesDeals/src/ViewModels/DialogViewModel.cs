@@ -8,7 +8,6 @@ using MelraZo.Modules.Deals.JsInteractions;
 using MelraZo.Modules.Deals.Properties;
 using MelraZo.Toolkit.Controls;
 using MelraZo.Interfaces.Deals.Events;
-using MelraZo.Interfaces.Deals.Metrics;
 
 namespace MelraZo.Modules.Deals.ViewModels
 {

@@ -1,6 +1,4 @@
 using MelraZo.Common.Navigation;
-using MelraZo.Common.Components;
-using MelraZo.Toolkit.Common;
 
 namespace MelraZo.Modules.Deals.ViewModels
 {

@@ -1,4 +1,3 @@
-using Ixtelin.Toolkit.Common.Mvvm;
 using Ixtelin.Toolkit.Language;
 using MelraZo.Common.Logging;
 using MelraZo.Common.Common;

@@ -444,7 +444,7 @@ namespace MelraZo.Modules.Deals.ViewModels
 		/// </summary>
 		public override async void Initialize()
 		{
-			if (this._status != GameInfoWidgetStatuses.None)
+			if (this._status != GameInfoWidgetStatuses.Preparing)
 			{
 				return;
 			}
@@ -682,14 +682,14 @@ namespace MelraZo.Modules.Deals.ViewModels
 		/// </summary>
 		private void OnDealsServiceStatusChanged(DealsServiceStatuses status)
 		{
-			if (status == DealsServiceStatuses.Started)
+			if (status == DealsServiceStatuses.Initialized)
 			{
 				// A new delegate for the same method is removed, since delegate equality compares
 				// target and method.
 				EventService.GetEvent<DealsServiceStatusChangedEvent>().Unsubscribe(new Action<DealsServiceStatuses>(this.OnDealsServiceStatusChanged));
 				this.Initialize();
 			}
-			else if (status != DealsServiceStatuses.Starting)
+			else if (status != DealsServiceStatuses.Initializing)
 			{
 				this.Status = GameInfoWidgetStatuses.InitializeFailed;
 			}

@@ -583,7 +583,7 @@ namespace MelraZo.Modules.Deals.ViewModels
             LogService.Info(string.Format("Get game claim state: {0}", claimState));
 
             // Determining current claim status.
-            if (claimState == GameClaimStates.Failed || claimState == GameClaimStates.Idle)
+            if (claimState == GameClaimStates.Failed || claimState == GameClaimStates.CanNot)
             {
                 // Claim Failed
                 this.Browser.Dispatcher.BeginInvoke(new Action(() =>
@@ -593,7 +593,7 @@ namespace MelraZo.Modules.Deals.ViewModels
                     ClaimFailed(paidZSilver != null && paidZSilver.IsNetworkError);
                 }));
             }
-            else if (claimState == GameClaimStates.Successed)
+            else if (claimState == GameClaimStates.Claimed)
             {
                 // Claim Complete
                 this.Browser.Dispatcher.BeginInvoke(new Action(() =>

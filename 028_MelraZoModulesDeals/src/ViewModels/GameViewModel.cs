@@ -291,7 +291,7 @@ namespace MelraZo.Modules.Deals.ViewModels
             IDealsService service = GetDealsService();
             // If the service is not Available or has no user settings, the price stays unconverted
             // in its source currency.
-            if (service.Status != DealsServiceStatuses.Available || service.CurrentUserSettings == null)
+            if (service.Status != DealsServiceStatuses.Initialized || service.CurrentUserSettings == null)
             {
                 return price;
             }

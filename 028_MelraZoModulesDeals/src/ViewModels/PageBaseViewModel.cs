@@ -9,7 +9,6 @@ using MelraZo.Common.Common;
 using MelraZo.Common.Events;
 using MelraZo.Common.Logging;
 using MelraZo.Common.Navigation;
-using MelraZo.Common.Utility;
 using MelraZo.Interfaces.Account;
 using MelraZo.Interfaces.Account.Event;
 using MelraZo.Interfaces.Account.Model;
@@ -76,6 +75,7 @@ namespace MelraZo.Modules.Deals.ViewModels
                         .Subscribe(OnDealsLanguageChanged, ThreadOption.UIThread);
             EventService.GetEvent<UserTokenRefreshedEvent>().Subscribe(OnUserTokenRefreshed, ThreadOption.UIThread);
             EventService.GetEvent<ThemeChangedEvent>().Subscribe(OnThemeChanged, ThreadOption.UIThread);
+            EventService.GetEvent<DealsRegionChangedEvent>().Subscribe(OnDealsRegionChanged, ThreadOption.UIThread);
         }
 
         #endregion
@@ -379,6 +379,7 @@ namespace MelraZo.Modules.Deals.ViewModels
             EventService.GetEvent<DialogClosedEvent>().Unsubscribe(OnDialogClosed);
             EventService.GetEvent<UserTokenRefreshedEvent>().Unsubscribe(OnUserTokenRefreshed);
             EventService.GetEvent<ThemeChangedEvent>().Unsubscribe(OnThemeChanged);
+            EventService.GetEvent<DealsRegionChangedEvent>().Unsubscribe(OnDealsRegionChanged);
 
             CefBrowser browser = _browser;
             if (browser != null)

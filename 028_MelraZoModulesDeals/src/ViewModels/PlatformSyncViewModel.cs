@@ -386,7 +386,7 @@ namespace MelraZo.Modules.Deals.ViewModels
                 {
                     var notification = new PlatformLoginNotification
                     {
-                        Title = LanguageService.GetText("Deals_ImportWishlist", TextCases.CapitalCase),
+                        Title = LanguageService.GetText("Deals_ImportWishlist", TextCases.Title),
                         Platform = this._platform,
                     };
 
@@ -494,13 +494,13 @@ namespace MelraZo.Modules.Deals.ViewModels
                     break;
                 }
             }
-            while (progress.Status == PlatformSyncStatuses.Working);
+            while (progress.Status == PlatformSyncStatuses.Syncing);
 
             if (!isProgressFailed)
             {
                 // Account-missing and permission errors show the same localized text and return
                 // false before the settings are read.
-                if (progress.Status == PlatformSyncStatuses.AccountNotExist)
+                if (progress.Status == PlatformSyncStatuses.AccountNameNotExist)
                 {
                     LogService.Error("Sync platform failed, account name not exist");
                     MelraZoMessageBox.Show(LanguageService.GetText("Deals_NoPermissionOrProfileNameNotExist"));
@@ -683,7 +683,7 @@ namespace MelraZo.Modules.Deals.ViewModels
 
                         // Unlike ConnectToPlatformAsync, this polls at once and waits 3 seconds
                         // only after a Working reply.
-                        if (progress.Status == PlatformSyncStatuses.Working)
+                        if (progress.Status == PlatformSyncStatuses.Syncing)
                         {
                             await Task.Delay(3000);
                             if (this._isDisposed)
@@ -700,7 +700,7 @@ namespace MelraZo.Modules.Deals.ViewModels
                     if (!isProgressFailed)
                     {
                         // At startup these errors are only logged. No message box is shown.
-                        if (progress.Status == PlatformSyncStatuses.AccountNotExist)
+                        if (progress.Status == PlatformSyncStatuses.AccountNameNotExist)
                         {
                             LogService.Warn("Sync platform failed, account name not exist");
                         }

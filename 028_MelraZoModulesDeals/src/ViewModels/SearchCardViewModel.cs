@@ -41,7 +41,7 @@ namespace MelraZo.Modules.Deals.ViewModels
         {
             get
             {
-                return LanguageService.GetText("Deals", TextCases.Original);
+                return LanguageService.GetText("Deals", TextCases.None);
             }
         }
         public ObservableCollection<GameViewModel> Items

@@ -424,7 +424,7 @@ namespace MelraZo.Modules.Deals.ViewModels
 
                 var ntn = new Microsoft.Practices.Prism.Interactivity.InteractionRequest.Notification();
                 ntn.Content = LanguageService.GetText("Deals_ReinitializeFailed");
-                DialogService.Show(null, WindowStartupLocation.CenterOwner, ntn, null);
+                DialogService.Show((string)null, WindowStartupLocation.CenterOwner, ntn, null);
             }
             finally
             {
@@ -471,7 +471,7 @@ namespace MelraZo.Modules.Deals.ViewModels
                     return;
 
                 case DealsServiceStatuses.Initializing:
-                case DealsServiceStatuses.Uninitialized:
+                case DealsServiceStatuses.None:
                     {
                         var evt = EventService.GetEvent<DealsServiceStatusChangedEvent>();
                         // Navigating back to the page calls this again. The check keeps the
@@ -488,7 +488,7 @@ namespace MelraZo.Modules.Deals.ViewModels
                     // The subscription is made first, so a status change raised by InitializeAsync
                     // is not missed. If the service is already Initializing, this page only waits
                     // and does not start it a second time.
-                    if (_dealsService.Status == DealsServiceStatuses.Uninitialized)
+                    if (_dealsService.Status == DealsServiceStatuses.None)
                     {
                         InitializeDealsService();
                     }

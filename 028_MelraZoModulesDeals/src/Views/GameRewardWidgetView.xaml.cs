@@ -1,7 +1,6 @@
 using CefSharp;
 using CefSharp.Wpf;
 using MelraZo.Common.Common;
-using MelraZo.Common.Settings;
 using MelraZo.Interfaces.Account;
 using MelraZo.Interfaces.Games;
 using MelraZo.Modules.Deals.JsInteractions;

@@ -1,7 +1,6 @@
 using CefSharp.Wpf;
 using MelraZo.Common.Common;
 using MelraZo.Common.Navigation;
-using MelraZo.Common.Settings;
 using MelraZo.Interfaces.Account;
 using MelraZo.Interfaces.Deals;
 using MelraZo.Interfaces.Games;

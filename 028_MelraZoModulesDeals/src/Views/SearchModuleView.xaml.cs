@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Documents;
 using Ixtelin.Toolkit.Controls;
+using Ixtelin.Toolkit.Language;
 using MelraZo.Common.Common;
 using MelraZo.Modules.Deals.ViewModels;
 
