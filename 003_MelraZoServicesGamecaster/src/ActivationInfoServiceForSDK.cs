@@ -74,7 +74,7 @@ namespace MelraZo.Services.Gamecaster
                     {
                         mainWindow.WindowState = WindowState.Normal;
                     }
-                    ShellData.SetOpenTrigger(mainWindow, MelraZo.Common.Common.ShellOpenTriggers.LAUNCH_MANUAL);
+                    ShellData.SetOpenTrigger(mainWindow, MelraZo.Common.Common.ShellOpenTriggers.AppLaunchManual);
                     mainWindow.Show();
                     mainWindow.Activate();
                     var nt = new Notification { Title = $"{LanguageService.GetText("Gamecaster_CortexGamecasterEx")}{LanguageService.GetText("Gamecaster_GameCastPro")}" };

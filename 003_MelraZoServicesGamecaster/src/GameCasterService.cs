@@ -72,7 +72,7 @@ namespace MelraZo.Services.Gamecaster
             _module?.GameCasterService?.InitGameCatcher();
         }
 
-        public IEnumerable<MediaFileInfo> GetMediaFiles(string gameName = null, MediaType type = MediaType.All)
+        public IEnumerable<MediaFileInfo> GetMediaFiles(string gameName = null, MediaType type = MediaType.Auto)
         {
             // Prefers the config of the module's running GameCasterService and falls back to the
             // module's own config when that service is null.
@@ -80,7 +80,7 @@ namespace MelraZo.Services.Gamecaster
             return GetMediaFiles(path, gameName, type);
         }
 
-        public IEnumerable<MediaFileInfo> GetMediaFiles(string path, string gameName = null, MediaType type = MediaType.All)
+        public IEnumerable<MediaFileInfo> GetMediaFiles(string path, string gameName = null, MediaType type = MediaType.Auto)
         {
             // A null or empty path returns null, not an empty sequence, so callers must null-check
             // before enumerating.
@@ -94,15 +94,15 @@ namespace MelraZo.Services.Gamecaster
             {
                 isVideo = true;
             }
-            else if (type == MediaType.Image)
+            else if (type == MediaType.ScreentShot)
             {
                 isImage = true;
             }
-            else if (type == MediaType.Record)
+            else if (type == MediaType.Root)
             {
                 return this.GetRoot(path, gameName);
             }
-            else if (type == MediaType.All)
+            else if (type == MediaType.Auto)
             {
                 isVideo = path.Contains("Videos");
                 isImage = path.Contains("Screenshots");

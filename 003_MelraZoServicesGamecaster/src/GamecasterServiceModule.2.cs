@@ -4,13 +4,10 @@ using Microsoft.Practices.Prism.Mvvm;
 using Ixtelin.GameCaster.Common.Configs;
 using MelraZo.Common.Modularity;
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
-using Ixtelin.GameCaster.Common.Head;
 using Ixtelin.GameCaster.Common.Serializer;
 using MelraZo.Interfaces.Gamecaster;
-using MelraZo.Services.Gamecaster.Services;
 using Ixtelin.GameCaster.Common.Stream;
 using System.Windows;
-using Ixtelin.GameCaster.Common.Config;
 using MelraZo.Common.Logging;
 using Ixtelin.GameCaster.Common.Capture;
 

@@ -1,16 +1,11 @@
 using Microsoft.Practices.Prism.Commands;
-using AccountManagerClient;
 using Microsoft.Practices.Prism.Mvvm;
 using MelraZo.Common.Events;
 using MelraZo.Common.Modularity;
 using MelraZo.Interfaces.Account;
 using MelraZo.Interfaces.Account.Event;
-using MelraZo.Interfaces.Gamecaster;
-using MelraZo.Interfaces.Gamecaster.Event;
-using MelraZo.Interfaces.Gamecaster.EventArgs;
-using MelraZo.Interfaces.Gamecaster.Interaction;
+using MelraZo.Interfaces.Account.Model;
 using MelraZo.Interfaces.Gamecaster.Modes;
-using MelraZo.Interfaces.GameManager;
 using MelraZo.Toolkit;
 using MelraZo.Toolkit.Converters;
 using System;
@@ -39,11 +34,10 @@ using Microsoft.Practices.Prism.MefExtensions.Modularity;
 using Microsoft.Practices.Prism.PubSubEvents;
 using MelraZo.Common.Logging;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using Ixtelin.GameCaster.Common.Messages;
 using Color = System.Windows.Media.Color;
 using Colors = System.Windows.Media.Colors;
-using MelraZo.Toolkit.ViewModels.Windows;
 using Ixtelin.GameCasterEx;
+using Ixtelin.GameCaster.GamecasterViewer;
 
 namespace MelraZo.Services.Gamecaster
 {
@@ -52,7 +46,7 @@ namespace MelraZo.Services.Gamecaster
     public partial class GamecasterServiceModule : BindableBase, IMelraZoModule
     {
         private IConfigManager _configManager;
-        private SystemManagerForSDK _systemManager;
+        private SystemManager _systemManager;
         private ActivationInfoServiceForSDK _activationService;
         private GameManagerServiceForSDK _gameManager;
 
@@ -71,6 +65,7 @@ namespace MelraZo.Services.Gamecaster
         public GamecasterServiceModule(IAccountService accountService, IActivationService activationService, IComponentService componentService, IConfigManager configManager)
         {
             _componentService = componentService;
+            _accountService = accountService;
             // Both default images resolve next to the entry executable, not the working directory.
             // This keeps the paths stable when the app is started from elsewhere.
             var path = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
@@ -122,7 +117,7 @@ namespace MelraZo.Services.Gamecaster
         {
             LanguageService.Resource.LanguageChanged += Resource_LanguageChanged;
 
-            _systemManager = new SystemManagerForSDK();
+            _systemManager = new SystemManager();
             _systemManager.DeviceEventChanged += _systemManager_DeviceEventChanged;
             _systemManager.DefaultSpeakerDeviceChanged += _systemManager_DefaultSpeakerDeviceChanged;
 
@@ -222,10 +217,10 @@ namespace MelraZo.Services.Gamecaster
         private TimeSpan _StreamingTime;
 
         public const string StreamingStatusPropertyName = "StreamingStatus";
-        private StreamingStatus _StreamingStatus = StreamingStatus.OFFLINE;
+        private StreamingStatus _StreamingStatus = StreamingStatus.Complete;
 
         public const string RecordingStatusPropertyName = "RecordingStatus";
-        private RecordingStatus _RecordingStatus = RecordingStatus.NORMAL;
+        private RecordingStatus _RecordingStatus = RecordingStatus.Stopped;
 
         public const string IsStopRecordingPropertyName = "IsStopRecording";
         private bool _IsStopRecording;

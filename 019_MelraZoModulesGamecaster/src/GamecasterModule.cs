@@ -2,8 +2,6 @@ using Microsoft.Practices.Prism.MefExtensions.Modularity;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.Regions;
-using MelraZo.Common.Eventing;
-using MelraZo.Common.Extensions;
 using MelraZo.Common.Modularity;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;

@@ -7,6 +7,7 @@ using Ixtelin.GameCaster.Common.Configs;
 namespace Ixtelin.GameCasterEx.Handlers
 {
 	[Export("DeviceChanged", typeof(IHandler))]
+	[Export("ConfigChanged", typeof(IHandler))]
 	class DeviceChanged : BaseHandler
 	{
 		public override async System.Threading.Tasks.Task<HandleResult> HandleAsync(string data)

@@ -257,7 +257,7 @@ namespace Ixtelin.GameCaster.Host
     internal class PandaAuthorization : StreamAuthorization
     {
         public override StreamAuthorizationInfo CacheInfo { get; set; } = null;
-        StreamingPlatform platform = StreamingPlatform.Panda;
+        StreamingPlatform platform = StreamingPlatform.PandaTV;
 
         public override async Task<bool> Authorize(bool isInGame)
         {

@@ -331,7 +331,7 @@ namespace Ixtelin.GameCaster.Common.Configs
         }
         #endregion
         #region property Theme
-        public const string ThemePropertyName = "Light";
+        public const string ThemePropertyName = "Theme";
         private string _Theme = default(string);
 
         public string Theme

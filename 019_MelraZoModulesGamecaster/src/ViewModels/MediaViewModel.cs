@@ -166,7 +166,7 @@ namespace MelraZo.Modules.Gamecaster.ViewModels
             {
                 return false;
             }
-            if (_mediaFileType == MediaFileType.Image && videoModel != null)
+            if (_mediaFileType == MediaFileType.Screenshot && videoModel != null)
             {
                 return false;
             }
@@ -191,7 +191,7 @@ namespace MelraZo.Modules.Gamecaster.ViewModels
             {
                 return;
             }
-            using (IEnumerator<MediaFileInfo> enumerator = _Igamecaster.GetMediaFiles(saveDir, string.Empty, MediaType.Both).GetEnumerator())
+            using (IEnumerator<MediaFileInfo> enumerator = _Igamecaster.GetMediaFiles(saveDir, string.Empty, MediaType.Auto).GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
@@ -249,7 +249,7 @@ namespace MelraZo.Modules.Gamecaster.ViewModels
                 if (Directory.Exists(e.FullPath))
                 {
                     using (IEnumerator<MediaFileInfo> enumerator =
-                        _Igamecaster.GetMediaFiles(e.FullPath, string.Empty, MediaType.Both).GetEnumerator())
+                        _Igamecaster.GetMediaFiles(e.FullPath, string.Empty, MediaType.Auto).GetEnumerator())
                     {
                         while (enumerator.MoveNext())
                         {

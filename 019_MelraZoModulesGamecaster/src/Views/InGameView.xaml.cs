@@ -6,7 +6,9 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using MelraZo.Common.Common;
 using MelraZo.Common.Navigation;
+using MelraZo.Modules.Gamecaster.INotifications;
 using MelraZo.Modules.Gamecaster.ViewModels;
+using MelraZo.Toolkit.Interactivity;
 using MelraZo.Toolkit.ValidationRules;
 using Ixtelin.GameCaster.Common.Stream;
 
@@ -32,6 +34,11 @@ namespace MelraZo.Modules.Gamecaster.Views
 			// Registers this module's hotkey check with the shared validation rule. Release
 			// removes it again, so the two calls must stay paired.
 			HotKeyValidationRule.AddFunc(_vm.GamecasterModule.CheckHotkey);
+			// The edit requests open the away-screen and watermark dialogs; their end calls the request back.
+			vm.EditBRBRequest.Raised += (s, e) =>
+				DialogService.Show(typeof(EditBRBView), WindowStartupLocation.CenterOwner, (EditPathNotification)e.Context, n => e.Callback());
+			vm.EditLogoRequest.Raised += (s, e) =>
+				DialogService.Show(typeof(EditLogoView), WindowStartupLocation.CenterOwner, (EditPathNotification)e.Context, n => e.Callback());
 		}
 
 		private void btnSteamDetail_Click(object sender, RoutedEventArgs e)
@@ -65,32 +72,32 @@ namespace MelraZo.Modules.Gamecaster.Views
 
 		private void btnTwitch_Click(object sender, RoutedEventArgs e)
 		{
-			_vm.GamecasterModule.LoginStreamingPlatform(StreamingPlatform.TWITCH);
+			_vm.GamecasterModule.LoginStreamingPlatform(StreamingPlatform.Twitch);
 		}
 
 		private void btnYoutube_Click(object sender, RoutedEventArgs e)
 		{
-			_vm.GamecasterModule.LoginStreamingPlatform(StreamingPlatform.YOUTUBE);
+			_vm.GamecasterModule.LoginStreamingPlatform(StreamingPlatform.Youtube);
 		}
 
 		private void btnHitbox_Click(object sender, RoutedEventArgs e)
 		{
-			_vm.GamecasterModule.LoginStreamingPlatform(StreamingPlatform.HITBOX);
+			_vm.GamecasterModule.LoginStreamingPlatform(StreamingPlatform.Hitbox);
 		}
 
 		private void btnAzubu_Click(object sender, RoutedEventArgs e)
 		{
-			_vm.GamecasterModule.LoginStreamingPlatform(StreamingPlatform.AZUBU);
+			_vm.GamecasterModule.LoginStreamingPlatform(StreamingPlatform.Azubu);
 		}
 
 		private void btnPanda_Click(object sender, RoutedEventArgs e)
 		{
-			_vm.GamecasterModule.LoginStreamingPlatform(StreamingPlatform.PANDA);
+			_vm.GamecasterModule.LoginStreamingPlatform(StreamingPlatform.PandaTV);
 		}
 
 		private void btnDouyu_Click(object sender, RoutedEventArgs e)
 		{
-			_vm.GamecasterModule.LoginStreamingPlatform(StreamingPlatform.DOUYU);
+			_vm.GamecasterModule.LoginStreamingPlatform(StreamingPlatform.Douyu);
 		}
 
 		/// <summary>

@@ -1,5 +1,6 @@
+using MelraZo.Modules.Gamecaster.INotifications;
 using MelraZo.Modules.Gamecaster.ViewModels;
-using MelraZo.Modules.Gamecaster.Views.Media;
+using MelraZo.Toolkit.Interactivity;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -10,7 +11,6 @@ using System.Windows.Data;
 using System.ComponentModel.Composition;
 using System.Windows.Interop;
 using MelraZo.Interfaces.Gamecaster.Modes;
-using MelraZo.Common.Helper;
 using System.ComponentModel;
 
 namespace MelraZo.Modules.Gamecaster.Views
@@ -37,6 +37,9 @@ namespace MelraZo.Modules.Gamecaster.Views
             // The sort box starts with two fixed entries (by date, by game), so game names are
             // appended after them and their index is 2 or more.
             DataContext = _vm = vm;
+            // The media request opens the preview dialog; its end calls the request back.
+            vm.ShowMediaInfoRequest.Raised += (s, e) =>
+                DialogService.Show(typeof(MediaInfoView), WindowStartupLocation.CenterOwner, (MediaInfoNotification)e.Context, n => e.Callback());
             if (vm.GameNames != null)
             {
                 foreach (string name in vm.GameNames)
@@ -67,7 +70,7 @@ namespace MelraZo.Modules.Gamecaster.Views
                     mediaFileType = MediaFileType.Video;
                     break;
                 case 2:
-                    mediaFileType = MediaFileType.Image;
+                    mediaFileType = MediaFileType.Screenshot;
                     break;
                 default:
                     break;

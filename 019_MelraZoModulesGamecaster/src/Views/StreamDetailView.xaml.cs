@@ -1,5 +1,6 @@
+using MelraZo.Modules.Gamecaster.INotifications;
 using MelraZo.Modules.Gamecaster.ViewModels;
-using MelraZo.Modules.Gamecaster.Views.Dialogs;
+using MelraZo.Toolkit.Interactivity;
 using MelraZo.Toolkit.Controls;
 using System.Windows;
 using System.Windows.Controls;
@@ -25,6 +26,9 @@ namespace MelraZo.Modules.Gamecaster.Views
         {
             InitializeComponent();
             DataContext =_vm=vm;
+            // The edit request opens the away-screen dialog; its end calls the request back.
+            vm.EditBRBRequest.Raised += (s, e) =>
+                DialogService.Show(typeof(EditBRBView), WindowStartupLocation.CenterOwner, (EditPathNotification)e.Context, n => e.Callback());
         }
 
     }

@@ -457,7 +457,7 @@ namespace MelraZo.Modules.Deals.ViewModels
         }
 
         /// <summary>
-        /// Initialized loads at once. Initializing and Uninitialized wait for the status event. Any
+        /// Initialized loads at once. Initializing and None (not initialized) wait for the status event. Any
         /// other status is shown as a failed initialization.
         /// </summary>
         public override void OnNavigatedTo(NavigationContext navigationContext)

@@ -1,8 +1,8 @@
-using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Ixtelin.Common.Hotkey;
+using MelraZo.Toolkit.Converters;
 
 namespace MelraZo.Toolkit.Controls
 {
@@ -64,24 +64,7 @@ namespace MelraZo.Toolkit.Controls
         private static void OnHotkeyValueChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
             var textBox = (HotkeyTextBox)obj;
-            textBox.Text = ToDisplayText((string)e.NewValue);
-        }
-
-        private static string ToDisplayText(string hotkeyValue)
-        {
-            var hotkey = HotkeyService.TransferToHotkey(hotkeyValue);
-            if (hotkey.Item2 == Key.None)
-            {
-                return string.Empty;
-            }
-
-            var parts = new List<string>();
-            if ((hotkey.Item1 & ModifierKeys.Control) != 0) parts.Add("Ctrl");
-            if ((hotkey.Item1 & ModifierKeys.Alt) != 0) parts.Add("Alt");
-            if ((hotkey.Item1 & ModifierKeys.Shift) != 0) parts.Add("Shift");
-            if ((hotkey.Item1 & ModifierKeys.Windows) != 0) parts.Add("Win");
-            parts.Add(new KeyConverter().ConvertToInvariantString(hotkey.Item2));
-            return string.Join(" + ", parts);
+            textBox.Text = new HotKeyConverter().Convert((string)e.NewValue);
         }
     }
 }

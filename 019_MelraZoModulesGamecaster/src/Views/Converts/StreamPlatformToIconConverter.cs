@@ -36,7 +36,7 @@ namespace MelraZo.Modules.Gamecaster.Views.Converts
                     return Azubu;
                 case StreamingPlatform.Hitbox:
                     return Hitbox;
-                case StreamingPlatform.DouYu:
+                case StreamingPlatform.Douyu:
                     return DouYu;
                 case StreamingPlatform.PandaTV:
                     return PandaTV;

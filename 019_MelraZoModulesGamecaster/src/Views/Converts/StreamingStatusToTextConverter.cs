@@ -17,14 +17,14 @@ namespace MelraZo.Modules.Gamecaster.Views.Converts
                 StreamingStatus s = (StreamingStatus)value;
                 switch (s)
                 {
-                    // Stopping and Disabled both show the "Connecting" text.
-                    case StreamingStatus.Stopping:
+                    // Connecting and Connected both show the "Connecting" text.
+                    case StreamingStatus.Connecting:
                         return LanguageService.GetText("Connecting");
 
-                    case StreamingStatus.Disabled:
+                    case StreamingStatus.Connected:
                         return LanguageService.GetText("Connecting");
 
-                    case StreamingStatus.Streaming:
+                    case StreamingStatus.Live:
                         return LanguageService.GetText("GameCaster_NowStreaming");
 
                     case StreamingStatus.LiveStarting:

@@ -133,7 +133,8 @@ namespace Ixtelin.GameCasterEx.ConcreteGameCasterService
             _pending[guid.ToString()] = waiting;
             await _msgHelper.SendMessageAsync(_hostHandle, type, data, guid);
             var finished = await Task.WhenAny(waiting.Task, Task.Delay(TimeSpan.FromSeconds(60)));
-            _pending.TryRemove(guid.ToString(), out waiting);
+            TaskCompletionSource<string> removed;
+            _pending.TryRemove(guid.ToString(), out removed);
             if (finished != waiting.Task)
             {
                 PrintLog($"{type} no answer from host");
