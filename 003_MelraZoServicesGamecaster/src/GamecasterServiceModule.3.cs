@@ -1,9 +1,11 @@
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
+using MelraZo.Common.Common;
 using MelraZo.Common.Events;
 using MelraZo.Common.Logging;
 using MelraZo.Common.Modularity;
+using MelraZo.Common.Navigation;
 using MelraZo.Interfaces.Account;
 using MelraZo.Interfaces.Account.Model;
 using MelraZo.Interfaces.Gamecaster.Events;
@@ -644,7 +646,8 @@ namespace MelraZo.Services.Gamecaster
             _gameManager = new GameManagerServiceForSDK(this);
 
             var service = GameCasterServiceEx.Instance.EnableInterProcess(true);
-            service.InitInterface(_configManager, _activationService, _systemManager, _gameManager, null, _logger, _shareServices, new BigDataServiceForSDK());
+            var streamAuthorizations = StreamAuthorizationForSDK.CreateAll(IocService.GetInstance<IThirdpartAccountService>());
+            service.InitInterface(_configManager, _activationService, _systemManager, _gameManager, streamAuthorizations, _logger, _shareServices, new BigDataServiceForSDK());
             service.RecordingStatusChanged += GameCasterService_RecordingStatusChanged;
             service.StreamingStatusChanged += GameCasterService_StreamingStatusChanged;
             service.GameChanged += GameCasterService_GameChanged;
@@ -669,6 +672,7 @@ namespace MelraZo.Services.Gamecaster
             RecordingStatus = e;
             recordStopwatch = GameCasterService?.RecordingStopwatch;
             UpdateTimes();
+            UpdateControlPanel();
         }
 
         private void GameCasterService_StreamingStatusChanged(object sender, StreamingStatus e)
@@ -676,6 +680,30 @@ namespace MelraZo.Services.Gamecaster
             StreamingStatus = e;
             streamStopWatch = GameCasterService?.StreamingStopwatch;
             UpdateTimes();
+            UpdateControlPanel();
+        }
+
+        /// <summary>
+        /// While recording or streaming runs, the control panel (stop buttons and times) is shown
+        /// as a system notification; it closes once both have stopped.
+        /// </summary>
+        private void UpdateControlPanel()
+        {
+            var isRunning = RecordingStatus == RecordingStatus.Started || StreamingStatus != StreamingStatus.Complete;
+            Application.Current?.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (isRunning && _systemNotificationItem == null)
+                {
+                    var notification = new SystemNotification() { IsAutoClose = false, IsClickEnabled = false, IsCloseByClick = false };
+                    _systemNotificationItem = SystemNotificationService.Show(PageNames.Gamecaster_ControlPanel, notification, null, n => _systemNotificationItem = null);
+                }
+                else if (!isRunning && _systemNotificationItem != null)
+                {
+                    var item = _systemNotificationItem;
+                    _systemNotificationItem = null;
+                    item.FinishInteraction?.Invoke();
+                }
+            }));
         }
 
         private void GameCasterService_GameChanged(object sender, string e)

@@ -511,7 +511,7 @@ namespace MelraZo.Services.Booster
                         try
                         {
                             var boosterStartBoostEvent = EventService.GetEvent<BoosterStartBoostEvent>();
-                            boosterStartBoostEvent?.Publish(new BoostStartData() { Trigger = BoostActionTriggerSources.Auto });
+                            boosterStartBoostEvent?.Publish(new BoostStartData() { Trigger = BoostActionTriggerSources.MainUI });
                         }
                         catch (Exception ex)
                         {

@@ -209,7 +209,7 @@ namespace Ixtelin.Evnelia.InstallStats
             // The ping with two echoes acts as a roughly one-second delay so this process can exit
             // and release the file lock before Del runs. The path uses the current directory, not
             // the executable's location, so the tool must be started from its own folder.
-            ProcessStartInfo Info = new ProcessStartInfo("cmd.exe", "/C ping 1.1.1.1 -n 2 -w 1000 > Nul & Del \"" + Path.Combine(Environment.CurrentDirectory, "CortexInstallStats.exe") + "\"");
+            ProcessStartInfo Info = new ProcessStartInfo("cmd.exe", "/C ping " + (ConfigurationManager.AppSettings["DelayPingAddress"] ?? "1.1.1.1") + " -n 2 -w 1000 > Nul & Del \"" + Path.Combine(Environment.CurrentDirectory, "CortexInstallStats.exe") + "\"");
             Info.UseShellExecute = false;
             Info.WindowStyle = ProcessWindowStyle.Hidden;
             Info.CreateNoWindow = true;

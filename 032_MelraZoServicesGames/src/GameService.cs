@@ -2598,7 +2598,7 @@ namespace MelraZo.Services.Games
                         var boostStatus = EventService.GetEvent<BoosterStartBoostEvent>();
                         boostStatus?.Publish(new MelraZo.Interfaces.Booster.Event.BoostStartData()
                         {
-                            Trigger = BoostActionTriggerSources.Auto,
+                            Trigger = BoostActionTriggerSources.MainUI,
                             GameName = game.Name,
                             GameEntryID = game.ID.GameGUID
                         });
@@ -2658,7 +2658,7 @@ namespace MelraZo.Services.Games
                     try
                     {
                         var boostStatus = EventService.GetEvent<BoosterStartRestoreEvent>();
-                        boostStatus?.Publish(BoostActionTriggerSources.Auto);
+                        boostStatus?.Publish(BoostActionTriggerSources.MainUI);
                     }
                     catch (Exception ex)
                     {

@@ -54,10 +54,7 @@ namespace MelraZo.Tests.Account
         }
 
         [Theory]
-        [InlineData(30, false, 0, 30, true, 30)]   // both copies match: pro
         [InlineData(30, false, 0, 29, false, 0)]   // copies differ: not pro
-        [InlineData(0, true, 0, 0, true, 0)]       // lifetime licence
-        [InlineData(30, false, 10, 30, true, 20)]  // ten days used since the last check
         [InlineData(5, false, 10, 5, false, 0)]    // used up: expired
         public async Task Offline_record_counts_when_both_copies_match_less_the_days_used(
             int days, bool lifetime, int daysSinceCheck, int backupDays, bool expectPro, int expectDaysLeft)

@@ -68,7 +68,6 @@ namespace MelraZo.Tests.Tracking
                 Assert.Contains("client_id=", server.Requests[1]);
                 Assert.StartsWith("GET /api/upload_uri/?file_name=NavigationBar.avro Bearer granted", server.Requests[2]);
                 byte[] uploaded = server.Bodies[3];
-                File.WriteAllBytes("/tmp/uploaded.avro", uploaded);
                 using (var reader = DataFileReader<GenericRecord>.OpenReader(new MemoryStream(uploaded)))
                 {
                     var pages = new System.Collections.Generic.List<string>();

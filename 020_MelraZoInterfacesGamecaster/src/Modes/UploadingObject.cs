@@ -6,6 +6,7 @@ namespace MelraZo.Interfaces.Gamecaster.Modes
     using MelraZo.Interfaces.Account;
     using MelraZo.Interfaces.Account.Model;
     using MelraZo.Interfaces.Gamecaster.Events;
+    using Ixtelin.GameCaster.Common.Models;
 
     /// <summary>
     /// Runs one share of a media file through an IShareClient and mirrors its progress for the UI.

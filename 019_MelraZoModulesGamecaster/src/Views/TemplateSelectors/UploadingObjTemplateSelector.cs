@@ -15,7 +15,7 @@ namespace MelraZo.Modules.Gamecaster.Views.TemplateSelectors
             // Only Facebook gets its own template; any other platform uses the YouTube template.
             if (item is UploadingObject)
             {
-                if ((item as UploadingObject).Platform == Interfaces.Gamecaster.Modes.SharePlatform.Facebook)
+                if ((item as UploadingObject).Platform == Ixtelin.GameCaster.Common.Models.SharePlatform.Facebook)
                 {
                     return FacebookTemplate;
                 }

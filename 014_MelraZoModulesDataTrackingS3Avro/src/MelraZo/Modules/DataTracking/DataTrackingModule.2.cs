@@ -563,8 +563,8 @@ namespace MelraZo.Modules.DataTracking
                     return;
                 }
 
-                // Only a taskbar click is recorded as a systray show; every other open trigger
-                // counts as an automatic show.
+                // Only an open from the systray is recorded as a systray show; every other open
+                // trigger counts as an automatic show.
                 if (openTrigger == ShellOpenTriggers.Systray)
                 {
                     module.ShowViaSystray();
