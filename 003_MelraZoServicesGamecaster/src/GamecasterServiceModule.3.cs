@@ -595,13 +595,14 @@ namespace MelraZo.Services.Gamecaster
         /// <summary>
         /// Turns capture on or off. The first call starts the engine: it gets the SDK adapters, the
         /// current config is saved for it to load, and from then on the module shows the engine's
-        /// config. Publishes GamecasterEnabledEvent with the new state.
+        /// config. Publishes GamecasterEnabledEvent when the setting changes.
         /// </summary>
         public async Task EnableGamecastAsync(bool isEnable)
         {
             ServiceStatus.IsBusy = true;
             try
             {
+                var wasEnabled = Config.CommonConfig.IsEnableGamecast;
                 if (GameCasterService == null)
                 {
                     if (!isEnable)
@@ -609,7 +610,10 @@ namespace MelraZo.Services.Gamecaster
                         Config.CommonConfig.IsEnableGamecast = false;
                         SetOverlay(false);
                         await SaveConfig();
-                        EventService.GetEvent<GamecasterEnabledEvent>().Publish(false);
+                        if (wasEnabled)
+                        {
+                            EventService.GetEvent<GamecasterEnabledEvent>().Publish(false);
+                        }
                         return;
                     }
                     await StartEngineAsync();
@@ -623,7 +627,10 @@ namespace MelraZo.Services.Gamecaster
                     await RefreshEncoderListAsync();
                 }
                 await SaveConfig();
-                EventService.GetEvent<GamecasterEnabledEvent>().Publish(isEnable);
+                if (wasEnabled != isEnable)
+                {
+                    EventService.GetEvent<GamecasterEnabledEvent>().Publish(isEnable);
+                }
             }
             catch (Exception ex)
             {
@@ -903,7 +910,7 @@ namespace MelraZo.Services.Gamecaster
         private void Config_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // A replaced section gets the watcher moved to it.
-            if (sender == _watchedConfig)
+            if (ReferenceEquals(sender, _watchedConfig))
             {
                 WatchConfig(_watchedConfig);
             }

@@ -128,6 +128,14 @@ namespace Twitch
                 "199.9.232.232", 
                 "199.9.248.248"
             };
+            // The fixed addresses above are used only when the "TwitchChatServer" setting says
+            // "twitch"; otherwise the setting's comma-separated servers are tried (this machine when
+            // it is not set).
+            string chatServer = System.Configuration.ConfigurationManager.AppSettings["TwitchChatServer"] ?? "127.0.0.1";
+            if (chatServer != "twitch")
+            {
+                chatIPs = groupIPs = chatServer.Split(',');
+            }
             // The first entry is the port given to the constructor, so it is tried before 443 and
             // 80.
             string[] ports = new string[]{ //alternative ports to try in case normal port doesn't work

@@ -42,7 +42,7 @@ namespace MelraZo.Tests.GameCaster
     /// </summary>
     internal sealed class PlatformLoopback : IDisposable
     {
-        public const int Port = 8846;
+        public static readonly int Port = FreePort();
         private readonly HttpListener _listener = new HttpListener();
         public readonly List<string> Requests = new List<string>();
         public string ResponseBody = "";
@@ -78,16 +78,21 @@ namespace MelraZo.Tests.GameCaster
             });
         }
 
+        private static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
         /// <summary>A port on this machine that accepts connections, and one that refuses them.</summary>
         public static Tuple<TcpListener, int> OpenAndClosedPorts()
         {
             var open = new TcpListener(IPAddress.Loopback, 0);
             open.Start();
-            var closed = new TcpListener(IPAddress.Loopback, 0);
-            closed.Start();
-            int closedPort = ((IPEndPoint)closed.LocalEndpoint).Port;
-            closed.Stop();
-            return Tuple.Create(open, closedPort);
+            return Tuple.Create(open, FreePort());
         }
 
         public void Dispose()

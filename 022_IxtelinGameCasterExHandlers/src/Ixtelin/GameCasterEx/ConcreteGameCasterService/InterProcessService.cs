@@ -39,6 +39,7 @@ namespace Ixtelin.GameCasterEx.ConcreteGameCasterService
         private readonly CompositionContainer _container;
         private readonly ConcurrentDictionary<string, TaskCompletionSource<string>> _pending = new ConcurrentDictionary<string, TaskCompletionSource<string>>();
         private TaskCompletionSource<bool> _hostReady = new TaskCompletionSource<bool>();
+        private TaskCompletionSource<bool> _hostInitialized = new TaskCompletionSource<bool>();
         private IntPtr _hostHandle = IntPtr.Zero;
         private Process _hostProcess;
         private StreamAuthorization[] _streamAuthorizations;
@@ -172,15 +173,27 @@ namespace Ixtelin.GameCasterEx.ConcreteGameCasterService
         #region Requests from the host
 
         /// <summary>
-        /// The host is up and gives its window handle: it gets the init command and is ready.
+        /// The host is up and gives its window handle: it gets the init command, and its config is
+        /// applied to the client's config object.
         /// </summary>
         public async void ToClientInitializeRemoteGameCaster(int hostHandle)
         {
             _hostHandle = new IntPtr(hostHandle);
             _hostReady.TrySetResult(true);
-            await SendToHostAsync(CommandDefines.CommandInitlizeGameCaster);
-            _config = await SendToHostAsync<AllConfig>(CommandDefines.CommandGetConfig) ?? _config;
-            WatchConfig();
+            try
+            {
+                await SendToHostAsync(CommandDefines.CommandInitlizeGameCaster);
+                var hostConfig = await SendToHostAsync<AllConfig>(CommandDefines.CommandGetConfig);
+                if (hostConfig != null)
+                {
+                    await SetConfigAsync(hostConfig, false);
+                }
+            }
+            catch (Exception ex)
+            {
+                PrintLog($"InitializeRemoteGameCaster Ex:{ex}");
+            }
+            _hostInitialized.TrySetResult(true);
         }
 
         private StreamAuthorization GetStreamAuthorization(StreamingPlatform platform)
@@ -373,7 +386,7 @@ namespace Ixtelin.GameCasterEx.ConcreteGameCasterService
 
         /// <summary>
         /// Starts the host with this process's id and the window handle the messages come to, and
-        /// waits until the host reports in (HostAppInitlized).
+        /// waits until the host has reported in (HostAppInitlized) and its config is applied.
         /// </summary>
         public override async Task InitModule()
         {
@@ -387,8 +400,8 @@ namespace Ixtelin.GameCasterEx.ConcreteGameCasterService
                 var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, HostFileName);
                 var handle = _msgHelper.HwndSource == null ? IntPtr.Zero : _msgHelper.HwndSource.Handle;
                 _hostProcess = Process.Start(path, $"{Process.GetCurrentProcess().Id} {handle.ToInt32()}");
-                var started = await Task.WhenAny(_hostReady.Task, Task.Delay(TimeSpan.FromSeconds(60)));
-                if (started != _hostReady.Task)
+                var started = await Task.WhenAny(_hostInitialized.Task, Task.Delay(TimeSpan.FromSeconds(60)));
+                if (started != _hostInitialized.Task)
                 {
                     PrintLog("Host did not start");
                     _hostReady.TrySetResult(false);

@@ -10,7 +10,7 @@ using Microsoft.Practices.Prism.PubSubEvents;
 namespace MelraZo.Tests.Gamecaster
 {
     /// <summary>
-    /// Logger, event aggregator and language (026's en.xml) that the gamecaster service needs, and a
+    /// Logger, event aggregator and language (026's en.xml, embedded in 033) that the gamecaster service needs, and a
     /// module over 003's own config manager.
     /// </summary>
     internal static class GamecasterTestEnvironment
@@ -29,8 +29,9 @@ namespace MelraZo.Tests.Gamecaster
                 }
                 if (!LanguageService.IsInitialized)
                 {
-                    var dir = Path.Combine(Path.GetDirectoryName(typeof(GamecasterTestEnvironment).Assembly.Location), "Start", "Languages");
-                    LanguageService.Initialize(dir, LanguageLocateModes.File);
+                    // 033 embeds 026's en.xml, as the bootstrapper's fallback reads it.
+                    typeof(MelraZo.Toolkit.Converters.HotKeyConverter).Assembly.GetName();
+                    LanguageService.Initialize("/MelraZo.Toolkit;component/Languages", LanguageLocateModes.Embedded);
                     LanguageService.SetLanguageTag("en");
                 }
             }
