@@ -1,9 +1,7 @@
 using System;
 using System.IO;
-using Ixtelin.Common.Logging;
 using Ixtelin.Common.Storage;
 using MelraZo.Common.Events;
-using MelraZo.Common.Logging;
 using Microsoft.Practices.Prism.PubSubEvents;
 
 namespace MelraZo.Tests.Account
@@ -27,7 +25,7 @@ namespace MelraZo.Tests.Account
 
         protected AccountTestBase()
         {
-            LogService.Initialize(new NullLogger());
+            Start.StartTestLogger.EnsureInitialized();
             EventService.Initialize(new EventAggregator());
             StorageService.SetAppName("Ixtelin", "MelraZoTest_" + Guid.NewGuid().ToString("N"));
         }
@@ -44,14 +42,6 @@ namespace MelraZo.Tests.Account
                 {
                 }
             }
-        }
-
-        private class NullLogger : IxtelinLogger
-        {
-            protected override void OnDebug(string log) { }
-            protected override void OnInfo(string log) { }
-            protected override void OnWarn(string log) { }
-            protected override void OnError(string log) { }
         }
     }
 }
