@@ -11,13 +11,13 @@ namespace MelraZo.Tests.Tracking
         [InlineData(false)]
         public void SendsTheCrashLogAsAnEventAndAFatalException(bool accountSdkFlag)
         {
-            string dir = LoopbackRecorder.CopyOutput("013_MelraZoCrashReporter");
-            File.Copy(Path.Combine(dir, "MelraZo.GoogleAnalytics.dll"), Path.Combine(dir, "MelraZo.exe"));
-            Directory.CreateDirectory(Path.Combine(dir, "Log"));
-            File.WriteAllText(Path.Combine(dir, "Log", "MelraZoCrash.log"), "NullReferenceException at Shell");
-
-            using (var collector = new LoopbackRecorder(8791))
+            using (var collector = new LoopbackRecorder())
             {
+                string dir = LoopbackRecorder.CopyOutput("013_MelraZoCrashReporter", "*", LoopbackRecorder.For(8791, collector));
+                File.Copy(Path.Combine(dir, "MelraZo.GoogleAnalytics.dll"), Path.Combine(dir, "MelraZo.exe"));
+                Directory.CreateDirectory(Path.Combine(dir, "Log"));
+                File.WriteAllText(Path.Combine(dir, "Log", "MelraZoCrash.log"), "NullReferenceException at Shell");
+
                 LoopbackRecorder.Run(Path.Combine(dir, "MelraZo.CrashReporter.exe"), accountSdkFlag ? "-accountsdkexception" : "", dir);
 
                 Assert.Equal(2, collector.Requests.Count);
@@ -33,11 +33,11 @@ namespace MelraZo.Tests.Tracking
         [Fact]
         public void SendsNothingWithoutACrashLog()
         {
-            string dir = LoopbackRecorder.CopyOutput("013_MelraZoCrashReporter");
-            File.Copy(Path.Combine(dir, "MelraZo.GoogleAnalytics.dll"), Path.Combine(dir, "MelraZo.exe"));
-
-            using (var collector = new LoopbackRecorder(8791))
+            using (var collector = new LoopbackRecorder())
             {
+                string dir = LoopbackRecorder.CopyOutput("013_MelraZoCrashReporter", "*", LoopbackRecorder.For(8791, collector));
+                File.Copy(Path.Combine(dir, "MelraZo.GoogleAnalytics.dll"), Path.Combine(dir, "MelraZo.exe"));
+
                 LoopbackRecorder.Run(Path.Combine(dir, "MelraZo.CrashReporter.exe"), "", dir);
 
                 Assert.Empty(collector.Requests);

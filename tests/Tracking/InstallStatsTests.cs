@@ -35,15 +35,11 @@ namespace MelraZo.Tests.Tracking
         public void ReportsTheInstallerActionOnceWithSignedStatsAndAHit(string actionType, string hit)
         {
             SetInstallerValues("0", actionType);
-            // Alone in a folder: the analytics assemblies must come from the exe's own resources.
-            string dir = Path.Combine(Path.GetTempPath(), "installstats-" + System.Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            foreach (var name in new[] { "Ixtelin.Evnelia.InstallStats.exe", "Ixtelin.Evnelia.InstallStats.exe.config" })
-                File.Copy(Path.Combine(LoopbackRecorder.ProjectOutput("018_IxtelinEvneliaInstallStats"), name), Path.Combine(dir, name));
-
-            using (var stats = new LoopbackRecorder(8792))
-            using (var collector = new LoopbackRecorder(8791))
+            using (var stats = new LoopbackRecorder())
+            using (var collector = new LoopbackRecorder())
             {
+                // Alone in a folder: the analytics assemblies must come from the exe's own resources.
+                string dir = LoopbackRecorder.CopyOutput("018_IxtelinEvneliaInstallStats", "Ixtelin.Evnelia.InstallStats.exe*", LoopbackRecorder.For(8792, stats), LoopbackRecorder.For(8791, collector));
                 LoopbackRecorder.Run(Path.Combine(dir, "Ixtelin.Evnelia.InstallStats.exe"), "", dir);
 
                 string path = "/installstat?action=" + actionType.ToLower() + "&oldversion=1.5&version=2.0&uuid=6f9619ff-8b86";
@@ -60,10 +56,11 @@ namespace MelraZo.Tests.Tracking
         public void SendsNothingOnceReported()
         {
             SetInstallerValues("1", "install");
-            using (var stats = new LoopbackRecorder(8792))
-            using (var collector = new LoopbackRecorder(8791))
+            using (var stats = new LoopbackRecorder())
+            using (var collector = new LoopbackRecorder())
             {
-                LoopbackRecorder.Run(Path.Combine(LoopbackRecorder.ProjectOutput("018_IxtelinEvneliaInstallStats"), "Ixtelin.Evnelia.InstallStats.exe"), "", Path.GetTempPath());
+                string dir = LoopbackRecorder.CopyOutput("018_IxtelinEvneliaInstallStats", "Ixtelin.Evnelia.InstallStats.exe*", LoopbackRecorder.For(8792, stats), LoopbackRecorder.For(8791, collector));
+                LoopbackRecorder.Run(Path.Combine(dir, "Ixtelin.Evnelia.InstallStats.exe"), "", dir);
 
                 Assert.Empty(stats.Requests);
                 Assert.Empty(collector.Requests);

@@ -16,9 +16,19 @@ namespace MelraZo.Tests.Tracking
         public string ResponseBody = "";
         public Func<string, string> Respond;
         public int StatusCode = 200;
+        public readonly int Port;
 
-        public LoopbackRecorder(int port)
+        /// <summary>Port 0 takes a free port of this machine.</summary>
+        public LoopbackRecorder(int port = 0)
         {
+            if (port == 0)
+            {
+                var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+            Port = port;
             _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             _listener.Start();
             Task.Run(() => Loop());
@@ -74,13 +84,29 @@ namespace MelraZo.Tests.Tracking
             }
         }
 
-        public static string CopyOutput(string folder)
+        /// <summary>Copies a program's build output to a folder of its own, its .config pointing the given ports here.</summary>
+        public static string CopyOutput(string folder, string pattern, params KeyValuePair<int, LoopbackRecorder>[] ports)
         {
             string dir = Path.Combine(Path.GetTempPath(), "melrazo-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            foreach (var file in Directory.GetFiles(ProjectOutput(folder)))
-                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            foreach (var file in Directory.GetFiles(ProjectOutput(folder), pattern))
+            {
+                string copy = Path.Combine(dir, Path.GetFileName(file));
+                File.Copy(file, copy);
+                if (copy.EndsWith(".config"))
+                {
+                    string text = File.ReadAllText(copy);
+                    foreach (var port in ports)
+                        text = text.Replace("127.0.0.1:" + port.Key, "127.0.0.1:" + port.Value.Port);
+                    File.WriteAllText(copy, text);
+                }
+            }
             return dir;
+        }
+
+        public static KeyValuePair<int, LoopbackRecorder> For(int configuredPort, LoopbackRecorder recorder)
+        {
+            return new KeyValuePair<int, LoopbackRecorder>(configuredPort, recorder);
         }
     }
 }

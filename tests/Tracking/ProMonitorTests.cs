@@ -10,13 +10,13 @@ namespace MelraZo.Tests.Tracking
         [Fact]
         public void AnotherMachineUsingProOccupiesItButOurOwnAnnouncementDoesNot()
         {
-            using (var controller = new LoopbackRecorder(8793))
+            using (var controller = new LoopbackRecorder())
             {
                 controller.ResponseBody = "{\"channel\":\"pro-42\",\"auth_key\":\"a\",\"publish_key\":\"p\",\"subscribe_key\":\"s\",\"pubsub_provider\":\"pubnub\"}";
                 var here = new ProMonitor();
                 var there = new ProMonitor();
-                here.Init("http://127.0.0.1:8793/", "uuid", "token-1", "client-42", "00:11:22:33:44:55");
-                there.Init("http://127.0.0.1:8793/", "uuid", "token-1", "client-42", "66:77:88:99:AA:BB");
+                here.Init("http://127.0.0.1:" + controller.Port + "/", "uuid", "token-1", "client-42", "00:11:22:33:44:55");
+                there.Init("http://127.0.0.1:" + controller.Port + "/", "uuid", "token-1", "client-42", "66:77:88:99:AA:BB");
                 int occupied = 0;
                 here.ProOccupiedEvent += (s, e) => occupied++;
 
