@@ -15,7 +15,7 @@ namespace MelraZo.Tests.Gamecaster
         [InlineData("6+81", "VideoCaptureHotKey", true)]  // Ctrl+Shift+Q is free
         [InlineData("0", "VideoCaptureHotKey", true)]     // none
         [InlineData(null, "VideoCaptureHotKey", true)]
-        public void HotkeyInUseIsRefused(string hotkey, string tag, bool isAllowed)
+        public void OwnFreeOrNoHotkeyIsAccepted(string hotkey, string tag, bool isAllowed)
         {
             var module = GamecasterTestEnvironment.CreateModule();
             module.Config = AllConfig.CreateDefaultConfig();
