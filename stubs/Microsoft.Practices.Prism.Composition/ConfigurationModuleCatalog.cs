@@ -1,14 +1,12 @@
 // Stands in for Prism 5's ConfigurationModuleCatalog and its configuration section (Composition assembly); written from its callers.
 using System;
 using System.Configuration;
-using System.Linq;
 
 namespace Microsoft.Practices.Prism.Modularity
 {
     /// <summary>
     /// Module list from the application's .config:
-    /// &lt;modules&gt;&lt;module assemblyFile="A.dll" moduleType="Ns.Type, A" moduleName="Name" startupLoaded="true"&gt;
-    /// &lt;dependencies&gt;&lt;dependency moduleName="Other"/&gt;&lt;/dependencies&gt;&lt;/module&gt;&lt;/modules&gt;
+    /// &lt;modules&gt;&lt;module assemblyFile="A.dll" moduleType="Ns.Type, A" moduleName="Name" startupLoaded="true"/&gt;&lt;/modules&gt;
     /// </summary>
     public class ConfigurationModuleCatalog : ModuleCatalog
     {
@@ -28,8 +26,7 @@ namespace Microsoft.Practices.Prism.Modularity
             }
             foreach (ModuleConfigurationElement element in section.Modules)
             {
-                string[] dependsOn = element.Dependencies.Cast<ModuleDependencyConfigurationElement>().Select(d => d.ModuleName).ToArray();
-                AddModule(new ModuleInfo(element.ModuleName, element.ModuleType, dependsOn)
+                AddModule(new ModuleInfo(element.ModuleName, element.ModuleType)
                 {
                     Ref = GetFileAbsoluteUri(element.AssemblyFile),
                     InitializationMode = element.StartupLoaded ? InitializationMode.WhenAvailable : InitializationMode.OnDemand
@@ -125,46 +122,6 @@ namespace Microsoft.Practices.Prism.Modularity
         {
             get { return (bool)base["startupLoaded"]; }
             set { base["startupLoaded"] = value; }
-        }
-
-        [ConfigurationProperty("dependencies", IsDefaultCollection = false, IsRequired = false)]
-        public ModuleDependencyCollection Dependencies
-        {
-            get { return (ModuleDependencyCollection)base["dependencies"]; }
-            set { base["dependencies"] = value; }
-        }
-    }
-
-    public class ModuleDependencyCollection : ConfigurationElementCollection
-    {
-        public override ConfigurationElementCollectionType CollectionType
-        {
-            get { return ConfigurationElementCollectionType.BasicMap; }
-        }
-
-        protected override string ElementName
-        {
-            get { return "dependency"; }
-        }
-
-        protected override ConfigurationElement CreateNewElement()
-        {
-            return new ModuleDependencyConfigurationElement();
-        }
-
-        protected override object GetElementKey(ConfigurationElement element)
-        {
-            return ((ModuleDependencyConfigurationElement)element).ModuleName;
-        }
-    }
-
-    public class ModuleDependencyConfigurationElement : ConfigurationElement
-    {
-        [ConfigurationProperty("moduleName", IsRequired = true, IsKey = true)]
-        public string ModuleName
-        {
-            get { return (string)base["moduleName"]; }
-            set { base["moduleName"] = value; }
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stands in for Prism 5 Microsoft.Practices.Prism.Modularity (in the Composition assembly); written from its callers.
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 
@@ -37,19 +36,16 @@ namespace Microsoft.Practices.Prism.Modularity
         {
         }
 
-        public ModuleInfo(string name, string type, params string[] dependsOn)
+        public ModuleInfo(string name, string type)
         {
             ModuleName = name;
             ModuleType = type;
-            DependsOn = new Collection<string>((dependsOn ?? new string[0]).ToList());
         }
 
         public string ModuleName { get; set; }
 
         /// <summary>Assembly-qualified type name of the module class.</summary>
         public string ModuleType { get; set; }
-
-        public Collection<string> DependsOn { get; set; }
 
         public InitializationMode InitializationMode { get; set; }
 
@@ -79,10 +75,6 @@ namespace Microsoft.Practices.Prism.Modularity
     {
         IEnumerable<ModuleInfo> Modules { get; }
 
-        IEnumerable<ModuleInfo> GetDependentModules(ModuleInfo moduleInfo);
-
-        IEnumerable<ModuleInfo> CompleteListWithDependencies(IEnumerable<ModuleInfo> modules);
-
         void Initialize();
 
         void AddModule(ModuleInfo moduleInfo);
@@ -106,11 +98,6 @@ namespace Microsoft.Practices.Prism.Modularity
         public void Initialize()
         {
             Load();
-            foreach (ModuleInfo module in _items)
-            {
-                // Throws when a module names a dependency the catalog does not have.
-                CompleteListWithDependencies(new[] { module });
-            }
         }
 
         public void Load()
@@ -135,47 +122,6 @@ namespace Microsoft.Practices.Prism.Modularity
             _items.Add(moduleInfo);
         }
 
-        public virtual IEnumerable<ModuleInfo> GetDependentModules(ModuleInfo moduleInfo)
-        {
-            foreach (string name in moduleInfo.DependsOn)
-            {
-                ModuleInfo dependency = _items.FirstOrDefault(m => m.ModuleName == name);
-                if (dependency == null)
-                {
-                    throw new ModularityException(moduleInfo.ModuleName, string.Format("Module {0} depends on {1}, which is not in the catalog.", moduleInfo.ModuleName, name));
-                }
-                yield return dependency;
-            }
-        }
-
-        /// <summary>The given modules with everything they depend on, dependencies first.</summary>
-        public virtual IEnumerable<ModuleInfo> CompleteListWithDependencies(IEnumerable<ModuleInfo> modules)
-        {
-            var result = new List<ModuleInfo>();
-            foreach (ModuleInfo module in modules)
-            {
-                AddWithDependencies(module, result, new HashSet<string>());
-            }
-            return result;
-        }
-
-        private void AddWithDependencies(ModuleInfo module, List<ModuleInfo> result, HashSet<string> visiting)
-        {
-            if (result.Contains(module))
-            {
-                return;
-            }
-            if (!visiting.Add(module.ModuleName))
-            {
-                throw new ModularityException(module.ModuleName, string.Format("Module {0} depends on itself through its dependencies.", module.ModuleName));
-            }
-            foreach (ModuleInfo dependency in GetDependentModules(module))
-            {
-                AddWithDependencies(dependency, result, visiting);
-            }
-            result.Add(module);
-        }
-
         /// <summary>A file path made absolute (relative to the application folder) as a file:// URI.</summary>
         protected static string GetFileAbsoluteUri(string filePath)
         {
@@ -188,31 +134,13 @@ namespace Microsoft.Practices.Prism.Modularity
         }
     }
 
-    public class LoadModuleCompletedEventArgs : EventArgs
-    {
-        public LoadModuleCompletedEventArgs(ModuleInfo moduleInfo, Exception error)
-        {
-            ModuleInfo = moduleInfo;
-            Error = error;
-        }
-
-        public ModuleInfo ModuleInfo { get; private set; }
-
-        public Exception Error { get; private set; }
-
-        /// <summary>Set by a handler that dealt with Error, so the manager does not rethrow it.</summary>
-        public bool IsErrorHandled { get; set; }
-    }
-
     /// <summary>Loads modules from the catalog and initializes them.</summary>
     public interface IModuleManager
     {
         /// <summary>Loads and initializes every WhenAvailable module.</summary>
         void Run();
 
-        /// <summary>Loads and initializes the named module (and what it depends on).</summary>
+        /// <summary>Loads and initializes the named module.</summary>
         void LoadModule(string moduleName);
-
-        event EventHandler<LoadModuleCompletedEventArgs> LoadModuleCompleted;
     }
 }

@@ -68,8 +68,7 @@ namespace Microsoft.Practices.Prism.Regions
     /// set, when a host is loaded, and before a region is looked up by name) each host looks for
     /// the region manager on itself or above it: a host that left the tree of its manager has its
     /// region removed from that manager, and a host that finds one gets its region (created on
-    /// first need) added to it. A ContentControl shows the one active view, an ItemsControl lists
-    /// all views.
+    /// first need) added to it. A ContentControl shows the one active view.
     /// </summary>
     internal static class RegionHosts
     {
@@ -190,13 +189,6 @@ namespace Microsoft.Practices.Prism.Regions
                         region.Activate(e.NewItems[0]);
                     }
                 };
-                return region;
-            }
-            var itemsControl = host as ItemsControl;
-            if (itemsControl != null)
-            {
-                var region = new AllActiveRegion();
-                itemsControl.ItemsSource = region.Views;
                 return region;
             }
             throw new InvalidOperationException(string.Format("No region can be hosted by {0}.", host.GetType().Name));

@@ -1,6 +1,6 @@
 // Stands in for Prism 5 regions (Microsoft.Practices.Prism.Regions, Composition assembly); written from its callers.
 // Nothing here touches a WPF type, so regions and navigation also run without a UI; the WPF
-// host side (attached properties, ContentControl/ItemsControl hosts) is in RegionHosts.cs.
+// host side (attached properties, ContentControl hosts) is in RegionHosts.cs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -83,15 +83,11 @@ namespace Microsoft.Practices.Prism.Regions
 
         IRegionManager Add(object view, string viewName);
 
-        IRegionManager Add(object view, string viewName, bool createRegionManagerScope);
-
         void Remove(object view);
 
         void Activate(object view);
 
         void Deactivate(object view);
-
-        object GetView(string viewName);
     }
 
     /// <summary>
@@ -103,7 +99,6 @@ namespace Microsoft.Practices.Prism.Regions
     {
         private readonly ViewsCollection _views = new ViewsCollection();
         private readonly ViewsCollection _activeViews = new ViewsCollection();
-        private readonly Dictionary<object, string> _viewNames = new Dictionary<object, string>();
         private string _name;
         private IRegionManager _regionManager;
         private IRegionNavigationService _navigationService;
@@ -174,15 +169,10 @@ namespace Microsoft.Practices.Prism.Regions
 
         public IRegionManager Add(object view)
         {
-            return Add(view, null, false);
+            return Add(view, null);
         }
 
         public IRegionManager Add(object view, string viewName)
-        {
-            return Add(view, viewName, false);
-        }
-
-        public virtual IRegionManager Add(object view, string viewName, bool createRegionManagerScope)
         {
             if (view == null)
             {
@@ -192,16 +182,8 @@ namespace Microsoft.Practices.Prism.Regions
             {
                 throw new InvalidOperationException("The view is already in the region.");
             }
-            if (viewName != null)
-            {
-                if (_viewNames.ContainsValue(viewName))
-                {
-                    throw new InvalidOperationException(string.Format("A view named {0} is already in the region.", viewName));
-                }
-                _viewNames[view] = viewName;
-            }
             _views.Add(view);
-            return createRegionManagerScope && RegionManager != null ? RegionManager.CreateRegionManager() : RegionManager;
+            return RegionManager;
         }
 
         public virtual void Remove(object view)
@@ -214,7 +196,6 @@ namespace Microsoft.Practices.Prism.Regions
             {
                 ViewModelHelper.ForEach<IActiveAware>(view, a => a.IsActive = false);
             }
-            _viewNames.Remove(view);
             _views.Remove(view);
         }
 
@@ -242,11 +223,6 @@ namespace Microsoft.Practices.Prism.Regions
             {
                 Remove(view);
             }
-        }
-
-        public object GetView(string viewName)
-        {
-            return _viewNames.Where(p => p.Value == viewName).Select(p => p.Key).FirstOrDefault();
         }
 
         public void RequestNavigate(Uri target, Action<NavigationResult> navigationCallback)
@@ -298,22 +274,6 @@ namespace Microsoft.Practices.Prism.Regions
                 }
             }
             base.Activate(view);
-        }
-    }
-
-    /// <summary>Every view is active (ItemsControl hosts).</summary>
-    public class AllActiveRegion : Region
-    {
-        public override IRegionManager Add(object view, string viewName, bool createRegionManagerScope)
-        {
-            IRegionManager manager = base.Add(view, viewName, createRegionManagerScope);
-            Activate(view);
-            return manager;
-        }
-
-        public override void Deactivate(object view)
-        {
-            throw new InvalidOperationException("Views of this region cannot be deactivated.");
         }
     }
 
@@ -423,8 +383,6 @@ namespace Microsoft.Practices.Prism.Regions
     {
         IRegionCollection Regions { get; }
 
-        IRegionManager CreateRegionManager();
-
         void RequestNavigate(string regionName, Uri source, Action<NavigationResult> navigationCallback);
 
         void RequestNavigate(string regionName, Uri source);
@@ -458,11 +416,6 @@ namespace Microsoft.Practices.Prism.Regions
         public IRegionCollection Regions
         {
             get { return _regions; }
-        }
-
-        public IRegionManager CreateRegionManager()
-        {
-            return new RegionManager();
         }
 
         public void RequestNavigate(string regionName, Uri source, Action<NavigationResult> navigationCallback)

@@ -26,7 +26,6 @@ namespace Microsoft.Practices.Prism.MefExtensions.Modularity
         {
             ModuleName = moduleName;
             ModuleType = moduleType;
-            DependsOnModuleNames = new string[0];
         }
 
         public string ModuleName { get; private set; }
@@ -34,14 +33,11 @@ namespace Microsoft.Practices.Prism.MefExtensions.Modularity
         public Type ModuleType { get; private set; }
 
         public InitializationMode InitializationMode { get; set; }
-
-        public string[] DependsOnModuleNames { get; set; }
     }
 
     /// <summary>
     /// Loads a catalog module by putting its assembly (ModuleInfo.Ref) into the aggregate catalog,
-    /// then initializes the [ModuleExport] module of that name; what it depends on comes first,
-    /// and a module is initialized only once.
+    /// then initializes the [ModuleExport] module of that name; a module is initialized only once.
     /// </summary>
     public class MefModuleManager : IModuleManager
     {
@@ -58,8 +54,6 @@ namespace Microsoft.Practices.Prism.MefExtensions.Modularity
             _container = container;
             _logger = logger ?? new EmptyLogger();
         }
-
-        public event EventHandler<LoadModuleCompletedEventArgs> LoadModuleCompleted;
 
         public void Run()
         {
@@ -81,7 +75,7 @@ namespace Microsoft.Practices.Prism.MefExtensions.Modularity
         {
             lock (_lock)
             {
-                foreach (ModuleInfo module in _moduleCatalog.CompleteListWithDependencies(modules.ToList()))
+                foreach (ModuleInfo module in modules.ToList())
                 {
                     if (module.State == ModuleState.NotStarted)
                     {
@@ -93,7 +87,6 @@ namespace Microsoft.Practices.Prism.MefExtensions.Modularity
 
         private void LoadAndInitialize(ModuleInfo moduleInfo)
         {
-            Exception error = null;
             try
             {
                 AddModuleAssembly(moduleInfo);
@@ -106,19 +99,8 @@ namespace Microsoft.Practices.Prism.MefExtensions.Modularity
             }
             catch (Exception e)
             {
-                error = e;
                 _logger.Log(string.Format("Loading module {0} failed: {1}", moduleInfo.ModuleName, e), Category.Exception, Priority.High);
-            }
-
-            var args = new LoadModuleCompletedEventArgs(moduleInfo, error);
-            EventHandler<LoadModuleCompletedEventArgs> handler = LoadModuleCompleted;
-            if (handler != null)
-            {
-                handler(this, args);
-            }
-            if (error != null && !args.IsErrorHandled)
-            {
-                throw new ModularityException(moduleInfo.ModuleName, string.Format("An exception occurred while initializing module '{0}'.", moduleInfo.ModuleName), error);
+                throw new ModularityException(moduleInfo.ModuleName, string.Format("An exception occurred while initializing module '{0}'.", moduleInfo.ModuleName), e);
             }
         }
 

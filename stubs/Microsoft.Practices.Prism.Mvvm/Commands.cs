@@ -10,13 +10,12 @@ namespace Microsoft.Practices.Prism.Commands
     /// created on (the UI thread for view models): posted to its synchronization context when
     /// raised from another thread, directly otherwise.
     /// </summary>
-    public abstract class DelegateCommandBase : ICommand, IActiveAware
+    public abstract class DelegateCommandBase : ICommand
     {
         private readonly Action<object> _executeMethod;
         private readonly Func<object, bool> _canExecuteMethod;
         private readonly SynchronizationContext _context = SynchronizationContext.Current;
         private readonly int _threadId = Thread.CurrentThread.ManagedThreadId;
-        private bool _isActive;
 
         protected DelegateCommandBase(Action<object> executeMethod, Func<object, bool> canExecuteMethod)
         {
@@ -29,25 +28,6 @@ namespace Microsoft.Practices.Prism.Commands
         }
 
         public event EventHandler CanExecuteChanged;
-
-        public event EventHandler IsActiveChanged;
-
-        public bool IsActive
-        {
-            get { return _isActive; }
-            set
-            {
-                if (_isActive != value)
-                {
-                    _isActive = value;
-                    EventHandler handler = IsActiveChanged;
-                    if (handler != null)
-                    {
-                        handler(this, EventArgs.Empty);
-                    }
-                }
-            }
-        }
 
         public void RaiseCanExecuteChanged()
         {

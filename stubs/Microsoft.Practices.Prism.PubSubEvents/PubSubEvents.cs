@@ -265,14 +265,6 @@ namespace Microsoft.Practices.Prism.PubSubEvents
                 }
             }
         }
-
-        public virtual bool Contains(SubscriptionToken token)
-        {
-            lock (_subscriptions)
-            {
-                return _subscriptions.Any(s => s.SubscriptionToken.Equals(token));
-            }
-        }
     }
 
     /// <summary>An event carrying a payload of type TPayload.</summary>

@@ -62,8 +62,6 @@ namespace MelraZo.Tests.Start
         {
             public readonly List<string> Loaded = new List<string>();
 
-            public event EventHandler<LoadModuleCompletedEventArgs> LoadModuleCompleted;
-
             public void Run()
             {
             }

@@ -146,9 +146,6 @@ namespace MelraZo.ViewModels
             IInteractionRequestAware appNotification = _ixtelinNotificationCache.FirstOrDefault(p => ((IxtelinNotificationWrapper)p.Notification).IxtelinNotification.ID == item.ID);
             if (appNotification != null)
             {
-                // The entry leaves the cache before FinishInteraction. If that call raises
-                // OnIxtelinNotificationClosed, the lookup there finds nothing and does not remove
-                // it twice.
                 _ixtelinNotificationCache.Remove(appNotification);
                 appNotification.FinishInteraction();
             }
@@ -163,13 +160,9 @@ namespace MelraZo.ViewModels
         private void OnIxtelinNotificationClosed(INotification notification)
         {
             IxtelinNotificationWrapper notificationTmp = notification as IxtelinNotificationWrapper;
-            IInteractionRequestAware requestAware = _ixtelinNotificationCache.FirstOrDefault(p => p.Notification == notificationTmp);
-            if (requestAware != null)
-            {
-                _ixtelinNotificationCache.Remove(requestAware);
-            }
-            // Closing by clicking keeps the message so it can be opened in the center. Any other
-            // close dismisses it on the service.
+            // The entry stays cached (and in the center) until the service removes the message,
+            // when CloseIxtelinNotification finishes it. Closing by clicking keeps the message so
+            // it can be opened in the center. Any other close dismisses it on the service.
             if (!notificationTmp.IsCloseByClick)
             {
                 DismissIxtelinNotification(notificationTmp.IxtelinNotification);
@@ -305,9 +298,9 @@ namespace MelraZo.ViewModels
         {
             IInteractionRequestAware interaction = _zSilverRewardNotifications.FirstOrDefault(p => p.Notification == notification);
             // When there is no entry, the pop-up was closed by the code above. Returning keeps it
-            // out of the closed list so it can reappear later.
-            if (interaction != null) _zSilverRewardNotifications.Remove(interaction);
-            else return;
+            // out of the closed list so it can reappear later. Otherwise the entry stays (and in the
+            // center) until the reward is no longer offered.
+            if (interaction == null) return;
 
             ZSilverRewardAppNotification zSilverRewardNotification = notification as ZSilverRewardAppNotification;
             // Contains uses ZSilverReward's own equality, which may differ from the three-field

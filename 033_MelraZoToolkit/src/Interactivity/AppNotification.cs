@@ -15,7 +15,7 @@ namespace MelraZo.Toolkit.Interactivity
         /// <summary>It closes by itself after a few seconds.</summary>
         public bool IsAutoClose { get; set; } = true;
 
-        /// <summary>A click on it also closes it.</summary>
-        public bool IsCloseByClick { get; set; } = true;
+        /// <summary>It was closed by a click on it (set by the popup before it closes).</summary>
+        public bool IsCloseByClick { get; set; }
     }
 }

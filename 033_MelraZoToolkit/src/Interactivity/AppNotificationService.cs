@@ -10,8 +10,8 @@ namespace MelraZo.Toolkit.Interactivity
 {
     /// <summary>
     /// Pops up notifications in the bottom right corner of the main window, newest at the bottom.
-    /// Notifications holds those shown (as Show returned them); NotReadCount those of them not
-    /// clicked yet.
+    /// Notifications holds those shown (as Show returned them) until their FinishInteraction runs;
+    /// NotReadCount those of them not clicked yet.
     /// </summary>
     public static class AppNotificationService
     {
@@ -43,7 +43,7 @@ namespace MelraZo.Toolkit.Interactivity
 
             object content = string.IsNullOrEmpty(contentContract) ? null : IocService.GetInstance<object>(contentContract);
             var popup = new NotificationPopup(content, notification, notification.IsClickEnabled,
-                notification.IsShowCloseButton, notification.IsAutoClose, notification.IsCloseByClick);
+                notification.IsShowCloseButton, notification.IsAutoClose);
             var handle = popup.InteractionHandle;
             popup.Clicked += (s, e) =>
             {
@@ -56,13 +56,18 @@ namespace MelraZo.Toolkit.Interactivity
             popup.Closed += (s, e) =>
             {
                 _popups.Remove(popup);
-                _notifications.Remove(handle);
-                bool wasRead = _readNotifications.Remove(handle);
-                if (!wasRead)
+                closeCallback?.Invoke(notification);
+            };
+            // The entry outlives the popup: it leaves Notifications once the handle's
+            // FinishInteraction runs (its owner finishes or dismisses it, or the close button).
+            var finishInteraction = handle.FinishInteraction;
+            handle.FinishInteraction = () =>
+            {
+                finishInteraction();
+                if (_notifications.Remove(handle) && !_readNotifications.Remove(handle))
                 {
                     OnNotReadCountChanged();
                 }
-                closeCallback?.Invoke(notification);
             };
 
             double offset = _popups.Sum(p => p.ActualHeight + 10);

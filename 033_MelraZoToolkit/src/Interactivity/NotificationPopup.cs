@@ -13,9 +13,9 @@ namespace MelraZo.Toolkit.Interactivity
     /// <summary>
     /// The small borderless window AppNotificationService and SystemNotificationService pop up.
     /// It shows the content view of the contract (or the notification's title and text), runs the
-    /// click callback on a click, closes on its close button, on a click (IsCloseByClick) or after
-    /// AutoCloseSeconds (IsAutoClose; not while the mouse is over it), and then runs the close
-    /// callback.
+    /// click callback on a click and closes (marking the notification IsCloseByClick), finishes the
+    /// interaction on its close button, closes after AutoCloseSeconds (IsAutoClose; not while the
+    /// mouse is over it), and then runs the close callback.
     /// </summary>
     internal class NotificationPopup : Window, IInteractionRequestAware
     {
@@ -24,17 +24,15 @@ namespace MelraZo.Toolkit.Interactivity
         private readonly object _content;
         private readonly DispatcherTimer _autoCloseTimer;
         private readonly bool _isClickEnabled;
-        private readonly bool _isCloseByClick;
         private bool _isClosed;
 
         public NotificationPopup(object content, INotification notification,
-            bool isClickEnabled, bool isShowCloseButton, bool isAutoClose, bool isCloseByClick)
+            bool isClickEnabled, bool isShowCloseButton, bool isAutoClose)
         {
             Notification = notification;
             FinishInteraction = Close;
             _content = content;
             _isClickEnabled = isClickEnabled;
-            _isCloseByClick = isCloseByClick;
 
             WindowStyle = WindowStyle.None;
             ResizeMode = ResizeMode.NoResize;
@@ -56,7 +54,7 @@ namespace MelraZo.Toolkit.Interactivity
                     VerticalAlignment = VerticalAlignment.Top,
                     Padding = new Thickness(4, 0, 4, 0)
                 };
-                closeButton.Click += (s, e) => Close();
+                closeButton.Click += (s, e) => InteractionHandle.FinishInteraction();
                 layout.Children.Add(closeButton);
             }
             Content = new Border
@@ -122,10 +120,11 @@ namespace MelraZo.Toolkit.Interactivity
             if (e.Handled || !_isClickEnabled) return;
 
             Clicked?.Invoke(this, EventArgs.Empty);
-            if (_isCloseByClick)
-            {
-                Close();
-            }
+            var appNotification = Notification as AppNotification;
+            if (appNotification != null) appNotification.IsCloseByClick = true;
+            var systemNotification = Notification as SystemNotification;
+            if (systemNotification != null) systemNotification.IsCloseByClick = true;
+            Close();
         }
 
         protected override void OnClosed(EventArgs e)

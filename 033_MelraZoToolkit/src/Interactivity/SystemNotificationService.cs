@@ -28,7 +28,7 @@ namespace MelraZo.Toolkit.Interactivity
 
             object content = string.IsNullOrEmpty(contentContract) ? null : IocService.GetInstance<object>(contentContract);
             var popup = new NotificationPopup(content, notification, notification.IsClickEnabled,
-                notification.IsShowCloseButton, notification.IsAutoClose, notification.IsCloseByClick);
+                notification.IsShowCloseButton, notification.IsAutoClose);
             popup.Clicked += (s, e) => clickCallback?.Invoke(notification);
             popup.Closed += (s, e) =>
             {
