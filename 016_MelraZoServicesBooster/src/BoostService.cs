@@ -784,6 +784,7 @@ namespace MelraZo.Services.Booster
                             boostCur.Values.Add(this.currentGamePid);
                             this.SetGameShowOnVirtualDesktop(boostCur);
                         }                        
+                        this.SetState(TaskStates.Completed);
                     }
                     catch (Exception ex)
                     {
@@ -792,7 +793,6 @@ namespace MelraZo.Services.Booster
                     }
                     finally
                     {
-                        this.SetState(TaskStates.Completed);
                         this.currentGamePid = string.Empty;
                     }
                 }

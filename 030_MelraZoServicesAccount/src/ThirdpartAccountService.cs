@@ -198,6 +198,8 @@ namespace MelraZo.Services.Account
             Permissions.Add(ThirdpartPlatforms.Twitter, new List<string>());
             Permissions.Add(ThirdpartPlatforms.Steam, new List<string>());
             Permissions.Add(ThirdpartPlatforms.Battlenet, new List<string>());
+            Permissions.Add(ThirdpartPlatforms.Hitbox, new List<string>());
+            Permissions.Add(ThirdpartPlatforms.Imgur, new List<string>());
         }
 
         /// <summary>

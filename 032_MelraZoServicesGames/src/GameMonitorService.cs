@@ -272,17 +272,11 @@ namespace MelraZo.Services.Games
                     records = new List<FPSRecord>();
                 }
                 this.sessions.Remove(guid);
-                if (records.Count > 0)
-                {
-                    this.lastSessions[guid] = records;
-                }
+                this.lastSessions[guid] = records;
             }
 
             var gameGuid = game.ID.GameGUID.ToString();
-            if (records.Count > 0)
-            {
-                this.SaveSession(gameGuid, records);
-            }
+            this.SaveSession(gameGuid, records);
 
             LogService.Info($"Game process ended: {game.Name}, pid: {pid}");
             this.OnGameEnded?.Invoke(this, gameGuid);

@@ -28,7 +28,7 @@ namespace Ixtelin.AccountManager
 
         public AccountManagerClient()
         {
-            ConnectedAccounts = new ConnectedAccountClient();
+            ConnectedAccounts = new ConnectedAccountClient(GetCurrentUser);
         }
 
         public event EventHandler<LoginEventArgs> LoginComplete;

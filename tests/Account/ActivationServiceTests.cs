@@ -79,6 +79,27 @@ namespace MelraZo.Tests.Account
         }
 
         /// <summary>
+        /// MEF builds the helper before anybody logs in; the record paths it keeps are those a
+        /// login gives.
+        /// </summary>
+        [Fact]
+        public void Record_paths_kept_from_before_login_are_those_after_login()
+        {
+            CommonPaths.CurrentUserAccount = null;
+            var helper = Activator.CreateInstance(HelperType, true);
+            CommonPaths.CurrentUserAccount = NewUser();
+            try
+            {
+                Assert.Equal(CommonPaths.VerificationFilePath, HelperField("verificationFilePath").GetValue(helper));
+                Assert.Equal(CommonPaths._VerificationFilePath, HelperField("_verificationFilePath").GetValue(helper));
+            }
+            finally
+            {
+                CommonPaths.CurrentUserAccount = null;
+            }
+        }
+
+        /// <summary>
         /// No user signed in: no licence client, so Verify goes straight to the local record.
         /// </summary>
         private async Task VerifyOffline(string user)

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Ixtelin.Common.Storage;
+using MelraZo.Common.Common;
 using MelraZo.Interfaces.Account.Model;
 using MelraZo.Services.Account;
 using Xunit;
@@ -39,8 +40,45 @@ namespace MelraZo.Tests.Account
         }
 
         /// <summary>
-        /// A connect that the account manager refuses (or cannot start) fails the login and
-        /// leaves the next login free to start: no call waits forever.
+        /// The share dialogs' first step: a site not linked yet is linked by the share client's
+        /// login for the signed-in user, and from then on counts as logged in.
+        /// </summary>
+        [Fact]
+        public async Task Share_client_login_links_the_site_for_the_signed_in_user()
+        {
+            var client = new ShareClient(_service);
+            client.Init(ThirdpartPlatforms.Imgur);
+            await SignedIn(async () =>
+            {
+                Assert.False(await client.IsLogin());
+                Assert.True(await client.Login());
+                Assert.True(await client.IsLogin());
+                await _service.LogoutAsync(ThirdpartPlatforms.Imgur);
+            });
+        }
+
+        /// <summary>
+        /// A site linked through the account manager is read back for the signed-in user until
+        /// the logout unlinks it.
+        /// </summary>
+        [Fact]
+        public async Task Linked_site_is_read_back_until_logout()
+        {
+            await SignedIn(async () =>
+            {
+                var account = await _service.LoginAsync(ThirdpartPlatforms.Hitbox);
+                Assert.Equal(ThirdpartPlatforms.Hitbox, account.Platform);
+                Assert.Equal(CommonPaths.CurrentUserAccount, account.UserName);
+                Assert.Equal(account.AccessToken, (await _service.GetAccountAsync(ThirdpartPlatforms.Hitbox)).AccessToken);
+
+                await _service.LogoutAsync(ThirdpartPlatforms.Hitbox);
+                Assert.Null(await _service.GetAccountAsync(ThirdpartPlatforms.Hitbox));
+            });
+        }
+
+        /// <summary>
+        /// With nobody signed in the account manager refuses the connect: the login fails and
+        /// leaves the next login free to start; no call waits forever.
         /// </summary>
         [Fact]
         public async Task Failed_connect_fails_the_login_and_the_next_login_still_runs()
@@ -51,6 +89,21 @@ namespace MelraZo.Tests.Account
                 var finished = await Task.WhenAny(login, Task.Delay(TimeSpan.FromSeconds(10)));
                 Assert.Same(login, finished);
                 await Assert.ThrowsAnyAsync<Exception>(() => login);
+            }
+        }
+
+        private static async Task SignedIn(Func<Task> body)
+        {
+            var accounts = new AccountService(new ActivationService());
+            await accounts.LoginAsync(null, null, true);
+            try
+            {
+                await body();
+            }
+            finally
+            {
+                await accounts.LogoutAsync();
+                accounts.Dispose();
             }
         }
     }

@@ -111,6 +111,20 @@ namespace MelraZo.Tests.Games
         }
 
         [Fact]
+        public void RunWithNoReadingsReplacesThePreviousRun()
+        {
+            monitor.ProcessStarted("6", game.LaunchPath);
+            monitor.FpsReceived("6", 120, 1920, 1080);
+            monitor.ProcessEnded("6");
+            monitor.ProcessStarted("8", game.LaunchPath);
+            monitor.ProcessEnded("8");
+
+            Assert.Empty(monitor.GetFPSDatas(guid));
+            Assert.Equal(-1, monitor.GetMaxFps(guid));
+            Assert.Empty(new GameMonitorService().GetFPSDatas(guid));
+        }
+
+        [Fact]
         public void SavedRunIsReadBackAfterRestart()
         {
             monitor.ProcessStarted("5", game.LaunchPath);

@@ -68,11 +68,12 @@ namespace MelraZo.Common.Common
         }
 
         /// <summary>
-        /// The logged-in user's licence verification file.
+        /// The licence verification file; read before login, so it names no user (the record
+        /// carries its user).
         /// </summary>
         public static string VerificationFilePath
         {
-            get { return Path.Combine(CurrentUserDirectory, "Verification.dat"); }
+            get { return Path.Combine(StorageService.GetFolderPath(StorageFolders.ApplicationData), "Verification.dat"); }
         }
 
         /// <summary>
@@ -80,7 +81,7 @@ namespace MelraZo.Common.Common
         /// </summary>
         public static string _VerificationFilePath
         {
-            get { return Path.Combine(StorageService.GetFolderPath(StorageFolders.Roaming), "Users", CurrentUserAccount ?? string.Empty, "Verification.dat"); }
+            get { return Path.Combine(StorageService.GetFolderPath(StorageFolders.Roaming), "Verification.dat"); }
         }
 
         private static string CurrentUserDirectory

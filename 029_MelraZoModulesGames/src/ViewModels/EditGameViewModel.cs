@@ -226,9 +226,8 @@ namespace MelraZo.Modules.Games.ViewModels
 
 		/// <summary>
 		/// async void, so exceptions are caught here and logged, and the dialog closes with a false
-		/// result. The fields are checked in the order name, work directory, launch parameters, and
-		/// only the first one that differs is sent to the service. If none differ, the method
-		/// returns without closing.
+		/// result. Each of name, work directory and launch parameters that differs is sent to the
+		/// service, in that order. If none differ, the method returns without closing.
 		/// </summary>
 		private async void Update()
 		{
@@ -240,22 +239,22 @@ namespace MelraZo.Modules.Games.ViewModels
 				var game = item.Source as MelraZo.Interfaces.Games.Models.Game;
 				if (game != null)
 				{
+					if (item.Name.Equals(Name) && item.WorkDirectory.Equals(WorkDirectory) && item.LaunchParams.Equals(Parameters))
+					{
+						// Leaves the dialog open. The finally block still clears the busy flag.
+						return;
+					}
 					if (!item.Name.Equals(Name))
 					{
 						await gameService.ModifyGameNickName(game, Name);
 					}
-					else if (!item.WorkDirectory.Equals(WorkDirectory))
+					if (!item.WorkDirectory.Equals(WorkDirectory))
 					{
 						await gameService.ModifyGameWorkDirectory(game, WorkDirectory);
 					}
-					else if (!item.LaunchParams.Equals(Parameters))
+					if (!item.LaunchParams.Equals(Parameters))
 					{
 						await gameService.ModifyGameLaunchParams(game, Parameters);
-					}
-					else
-					{
-						// Leaves the dialog open. The finally block still clears the busy flag.
-						return;
 					}
 					CloseEditDialog(true);
 				}
