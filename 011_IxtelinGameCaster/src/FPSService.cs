@@ -99,7 +99,11 @@ namespace Ixtelin.GameCaster.Common
             if (_systemManager != null)
             {
                 _systemManager.DefaultSpeakerDeviceChanged += async (s, e) => await ApplySpeakerAsync();
-                _systemManager.DeviceEventChanged += async (s, e) => await RefreshDevicesAsync();
+                _systemManager.DeviceEventChanged += async (s, e) =>
+                {
+                    await RefreshDevicesAsync();
+                    DeviceChanged?.Invoke(this, EventArgs.Empty);
+                };
             }
         }
 
@@ -173,6 +177,16 @@ namespace Ixtelin.GameCaster.Common
         public event EventHandler<RecordingStatus> RecordingStatusChanged;
 
         public event EventHandler<StreamingStatus> StreamingStatusChanged;
+
+        /// <summary>
+        /// The game that came to the front (its window name), whether a game has the focus, and the
+        /// device lists after a device came or went.
+        /// </summary>
+        public event EventHandler<string> GameChanged;
+
+        public event EventHandler<bool> GameFocusChanged;
+
+        public event EventHandler DeviceChanged;
 
         private bool wasRecording;
 
@@ -585,6 +599,7 @@ namespace Ixtelin.GameCaster.Common
 
         internal async Task<GameCasterGlobalObject> SetGameActivateState(bool isActive, int pid)
         {
+            GameFocusChanged?.Invoke(this, isActive);
             if (!isActive)
             {
                 return null;
@@ -599,6 +614,7 @@ namespace Ixtelin.GameCaster.Common
                 config.StreamingTitles.TryGetValue(game.wndname, out title);
                 config.StreamingGames.TryGetValue(game.wndname, out gameName);
                 LastGameTitleInfo = new GameTitleInfo() { SourceGameName = game.wndname, GameName = gameName ?? game.wndname, Status = title ?? game.wndname };
+                GameChanged?.Invoke(this, game.wndname);
             }
             return new GameCasterGlobalObject()
             {
@@ -713,6 +729,33 @@ namespace Ixtelin.GameCaster.Common
                 await _gameCasterDetectModule.StopRecordingAsync(recordingGame?.wndname, RecordingStopwatch.Elapsed, triggerType);
             }
             return true;
+        }
+
+        #endregion
+
+        #region Screenshots
+
+        /// <summary>
+        /// Saves a screenshot of the game into the screenshot folder, one folder per game, in the
+        /// image type of the config, and tells the detect module when it is taken.
+        /// </summary>
+        public async Task<CaptureResult> CaptureImageAsync(XsplitGame xsplitGame, TriggerType triggerType)
+        {
+            var gameName = RemoveInvalidChars(xsplitGame?.wndname);
+            if (string.IsNullOrEmpty(gameName))
+            {
+                return CaptureResult.Failure;
+            }
+            var config = FPSConfigManager.AllConfig;
+            var imageType = config.ScreenshotConfig.ImageType;
+            var extension = imageType == ImageType.JPEG ? "jpg" : imageType.ToString().ToLowerInvariant();
+            var savePath = Path.Combine(config.CommonConfig.ScreenShotSaveDir, gameName, $"{gameName}_{DateTime.Now:yyyyMMdd_HHmmss_fff}.{extension}");
+            var result = await XSplitGameCasterEx.Instance.CaptureImageAsync(savePath, xsplitGame, imageType);
+            if (result == CaptureResult.Success && _gameCasterDetectModule != null)
+            {
+                await _gameCasterDetectModule.CaptureImageAsync(xsplitGame.wndname, triggerType);
+            }
+            return result;
         }
 
         #endregion

@@ -38,7 +38,6 @@ namespace ChatSharp
                 var at = user.IndexOf('@');
                 if (at >= 0)
                 {
-                    Hostname = user.Substring(at + 1);
                     user = user.Substring(0, at);
                 }
             }
@@ -49,18 +48,15 @@ namespace ChatSharp
         public string Nick { get; set; }
         public string User { get; set; }
         public string Password { get; set; }
-        public string Hostname { get; set; }
     }
 
     public class IrcChannel
     {
-        public IrcChannel(IrcClient client, string name)
+        public IrcChannel(string name)
         {
-            Client = client;
             Name = name;
         }
 
-        public IrcClient Client { get; private set; }
         public string Name { get; private set; }
     }
 
@@ -79,11 +75,6 @@ namespace ChatSharp
             _client.JoinChannel(name);
         }
 
-        public bool Contains(string name)
-        {
-            lock (_channels) { return _channels.Any(m => string.Equals(m.Name, name, StringComparison.OrdinalIgnoreCase)); }
-        }
-
         public IrcChannel this[string name]
         {
             get
@@ -99,7 +90,7 @@ namespace ChatSharp
                 var channel = _channels.FirstOrDefault(m => string.Equals(m.Name, name, StringComparison.OrdinalIgnoreCase));
                 if (channel == null)
                 {
-                    channel = new IrcChannel(_client, name);
+                    channel = new IrcChannel(name);
                     _channels.Add(channel);
                 }
                 return channel;
@@ -141,20 +132,17 @@ namespace ChatSharp
         {
             ServerAddress = serverAddress;
             User = user;
-            UseSSL = useSSL;
             Channels = new ChannelCollection(this);
         }
 
         /// <summary>"host:port"; the port defaults to 6667.</summary>
         public string ServerAddress { get; set; }
         public IrcUser User { get; set; }
-        public bool UseSSL { get; private set; }
         public ChannelCollection Channels { get; private set; }
 
         public event EventHandler<EventArgs> ConnectionComplete;
         public event EventHandler<SocketErrorEventArgs> NetworkError;
         public event EventHandler<RawMessageEventArgs> RawMessageReceived;
-        public event EventHandler<RawMessageEventArgs> RawMessageSent;
         public event EventHandler<UserListEventArgs> UserListPart;
         public event EventHandler<ChannelUserEventArgs> UserJoinedChannel;
         public event EventHandler<ChannelUserEventArgs> UserPartedChannel;
@@ -277,7 +265,7 @@ namespace ChatSharp
                 case "PART":
                     {
                         var channelName = args.Length > 1 ? args[1] : trailing;
-                        var channel = Channels[channelName] ?? new IrcChannel(this, channelName);
+                        var channel = Channels[channelName] ?? new IrcChannel(channelName);
                         if (string.Equals(from.Nick, User.Nick, StringComparison.OrdinalIgnoreCase))
                         {
                             Channels.Remove(channelName);
@@ -297,7 +285,7 @@ namespace ChatSharp
                 case "KICK":
                     if (args.Length > 2)
                     {
-                        UserKicked?.Invoke(this, new KickEventArgs(Channels.GetOrAdd(args[1]), from, new IrcUser(args[2], args[2]), trailing));
+                        UserKicked?.Invoke(this, new KickEventArgs(Channels.GetOrAdd(args[1]), new IrcUser(args[2], args[2]), trailing));
                     }
                     break;
                 case "MODE":
@@ -335,7 +323,6 @@ namespace ChatSharp
             {
                 writer.WriteLine(line);
             }
-            RawMessageSent?.Invoke(this, new RawMessageEventArgs(line, true));
         }
 
         public void SendMessage(string message, params string[] destinations)
@@ -401,9 +388,8 @@ namespace ChatSharp.Events
 
     public class KickEventArgs : EventArgs
     {
-        public KickEventArgs(IrcChannel channel, IrcUser kicker, IrcUser kicked, string reason) { Channel = channel; Kicker = kicker; Kicked = kicked; Reason = reason; }
+        public KickEventArgs(IrcChannel channel, IrcUser kicked, string reason) { Channel = channel; Kicked = kicked; Reason = reason; }
         public IrcChannel Channel { get; set; }
-        public IrcUser Kicker { get; set; }
         public IrcUser Kicked { get; set; }
         public string Reason { get; set; }
     }

@@ -64,7 +64,6 @@ namespace DirectShowLib
     public static class FindDirection
     {
         public static readonly DsGuid UpstreamOnly = new DsGuid(new Guid("AC798BE0-98E3-11d1-B3F1-00AA003761C5"));
-        public static readonly DsGuid DownstreamOnly = new DsGuid(new Guid("AC798BE1-98E3-11d1-B3F1-00AA003761C5"));
     }
 
     public static class FilterCategory
@@ -141,16 +140,6 @@ namespace DirectShowLib
         int CreateClassEnumerator([In, MarshalAs(UnmanagedType.LPStruct)] Guid pType, [Out] out IEnumMoniker ppEnumMoniker, [In] int dwFlags);
     }
 
-    [ComImport, Guid("55272A00-42CB-11CE-8135-00AA004BB851"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    internal interface IPropertyBag
-    {
-        [PreserveSig]
-        int Read([In, MarshalAs(UnmanagedType.LPWStr)] string pszPropName, [Out, MarshalAs(UnmanagedType.Struct)] out object pVar, [In] IntPtr pErrorLog);
-
-        [PreserveSig]
-        int Write([In, MarshalAs(UnmanagedType.LPWStr)] string pszPropName, [In, MarshalAs(UnmanagedType.Struct)] ref object pVar);
-    }
-
     /// <summary>A DirectShow device of one category, by its moniker.</summary>
     public class DsDevice : IDisposable
     {
@@ -175,34 +164,6 @@ namespace DirectShowLib
                 {
                 }
                 return name;
-            }
-        }
-
-        /// <summary>The device's friendly name.</summary>
-        public string Name
-        {
-            get
-            {
-                object bagObj = null;
-                try
-                {
-                    var bagId = typeof(IPropertyBag).GUID;
-                    Mon.BindToStorage(null, null, ref bagId, out bagObj);
-                    var bag = (IPropertyBag)bagObj;
-                    object value;
-                    return bag.Read("FriendlyName", out value, IntPtr.Zero) == 0 ? value as string : null;
-                }
-                catch (Exception)
-                {
-                    return null;
-                }
-                finally
-                {
-                    if (bagObj != null)
-                    {
-                        Marshal.ReleaseComObject(bagObj);
-                    }
-                }
             }
         }
 

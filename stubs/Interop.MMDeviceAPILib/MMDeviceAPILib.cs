@@ -1,9 +1,8 @@
 // Stands in for the type-library import of the Windows Core Audio device API (MMDeviceAPI:
 // MMDeviceEnumerator coclass, IMMNotificationClient, EDataFlow, ERole, PROPERTYKEY). Plain stand-in
-// of a device: the enumerator keeps the registered clients, and with no audio endpoints here no
-// endpoint ever changes, so no client is ever called.
+// of a device: with no audio endpoints here no endpoint ever changes, so the enumerator calls no
+// client it is given.
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 namespace MMDeviceAPILib
@@ -46,25 +45,12 @@ namespace MMDeviceAPILib
 
     public class MMDeviceEnumeratorClass
     {
-        private readonly List<IMMNotificationClient> clients = new List<IMMNotificationClient>();
-
         public void RegisterEndpointNotificationCallback(IMMNotificationClient pClient)
         {
-            lock (clients)
-            {
-                if (pClient != null && !clients.Contains(pClient))
-                {
-                    clients.Add(pClient);
-                }
-            }
         }
 
         public void UnregisterEndpointNotificationCallback(IMMNotificationClient pClient)
         {
-            lock (clients)
-            {
-                clients.Remove(pClient);
-            }
         }
     }
 }

@@ -1,9 +1,15 @@
 // Stand-in for XSplitServicesFrameworkLib, the capture engine's services framework (a host program that
 // loads service plugins such as "hitbox"/"twitch"/"youtube" and answers queries). Not shipped here: this
-// plain stand-in only lets the code run. A query keeps its named values (reading a name never set throws)
-// and interfaces; QuerySync has no framework behind it and answers with an empty result.
+// stand-in does the host's part only. A query keeps its named values (reading a name never set throws
+// COMException, as the COM storage does) and interfaces; QuerySync hands the query to the plugin of that
+// service name (the assembly of that name beside this one, e.g. Twitch.dll for "twitch") and returns what
+// the plugin put in the result, which stays empty when there is no such plugin.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
 
 namespace XSplitServicesFrameworkLib
 {
@@ -70,7 +76,7 @@ namespace XSplitServicesFrameworkLib
                 string value;
                 if (!_properties.TryGetValue(Name, out value))
                 {
-                    throw new KeyNotFoundException(Name);
+                    throw new COMException(Name);
                 }
                 return value;
             }
@@ -79,7 +85,15 @@ namespace XSplitServicesFrameworkLib
 
         public XSplitServicesQuery QuerySync(string serviceName, string methodName)
         {
-            return new XSplitServicesQuery();
+            var results = new XSplitServicesQuery();
+            var folder = Path.GetDirectoryName(typeof(XSplitServicesQuery).Assembly.Location);
+            var file = Directory.GetFiles(folder, "*.dll").FirstOrDefault(m => string.Equals(Path.GetFileNameWithoutExtension(m), serviceName, StringComparison.OrdinalIgnoreCase));
+            var type = file == null ? null : Assembly.LoadFrom(file).GetTypes().FirstOrDefault(m => typeof(IXSplitServicesPrivateInstance).IsAssignableFrom(m) && !m.IsAbstract);
+            if (type != null)
+            {
+                ((IXSplitServicesPrivateInstance)Activator.CreateInstance(type)).CallServiceMethod(serviceName, methodName, this, results, 0);
+            }
+            return results;
         }
 
         public void QueryAsync(string serviceName, string methodName, IXSplitServicesCallback pCB, string Cookie)

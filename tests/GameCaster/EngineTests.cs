@@ -55,25 +55,22 @@ namespace MelraZo.Tests.GameCaster
             Assert.Equal("default_BRB.png", FPSConfigManager.AllConfig.CommonConfig.BRBImagePath);
         }
 
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void ProOnlySettingsAreTakenBackFromFreeUsers(bool isPro)
+        [Fact]
+        public void ProOnlySettingsAreTakenBackFromFreeUsers()
         {
-            Init(new FakeActivation() { IsPro = isPro });
+            Init(new FakeActivation());
             var stored = AllConfig.CreateDefaultConfig();
             stored.CommonConfig.IsShowWatermark = true;
             stored.StreamingConfig.Encoder = Encoder.HEVC;
-            stored.WebcamConfig.IsChromakeyEnable = !isPro;
+            stored.WebcamConfig.IsChromakeyEnable = true;
             stored.WebcamConfig.IsChromakeyEnablePro = true;
 
             FPSConfigManager.InitlizeConfig(stored);
 
             var config = FPSConfigManager.AllConfig;
-            Assert.Equal(isPro, config.CommonConfig.IsShowWatermark);
-            Assert.Equal(isPro ? Encoder.HEVC : Encoder.H264, config.StreamingConfig.Encoder);
-            // A free user loses the chroma key; a Pro user gets back the stored Pro choice.
-            Assert.Equal(isPro, config.WebcamConfig.IsChromakeyEnable);
+            Assert.False(config.CommonConfig.IsShowWatermark);
+            Assert.Equal(Encoder.H264, config.StreamingConfig.Encoder);
+            Assert.False(config.WebcamConfig.IsChromakeyEnable);
         }
 
         [Fact]

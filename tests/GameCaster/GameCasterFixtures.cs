@@ -17,10 +17,9 @@ namespace MelraZo.Tests.GameCaster
 
     internal class FakeActivation : IActivationInfoService
     {
-        public bool IsPro;
         public event EventHandler OnProStatusChanged;
         public event EventHandler OnProFunctionOcuppy;
-        public Task<ActivationData> GetActivationInfo() { return Task.FromResult(new ActivationData() { IsPro = IsPro }); }
+        public Task<ActivationData> GetActivationInfo() { return Task.FromResult(new ActivationData()); }
         public Task OcuppyProFuncion() { return Task.FromResult(0); }
         public Task ReleaseProFunction() { return Task.FromResult(0); }
         public Task ShowUpgradToPro() { return Task.FromResult(0); }
@@ -45,6 +44,7 @@ namespace MelraZo.Tests.GameCaster
         public static readonly int Port = FreePort();
         private readonly HttpListener _listener = new HttpListener();
         public readonly List<string> Requests = new List<string>();
+        public readonly List<string> Bodies = new List<string>();
         public string ResponseBody = "";
 
         private class Creator : IWebRequestCreate
@@ -69,7 +69,13 @@ namespace MelraZo.Tests.GameCaster
                     HttpListenerContext context;
                     try { context = _listener.GetContext(); }
                     catch (Exception) { return; }
-                    lock (Requests) Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery + " " + context.Request.Headers["Client-ID"]);
+                    string sent;
+                    using (var reader = new StreamReader(context.Request.InputStream)) sent = reader.ReadToEnd();
+                    lock (Requests)
+                    {
+                        Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery + " " + context.Request.Headers["Client-ID"]);
+                        Bodies.Add(sent);
+                    }
                     byte[] body = System.Text.Encoding.UTF8.GetBytes(ResponseBody);
                     context.Response.StatusCode = 200;
                     context.Response.OutputStream.Write(body, 0, body.Length);

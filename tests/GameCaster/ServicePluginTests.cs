@@ -1,4 +1,7 @@
 using System.Linq;
+using Ixtelin.GameCaster.Common.Stream;
+using Ixtelin.GameCaster.Models.InGame;
+using Ixtelin.GameCaster.StreamingWrappers;
 using XSplitServicesFrameworkLib;
 using Xunit;
 
@@ -6,7 +9,8 @@ namespace MelraZo.Tests.GameCaster
 {
     /// <summary>
     /// The Hitbox and Twitch service plugins, called through their service entry as the services
-    /// framework calls them, against REST answers from this machine.
+    /// framework calls them (or through a wrapper and the framework), against REST answers from this
+    /// machine.
     /// </summary>
     [Collection("GameCaster")]
     public class ServicePluginTests
@@ -36,6 +40,22 @@ namespace MelraZo.Tests.GameCaster
                 Assert.Equal("Dota 2", results["category_name1"]);
                 Assert.Equal("OK", results["responseCode"]);
                 Assert.Equal("GET /games?q=a%20b ", server.Requests.Single());
+            }
+        }
+
+        [Fact]
+        public void TwitchTitleSetThroughTheWrapperReachesTheChannelThroughTheFramework()
+        {
+            using (var server = new PlatformLoopback())
+            {
+                server.ResponseBody = "{\"name\":\"caster\"}";
+                var account = new TwitchAuthorizationInfo() { AccoutName = "caster", ClientId = "cid", OauthToken = "tok" };
+
+                var result = new TwitchWrapper().SetTitleAsync(new GameTitleInfo() { Status = "Night run", GameName = "Quake" }, account).Result;
+
+                Assert.True(result.Result);
+                Assert.Equal("PUT /kraken/channels/caster cid", server.Requests.Single());
+                Assert.Equal("channel[status]=Night%20run&channel[game]=Quake", server.Bodies.Single());
             }
         }
 

@@ -5,10 +5,13 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Ixtelin.GameCaster;
+using Ixtelin.GameCaster.Common;
 using Ixtelin.GameCaster.Common.Configs;
+using Ixtelin.GameCaster.Common.InputInterface;
 using Ixtelin.GameCaster.Common.Serializer;
 using Ixtelin.GameCaster.Common.Stream;
 using Ixtelin.GameCaster.Common.Windows;
+using Ixtelin.GameCaster.GamecasterViewer;
 using Ixtelin.GameCaster.Host;
 using Ixtelin.GameCaster.Host.Handlers;
 using Ixtelin.GameCaster.Host.ViewModel;
@@ -60,6 +63,30 @@ namespace MelraZo.Tests.Host
                 Assert.Equal(guid, result.Guid);
                 return result;
             }
+
+            /// <summary>The JSON of the next message of this type the host sent.</summary>
+            public string Sent(string type)
+            {
+                Tuple<string, string> request;
+                while (Requests.TryTake(out request, TimeSpan.FromSeconds(10)))
+                {
+                    if (request.Item1 == type)
+                    {
+                        return request.Item2;
+                    }
+                }
+                throw new TimeoutException(type + " was not sent");
+            }
+        }
+
+        /// <summary>The window messages the device monitor is hooked to, delivered here by hand.</summary>
+        private class DeviceMonitor : SystemManager
+        {
+            public void DeviceChange(DeviceEvent code)
+            {
+                bool handled = false;
+                WindowProc(IntPtr.Zero, 0x219, (IntPtr)(int)code, IntPtr.Zero, ref handled);
+            }
         }
 
         [Fact]
@@ -93,6 +120,32 @@ namespace MelraZo.Tests.Host
             Assert.Equal("BottomRight", sent.FPSConfig.Position);
             // A command nobody handles is still answered, so the client does not wait for it.
             Assert.Equal("null", unknown.DataInfo);
+        }
+
+        [Fact]
+        public async Task GameFocusAndDeviceChangesOfTheEngineAreSentToTheClient()
+        {
+            var client = new ClientSide();
+            var devices = new DeviceMonitor();
+            try
+            {
+                await client.InitlizeGameCasterAsync();
+                FPSService.Instance.InitInterface(client, client, devices, null, client, client, client, client, client);
+
+                await FPSService.Instance.HandleCommandAsync(7, "SetGameActivateState", "false");
+                Assert.Equal("false", client.Sent(CommandDefines.ToClientGameFocusChanged));
+                await FPSService.Instance.HandleCommandAsync(7, "SetGameActivateState", "true");
+                Assert.Equal("true", client.Sent(CommandDefines.ToClientGameFocusChanged));
+
+                FPSConfigManager.AllConfig.CommonConfig.MicVolume = 61;
+                devices.DeviceChange(DeviceEvent.DBT_DEVICEARRIVAL);
+                var config = JsonHelper.JsonDeserialize<AllConfig>(client.Sent(CommandDefines.ToClientDeviceChanged));
+                Assert.Equal(61, config.CommonConfig.MicVolume);
+            }
+            finally
+            {
+                await FPSService.Instance.CleanupAsync();
+            }
         }
 
         [Fact]

@@ -93,7 +93,8 @@ namespace Ixtelin.GameCaster.StreamingWrappers
                 }
                 try
                 {
-                    var answer = Query(account, "UpdateChannel", "channel", account.AccoutName ?? string.Empty, "status", info.Status ?? string.Empty, "game", info.GameName ?? string.Empty);
+                    // An empty delay leaves the channel's delay as it is (the engine delays the stream itself).
+                    var answer = Query(account, "UpdateChannel", "channel_name", account.AccoutName ?? string.Empty, "status", info.Status ?? string.Empty, "game", info.GameName ?? string.Empty, "delay", string.Empty);
                     return new NetworkResult<bool>(answer.TryGetProperty("responseCode") == "OK", false);
                 }
                 catch (Exception ex)

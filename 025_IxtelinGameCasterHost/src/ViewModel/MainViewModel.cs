@@ -215,7 +215,8 @@ namespace Ixtelin.GameCaster.Host.ViewModel
 
         /// <summary>
         /// Starts the engine with this view model standing in for the client's services, and passes
-        /// the engine's recording and streaming states on to the client.
+        /// the engine's recording and streaming states, game and focus changes and device changes on
+        /// to the client.
         /// </summary>
         public async Task InitlizeGameCasterAsync()
         {
@@ -234,6 +235,12 @@ namespace Ixtelin.GameCaster.Host.ViewModel
             service.RecordingStatusChanged += Service_RecordingStatusChanged;
             service.StreamingStatusChanged -= Service_StreamingStatusChanged;
             service.StreamingStatusChanged += Service_StreamingStatusChanged;
+            service.GameChanged -= Service_GameChanged;
+            service.GameChanged += Service_GameChanged;
+            service.GameFocusChanged -= Service_GameFocusChanged;
+            service.GameFocusChanged += Service_GameFocusChanged;
+            service.DeviceChanged -= Service_DeviceChanged;
+            service.DeviceChanged += Service_DeviceChanged;
             await service.InitModule();
         }
 
@@ -245,6 +252,24 @@ namespace Ixtelin.GameCaster.Host.ViewModel
         private async void Service_StreamingStatusChanged(object sender, StreamingStatus e)
         {
             await SendToClientAsync(CommandDefines.ToClientStreamingStatusChanged, e);
+        }
+
+        private async void Service_GameChanged(object sender, string e)
+        {
+            await SendToClientAsync(CommandDefines.ToClientGameChanged, e);
+        }
+
+        private async void Service_GameFocusChanged(object sender, bool e)
+        {
+            await SendToClientAsync(CommandDefines.ToClientGameFocusChanged, e);
+        }
+
+        /// <summary>
+        /// The client takes the engine's device lists with the whole config.
+        /// </summary>
+        private async void Service_DeviceChanged(object sender, EventArgs e)
+        {
+            await SendToClientAsync(CommandDefines.ToClientDeviceChanged, FPSConfigManager.AllConfig);
         }
 
         /// <summary>

@@ -1,0 +1,40 @@
+using Ixtelin.GameCaster.Common;
+using Ixtelin.GameCaster.Models;
+using System;
+using System.ComponentModel.Composition;
+using System.Threading.Tasks;
+
+namespace Ixtelin.GameCaster.Handler.HotkeyHandler
+{
+    [Export(typeof(IHandler))]
+    class StartTalkHandler : BaseHandler
+    {
+        #region Properties
+
+        public override string Command
+        {
+            get
+            {
+                return "KeyPressed_StartTalk";
+            }
+        }
+
+        protected override async Task<HandleResult> DoExecuteAsync(int pid, string json)
+        {
+            // Pressing the talk key turns the mic on only in push-to-talk mode. Otherwise the mic
+            // setting is left as the user chose it.
+            if (!FPSConfigManager.AllConfig.CommonConfig.IsPressToTalk)
+            {
+                SingletonBase<FPSService>.Instance.PrintLog("KeyPressed_StartTalk Ignore");
+                return null;
+            }
+
+            // The config flag is changed first, because ApplyMicrophoneAsync applies the current
+            // config.
+            FPSConfigManager.AllConfig.CommonConfig.RecordMic = true;
+            await SingletonBase<FPSService>.Instance.ApplyMicrophoneAsync();
+            return null;
+        }
+        #endregion
+    }
+}
