@@ -21,7 +21,7 @@ namespace MelraZo.GoogleAnalytics
                               AppTrackingParameters appTrackingParameters = null,
                               SystemInfoParameters systemInfoParameters = null,
                               TimingParameters timingParameters = null) : 
-                                base(generalParameters, new HitParameters(HitType.Event), userParameters, appTrackingParameters, systemInfoParameters)
+                                base(generalParameters, new HitParameters(HitType.Timing), userParameters, appTrackingParameters, systemInfoParameters)
         {
             TimingParameters = timingParameters;
         }

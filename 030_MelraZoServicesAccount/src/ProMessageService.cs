@@ -67,6 +67,7 @@ namespace MelraZo.Services.Account
                 var user = IocService.GetInstance<IAccountService>()?.GetCurrentUser();
                 var settings = Properties.Settings.Default;
                 var monitor = new ProMonitor();
+                monitor.PrintLogEvent += (sender, e) => LogService.Error(e.Message);
                 monitor.Init(settings.ProChannelServer, userID, user?.Token, settings.ProChannelClientID);
                 monitor.ProOccupiedEvent += Monitor_ProOccupiedEvent;
                 _monitor = monitor;

@@ -9,7 +9,8 @@ namespace Ixtelin.GoogleAnalytics.Core.Parameters
     public enum HitType
     {
         Event,
-        Exception
+        Exception,
+        Timing
     }
 
     public enum BooleanFlag

@@ -184,7 +184,6 @@ namespace MelraZo.DealsServer
 
                 case "ixtelinAccount":
                     {
-                        user.NickName = Get(p, "nickName");
                         var answer = Ok(new JObject { ["ServerTime"] = NowSeconds(), ["ExchangeRateList"] = Data.ExchangeRates.DeepClone() });
                         answer.Merge(user.Settings);
                         return answer;
@@ -322,7 +321,8 @@ namespace MelraZo.DealsServer
 
                 case "getAllGames":
                     {
-                        var key = Get(p, "key");
+                        // The client encodes the key once more than the query (031 DealsService.GetGamesAsync).
+                        var key = Uri.UnescapeDataString(Get(p, "key"));
                         var games = Data.Games.Where(g => g["ParentId"] == null &&
                             ((string)g["ItemTitle"] ?? string.Empty).IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0);
                         return Ok(new JObject { ["Items"] = ToItems(Page(games, p, "pageNum"), user) });
@@ -350,7 +350,6 @@ namespace MelraZo.DealsServer
 
                 case "setNewUserCortexSign":
                     {
-                        user.LastSignTime = ParseLong(Get(p, "signTime"));
                         var list = new JArray();
                         if (Data.PaidToPlay != null)
                         {
@@ -365,14 +364,6 @@ namespace MelraZo.DealsServer
                     {
                         var key = Get(p, "key");
                         if (key != "streaming_start" && key != "streaming_end") return Code(CodeBadParameter);
-                        user.Streams.Add(new JObject
-                        {
-                            ["key"] = key,
-                            ["signTime"] = ParseLong(Get(p, "signTime")),
-                            ["sessionId"] = Get(p, "sessionId"),
-                            ["gameName"] = Get(p, "gameName"),
-                            ["serviceType"] = Get(p, "serviceType"),
-                        });
                         return Ok();
                     }
 

@@ -49,7 +49,6 @@ namespace MelraZo.DealsServer
 
     internal class UserState
     {
-        public string NickName;
         /// <summary>The user's settings under the names getUserSetting answers with.</summary>
         public JObject Settings = new JObject
         {
@@ -72,15 +71,13 @@ namespace MelraZo.DealsServer
         public Dictionary<string, PlaySession> Sessions = new Dictionary<string, PlaySession>(StringComparer.OrdinalIgnoreCase);
         public List<JObject> Rewards = new List<JObject>();
         public Dictionary<DateTime, int> EarnedByDay = new Dictionary<DateTime, int>();
-        public List<JObject> Streams = new List<JObject>();
-        public long LastSignTime;
     }
 
     internal class PlatformState
     {
         public string UserOpenId;
         public int WishlistStatus = 1;
-        public int GamesStatus;
+        public int GamesStatus = 1;
         public int SyncStatus;
     }
 

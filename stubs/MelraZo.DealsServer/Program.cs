@@ -1,5 +1,6 @@
-// Stand-in for the deals web API server (see DealsServer.cs): runs it on a loopback prefix until Enter is pressed.
+// Stand-in for the deals web API server (see DealsServer.cs): runs it on a loopback prefix until Enter is pressed, or until stopped when its input is redirected.
 using System;
+using System.Threading;
 
 namespace MelraZo.DealsServer
 {
@@ -17,7 +18,7 @@ namespace MelraZo.DealsServer
             {
                 server.Start();
                 Console.WriteLine("Deals server listening on {0}", prefix);
-                Console.ReadLine();
+                if (Console.ReadLine() == null) Thread.Sleep(Timeout.Infinite);
             }
             return 0;
         }

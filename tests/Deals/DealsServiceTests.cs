@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using MelraZo.DealsServer;
 using MelraZo.Interfaces.Deals;
 using MelraZo.Interfaces.Deals.Modes;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace MelraZo.Tests.Deals
@@ -91,17 +92,31 @@ namespace MelraZo.Tests.Deals
                 var steam = (await env.Service.GetPlatformSyncSettingsAsync()).Single();
                 Assert.Equal(GamePlatforms.Steam, steam.Platform);
                 Assert.True(steam.IsSyncWishlist);
-                Assert.False(steam.IsSyncGames);
+                Assert.True(steam.IsSyncGames);
                 Assert.Equal(PlatformSyncStatuses.Success, (await env.Service.GetPlatformSyncWishlistProgressAsync(GamePlatforms.Steam)).Status);
 
                 await env.Service.SetPlatformIsSyncWishlistAsync(GamePlatforms.Steam, false);
-                await env.Service.SetPlatformIsSyncGamesAsync(GamePlatforms.Steam, true);
+                await env.Service.SetPlatformIsSyncGamesAsync(GamePlatforms.Steam, false);
                 steam = (await env.Service.GetPlatformSyncSettingsAsync()).Single();
                 Assert.False(steam.IsSyncWishlist);
-                Assert.True(steam.IsSyncGames);
+                Assert.False(steam.IsSyncGames);
 
                 await env.Service.DisconnectFromPlatformAsync(GamePlatforms.Steam);
                 Assert.Empty(await env.Service.GetPlatformSyncSettingsAsync());
+            }
+        }
+
+        [Fact]
+        public async Task SearchFindsTheGamesWhoseTitleHoldsAKeyWithASpace()
+        {
+            using (var env = new DealsTestEnvironment())
+            {
+                env.Server.Data.Games.Add(new JObject { ["ItemId"] = 1, ["ItemTitle"] = "Half Life" });
+                env.Server.Data.Games.Add(new JObject { ["ItemId"] = 2, ["ItemTitle"] = "Half Moon" });
+
+                var games = await env.Service.GetGamesAsync("half life", 0, 10);
+
+                Assert.Equal("Half Life", games.Single().Name);
             }
         }
 

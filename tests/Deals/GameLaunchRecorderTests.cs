@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using MelraZo.Interfaces.Deals.Modes;
 using MelraZo.Services.Deals;
 using Xunit;
@@ -58,6 +62,32 @@ namespace MelraZo.Tests.Deals
                 var secondStart = requests.Last(p => p["serviceType"] == "1");
                 Assert.Equal(DealsTestEnvironment.ExtraEntry.ToString("D"), secondStart["gmsGuid"]);
                 Assert.False(secondStart.ContainsKey("platform"));
+            }
+        }
+
+        [Fact]
+        public async Task HeartbeatOneIntervalAfterThePreviousLessItsRequestTimeMarksTheSessionEarning()
+        {
+            // The interval the program runs with (026 App.config, next to the tests) and 031's default.
+            var config = XDocument.Load(Path.Combine(Path.GetDirectoryName(typeof(GameLaunchRecorderTests).Assembly.Location), "Start", "MelraZo.exe.config"));
+            var interval = (int)config.Descendants("setting").Single(p => (string)p.Attribute("name") == "GameLaunchHeartbeatInvertal").Element("value");
+            var setting = typeof(DealsService).Assembly.GetType("MelraZo.Services.Deals.Properties.Settings").GetProperty("GameLaunchHeartbeatInvertal");
+            Assert.Equal(interval.ToString(), setting.GetCustomAttribute<DefaultSettingValueAttribute>().Value);
+
+            using (var env = new DealsTestEnvironment())
+            {
+                env.Recorder.SetReward(await env.Service.SendHeartbeatAsync());
+                env.Recorder.SendGameStart("Game", GamePlatforms.Steam, DealsTestEnvironment.SupportedEntry);
+                var items = (List<GameLaunchItem>)typeof(GameLaunchRecorder).GetField("_gameItems", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(env.Recorder);
+                var item = items.Single();
+                DealsTestEnvironment.WaitFor(() => item.IsSendStartSuccessed);
+
+                // The previous request ended one second after its tick; the next tick comes one interval after that tick.
+                item.LastSendTime = DateTime.Now.AddSeconds(1 - interval);
+                env.Recorder.SendGameStart("Game (alt exe)", GamePlatforms.Direct, DealsTestEnvironment.ExtraEntry);
+                DealsTestEnvironment.WaitFor(() => env.Requests("setCortexPlayGameTime").Count == 3);
+
+                Assert.True(item.MaybeEarnedZSilver);
             }
         }
 

@@ -33,7 +33,7 @@ namespace MelraZo.Services.Deals.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("60")]
+        [global::System.Configuration.DefaultSettingValueAttribute("70")]
         public int GameLaunchHeartbeatInvertal {
             get {
                 return ((int)(this["GameLaunchHeartbeatInvertal"]));

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
+using System.Threading.Tasks;
 using System.Windows;
 using MelraZo.Common.Common;
 using MelraZo.Common.Logging;
@@ -525,7 +526,7 @@ namespace MelraZo.Modules.DataTracking
             }
         }
 
-        private async void SendExitToS3Avro(bool isExitFromSystray)
+        private async Task SendExitToS3Avro(bool isExitFromSystray)
         {
             try
             {

@@ -289,12 +289,13 @@ namespace MelraZo.Modules.DataTracking
 
                 GameLaunchingMechanisms launchMechanism;
                 // A trigger source with no value is treated as a launch from outside the app. A
-                // value that is neither MiniWindow nor ApplicationBar falls to the default and
-                // counts as a launch from the software.
+                // value that is neither Systray, MiniWindow nor ApplicationBar falls to the default
+                // and counts as a launch from the software.
                 if (triggerSource.HasValue)
                 {
                     switch (triggerSource.Value)
                     {
+                        case TriggerSources.Systray:
                         case TriggerSources.MiniWindow:
                             launchMechanism = GameLaunchingMechanisms.SystrayMiniWindow;
                             break;

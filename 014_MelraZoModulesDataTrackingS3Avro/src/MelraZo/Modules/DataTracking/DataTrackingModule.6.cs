@@ -31,14 +31,13 @@ namespace MelraZo.Modules.DataTracking
     {
         #region IMelraZoModule Members
 
-        public Task Release()
+        public async Task Release()
         {
             SendToGoogle(() => AppService.IsShutdownFromSystray
                 ? CortexGAHitsTracker.Instance.SendExitCortexWithManualHitAsync()
                 : CortexGAHitsTracker.Instance.SendExitCortexWithClosingComputerHitAsync());
-            SendExitToS3Avro(AppService.IsShutdownFromSystray);
+            await SendExitToS3Avro(AppService.IsShutdownFromSystray);
             ReleaseS3Avro();
-            return Task.FromResult<object>(null);
         }
 
         public Task UserLoggedIn()
