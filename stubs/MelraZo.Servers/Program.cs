@@ -1,5 +1,6 @@
-// Stand-in for the maker's other servers (see Servers.cs): runs them on their loopback addresses until Enter is pressed.
+// Stand-in for the maker's other servers (see Servers.cs): runs them on their loopback addresses until Enter is pressed, or until stopped when its input is redirected.
 using System;
+using System.Threading;
 
 namespace MelraZo.Servers
 {
@@ -17,7 +18,7 @@ namespace MelraZo.Servers
             {
                 servers.Start();
                 Console.WriteLine("Servers listening on {0}, keeping what arrives under {1}", string.Join(" ", servers.Prefixes), servers.Folder);
-                Console.ReadLine();
+                if (Console.ReadLine() == null) Thread.Sleep(Timeout.Infinite);
             }
             return 0;
         }
