@@ -371,7 +371,7 @@ namespace MelraZo.Services.Games
             {
                 SystrayGame systrayGame = new SystrayGame(game.ID.GameGUID);
                 // A nickname, when set, takes precedence over the scanned name.
-                systrayGame.Name = game.NickName ?? game.Name;
+                systrayGame.Name = string.IsNullOrEmpty(game.NickName) ? game.Name : game.NickName;
 
                 systrayGame.Image = GetSystrayGameImage(game);
                 systrayGame.State = game;

@@ -2089,10 +2089,10 @@ namespace MelraZo.Modules.Games.ViewModels
                 // Only library games are expected here. For a deals game the cast yields null and
                 // the resulting exception is logged.
                 string gamename = (Game.Source as Game).Name;
-                string cpu = string.Format("CPU: {0}", CPU);
-                string gpu = string.Format("GPU: {0}", GPU);
-                string ram = string.Format("RAM: {0}", Memory);
-                string resolution = string.Format("Resolution: {0}", Resolution);
+                string cpu = string.Format("CPU: {0}", fpschart.CPU);
+                string gpu = string.Format("GPU: {0}", fpschart.GPU);
+                string ram = string.Format("RAM: {0}", fpschart.Memory);
+                string resolution = string.Format("Resolution: {0}", fpschart.Resolution);
                 string avgminmax = string.Format("FPS average: {0}  min: {1}  max: {2}", fpschart.AVG, fpschart.MIN, fpschart.MAX);
                 var result = FileDialogHelper.ShowSaveFileDialog("FpsData.csv", @"CSV(.csv)|*.csv", ".csv", System.Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), true);
                 // A null stream means the dialog produced no file to write, so nothing is
