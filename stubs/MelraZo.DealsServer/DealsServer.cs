@@ -397,7 +397,7 @@ namespace MelraZo.DealsServer
                     if (FindCampaignGame(Get(p, "gmsGuid")) == null) return Code(CodeGameNotSupported);
                     if (!user.Sessions.TryGetValue(guid, out session))
                     {
-                        session = new PlaySession { GmsGuid = Get(p, "gmsGuid"), GameName = Get(p, "gameName"), Platform = Get(p, "platform") };
+                        session = new PlaySession { GmsGuid = Get(p, "gmsGuid") };
                         session.Beats.Add(new KeyValuePair<long, bool>(signTime, false));
                         user.Sessions.Add(guid, session);
                     }
@@ -427,7 +427,7 @@ namespace MelraZo.DealsServer
             var newGuid = Get(p, "newGuid");
             if (!string.IsNullOrEmpty(newGuid) && !user.Sessions.ContainsKey(newGuid))
             {
-                var next = new PlaySession { GmsGuid = session.GmsGuid, GameName = session.GameName, Platform = session.Platform };
+                var next = new PlaySession { GmsGuid = session.GmsGuid };
                 next.Beats.Add(new KeyValuePair<long, bool>(signTime, false));
                 user.Sessions.Add(newGuid, next);
             }

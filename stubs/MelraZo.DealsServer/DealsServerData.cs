@@ -84,8 +84,6 @@ namespace MelraZo.DealsServer
     internal class PlaySession
     {
         public string GmsGuid;
-        public string GameName;
-        public string Platform;
         /// <summary>signTime of the start report and of each heartbeat, with its idle flag.</summary>
         public List<KeyValuePair<long, bool>> Beats = new List<KeyValuePair<long, bool>>();
         public bool Claimed;
