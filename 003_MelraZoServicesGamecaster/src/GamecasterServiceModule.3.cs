@@ -773,7 +773,8 @@ namespace MelraZo.Services.Gamecaster
         }
 
         /// <summary>
-        /// The encoders that come as downloadable components; null for the built-in ones.
+        /// The encoders that come as downloadable components; null for the built-in ones. The
+        /// component service detects and downloads both x264 builds for X264.
         /// </summary>
         private static ComponentTypes? ConvertComponent(Encoder? encoder)
         {
@@ -782,7 +783,7 @@ namespace MelraZo.Services.Gamecaster
                 case Encoder.openh264:
                     return ComponentTypes.OpenH264;
                 case Encoder.x264:
-                    return Environment.Is64BitProcess ? ComponentTypes.X264_64 : ComponentTypes.X264;
+                    return ComponentTypes.X264;
                 default:
                     return null;
             }

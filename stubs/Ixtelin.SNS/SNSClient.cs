@@ -1,7 +1,8 @@
 // Stand-in for the maker's social upload library. The sites' APIs cannot be had, so each client
 // posts what it is given to the upload server named by the appSettings key "SNS.UploadServer"
-// (e.g. http://127.0.0.1:8093/), at <server>/<site>/<picture|video|text>, reporting progress and
-// completion through the same events. With no server set, every post completes as failed.
+// (e.g. http://127.0.0.1:8793/), at <server>/<site>/<picture|video|text> (a video with its title),
+// reporting progress and completion through the same events. With no server set, every post
+// completes as failed.
 using System;
 using System.Configuration;
 using System.IO;
@@ -79,17 +80,17 @@ namespace Ixtelin.SNS
 
         public void PostPictureBinaryAsync(string path, string description, Stream data, string format)
         {
-            Post("picture", Path.GetFileNameWithoutExtension(path) + "." + format, description, () => data, _picture);
+            Post("picture", Path.GetFileNameWithoutExtension(path) + "." + format, null, description, () => data, _picture);
         }
 
         public void PostPictrueAsync(string path, string description)
         {
-            Post("picture", Path.GetFileName(path), description, () => File.OpenRead(path), _picture);
+            Post("picture", Path.GetFileName(path), null, description, () => File.OpenRead(path), _picture);
         }
 
         public void PostPictrueAsync(string path, byte[] data)
         {
-            Post("picture", "picture.jpg", string.Empty, () => new MemoryStream(data), _picture);
+            Post("picture", "picture.jpg", null, string.Empty, () => new MemoryStream(data), _picture);
         }
 
         public async Task<bool> PostTextAsync(string text)
@@ -108,12 +109,12 @@ namespace Ixtelin.SNS
 
         public void PostVideoBinaryAsync(string path, string title, string description)
         {
-            Post("video", Path.GetFileName(path), description, () => File.OpenRead(path), _video);
+            Post("video", Path.GetFileName(path), title, description, () => File.OpenRead(path), _video);
         }
 
         public void PostVideoBinaryAsync(string path, string title, string description, string tags, string category)
         {
-            Post("video", Path.GetFileName(path), description, () => File.OpenRead(path), _video);
+            Post("video", Path.GetFileName(path), title, description, () => File.OpenRead(path), _video);
         }
 
         public void CancelPostPicture()
@@ -133,7 +134,7 @@ namespace Ixtelin.SNS
             return server.TrimEnd('/') + "/" + _site + "/" + kind;
         }
 
-        private void Post(string kind, string fileName, string description, Func<Stream> open, CancellationTokenSource cancel)
+        private void Post(string kind, string fileName, string title, string description, Func<Stream> open, CancellationTokenSource cancel)
         {
             var token = cancel.Token;
             Task.Run(async () =>
@@ -151,6 +152,10 @@ namespace Ixtelin.SNS
                     {
                         var content = new MultipartFormDataContent();
                         content.Add(new StringContent(description ?? string.Empty), "description");
+                        if (!string.IsNullOrEmpty(title))
+                        {
+                            content.Add(new StringContent(title), "title");
+                        }
                         content.Add(new ProgressContent(data, (done, total) => HttpSendProgress?.Invoke(this, new HttpSendProgressEventArgs
                         {
                             TotalBytes = total,

@@ -150,7 +150,7 @@ namespace MelraZo.Servers
             return Text(200, string.Empty);
         }
 
-        /// <summary>POST /&lt;site&gt;/&lt;picture|video|text&gt;: kept under sns/&lt;site&gt;/&lt;kind&gt;/; answers the key it is kept by.</summary>
+        /// <summary>POST /&lt;site&gt;/&lt;picture|video|text&gt;: kept under sns/&lt;site&gt;/&lt;kind&gt;/ (with its description and a video's title); answers the key it is kept by.</summary>
         private Answer Social(HttpListenerRequest request, string[] parts)
         {
             if (parts.Length != 2 || !Sites.Contains(parts[0]) || !SocialKinds.Contains(parts[1])) return null;
@@ -162,10 +162,11 @@ namespace MelraZo.Servers
                 return Text(200, id);
             }
             var form = ReadForm(request);
-            KeyValuePair<string, byte[]> file, description;
+            KeyValuePair<string, byte[]> file, description, title;
             if (!form.TryGetValue("file", out file)) return Text(400, "No file.");
             Save(Path.Combine(dir, id, SafeName(file.Key)), file.Value);
             if (form.TryGetValue("description", out description)) Save(Path.Combine(dir, id, "description.txt"), description.Value);
+            if (form.TryGetValue("title", out title)) Save(Path.Combine(dir, id, "title.txt"), title.Value);
             return Text(200, id);
         }
 

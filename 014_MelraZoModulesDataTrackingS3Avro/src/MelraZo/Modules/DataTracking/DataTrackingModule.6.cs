@@ -33,9 +33,8 @@ namespace MelraZo.Modules.DataTracking
 
         public async Task Release()
         {
-            SendToGoogle(() => AppService.IsShutdownFromSystray
-                ? CortexGAHitsTracker.Instance.SendExitCortexWithManualHitAsync()
-                : CortexGAHitsTracker.Instance.SendExitCortexWithClosingComputerHitAsync());
+            // Both exits that release the modules (systray and main UI) are the user's own.
+            SendToGoogle(() => CortexGAHitsTracker.Instance.SendExitCortexWithManualHitAsync());
             await SendExitToS3Avro(AppService.IsShutdownFromSystray);
             ReleaseS3Avro();
         }
