@@ -161,12 +161,23 @@ namespace Ixtelin.GameCaster.Common
                 await XSplitGameCasterEx.Instance.InitlizeAsync(_logger);
                 XSplitGameCasterEx.Instance.StreamEvent -= XSplitGameCasterEx_StreamEvent;
                 XSplitGameCasterEx.Instance.StreamEvent += XSplitGameCasterEx_StreamEvent;
+                XSplitGameCasterEx.Instance.RecordingStart -= XSplitGameCasterEx_RecordingStart;
+                XSplitGameCasterEx.Instance.RecordingStart += XSplitGameCasterEx_RecordingStart;
                 await RefreshDevicesAsync();
             }
             catch (Exception ex)
             {
                 PrintLog($"InitModule engine Ex:{ex}", true);
             }
+        }
+
+        /// <summary>
+        /// The file a recording goes to is known: its thumbnail (the current frame) is saved beside
+        /// it under the same name with .png, where the media list looks for it.
+        /// </summary>
+        private void XSplitGameCasterEx_RecordingStart(object sender, string filePath)
+        {
+            XSplitGameCasterEx.Instance.CaptureVideoImage(Path.ChangeExtension(filePath, "png"), ImageType.PNG);
         }
 
         private async void FPSConfigManager_InGameSaveConfig(object sender, string json)
@@ -371,8 +382,10 @@ namespace Ixtelin.GameCaster.Common
             {
                 return name;
             }
+            // As the media list (GameCasterService) names the game's folder: each invalid character
+            // becomes a space, "A:B" gives "A B".
             var invalid = Path.GetInvalidFileNameChars();
-            return new string(name.Where(m => !invalid.Contains(m)).ToArray());
+            return new string(name.Select(m => invalid.Contains(m) ? ' ' : m).ToArray()).Trim();
         }
 
         public async Task<string> GetGameNameFromCortex(int pid)
@@ -837,7 +850,8 @@ namespace Ixtelin.GameCaster.Common
                 await engine.SetStreamingFPS(stream.FPS);
             }
             await engine.SetStreamingEncoder(stream.Encoder);
-            await engine.SetStreamingDelayAsync(stream.IsDelay ? stream.Delay : 0);
+            // The delay is kept in seconds; the engine takes milliseconds.
+            await engine.SetStreamingDelayAsync(stream.IsDelay ? stream.Delay * 1000 : 0);
             await engine.SetStreamingCopyToLocalAsync(stream.SaveCopyToLocal);
 
             var result = await wrapper.StartStreamingAsync(xsplitGame, info, parameter);

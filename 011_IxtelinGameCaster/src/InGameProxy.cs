@@ -86,8 +86,9 @@ namespace Ixtelin.GameCaster
         private async void DeviceConfig_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Speaker and microphone changes are applied at once, outside delayExecuter. Only the
-            // save below goes through it.
-            if (e.PropertyName == "SelectedSpeakerIndex")
+            // save below goes through it. A choice copied in from the client (IputData) sets the
+            // index through its Id, so only the Id's change is raised then.
+            if (e.PropertyName == "SelectedSpeakerIndex" || e.PropertyName == "SelectedSpeakerId")
             {
                 var config = sender as DeviceConfig;
                 // When the none entry is chosen, recording of that source is switched off before
@@ -101,7 +102,7 @@ namespace Ixtelin.GameCaster
 
             }
 
-            if (e.PropertyName == "SelectedMicrophoneIndex")
+            if (e.PropertyName == "SelectedMicrophoneIndex" || e.PropertyName == "SelectedMicrophoneId")
             {
                 var config = sender as DeviceConfig;
                 if (config.IsNoneMic(config.SelectedMicrophoneIndex))

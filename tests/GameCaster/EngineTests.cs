@@ -1,10 +1,14 @@
+using System.IO;
 using System.Linq;
 using Ixtelin.GameCaster;
 using Ixtelin.GameCaster.Common;
 using Ixtelin.GameCaster.Common.Capture;
 using Ixtelin.GameCaster.Common.Configs;
 using Ixtelin.GameCaster.Common.Serializer;
+using Ixtelin.GameCaster.Common.Models;
 using Ixtelin.GameCaster.Common.Stream;
+using Ixtelin.GameCaster.Models;
+using MelraZo.Services.Gamecaster;
 using Xunit;
 
 namespace MelraZo.Tests.GameCaster
@@ -86,6 +90,26 @@ namespace MelraZo.Tests.GameCaster
             Assert.False(FPSService.Instance.HandleCommandAsync(1, "SetIsShowFPS", "yes").Result.IsSuccess);
             Assert.Same(FPSConfigManager.AllConfig.FPSConfig, FPSService.Instance.HandleCommandAsync(1, "RequestFPSConfig", null).Result.Data);
             Assert.Null(FPSService.Instance.HandleCommandAsync(1, "NoSuchCommand", null).Result);
+        }
+
+        [Fact]
+        public void ScreenshotsOfAGameGoIntoTheFolderItsMediaListReads()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "MelraZoTest_Screenshots_" + System.Guid.NewGuid().ToString("N"));
+            Init(new FakeActivation());
+            FPSConfigManager.InitlizeConfig(AllConfig.CreateDefaultConfig());
+            FPSConfigManager.AllConfig.CommonConfig.CaptureFileSaveDirectory = root;
+            try
+            {
+                // No engine runs here, so no picture is taken; the game's folder is made first.
+                FPSService.Instance.CaptureImageAsync(new XsplitGame() { wndname = "A/B", pid = "1", handle = "1" }, TriggerType.Hotkey).Wait();
+
+                Assert.True(Directory.Exists(Path.Combine(root, "Screenshots", GameCasterService.RemoveInvalidChars("A/B"))));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Ixtelin.GameCaster;
 using Ixtelin.GameCaster.Common;
 using Ixtelin.GameCaster.Common.Configs;
+using Ixtelin.GameCaster.Common.Device;
 using Ixtelin.GameCaster.Common.InputInterface;
 using Ixtelin.GameCaster.Common.Serializer;
 using Ixtelin.GameCaster.Common.Stream;
@@ -141,6 +142,36 @@ namespace MelraZo.Tests.Host
                 devices.DeviceChange(DeviceEvent.DBT_DEVICEARRIVAL);
                 var config = JsonHelper.JsonDeserialize<AllConfig>(client.Sent(CommandDefines.ToClientDeviceChanged));
                 Assert.Equal(61, config.CommonConfig.MicVolume);
+            }
+            finally
+            {
+                await FPSService.Instance.CleanupAsync();
+            }
+        }
+
+        [Fact]
+        public async Task SpeakerAndMicrophoneChosenOnTheClientAreAppliedByTheEngine()
+        {
+            var client = new ClientSide();
+            try
+            {
+                await client.InitlizeGameCasterAsync();
+                var device = FPSConfigManager.AllConfig.DeviceConfig;
+                device.Speakers = new ObservableCollectionEX<Speaker>(new[] { new Speaker { Id = "none", Name = "None" }, new Speaker { Id = "s", Name = "S" } });
+                device.Microphones = new ObservableCollectionEX<Microphone>(new[] { new Microphone { Id = "none", Name = "None" }, new Microphone { Id = "m", Name = "M" } });
+                device.SelectedSpeakerIndex = 1;
+                device.SelectedMicrophoneIndex = 1;
+                FPSConfigManager.AllConfig.CommonConfig.RecordMic = true;
+
+                // The client's device page picks "None" for both; its DeviceConfig comes over whole.
+                var chosen = JsonHelper.JsonDeserialize<DeviceConfig>(JsonHelper.JsonSerialize(device));
+                chosen.SelectedSpeakerIndex = 0;
+                chosen.SelectedMicrophoneIndex = 0;
+                client.Command(CommandDefines.CommandSetConfig, new ConfigCarrier() { Config = chosen, ConfigTypeName = "DeviceConfig" });
+
+                Assert.Equal(0, device.SelectedSpeakerIndex);
+                Assert.False(FPSConfigManager.AllConfig.CommonConfig.RecordAudio);
+                Assert.False(FPSConfigManager.AllConfig.CommonConfig.RecordMic);
             }
             finally
             {
