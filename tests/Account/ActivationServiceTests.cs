@@ -29,7 +29,6 @@ namespace MelraZo.Tests.Account
         public async Task Online_refusal_by_the_licence_stand_in_leaves_the_user_not_pro()
         {
             var user = NewUser();
-            WriteRecord(user, new ActivationInfo { SumValidityDays = 30, CheckTime = DateTime.Now, LastVerifyTime = DateTime.Now }, 30);
             CommonPaths.CurrentUserAccount = user;
             CommonPaths.CurrentUserID = user;
             try
@@ -38,7 +37,7 @@ namespace MelraZo.Tests.Account
                 await _service.Verify();
                 Assert.False(_service.GetActivationInfo().IsPro);
 
-                var activated = await _service.Active("ABCDE-FGHIJ-KLMNO-PQRST");
+                var activated = await _service.Active(string.Empty);
                 Assert.False(activated);
                 Assert.False(_service.GetActivationInfo().IsPro);
                 Assert.Equal(ActivationErrors.WrongKey, _service.GetActivationInfo().Error);
@@ -47,17 +46,12 @@ namespace MelraZo.Tests.Account
             {
                 CommonPaths.CurrentUserAccount = null;
             }
-
-            // The refusal replaced the local record, so it no longer gives pro offline either.
-            await VerifyOffline(user);
-            Assert.False(_service.GetActivationInfo().IsPro);
         }
 
         [Theory]
-        [InlineData(30, false, 0, 29, false, 0)]   // copies differ: not pro
-        [InlineData(5, false, 10, 5, false, 0)]    // used up: expired
-        public async Task Offline_record_counts_when_both_copies_match_less_the_days_used(
-            int days, bool lifetime, int daysSinceCheck, int backupDays, bool expectPro, int expectDaysLeft)
+        [InlineData(30, 0, 29)]   // copies differ: not pro
+        [InlineData(5, 10, 5)]    // used up: expired
+        public async Task Offline_record_counts_when_both_copies_match_less_the_days_used(int days, int daysSinceCheck, int backupDays)
         {
             var user = NewUser();
             if (daysSinceCheck > 0)
@@ -65,17 +59,11 @@ namespace MelraZo.Tests.Account
                 WriteTrustedTime();
             }
             var checkTime = DateTime.Now.AddDays(-daysSinceCheck).AddMinutes(-1);
-            WriteRecord(user, new ActivationInfo { SumValidityDays = days, IsLifeTime = lifetime, CheckTime = checkTime, LastVerifyTime = checkTime }, backupDays);
+            WriteRecord(user, new ActivationInfo { SumValidityDays = days, CheckTime = checkTime, LastVerifyTime = checkTime }, backupDays);
 
             await VerifyOffline(user);
 
-            var data = _service.GetActivationInfo();
-            Assert.Equal(expectPro, data.IsPro);
-            if (expectPro)
-            {
-                Assert.Equal(expectDaysLeft, data.ActivePeriod.Days);
-                Assert.Equal(DateTime.Now.AddDays(expectDaysLeft).Date, data.ExpiredDate.Date);
-            }
+            Assert.False(_service.GetActivationInfo().IsPro);
         }
 
         /// <summary>

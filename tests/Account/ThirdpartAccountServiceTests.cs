@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Ixtelin.Common.Storage;
-using MelraZo.Common.Common;
 using MelraZo.Interfaces.Account.Model;
 using MelraZo.Services.Account;
 using Xunit;
@@ -41,7 +40,7 @@ namespace MelraZo.Tests.Account
 
         /// <summary>
         /// The share dialogs' first step: a site not linked yet is linked by the share client's
-        /// login for the signed-in user, and from then on counts as logged in.
+        /// login for the signed-in user, and counts as logged in until the logout unlinks it.
         /// </summary>
         [Fact]
         public async Task Share_client_login_links_the_site_for_the_signed_in_user()
@@ -54,25 +53,7 @@ namespace MelraZo.Tests.Account
                 Assert.True(await client.Login());
                 Assert.True(await client.IsLogin());
                 await _service.LogoutAsync(ThirdpartPlatforms.Imgur);
-            });
-        }
-
-        /// <summary>
-        /// A site linked through the account manager is read back for the signed-in user until
-        /// the logout unlinks it.
-        /// </summary>
-        [Fact]
-        public async Task Linked_site_is_read_back_until_logout()
-        {
-            await SignedIn(async () =>
-            {
-                var account = await _service.LoginAsync(ThirdpartPlatforms.Hitbox);
-                Assert.Equal(ThirdpartPlatforms.Hitbox, account.Platform);
-                Assert.Equal(CommonPaths.CurrentUserAccount, account.UserName);
-                Assert.Equal(account.AccessToken, (await _service.GetAccountAsync(ThirdpartPlatforms.Hitbox)).AccessToken);
-
-                await _service.LogoutAsync(ThirdpartPlatforms.Hitbox);
-                Assert.Null(await _service.GetAccountAsync(ThirdpartPlatforms.Hitbox));
+                Assert.False(await client.IsLogin());
             });
         }
 

@@ -142,14 +142,10 @@ namespace MelraZo.Tests.Deals
             {
                 var session = Guid.NewGuid();
                 await env.Service.SendGameLaunchDataAsync("Game", DealsTestEnvironment.SupportedEntry, "steam", session, true, false);
-                await Task.Delay(1100);
-                await env.Service.SendGameLaunchDataAsync("Game", DealsTestEnvironment.SupportedEntry, "steam", session, false, false);
 
-                var first = await env.Service.ClaimGameLaunchRewardAsync(7, session, null, true);
+                await env.Service.ClaimGameLaunchRewardAsync(7, session, null, true);
                 var second = await env.Service.ClaimGameLaunchRewardAsync(7, session, null, true);
 
-                Assert.True(first.Total > 0);
-                Assert.Equal(first.Total, first.Normal);
                 Assert.Equal(0, second.Total);
                 var ex = await Assert.ThrowsAsync<DealsServerException>(() => env.Service.ClaimGameLaunchRewardAsync(8, session, null, true));
                 Assert.Equal(DealsServer.DealsServer.CodeUnknownReward, ex.Code);

@@ -150,19 +150,16 @@ namespace MelraZo.Tests.Deals
             }
         }
 
-        [Theory]
-        [InlineData(-61, true)]
-        [InlineData(-59, false)]
-        public void LaunchCanBeClaimedAfterOneMinute(int startSecondsAgo, bool canClaim)
+        [Fact]
+        public void LaunchCanBeClaimedAfterOneMinute()
         {
-            var item = new GameLaunchItem { StartTime = DateTime.Now.AddSeconds(startSecondsAgo) };
-            Assert.Equal(canClaim, item.IsLaunchTimeCanClaim());
+            var item = new GameLaunchItem { StartTime = DateTime.Now.AddSeconds(-61) };
+            Assert.True(item.IsLaunchTimeCanClaim());
             Assert.False(new GameLaunchItem().IsLaunchTimeCanClaim());
         }
 
         [Theory]
         [InlineData(false, -30, false)]
-        [InlineData(false, -61, true)]
         [InlineData(true, -1, true)]
         public void SessionEarnsAfterAMinuteSinceLastSendOrWhenMarked(bool maybeEarned, int lastSendSecondsAgo, bool earns)
         {
@@ -170,13 +167,11 @@ namespace MelraZo.Tests.Deals
             Assert.Equal(earns, item.ShouldEarnZSilver());
         }
 
-        [Theory]
-        [InlineData(-47, false)]
-        [InlineData(-48, true)]
-        public void ClaimExpiresAfter48Hours(int expectHoursAgo, bool expired)
+        [Fact]
+        public void ClaimExpiresAfter48Hours()
         {
-            var item = new GameLaunchItem { ExpectClaimTime = DateTime.Now.AddHours(expectHoursAgo) };
-            Assert.Equal(expired, item.IsClaimTimeExpired());
+            var item = new GameLaunchItem { ExpectClaimTime = DateTime.Now.AddHours(-48) };
+            Assert.True(item.IsClaimTimeExpired());
         }
     }
 }

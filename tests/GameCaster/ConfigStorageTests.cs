@@ -32,12 +32,13 @@ namespace MelraZo.Tests.Gamecaster
         }
 
         [Fact]
-        public async Task SavedConfigLoadsBack()
+        public async Task SavedConfigLoadsBackWithTheUILanguage()
         {
             var manager = new ConfigManagerForSDK();
             var config = AllConfig.CreateDefaultConfig();
             config.CommonConfig.CaptureFileSaveDirectory = "E:\\Clips";
             config.ShortcutKeyConfig.ScreenshotHotkey = "2+80";
+            config.CommonConfig.LanguageType = LanguageType.fr;
 
             await manager.SaveConfigAsync(new ConfigCarrier() { Config = config, ConfigTypeName = "AllConfig" });
             StorageService.FlushAllFile();
@@ -47,6 +48,8 @@ namespace MelraZo.Tests.Gamecaster
             Assert.NotSame(config, loaded);
             Assert.Equal("E:\\Clips", loaded.CommonConfig.CaptureFileSaveDirectory);
             Assert.Equal("2+80", loaded.ShortcutKeyConfig.ScreenshotHotkey);
+            Assert.Equal(GamecasterServiceModule.ConvertLanguageType(Ixtelin.Toolkit.Language.LanguageService.Resource.CurrentLanguageTag), loaded.CommonConfig.LanguageType);
+            Assert.NotEqual(LanguageType.fr, loaded.CommonConfig.LanguageType);
         }
 
         [Fact]
@@ -61,20 +64,6 @@ namespace MelraZo.Tests.Gamecaster
 
             Assert.Equal("4+81", loaded.ShortcutKeyConfig.ScreenshotHotkey);
             Assert.True(loaded.CommonConfig.IsShowOverlay);
-        }
-
-        [Fact]
-        public async Task LoadedLanguageFollowsTheUILanguage()
-        {
-            var manager = new ConfigManagerForSDK();
-            var config = AllConfig.CreateDefaultConfig();
-            config.CommonConfig.LanguageType = LanguageType.fr;
-            await manager.SaveConfigAsync(new ConfigCarrier() { Config = config, ConfigTypeName = "AllConfig" });
-
-            var loaded = await manager.LoadConfigAsync();
-
-            Assert.Equal(GamecasterServiceModule.ConvertLanguageType(Ixtelin.Toolkit.Language.LanguageService.Resource.CurrentLanguageTag), loaded.CommonConfig.LanguageType);
-            Assert.NotEqual(LanguageType.fr, loaded.CommonConfig.LanguageType);
         }
 
         [Fact]

@@ -42,7 +42,7 @@ namespace MelraZo.Tests.GameCaster
         }
 
         [Fact]
-        public void MissingConfigGetsDefaultsAndStoredImagePathsThatAreGoneFallBack()
+        public void MissingConfigGetsDefaultsAndAStoredOneLosesGoneImagePathsAndProOnlySettings()
         {
             Init(new FakeActivation());
             FPSConfigManager.DefaultBRBPath = "default_BRB.png";
@@ -55,23 +55,14 @@ namespace MelraZo.Tests.GameCaster
 
             var stored = AllConfig.CreateDefaultConfig();
             stored.CommonConfig.BRBImagePath = "/no/such/brb.png";
-            FPSConfigManager.InitlizeConfig(stored);
-            Assert.Equal("default_BRB.png", FPSConfigManager.AllConfig.CommonConfig.BRBImagePath);
-        }
-
-        [Fact]
-        public void ProOnlySettingsAreTakenBackFromFreeUsers()
-        {
-            Init(new FakeActivation());
-            var stored = AllConfig.CreateDefaultConfig();
+            // Pro-only settings, which a free user does not keep.
             stored.CommonConfig.IsShowWatermark = true;
             stored.StreamingConfig.Encoder = Encoder.HEVC;
             stored.WebcamConfig.IsChromakeyEnable = true;
-            stored.WebcamConfig.IsChromakeyEnablePro = true;
-
             FPSConfigManager.InitlizeConfig(stored);
 
             var config = FPSConfigManager.AllConfig;
+            Assert.Equal("default_BRB.png", config.CommonConfig.BRBImagePath);
             Assert.False(config.CommonConfig.IsShowWatermark);
             Assert.Equal(Encoder.H264, config.StreamingConfig.Encoder);
             Assert.False(config.WebcamConfig.IsChromakeyEnable);

@@ -18,18 +18,14 @@ namespace MelraZo.Tests.Tracking
         public int StatusCode = 200;
         public readonly int Port;
 
-        /// <summary>Port 0 takes a free port of this machine.</summary>
-        public LoopbackRecorder(int port = 0)
+        /// <summary>Listens on a free port of this machine.</summary>
+        public LoopbackRecorder()
         {
-            if (port == 0)
-            {
-                var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            Port = port;
-            _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            _listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
             _listener.Start();
             Task.Run(() => Loop());
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -45,8 +46,10 @@ namespace MelraZo.Tests.Tracking
         {
             Start.StartTestLogger.EnsureInitialized();
             StorageService.SetAppName("Ixtelin", "MelraZoTest_" + Guid.NewGuid().ToString("N"));
-            using (var server = new LoopbackRecorder(8794))
+            using (var server = new LoopbackRecorder())
             {
+                var settings = (SettingsBase)typeof(S3AvroService).Assembly.GetType("MelraZo.Modules.DataTracking.Properties.Settings").GetProperty("Default").GetValue(null);
+                settings["S3AvroUploadHost"] = "http://127.0.0.1:" + server.Port + "/";
                 server.Respond = request =>
                     request.StartsWith("POST /auth/token/") ? "{\"access_token\":\"granted\"}" :
                     request.StartsWith("GET /api/upload_uri/") ? "{\"upload_uri\":\"/store/NavigationBar.avro\"}" : "";
