@@ -39,7 +39,6 @@ namespace Ixtelin.GameCaster.Common
         private IGamesManagerService _gamesManagerService;
         private IShareService _shareService;
         private IGameCasterDetectModule _gameCasterDetectModule;
-        private ILanguage _language;
 
         private CompositionContainer _container;
         private List<Encoder> cacheEncoderList;
@@ -83,7 +82,6 @@ namespace Ixtelin.GameCaster.Common
             _gamesManagerService = gamesManagerService;
             _shareService = shareService;
             _gameCasterDetectModule = gameCasterDetectModule;
-            _language = ilanguage;
             StreamManager.Instance.Initlize(streamAuthorizations);
 
             if (_activationInfoService != null)

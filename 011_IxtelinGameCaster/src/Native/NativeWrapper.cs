@@ -7,8 +7,6 @@ namespace Ixtelin.GameCaster.Native.NativeWrapper
     {
         public enum StandardDevice : int
         {
-            Input = -10,
-            Output = -11,
             Error = -12,
         }
 

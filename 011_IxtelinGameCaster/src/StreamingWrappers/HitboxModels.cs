@@ -52,9 +52,6 @@ namespace Ixtelin.GameCaster.StreamingWrappers
     /// <summary>A socket.io event from the chat server; each arg is a JSON text.</summary>
     public class ServerResult
     {
-        [JsonProperty("name")]
-        public string Name { get; set; }
-
         [JsonProperty("args")]
         public List<string> Args { get; set; }
     }

@@ -34,15 +34,15 @@ namespace MelraZo.Toolkit.Controls
                 {
                     byte[] data = Read(request.UriSource);
                     cancellationToken.ThrowIfCancellationRequested();
-                    result = new AsyncBitmapResult(request, Decode(data), null);
+                    result = new AsyncBitmapResult(request, Decode(data));
                 }
                 catch (OperationCanceledException)
                 {
                     return;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    result = new AsyncBitmapResult(request, null, ex);
+                    result = new AsyncBitmapResult(request, null);
                 }
 
                 if (cancellationToken.IsCancellationRequested || callback == null) return;

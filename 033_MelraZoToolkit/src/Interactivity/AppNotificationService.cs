@@ -90,7 +90,7 @@ namespace MelraZo.Toolkit.Interactivity
 
         private static void OnNotReadCountChanged()
         {
-            NotReadCountChanged?.Invoke(null, new AppNotificationNotRreadCountArgs(NotReadCount));
+            NotReadCountChanged?.Invoke(null, new AppNotificationNotRreadCountArgs());
         }
     }
 }

@@ -11,8 +11,6 @@ namespace MelraZo.Toolkit.Interactivity
     {
         object Content { get; set; }
 
-        string Title { get; set; }
-
         InlineDialogStyles DialogStyle { get; set; }
 
         event EventHandler Closed;

@@ -10,7 +10,6 @@ namespace Ixtelin.GameCaster.Models.Native
     {
         public event EventHandler<ConnEventArgs> ConnEvent;
         public event EventHandler<CommEventArgs> CommEvent;
-        public event EventHandler<string> RawCommEvent;
 
         public void OnConnEvent(string Event, string Code, string Address)
         {
@@ -24,7 +23,6 @@ namespace Ixtelin.GameCaster.Models.Native
 
         public void OnRawCommEvent(string Data)
         {
-            RawCommEvent?.Invoke(this, Data);
         }
     }
 

@@ -41,10 +41,8 @@ namespace Ixtelin.GameCasterEx.ConcreteGameCasterService
         private TaskCompletionSource<bool> _hostReady = new TaskCompletionSource<bool>();
         private TaskCompletionSource<bool> _hostInitialized = new TaskCompletionSource<bool>();
         private IntPtr _hostHandle = IntPtr.Zero;
-        private Process _hostProcess;
         private StreamAuthorization[] _streamAuthorizations;
         private IGamecasterLogger _logger;
-        private ISystemManager _systemManager;
         private readonly ServiceStatus _status = new ServiceStatus();
         private readonly Stopwatch _streamingStopwatch = new Stopwatch();
         private readonly Stopwatch _recordingStopwatch = new Stopwatch();
@@ -370,7 +368,6 @@ namespace Ixtelin.GameCasterEx.ConcreteGameCasterService
         {
             ConfigManager = iconfigManager;
             ActivationInfoService = activationInfoService;
-            _systemManager = systemManager;
             GamesManagerService = gamesManagerService;
             _streamAuthorizations = streamAuthorizations;
             _logger = logger;
@@ -399,7 +396,7 @@ namespace Ixtelin.GameCasterEx.ConcreteGameCasterService
                 }
                 var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, HostFileName);
                 var handle = _msgHelper.HwndSource == null ? IntPtr.Zero : _msgHelper.HwndSource.Handle;
-                _hostProcess = Process.Start(path, $"{Process.GetCurrentProcess().Id} {handle.ToInt32()}");
+                Process.Start(path, $"{Process.GetCurrentProcess().Id} {handle.ToInt32()}");
                 var started = await Task.WhenAny(_hostInitialized.Task, Task.Delay(TimeSpan.FromSeconds(60)));
                 if (started != _hostInitialized.Task)
                 {
