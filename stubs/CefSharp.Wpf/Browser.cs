@@ -5,13 +5,8 @@ namespace CefSharp
 {
     public enum CefErrorCode
     {
-        None = 0,
         Failed = -2,
-        Aborted = -3,
-        InternetDisconnected = -106,
-        NameNotResolved = -105,
-        ConnectionRefused = -102,
-        ConnectionTimedOut = -118
+        Aborted = -3
     }
 
     public interface IFrame
@@ -28,15 +23,12 @@ namespace CefSharp
 
     public class LoadErrorEventArgs : EventArgs
     {
-        public LoadErrorEventArgs(IFrame frame, CefErrorCode errorCode, string errorText, string failedUrl)
+        public LoadErrorEventArgs(CefErrorCode errorCode, string errorText, string failedUrl)
         {
-            Frame = frame;
             ErrorCode = errorCode;
             ErrorText = errorText;
             FailedUrl = failedUrl;
         }
-
-        public IFrame Frame { get; private set; }
 
         public CefErrorCode ErrorCode { get; private set; }
 
@@ -57,15 +49,6 @@ namespace CefSharp
 
     public class FrameLoadEndEventArgs : EventArgs
     {
-        public FrameLoadEndEventArgs(string url, int httpStatusCode)
-        {
-            Url = url;
-            HttpStatusCode = httpStatusCode;
-        }
-
-        public string Url { get; private set; }
-
-        public int HttpStatusCode { get; private set; }
     }
 
     public class LoadingStateChangedEventArgs : EventArgs

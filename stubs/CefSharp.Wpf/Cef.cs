@@ -57,11 +57,8 @@ namespace CefSharp
 
         public int RemoteDebuggingPort { get; set; }
 
-        public bool IsOffScreenRenderingBestPerformance { get; private set; }
-
         public void SetOffScreenRenderingBestPerformanceArgs()
         {
-            IsOffScreenRenderingBestPerformance = true;
         }
     }
 }

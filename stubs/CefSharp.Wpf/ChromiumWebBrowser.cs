@@ -91,8 +91,8 @@ namespace CefSharp.Wpf
 
             SetIsLoading(true);
             FrameLoadStart?.Invoke(this, new FrameLoadStartEventArgs(address));
-            LoadError?.Invoke(this, new LoadErrorEventArgs(null, CefErrorCode.Failed, "No browser engine.", address));
-            FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs(address, 0));
+            LoadError?.Invoke(this, new LoadErrorEventArgs(CefErrorCode.Failed, "No browser engine.", address));
+            FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs());
             SetIsLoading(false);
         }
 

@@ -214,7 +214,7 @@ namespace ChatSharp
         /// <summary>Handles one line from the server.</summary>
         internal void HandleLine(string line)
         {
-            RawMessageReceived?.Invoke(this, new RawMessageEventArgs(line, false));
+            RawMessageReceived?.Invoke(this, new RawMessageEventArgs(line));
 
             string prefix = null;
             var rest = line;
@@ -366,9 +366,8 @@ namespace ChatSharp.Events
 
     public class RawMessageEventArgs : EventArgs
     {
-        public RawMessageEventArgs(string message, bool outgoing) { Message = message; Outgoing = outgoing; }
+        public RawMessageEventArgs(string message) { Message = message; }
         public string Message { get; set; }
-        public bool Outgoing { get; set; }
     }
 
     /// <summary>One part of a channel's user list (a 353 reply): the names as sent.</summary>

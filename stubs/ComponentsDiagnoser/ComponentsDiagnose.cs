@@ -36,7 +36,6 @@ namespace ComponentsDiagnoser
 
     public class DownloadItem
     {
-        public string Name { get; set; }
         public Exception Error { get; set; }
     }
 
@@ -92,7 +91,7 @@ namespace ComponentsDiagnoser
 
         private async Task Download(string name, string uri, string directory, string md5, DownloadFileType type)
         {
-            var item = new DownloadItem { Name = name };
+            var item = new DownloadItem();
             try
             {
                 if (type == DownloadFileType.Encrypt)

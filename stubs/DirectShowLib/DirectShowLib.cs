@@ -27,15 +27,6 @@ namespace DirectShowLib
         Video_SCART,
         Video_Black,
         Audio_Tuner = 0x1000,
-        Audio_Line,
-        Audio_Mic,
-        Audio_AESDigital,
-        Audio_SPDIFDigital,
-        Audio_SCSI,
-        Audio_AUX,
-        Audio_1394,
-        Audio_USB,
-        Audio_AudioDecoder,
     }
 
     /// <summary>A GUID passed by pointer, so that null can be passed too.</summary>
@@ -48,16 +39,6 @@ namespace DirectShowLib
         public DsGuid(Guid g)
         {
             guid = g;
-        }
-
-        public static implicit operator Guid(DsGuid g)
-        {
-            return g.guid;
-        }
-
-        public static implicit operator DsGuid(Guid g)
-        {
-            return new DsGuid(g);
         }
     }
 
@@ -141,7 +122,7 @@ namespace DirectShowLib
     }
 
     /// <summary>A DirectShow device of one category, by its moniker.</summary>
-    public class DsDevice : IDisposable
+    public class DsDevice
     {
         public IMoniker Mon { get; private set; }
 
@@ -183,15 +164,6 @@ namespace DirectShowLib
             }
             Marshal.ReleaseComObject(devEnum);
             return result.ToArray();
-        }
-
-        public void Dispose()
-        {
-            if (Mon != null)
-            {
-                Marshal.ReleaseComObject(Mon);
-                Mon = null;
-            }
         }
     }
 }

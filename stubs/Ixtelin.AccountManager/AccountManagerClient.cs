@@ -41,8 +41,6 @@ namespace Ixtelin.AccountManager
 
         public ConnectedAccountClient ConnectedAccounts { get; private set; }
 
-        private bool IsAutoRegistrationStarted { get; set; }
-
         #region Sign-in
 
         public IxtelinUser GetCurrentUser()
@@ -117,12 +115,10 @@ namespace Ixtelin.AccountManager
 
         public void StartAutoRegistration()
         {
-            IsAutoRegistrationStarted = true;
         }
 
         public void StopAutoRegistration()
         {
-            IsAutoRegistrationStarted = false;
         }
 
         #endregion

@@ -11,18 +11,15 @@ namespace Ixtelin.AccountManager
         UnofficialUser,
         Success,
         Failed,
-        Cancelled,
     }
 
     public enum LogoutReason
     {
         UserRequest,
-        ApplicationRequest,
     }
 
     public enum UserOnlineState
     {
-        Offline,
         Online,
     }
 
@@ -104,7 +101,6 @@ namespace Ixtelin.AccountManager
     {
         Ok,
         UnknownError,
-        Cancelled,
     }
 
     public class IxtelinUser
@@ -183,9 +179,6 @@ namespace Ixtelin.AccountManager
     {
         public enum SyncAction
         {
-            None,
-            Uploaded,
-            Downloaded,
             Conflicted,
         }
 

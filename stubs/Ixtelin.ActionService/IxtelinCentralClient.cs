@@ -1,6 +1,6 @@
 // Stand-in for the maker's Ixtelin.ActionService library: the client of the desktop centre host.
-// No centre host runs on this machine, so the client keeps what the app hands it and writes each
-// request to the trace; nothing is shown and the host never asks the app to exit.
+// No centre host runs on this machine, so the client writes each request to the trace; nothing is
+// shown and the host never asks the app to exit.
 using System;
 using System.Diagnostics;
 
@@ -15,13 +15,8 @@ namespace Ixtelin.ActionService
     {
         public event EventHandler<AppExitEventArgs> ExitApp;
 
-        private SystemTrayRoot SystemTray { get; set; }
-
-        private FeedbackData FeedbackTemplate { get; set; }
-
         public void SetSystemTray(SystemTrayRoot root)
         {
-            SystemTray = root;
             Trace.WriteLine(string.Format("[centre stand-in] tray set for {0} ({1} items)", root.Application, root.Items.Count));
         }
 
@@ -32,7 +27,6 @@ namespace Ixtelin.ActionService
 
         public void SetFeedbackTemplate(IxtelinApps application, FeedbackData data)
         {
-            FeedbackTemplate = data;
         }
 
         public void ShowFeedbackPage(IxtelinApps application)
@@ -47,7 +41,6 @@ namespace Ixtelin.ActionService
 
         public void Dispose()
         {
-            SystemTray = null;
         }
     }
 }

@@ -17,7 +17,6 @@ namespace Ixtelin.ActionService
     {
         public enum SpecialType
         {
-            Normal,
             CommandItem,
         }
 
@@ -25,12 +24,10 @@ namespace Ixtelin.ActionService
         {
             Id = Guid.NewGuid();
             Text = text;
-            Tag = tag;
         }
 
         public Guid Id { get; private set; }
         public string Text { get; set; }
-        public string Tag { get; set; }
         public SpecialType Type { get; set; }
         public bool Checked { get; set; }
         public bool IsCheckable { get; set; }

@@ -374,8 +374,6 @@ namespace Ixtelin.DalveLioCommon
 
     public interface IFinishedInstallationViewModel
     {
-        bool IsUninstallMode { get; }
-
         ICommand LaunchCommand { get; }
 
         ICommand CloseCommand { get; }
@@ -386,7 +384,6 @@ namespace Ixtelin.DalveLioCommon
         public FinishedInstallationViewModel(IRegionManager regionManager, IEventAggregator eventAggregator, IModuleRegistrationHelper moduleRegistrationHelper, IProcessStarter processStarter, [Dependency("IsUninstallMode")] bool isUninstallMode)
             : base(regionManager, eventAggregator)
         {
-            this.IsUninstallMode = isUninstallMode;
             this.LaunchCommand = new DelegateCommand(
                 () =>
                 {
@@ -396,8 +393,6 @@ namespace Ixtelin.DalveLioCommon
                 },
                 () => !isUninstallMode);
         }
-
-        public bool IsUninstallMode { get; private set; }
 
         public ICommand LaunchCommand { get; private set; }
     }

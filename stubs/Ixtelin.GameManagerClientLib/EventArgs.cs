@@ -18,7 +18,6 @@ namespace Ixtelin.GameManagerClientLib
     public class GameSignatureWithPath
     {
         public GameSignature signature;
-        public string path;
     }
 
     public class GameSignatureWithPathEventArgs : EventArgs
@@ -29,7 +28,6 @@ namespace Ixtelin.GameManagerClientLib
     public class GameSignatureWithPid
     {
         public GameSignature signature;
-        public int pid;
     }
 
     public class GameSignatureWithPidEventArgs : EventArgs

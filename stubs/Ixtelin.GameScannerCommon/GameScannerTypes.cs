@@ -44,7 +44,6 @@ namespace Ixtelin.GameScannerCommon.Common
         [Flags]
         public enum DetectMethod
         {
-            NONE = 0,
             HARD_DRIVERS = 1,
             XML = 2,
         }
@@ -90,7 +89,6 @@ namespace Ixtelin.GameScannerCommon
     public enum EgidDownloadStatus
     {
         DownloadSucceeded,
-        DownloadFailed,
     }
 
     /// <summary>

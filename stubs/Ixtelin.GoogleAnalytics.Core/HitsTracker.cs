@@ -15,7 +15,6 @@ namespace Ixtelin.GoogleAnalytics.Core
 {
     public enum SendMethod
     {
-        Get,
         Post
     }
 
@@ -70,9 +69,7 @@ namespace Ixtelin.GoogleAnalytics.Core
                     {
                         client.DefaultRequestHeaders.TryAddWithoutValidation(header.Key, header.Value);
                     }
-                    HttpResponseMessage response = method == SendMethod.Post
-                        ? await client.PostAsync(endpoint, new StringContent(payload, Encoding.UTF8, "application/x-www-form-urlencoded"))
-                        : await client.GetAsync(endpoint + "?" + payload);
+                    HttpResponseMessage response = await client.PostAsync(endpoint, new StringContent(payload, Encoding.UTF8, "application/x-www-form-urlencoded"));
                     return new SendingHitResult(response.IsSuccessStatusCode, payload, null);
                 }
             }

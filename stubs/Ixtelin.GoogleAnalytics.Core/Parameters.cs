@@ -15,7 +15,6 @@ namespace Ixtelin.GoogleAnalytics.Core.Parameters
 
     public enum BooleanFlag
     {
-        False = 0,
         True = 1
     }
 

@@ -11,9 +11,7 @@ namespace Microsoft.Practices.Prism.Logging
 
     public enum Priority
     {
-        None,
         High,
-        Medium,
         Low
     }
 

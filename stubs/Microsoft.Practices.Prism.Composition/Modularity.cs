@@ -31,11 +31,6 @@ namespace Microsoft.Practices.Prism.Modularity
     /// <summary>What the catalog knows of one module.</summary>
     public class ModuleInfo
     {
-        public ModuleInfo()
-            : this(null, null)
-        {
-        }
-
         public ModuleInfo(string name, string type)
         {
             ModuleName = name;
@@ -57,18 +52,15 @@ namespace Microsoft.Practices.Prism.Modularity
 
     public class ModularityException : Exception
     {
-        public ModularityException(string moduleName, string message)
-            : this(moduleName, message, null)
+        public ModularityException(string message)
+            : this(message, null)
         {
         }
 
-        public ModularityException(string moduleName, string message, Exception innerException)
+        public ModularityException(string message, Exception innerException)
             : base(message, innerException)
         {
-            ModuleName = moduleName;
         }
-
-        public string ModuleName { get; set; }
     }
 
     public interface IModuleCatalog
@@ -76,8 +68,6 @@ namespace Microsoft.Practices.Prism.Modularity
         IEnumerable<ModuleInfo> Modules { get; }
 
         void Initialize();
-
-        void AddModule(ModuleInfo moduleInfo);
     }
 
     /// <summary>Modules in the order they were added; filled by InnerLoad on first use.</summary>
@@ -117,7 +107,7 @@ namespace Microsoft.Practices.Prism.Modularity
         {
             if (_items.Any(m => m.ModuleName == moduleInfo.ModuleName))
             {
-                throw new ModularityException(moduleInfo.ModuleName, string.Format("A module with the name {0} is already in the catalog.", moduleInfo.ModuleName));
+                throw new ModularityException(string.Format("A module with the name {0} is already in the catalog.", moduleInfo.ModuleName));
             }
             _items.Add(moduleInfo);
         }

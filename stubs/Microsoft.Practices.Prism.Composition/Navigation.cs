@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using Microsoft.Practices.ServiceLocation;
 
 namespace Microsoft.Practices.Prism.Regions
@@ -63,31 +62,13 @@ namespace Microsoft.Practices.Prism.Regions
         {
             return GetEnumerator();
         }
-
-        /// <summary>The parameters as a query string ("?a=1&amp;b=2"), or "" when there are none.</summary>
-        public override string ToString()
-        {
-            var builder = new StringBuilder();
-            foreach (KeyValuePair<string, object> entry in _entries)
-            {
-                builder.Append(builder.Length == 0 ? "?" : "&");
-                builder.Append(Uri.EscapeDataString(entry.Key)).Append('=').Append(Uri.EscapeDataString(entry.Value == null ? string.Empty : entry.Value.ToString()));
-            }
-            return builder.ToString();
-        }
     }
 
     /// <summary>One navigation request: the target URI and its parameters (query string plus the ones passed in).</summary>
     public class NavigationContext
     {
-        public NavigationContext(IRegionNavigationService navigationService, Uri uri)
-            : this(navigationService, uri, null)
+        public NavigationContext(Uri uri, NavigationParameters navigationParameters)
         {
-        }
-
-        public NavigationContext(IRegionNavigationService navigationService, Uri uri, NavigationParameters navigationParameters)
-        {
-            NavigationService = navigationService;
             Uri = uri;
             Parameters = uri != null ? UriParsingHelper.ParseQuery(uri) : new NavigationParameters();
             if (navigationParameters != null)
@@ -99,8 +80,6 @@ namespace Microsoft.Practices.Prism.Regions
             }
         }
 
-        public IRegionNavigationService NavigationService { get; private set; }
-
         public Uri Uri { get; private set; }
 
         public NavigationParameters Parameters { get; private set; }
@@ -108,15 +87,13 @@ namespace Microsoft.Practices.Prism.Regions
 
     public class NavigationResult
     {
-        public NavigationResult(NavigationContext context, bool? result)
+        public NavigationResult(bool? result)
         {
-            Context = context;
             Result = result;
         }
 
-        public NavigationResult(NavigationContext context, Exception error)
+        public NavigationResult(Exception error)
         {
-            Context = context;
             Error = error;
             Result = false;
         }
@@ -124,8 +101,6 @@ namespace Microsoft.Practices.Prism.Regions
         public bool? Result { get; private set; }
 
         public Exception Error { get; private set; }
-
-        public NavigationContext Context { get; private set; }
     }
 
     /// <summary>A view or view model that takes part in navigation.</summary>
@@ -170,11 +145,6 @@ namespace Microsoft.Practices.Prism.Regions
             RequestNavigate(navigation, target, navigationCallback, null);
         }
 
-        public static void RequestNavigate(this INavigateAsync navigation, string target, NavigationParameters navigationParameters)
-        {
-            RequestNavigate(navigation, target, nr => { }, navigationParameters);
-        }
-
         public static void RequestNavigate(this INavigateAsync navigation, string target, Action<NavigationResult> navigationCallback, NavigationParameters navigationParameters)
         {
             if (target == null)
@@ -216,15 +186,12 @@ namespace Microsoft.Practices.Prism.Regions
 
     public class RegionNavigationFailedEventArgs : EventArgs
     {
-        public RegionNavigationFailedEventArgs(NavigationContext navigationContext, Exception error)
+        public RegionNavigationFailedEventArgs(NavigationContext navigationContext)
         {
             NavigationContext = navigationContext;
-            Error = error;
         }
 
         public NavigationContext NavigationContext { get; private set; }
-
-        public Exception Error { get; private set; }
 
         public Uri Uri
         {
@@ -244,11 +211,6 @@ namespace Microsoft.Practices.Prism.Regions
         public Uri Uri { get; set; }
 
         public NavigationParameters Parameters { get; set; }
-
-        public override string ToString()
-        {
-            return Uri == null ? base.ToString() : Uri.ToString();
-        }
     }
 
     /// <summary>Back/forward history of one region's navigation service.</summary>
@@ -507,7 +469,7 @@ namespace Microsoft.Practices.Prism.Regions
                 {
                     throw new InvalidOperationException("The navigation service has no region.");
                 }
-                context = new NavigationContext(this, target, navigationParameters);
+                context = new NavigationContext(target, navigationParameters);
                 RaiseEvent(Navigating, new RegionNavigationEventArgs(context));
                 // The targets to ask: each active view, then its view model.
                 List<IConfirmNavigationRequest> confirmers = new List<IConfirmNavigationRequest>();
@@ -519,7 +481,7 @@ namespace Microsoft.Practices.Prism.Regions
             }
             catch (Exception e)
             {
-                Fail(context ?? new NavigationContext(this, null, navigationParameters), navigationCallback, e);
+                Fail(context ?? new NavigationContext(null, navigationParameters), navigationCallback, e);
             }
         }
 
@@ -538,7 +500,7 @@ namespace Microsoft.Practices.Prism.Regions
                 }
                 else
                 {
-                    navigationCallback(new NavigationResult(context, false));
+                    navigationCallback(new NavigationResult(false));
                 }
             });
         }
@@ -561,17 +523,17 @@ namespace Microsoft.Practices.Prism.Regions
                 Fail(context, navigationCallback, e);
                 return;
             }
-            navigationCallback(new NavigationResult(context, true));
+            navigationCallback(new NavigationResult(true));
             RaiseEvent(Navigated, new RegionNavigationEventArgs(context));
         }
 
         private void Fail(NavigationContext context, Action<NavigationResult> navigationCallback, Exception error)
         {
-            navigationCallback(new NavigationResult(context, error));
+            navigationCallback(new NavigationResult(error));
             EventHandler<RegionNavigationFailedEventArgs> handler = NavigationFailed;
             if (handler != null)
             {
-                handler(this, new RegionNavigationFailedEventArgs(context, error));
+                handler(this, new RegionNavigationFailedEventArgs(context));
             }
         }
 

@@ -15,7 +15,6 @@ namespace Microsoft.Practices.Prism.Regions
     /// <summary>A read-only, observable list of views.</summary>
     public interface IViewsCollection : IEnumerable<object>, INotifyCollectionChanged
     {
-        bool Contains(object value);
     }
 
     internal class ViewsCollection : IViewsCollection
@@ -23,11 +22,6 @@ namespace Microsoft.Practices.Prism.Regions
         private readonly List<object> _items = new List<object>();
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
-
-        public bool Contains(object value)
-        {
-            return _items.Contains(value);
-        }
 
         internal void Add(object item)
         {
@@ -383,19 +377,7 @@ namespace Microsoft.Practices.Prism.Regions
     {
         IRegionCollection Regions { get; }
 
-        void RequestNavigate(string regionName, Uri source, Action<NavigationResult> navigationCallback);
-
-        void RequestNavigate(string regionName, Uri source);
-
-        void RequestNavigate(string regionName, string source, Action<NavigationResult> navigationCallback);
-
         void RequestNavigate(string regionName, string source);
-
-        void RequestNavigate(string regionName, Uri target, Action<NavigationResult> navigationCallback, NavigationParameters navigationParameters);
-
-        void RequestNavigate(string regionName, string target, Action<NavigationResult> navigationCallback, NavigationParameters navigationParameters);
-
-        void RequestNavigate(string regionName, Uri target, NavigationParameters navigationParameters);
 
         void RequestNavigate(string regionName, string target, NavigationParameters navigationParameters);
     }
@@ -418,34 +400,9 @@ namespace Microsoft.Practices.Prism.Regions
             get { return _regions; }
         }
 
-        public void RequestNavigate(string regionName, Uri source, Action<NavigationResult> navigationCallback)
-        {
-            RequestNavigate(regionName, source, navigationCallback, null);
-        }
-
-        public void RequestNavigate(string regionName, Uri source)
-        {
-            RequestNavigate(regionName, source, nr => { }, null);
-        }
-
-        public void RequestNavigate(string regionName, string source, Action<NavigationResult> navigationCallback)
-        {
-            RequestNavigate(regionName, new Uri(source, UriKind.RelativeOrAbsolute), navigationCallback, null);
-        }
-
         public void RequestNavigate(string regionName, string source)
         {
             RequestNavigate(regionName, new Uri(source, UriKind.RelativeOrAbsolute), nr => { }, null);
-        }
-
-        public void RequestNavigate(string regionName, string target, Action<NavigationResult> navigationCallback, NavigationParameters navigationParameters)
-        {
-            RequestNavigate(regionName, new Uri(target, UriKind.RelativeOrAbsolute), navigationCallback, navigationParameters);
-        }
-
-        public void RequestNavigate(string regionName, Uri target, NavigationParameters navigationParameters)
-        {
-            RequestNavigate(regionName, target, nr => { }, navigationParameters);
         }
 
         public void RequestNavigate(string regionName, string target, NavigationParameters navigationParameters)
@@ -454,7 +411,7 @@ namespace Microsoft.Practices.Prism.Regions
         }
 
         /// <summary>An unknown region name fails the navigation (Result false) instead of throwing.</summary>
-        public void RequestNavigate(string regionName, Uri target, Action<NavigationResult> navigationCallback, NavigationParameters navigationParameters)
+        private void RequestNavigate(string regionName, Uri target, Action<NavigationResult> navigationCallback, NavigationParameters navigationParameters)
         {
             if (navigationCallback == null)
             {
@@ -462,7 +419,7 @@ namespace Microsoft.Practices.Prism.Regions
             }
             if (!Regions.ContainsRegionWithName(regionName))
             {
-                navigationCallback(new NavigationResult(new NavigationContext(null, target, navigationParameters), false));
+                navigationCallback(new NavigationResult(false));
                 return;
             }
             Regions[regionName].RequestNavigate(target, navigationCallback, navigationParameters);

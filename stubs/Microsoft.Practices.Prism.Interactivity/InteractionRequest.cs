@@ -59,11 +59,6 @@ namespace Microsoft.Practices.Prism.Interactivity.InteractionRequest
     {
         public event EventHandler<InteractionRequestedEventArgs> Raised;
 
-        public void Raise(T context)
-        {
-            Raise(context, c => { });
-        }
-
         public void Raise(T context, Action<T> callback)
         {
             EventHandler<InteractionRequestedEventArgs> handler = Raised;

@@ -31,8 +31,6 @@ namespace Microsoft.Practices.Prism.MefExtensions.Modularity
         public string ModuleName { get; private set; }
 
         public Type ModuleType { get; private set; }
-
-        public InitializationMode InitializationMode { get; set; }
     }
 
     /// <summary>
@@ -66,7 +64,7 @@ namespace Microsoft.Practices.Prism.MefExtensions.Modularity
             ModuleInfo module = _moduleCatalog.Modules.FirstOrDefault(m => m.ModuleName == moduleName);
             if (module == null)
             {
-                throw new ModularityException(moduleName, string.Format("Module {0} was not found in the module catalog.", moduleName));
+                throw new ModularityException(string.Format("Module {0} was not found in the module catalog.", moduleName));
             }
             LoadModules(new[] { module });
         }
@@ -100,7 +98,7 @@ namespace Microsoft.Practices.Prism.MefExtensions.Modularity
             catch (Exception e)
             {
                 _logger.Log(string.Format("Loading module {0} failed: {1}", moduleInfo.ModuleName, e), Category.Exception, Priority.High);
-                throw new ModularityException(moduleInfo.ModuleName, string.Format("An exception occurred while initializing module '{0}'.", moduleInfo.ModuleName), e);
+                throw new ModularityException(string.Format("An exception occurred while initializing module '{0}'.", moduleInfo.ModuleName), e);
             }
         }
 
@@ -145,7 +143,7 @@ namespace Microsoft.Practices.Prism.MefExtensions.Modularity
                     return export.Value;
                 }
             }
-            throw new ModularityException(moduleInfo.ModuleName, string.Format("No [ModuleExport] module named {0} was found.", moduleInfo.ModuleName));
+            throw new ModularityException(string.Format("No [ModuleExport] module named {0} was found.", moduleInfo.ModuleName));
         }
     }
 }

@@ -87,16 +87,6 @@ namespace Microsoft.Practices.Prism.Commands
                 throw new ArgumentNullException("executeMethod");
             }
         }
-
-        public void Execute()
-        {
-            Execute(null);
-        }
-
-        public bool CanExecute()
-        {
-            return CanExecute(null);
-        }
     }
 
     public class DelegateCommand<T> : DelegateCommandBase
@@ -118,11 +108,6 @@ namespace Microsoft.Practices.Prism.Commands
         public void Execute(T parameter)
         {
             base.Execute(parameter);
-        }
-
-        public bool CanExecute(T parameter)
-        {
-            return base.CanExecute(parameter);
         }
 
         private static T Cast(object parameter)

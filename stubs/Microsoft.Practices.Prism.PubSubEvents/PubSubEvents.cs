@@ -47,15 +47,9 @@ namespace Microsoft.Practices.Prism.PubSubEvents
     }
 
     /// <summary>Identifies one subscription, for Unsubscribe.</summary>
-    public sealed class SubscriptionToken : IEquatable<SubscriptionToken>, IDisposable
+    public sealed class SubscriptionToken : IEquatable<SubscriptionToken>
     {
         private readonly Guid _id = Guid.NewGuid();
-        private Action<SubscriptionToken> _unsubscribe;
-
-        public SubscriptionToken(Action<SubscriptionToken> unsubscribeAction)
-        {
-            _unsubscribe = unsubscribeAction;
-        }
 
         public bool Equals(SubscriptionToken other)
         {
@@ -70,16 +64,6 @@ namespace Microsoft.Practices.Prism.PubSubEvents
         public override int GetHashCode()
         {
             return _id.GetHashCode();
-        }
-
-        public void Dispose()
-        {
-            Action<SubscriptionToken> unsubscribe = _unsubscribe;
-            _unsubscribe = null;
-            if (unsubscribe != null)
-            {
-                unsubscribe(this);
-            }
         }
     }
 
@@ -221,7 +205,7 @@ namespace Microsoft.Practices.Prism.PubSubEvents
 
         protected virtual SubscriptionToken InternalSubscribe(IEventSubscription eventSubscription)
         {
-            eventSubscription.SubscriptionToken = new SubscriptionToken(Unsubscribe);
+            eventSubscription.SubscriptionToken = new SubscriptionToken();
             lock (_subscriptions)
             {
                 _subscriptions.Add(eventSubscription);
@@ -278,11 +262,6 @@ namespace Microsoft.Practices.Prism.PubSubEvents
         public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption)
         {
             return Subscribe(action, threadOption, false);
-        }
-
-        public SubscriptionToken Subscribe(Action<TPayload> action, bool keepSubscriberReferenceAlive)
-        {
-            return Subscribe(action, ThreadOption.PublisherThread, keepSubscriberReferenceAlive);
         }
 
         public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive)

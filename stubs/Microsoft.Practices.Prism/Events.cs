@@ -1,5 +1,5 @@
 // Stand-in for Prism 4's Microsoft.Practices.Prism.Events: an event aggregator whose events are published
-// to their subscribers on the publisher's thread, the UI thread or a background thread.
+// to their subscribers on the UI thread or a background thread.
 namespace Microsoft.Practices.Prism.Events
 {
     using System;
@@ -9,7 +9,6 @@ namespace Microsoft.Practices.Prism.Events
 
     public enum ThreadOption
     {
-        PublisherThread,
         UIThread,
         BackgroundThread
     }
@@ -26,13 +25,8 @@ namespace Microsoft.Practices.Prism.Events
 
     public class CompositePresentationEvent<TPayload> : EventBase
     {
-        private readonly List<Tuple<SubscriptionToken, Action<TPayload>, ThreadOption, Predicate<TPayload>>> subscriptions =
-            new List<Tuple<SubscriptionToken, Action<TPayload>, ThreadOption, Predicate<TPayload>>>();
-
-        public SubscriptionToken Subscribe(Action<TPayload> action)
-        {
-            return this.Subscribe(action, ThreadOption.PublisherThread);
-        }
+        private readonly List<Tuple<Action<TPayload>, ThreadOption, Predicate<TPayload>>> subscriptions =
+            new List<Tuple<Action<TPayload>, ThreadOption, Predicate<TPayload>>>();
 
         public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption)
         {
@@ -46,43 +40,26 @@ namespace Microsoft.Practices.Prism.Events
                 throw new ArgumentNullException(nameof(action));
             }
 
-            var token = new SubscriptionToken();
             lock (this.subscriptions)
             {
-                this.subscriptions.Add(Tuple.Create(token, action, threadOption, filter));
+                this.subscriptions.Add(Tuple.Create(action, threadOption, filter));
             }
 
-            return token;
-        }
-
-        public virtual void Unsubscribe(Action<TPayload> subscriber)
-        {
-            lock (this.subscriptions)
-            {
-                this.subscriptions.RemoveAll(s => s.Item2 == subscriber);
-            }
-        }
-
-        public virtual void Unsubscribe(SubscriptionToken token)
-        {
-            lock (this.subscriptions)
-            {
-                this.subscriptions.RemoveAll(s => s.Item1 == token);
-            }
+            return new SubscriptionToken();
         }
 
         public virtual void Publish(TPayload payload)
         {
-            List<Tuple<SubscriptionToken, Action<TPayload>, ThreadOption, Predicate<TPayload>>> current;
+            List<Tuple<Action<TPayload>, ThreadOption, Predicate<TPayload>>> current;
             lock (this.subscriptions)
             {
                 current = this.subscriptions.ToList();
             }
 
-            foreach (var subscription in current.Where(s => s.Item4 == null || s.Item4(payload)))
+            foreach (var subscription in current.Where(s => s.Item3 == null || s.Item3(payload)))
             {
-                var action = subscription.Item2;
-                switch (subscription.Item3)
+                var action = subscription.Item1;
+                switch (subscription.Item2)
                 {
                     case ThreadOption.UIThread when this.SynchronizationContext != null && SynchronizationContext.Current != this.SynchronizationContext:
                         this.SynchronizationContext.Post(o => action((TPayload)o), payload);

@@ -8,9 +8,6 @@ namespace Microsoft.Practices.ServiceLocation
     /// <summary>Resolves instances from whatever container sits behind it.</summary>
     public interface IServiceLocator : IServiceProvider
     {
-        object GetInstance(Type serviceType);
-        object GetInstance(Type serviceType, string key);
-        IEnumerable<object> GetAllInstances(Type serviceType);
         TService GetInstance<TService>();
         TService GetInstance<TService>(string key);
         IEnumerable<TService> GetAllInstances<TService>();
@@ -48,7 +45,6 @@ namespace Microsoft.Practices.ServiceLocation
 
     public class ActivationException : Exception
     {
-        public ActivationException() { }
         public ActivationException(string message) : base(message) { }
         public ActivationException(string message, Exception innerException) : base(message, innerException) { }
     }
@@ -63,11 +59,6 @@ namespace Microsoft.Practices.ServiceLocation
         protected abstract IEnumerable<object> DoGetAllInstances(Type serviceType);
 
         public virtual object GetService(Type serviceType)
-        {
-            return GetInstance(serviceType, null);
-        }
-
-        public virtual object GetInstance(Type serviceType)
         {
             return GetInstance(serviceType, null);
         }

@@ -8,12 +8,11 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
 {
     public enum CommonFileDialogResult
     {
-        None = 0,
         Ok = 1,
         Cancel = 2
     }
 
-    public abstract class CommonFileDialog : IDisposable
+    public abstract class CommonFileDialog
     {
         /// <summary>
         /// The common item dialogs exist from Windows Vista (NT 6.0) on.
@@ -28,10 +27,6 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
         public bool ShowHiddenItems { get; set; }
 
         public abstract CommonFileDialogResult ShowDialog();
-
-        public void Dispose()
-        {
-        }
     }
 
     public class CommonOpenFileDialog : CommonFileDialog

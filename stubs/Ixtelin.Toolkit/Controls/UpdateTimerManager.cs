@@ -66,11 +66,6 @@ namespace Ixtelin.Toolkit.Controls
             _timer.Start();
         }
 
-        public void StopTimer()
-        {
-            _timer.Stop();
-        }
-
         public void RegisterTimerUpdater(ITimerUpdater updater)
         {
             if (updater != null && !_updaters.Contains(updater))
