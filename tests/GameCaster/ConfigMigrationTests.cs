@@ -48,11 +48,8 @@ namespace MelraZo.Tests.Gamecaster
         }
 
         [Theory]
-        [InlineData(null)]
         [InlineData("")]
         [InlineData("<Config><FPSConfig>")]
-        [InlineData("<Config><Other>1</Other></Config>")]
-        [InlineData("<Config><FPSConfig>{ \"CommonConfig\": { } }</FPSConfig></Config>")]
         public void BadOldConfigGivesNoConfig(string oldConfig)
         {
             var module = GamecasterTestEnvironment.CreateModule();

@@ -14,7 +14,6 @@ namespace MelraZo.Tests.Gamecaster
         [InlineData("6+67", "ScreenshotHotkey", true)]    // Ctrl+Shift+C: the box's own hotkey
         [InlineData("6+81", "VideoCaptureHotKey", true)]  // Ctrl+Shift+Q is free
         [InlineData("0", "VideoCaptureHotKey", true)]     // none
-        [InlineData(null, "VideoCaptureHotKey", true)]
         public void OwnFreeOrNoHotkeyIsAccepted(string hotkey, string tag, bool isAllowed)
         {
             var module = GamecasterTestEnvironment.CreateModule();

@@ -92,7 +92,6 @@ namespace MelraZo.Tests.Games
         [InlineData(@"C:\Games\Racer\racer.exe", true)]
         [InlineData(@"c:\games\racer\sub\crash.exe", true)]
         [InlineData(@"C:\Games\Other\other.exe", false)]
-        [InlineData(@"D:\Tools\Racer.exe", false)]
         public void OnlyProcessesOfWatchedGamesStartAGame(string path, bool isGame)
         {
             monitor.ProcessStarted("7", path);

@@ -20,22 +20,19 @@ namespace MelraZo.Tests.Start
             return catalog.Modules.ToArray();
         }
 
+        /// <summary>
+        /// The account module starts first and alone; every module type names the assembly of its
+        /// file; the service modules load before the page modules that import their services.
+        /// </summary>
         [Fact]
-        public void AccountServiceModule_IsTheOnlyStartupModule_AndComesFirst()
-        {
-            var modules = LoadModules();
-
-            Assert.Equal("AccountServiceModule", modules[0].ModuleName);
-            Assert.Equal(InitializationMode.WhenAvailable, modules[0].InitializationMode);
-            Assert.All(modules.Skip(1), m => Assert.Equal(InitializationMode.OnDemand, m.InitializationMode));
-        }
-
-        [Fact]
-        public void EveryModuleType_IsAssemblyQualified_WithTheAssemblyOfItsFile()
+        public void ModuleList_StartsTheAccountModuleThenServicesThenPages()
         {
             var modules = LoadModules();
 
             Assert.Equal(10, modules.Length);
+            Assert.Equal("AccountServiceModule", modules[0].ModuleName);
+            Assert.Equal(InitializationMode.WhenAvailable, modules[0].InitializationMode);
+            Assert.All(modules.Skip(1), m => Assert.Equal(InitializationMode.OnDemand, m.InitializationMode));
             foreach (var module in modules)
             {
                 var parts = module.ModuleType.Split(',').Select(p => p.Trim()).ToArray();
@@ -43,13 +40,8 @@ namespace MelraZo.Tests.Start
                 Assert.EndsWith("." + module.ModuleName, parts[0]);
                 Assert.EndsWith("/" + parts[1] + ".dll", module.Ref);
             }
-        }
 
-        [Fact]
-        public void ServiceModules_AreLoadedBeforeThePageModulesThatImportTheirServices()
-        {
-            var names = LoadModules().Select(m => m.ModuleName).ToList();
-
+            var names = modules.Select(m => m.ModuleName).ToList();
             int lastService = names.FindLastIndex(n => n.EndsWith("ServiceModule"));
             int firstPage = names.FindIndex(n => !n.EndsWith("ServiceModule"));
             Assert.True(lastService < firstPage, string.Join(", ", names));
