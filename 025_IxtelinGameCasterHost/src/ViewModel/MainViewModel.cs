@@ -9,7 +9,6 @@ using Ixtelin.GameCaster.Common.Windows;
 using Ixtelin.GameCaster.GamecasterViewer;
 using Ixtelin.GameCaster.Host.Handlers;
 using System;
-using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
@@ -31,7 +30,7 @@ namespace Ixtelin.GameCaster.Host.ViewModel
     {
         private WindowMessageHelper _helper;
         private readonly CompositionContainer _container;
-        private readonly ConcurrentDictionary<string, TaskCompletionSource<string>> _pending = new ConcurrentDictionary<string, TaskCompletionSource<string>>();
+        private readonly PendingReplies _pending = new PendingReplies();
         private readonly object logLocker = new object();
         private SystemManager _systemManager;
 
@@ -128,11 +127,7 @@ namespace Ixtelin.GameCaster.Host.ViewModel
             }
             if (e.Type == CommandDefines.Result)
             {
-                TaskCompletionSource<string> waiting;
-                if (e.Guid != null && _pending.TryRemove(e.Guid, out waiting))
-                {
-                    waiting.TrySetResult(e.DataInfo);
-                }
+                _pending.Complete(e.Guid, e.DataInfo);
                 return;
             }
             PrintLog($"Command {e.Type}");
@@ -171,27 +166,9 @@ namespace Ixtelin.GameCaster.Host.ViewModel
         /// Sends a request to the client and returns the Data of the client's HandleResult as JSON
         /// text (null when the client answered nothing).
         /// </summary>
-        private async Task<string> SendToClientAsync(string type, object data = null)
+        private Task<string> SendToClientAsync(string type, object data = null)
         {
-            var guid = Guid.NewGuid();
-            var waiting = new TaskCompletionSource<string>();
-            _pending[guid.ToString()] = waiting;
-            await SendMessageAsync(type, data, guid);
-            var finished = await Task.WhenAny(waiting.Task, Task.Delay(TimeSpan.FromSeconds(60)));
-            TaskCompletionSource<string> removed;
-            _pending.TryRemove(guid.ToString(), out removed);
-            if (finished != waiting.Task)
-            {
-                PrintLog($"{type} no answer from client");
-                return null;
-            }
-            var answer = waiting.Task.Result;
-            if (string.IsNullOrEmpty(answer))
-            {
-                return null;
-            }
-            var result = JsonHelper.JsonDeserialize<HandleResult>(answer);
-            return result?.Data == null ? null : JsonHelper.JsonSerialize(result.Data);
+            return _pending.SendAsync(type, guid => SendMessageAsync(type, data, guid), PrintLog, "client");
         }
 
         private async Task<T> SendToClientAsync<T>(string type, object data = null)

@@ -10,7 +10,6 @@ using Ixtelin.GameCaster.Common.Windows;
 using Ixtelin.GameCaster.Host;
 using Ixtelin.GameCaster.Host.Handlers;
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Composition.Hosting;
@@ -37,7 +36,7 @@ namespace Ixtelin.GameCasterEx.ConcreteGameCasterService
 
         private readonly WindowMessageHelper _msgHelper;
         private readonly CompositionContainer _container;
-        private readonly ConcurrentDictionary<string, TaskCompletionSource<string>> _pending = new ConcurrentDictionary<string, TaskCompletionSource<string>>();
+        private readonly PendingReplies _pending = new PendingReplies();
         private TaskCompletionSource<bool> _hostReady = new TaskCompletionSource<bool>();
         private TaskCompletionSource<bool> _hostInitialized = new TaskCompletionSource<bool>();
         private IntPtr _hostHandle = IntPtr.Zero;
@@ -84,11 +83,7 @@ namespace Ixtelin.GameCasterEx.ConcreteGameCasterService
             }
             if (e.Type == ResultType)
             {
-                TaskCompletionSource<string> waiting;
-                if (e.Guid != null && _pending.TryRemove(e.Guid, out waiting))
-                {
-                    waiting.TrySetResult(e.DataInfo);
-                }
+                _pending.Complete(e.Guid, e.DataInfo);
                 return;
             }
             Task.Run(async () =>
@@ -127,25 +122,7 @@ namespace Ixtelin.GameCasterEx.ConcreteGameCasterService
             {
                 return null;
             }
-            var guid = Guid.NewGuid();
-            var waiting = new TaskCompletionSource<string>();
-            _pending[guid.ToString()] = waiting;
-            await _msgHelper.SendMessageAsync(_hostHandle, type, data, guid);
-            var finished = await Task.WhenAny(waiting.Task, Task.Delay(TimeSpan.FromSeconds(60)));
-            TaskCompletionSource<string> removed;
-            _pending.TryRemove(guid.ToString(), out removed);
-            if (finished != waiting.Task)
-            {
-                PrintLog($"{type} no answer from host");
-                return null;
-            }
-            var answer = waiting.Task.Result;
-            if (string.IsNullOrEmpty(answer))
-            {
-                return null;
-            }
-            var result = JsonHelper.JsonDeserialize<HandleResult>(answer);
-            return result?.Data == null ? null : JsonHelper.JsonSerialize(result.Data);
+            return await _pending.SendAsync(type, guid => _msgHelper.SendMessageAsync(_hostHandle, type, data, guid), PrintLog, "host");
         }
 
         private async Task<T> SendToHostAsync<T>(string type, object data = null)
