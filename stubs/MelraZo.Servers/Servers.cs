@@ -141,10 +141,10 @@ namespace MelraZo.Servers
             return Text(200, string.Empty);
         }
 
-        /// <summary>GET /installstat?action=..&amp;oldversion=..&amp;version=..&amp;uuid=.., signed over that path and query; one line in stats/installstat.log.</summary>
+        /// <summary>GET /installstat?action=..&amp;oldversion=..&amp;version=..&amp;uuid=.., signed over that path and query as the client built it (unescaped); one line in stats/installstat.log.</summary>
         private Answer InstallStat(HttpListenerRequest request)
         {
-            if (!string.Equals(HexHmac(StatsSigningKey, request.RawUrl), request.Headers["Authorization"], StringComparison.Ordinal))
+            if (!string.Equals(HexHmac(StatsSigningKey, Uri.UnescapeDataString(request.RawUrl)), request.Headers["Authorization"], StringComparison.Ordinal))
                 return Text(401, "Invalid signature.");
             Append("stats/installstat.log", request.Url.Query.TrimStart('?'));
             return Text(200, string.Empty);
@@ -195,7 +195,7 @@ namespace MelraZo.Servers
             return Json(200, new JObject { ["upload_uri"] = Base(request) + "/upload/" + id });
         }
 
-        /// <summary>PUT to an issued upload address: the file, kept as tracking/&lt;uid&gt;/&lt;file name&gt;.</summary>
+        /// <summary>PUT to an issued upload address: the file, kept as tracking/&lt;uid&gt;/&lt;upload id&gt;/&lt;file name&gt;.</summary>
         private Answer Upload(HttpListenerRequest request, string id)
         {
             string[] upload;
@@ -204,7 +204,7 @@ namespace MelraZo.Servers
                 if (!_uploads.TryGetValue(id, out upload)) return null;
                 _uploads.Remove(id);
             }
-            Save(Path.Combine("tracking", SafeName(upload[0]), SafeName(upload[1])), ReadBytes(request));
+            Save(Path.Combine("tracking", SafeName(upload[0]), id, SafeName(upload[1])), ReadBytes(request));
             return Text(200, string.Empty);
         }
 
