@@ -113,6 +113,7 @@ namespace MelraZo.Modules.Gamecaster.ViewModels
             // default.
             Path = CommonConfig.BRBImagePath;
             _defaultPath = notification.DefaultPath;
+            ResetCommand.RaiseCanExecuteChanged();
         }
 
         #region Action

@@ -29,6 +29,7 @@ namespace MelraZo.Modules.Gamecaster.ViewModels
             // Loads the watermark path instead of the away-screen path.
             Path = CommonConfig.WaterMarkImagePath;
             _defaultPath = notification.DefaultPath;
+            ResetCommand.RaiseCanExecuteChanged();
         }
 
         protected override void ExecuteSaveCommand()

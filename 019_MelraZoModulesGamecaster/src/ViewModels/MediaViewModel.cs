@@ -377,7 +377,10 @@ namespace MelraZo.Modules.Gamecaster.ViewModels
             MediaFileInfo modle = MediaFiles.FirstOrDefault(m => m.FullPath == e.OldFullPath);
             if (modle != null)
             {
-                modle.Name = e.Name;
+                // e.Name is the path below the watched folder with its extension; the list shows
+                // the bare file name, as GetMediaFileInfo sets it, and keeps the new full path.
+                modle.Name = Path.GetFileNameWithoutExtension(e.FullPath);
+                modle.FullPath = e.FullPath;
             }
         }
 

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
+using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using MelraZo.Common.Common;
 using MelraZo.Common.Navigation;
 using MelraZo.Modules.Gamecaster.INotifications;
@@ -35,10 +36,19 @@ namespace MelraZo.Modules.Gamecaster.Views
 			// removes it again, so the two calls must stay paired.
 			HotKeyValidationRule.AddFunc(_vm.GamecasterModule.CheckHotkey);
 			// The edit requests open the away-screen and watermark dialogs; their end calls the request back.
-			vm.EditBRBRequest.Raised += (s, e) =>
-				DialogService.Show(typeof(EditBRBView), WindowStartupLocation.CenterOwner, (EditPathNotification)e.Context, n => e.Callback());
-			vm.EditLogoRequest.Raised += (s, e) =>
-				DialogService.Show(typeof(EditLogoView), WindowStartupLocation.CenterOwner, (EditPathNotification)e.Context, n => e.Callback());
+			// The view model is shared by every InGameView, so Release detaches these again.
+			vm.EditBRBRequest.Raised += EditBRBRequest_Raised;
+			vm.EditLogoRequest.Raised += EditLogoRequest_Raised;
+		}
+
+		private void EditBRBRequest_Raised(object sender, InteractionRequestedEventArgs e)
+		{
+			DialogService.Show(typeof(EditBRBView), WindowStartupLocation.CenterOwner, (EditPathNotification)e.Context, n => e.Callback());
+		}
+
+		private void EditLogoRequest_Raised(object sender, InteractionRequestedEventArgs e)
+		{
+			DialogService.Show(typeof(EditLogoView), WindowStartupLocation.CenterOwner, (EditPathNotification)e.Context, n => e.Callback());
 		}
 
 		private void btnSteamDetail_Click(object sender, RoutedEventArgs e)
@@ -112,12 +122,14 @@ namespace MelraZo.Modules.Gamecaster.Views
 		}
 
 		/// <summary>
-		/// Undoes the AddFunc from the constructor so the shared rule stops calling into this
-		/// module.
+		/// Undoes the AddFunc and the request handlers from the constructor so the shared rule and
+		/// the shared view model stop calling into this view.
 		/// </summary>
 		public void Release()
 		{
 			HotKeyValidationRule.RemoveFunc(_vm.GamecasterModule.CheckHotkey);
+			_vm.EditBRBRequest.Raised -= EditBRBRequest_Raised;
+			_vm.EditLogoRequest.Raised -= EditLogoRequest_Raised;
 		}
 
 		private void SelectedAccountBtn_MouseEnter(object sender, MouseEventArgs e)
