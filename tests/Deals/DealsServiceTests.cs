@@ -94,6 +94,7 @@ namespace MelraZo.Tests.Deals
                 Assert.True(steam.IsSyncWishlist);
                 Assert.True(steam.IsSyncGames);
                 Assert.Equal(PlatformSyncStatuses.Success, (await env.Service.GetPlatformSyncWishlistProgressAsync(GamePlatforms.Steam)).Status);
+                Assert.Equal(GamePlatforms.Steam, (await env.Service.GetPlatformSyncWishlistResultsAsync()).Single().Platform);
 
                 await env.Service.SetPlatformIsSyncWishlistAsync(GamePlatforms.Steam, false);
                 await env.Service.SetPlatformIsSyncGamesAsync(GamePlatforms.Steam, false);

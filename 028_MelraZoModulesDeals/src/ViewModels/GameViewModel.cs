@@ -238,7 +238,7 @@ namespace MelraZo.Modules.Deals.ViewModels
                     return TimeSpan.Zero;
                 }
 
-                return now - promotion.ExpirationTime;
+                return promotion.ExpirationTime - now;
             }
         }
 

@@ -254,7 +254,7 @@ namespace MelraZo.Services.Deals.Models
 
 			// The distributor name is matched to GamePlatforms ignoring case, so "steam" and
 			// "Steam" give the same platform.
-			result.Platform = (GamePlatforms)Enum.Parse(typeof(GamePlatforms), j.Distributor, true);
+			result.Platform = (GamePlatforms)Enum.Parse(typeof(GamePlatforms), (string)j.Distributor, true);
 			result.GamesNotAvailableOnDeals = (jObj["Title"] as Newtonsoft.Json.Linq.JArray).ToList<string>();
 			result.Status = (PlatformSyncStatuses)jObj["Status"].ToInt();
 
