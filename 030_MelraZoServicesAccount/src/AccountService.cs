@@ -382,9 +382,8 @@ namespace MelraZo.Services.Account {
         }
 
         public async Task<UserSettingHeader> GetUserSettingHeaderAsync(string folder, string name, UserSettingSources source) {
-            // The name and source arguments are not passed on: this asks the server for every
-            // header in the folder and returns the first, or null when there are none.
-            List<UserSettingHeader> list = await GetUserSettingHeadersAsync(folder, string.Empty, UserSettingSources.Server);
+            // Returns the first matching header, or null when there is none.
+            List<UserSettingHeader> list = await GetUserSettingHeadersAsync(folder, name, source);
 
             if (list != null && list.Count > 0) {
                 return list[0];

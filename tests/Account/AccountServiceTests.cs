@@ -36,5 +36,22 @@ namespace MelraZo.Tests.Account
             Assert.Same(user, loggedOut);
             Assert.True(string.IsNullOrEmpty(CommonPaths.CurrentUserAccount));
         }
+
+        /// <summary>
+        /// A setting's header is looked up by its name, not just by its folder.
+        /// </summary>
+        [Fact]
+        public async Task Setting_header_is_the_one_named()
+        {
+            var service = new AccountService(new ActivationService());
+            string folder = "Test_" + System.Guid.NewGuid().ToString("N");
+            await service.SetUserSettingAsync(new UserSetting(folder, "First", 1));
+            await service.SetUserSettingAsync(new UserSetting(folder, "Second", 2));
+
+            var header = await service.GetUserSettingHeaderAsync(folder, "Second", UserSettingSources.Local);
+
+            Assert.Equal("Second", header.Name);
+            Assert.Equal(2, (await service.GetUserSettingAsync(header)).IntValue);
+        }
     }
 }
