@@ -58,30 +58,15 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         public abstract void Clear();
 
         /// <summary>
-        /// Normalises "Modifier+Key" text through the WPF enums; e.g. "Control+F1" stays
-        /// "Control+F1", and a part that does not parse is left out.
+        /// Turns a stored hotkey ("modifiers+virtual key" numbers, as HotkeyService writes it)
+        /// into WPF names; e.g. "2+112" gives "Control+F1". A hotkey that does not read gives
+        /// null, and a key with no modifier gives the key alone.
         /// </summary>
         protected string GetHotkeyString(string key)
         {
-            Tuple<string, string> hotkey = GetHotkey(key);
-            if (hotkey == null) return null;
-            System.Windows.Input.ModifierKeys modifierKeys;
-            System.Windows.Input.Key k;
-
-            bool modifierKeysParseResult = Enum.TryParse(hotkey.Item1, out modifierKeys);
-            bool keyParseResult = Enum.TryParse(hotkey.Item2, out k);
-            return $"{(modifierKeysParseResult ? modifierKeys.ToString() : null)}{(modifierKeysParseResult ? "+" : null)}{(keyParseResult ? k.ToString() : null)}";
-        }
-
-        private Tuple<string, string> GetHotkey(string key)
-        {
-            // Empty input or a trailing "+" yields null; with no "+", the whole string is taken as
-            // the key with no modifier.
-            if (string.IsNullOrEmpty(key) || key.EndsWith("+")) return null;
-            string[] keySplit = key.Split('+');
-            if (keySplit.Length > 1)
-                return new Tuple<string, string>(keySplit[0], keySplit[1]);
-            return new Tuple<string, string>(null, keySplit[0]);
+            var hotkey = Ixtelin.Common.Hotkey.HotkeyService.TransferToHotkey(key);
+            if (hotkey.Item2 == System.Windows.Input.Key.None) return null;
+            return hotkey.Item1 == System.Windows.Input.ModifierKeys.None ? hotkey.Item2.ToString() : $"{hotkey.Item1}+{hotkey.Item2}";
         }
 
     }

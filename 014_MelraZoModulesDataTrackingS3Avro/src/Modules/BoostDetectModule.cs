@@ -27,7 +27,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         IList<BoostSetting> _boostSettings = new List<BoostSetting>();
 
         /// <summary>
-        /// Holds the counts from RecordBoost until the next BeginBoost takes them over.
+        /// The record of the boost in progress, which RecordBoost completes with its counts.
         /// </summary>
         Boost _boost;
 
@@ -69,11 +69,9 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
 
         public void BeginBoost(string gameName, string gameEntryID, BoostTypes type)
         {
-            // If RecordBoost ran first, its counts are reused in this record; otherwise the counts
-            // stay at their defaults. Clearing the field stops one set of counts from being
-            // attached to two boosts.
-            var boost = _boost ?? new Boost();
-            _boost = null;
+            // The counts stay at their defaults until RecordBoost reports this boost's result.
+            var boost = new Boost();
+            _boost = boost;
 
             boost.ActionType = type;
             boost.GameName = gameName ?? string.Empty;
@@ -84,16 +82,16 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         }
 
         /// <summary>
-        /// The counts are not added to the list here; they appear only when BeginBoost is called
-        /// next. A second call before that replaces the first, and the earlier counts are lost.
+        /// The counts go into the record the last BeginBoost added, which the next write carries;
+        /// clearing the field stops one boost from taking two sets of counts.
         /// </summary>
         public void RecordBoost(int suspendedProcessCount, int freedRAM)
         {
-            Boost boost = new Boost();
+            Boost boost = _boost;
+            _boost = null;
+            if (boost == null) return;
             boost.SuspendedProcessCount = suspendedProcessCount;
             boost.FreedRAM = freedRAM;
-
-            _boost = boost;
         }
 
         public void Restore(string gameName, string gameEntryID, RestoreTypes type)
