@@ -214,9 +214,9 @@ namespace MelraZo.Common.Common
 
             root.Add(new XElement(FieldName_IsAutoHide, _isAutoHide.ToString()));
             root.Add(new XElement(FieldName_IsShowOpenShellFromNatasaTip, _isShowOpenShellFromNatasaTip.ToString()));
-            // Size.ToString gives "width,height" in the culture-invariant form that Size.Parse
-            // reads back; an empty size is written as "Empty".
-            root.Add(new XElement(FieldName_ShellSize, _shellSize.ToString()));
+            // Written in the invariant form ("width,height") that Size.Parse reads back; an empty
+            // size is written as "Empty".
+            root.Add(new XElement(FieldName_ShellSize, _shellSize.ToString(System.Globalization.CultureInfo.InvariantCulture)));
             root.Add(new XElement(FieldName_ShellState, _shellState.ToString()));
             root.Add(new XElement(FieldName_Theme, _theme.ToString()));
             root.Add(new XElement(FieldName_ForceDarkTheme, _foreDarkTheme.ToString()));

@@ -28,8 +28,8 @@ namespace MelraZo.Toolkit.Interactivity
             }
             var dialogContent = new SettingsNotification();
             dialogContent.DefaultPage = pageName;
-            // The prebuilt SettingsNotification is passed as the notification with no content
-            // contract, so a default inline dialog shows it and the result is ignored.
+            // The settings view (contract "Settings") is shown inline with the SettingsNotification,
+            // which tells it the page to open first; the result is ignored.
             ShowInline<SettingsNotification>("Settings", HorizontalAlignment.Center, VerticalAlignment.Center, dialogContent, null);
         }
 
