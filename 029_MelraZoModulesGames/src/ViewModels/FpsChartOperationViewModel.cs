@@ -533,8 +533,7 @@ namespace MelraZo.Modules.Games.ViewModels
 
                         if (_datas != null)
                         {
-                            // Rows begin at index 1, not 0. With 10 records, 9 rows are written.
-                            for (int i = 1; i < _datas.Count; i++)
+                            for (int i = 0; i < _datas.Count; i++)
                             {
                                 // ToLongTimeString uses the current culture and drops the date, so
                                 // all rows show only the time of day.
