@@ -415,7 +415,11 @@ namespace MelraZo.Modules.Deals.ViewModels
             {
                 SetIsDuringReinitializeService(true);
                 // InitializeDealsService is async void and catches and logs its own failures. The
-                // new status reaches this page through OnDealsServiceStatusChanged.
+                // new status reaches this page through OnDealsServiceStatusChanged, which a failed
+                // load has unsubscribed.
+                var evt = EventService.GetEvent<DealsServiceStatusChangedEvent>();
+                if (!evt.Contains(OnDealsServiceStatusChanged))
+                    evt.Subscribe(OnDealsServiceStatusChanged, ThreadOption.UIThread);
                 InitializeDealsService();
             }
             catch (Exception ex)
