@@ -25,7 +25,7 @@ namespace Ixtelin.GameCaster.Host
             var data = await ViewModel.MainViewModel.Instance.ToClientStreamAuthorize(isInGame, StreamingPlatform.Twitch);
             TwitchAuthorizationInfo info = new TwitchAuthorizationInfo();
             info.ImportData(data);
-            if (info != null)
+            if (data != null)
             {
                 CacheInfo = info;
                 return true;
@@ -54,7 +54,7 @@ namespace Ixtelin.GameCaster.Host
         {
             TwitchAuthorizationInfo twitchInfo = StreamAuthorizationInfo.InputData<TwitchAuthorizationInfo>(info);
             object temp = await ViewModel.MainViewModel.Instance.ToClientStreamAccountValid(twitchInfo, StreamingPlatform.Twitch);
-            if (info != null)
+            if (temp != null)
             {
                 twitchInfo = StreamAuthorizationInfo.InputData<TwitchAuthorizationInfo>(temp);
                 CacheInfo = twitchInfo;
@@ -77,7 +77,7 @@ namespace Ixtelin.GameCaster.Host
             var data = await ViewModel.MainViewModel.Instance.ToClientStreamAuthorize(isInGame, StreamingPlatform.Youtube);
             YoutubeAuthorizationInfo info = new YoutubeAuthorizationInfo();
             info.ImportData(data);
-            if (info != null)
+            if (data != null)
             {
                 CacheInfo = info;
                 return true;
@@ -99,7 +99,7 @@ namespace Ixtelin.GameCaster.Host
         {
             YoutubeAuthorizationInfo info = StreamAuthorizationInfo.InputData<YoutubeAuthorizationInfo>(para);
             object temp = await ViewModel.MainViewModel.Instance.ToClientStreamAccountValid(info, StreamingPlatform.Youtube);
-            if (para != null)
+            if (temp != null)
             {
                 info = StreamAuthorizationInfo.InputData<YoutubeAuthorizationInfo>(temp);
                 CacheInfo = info;
@@ -125,7 +125,7 @@ namespace Ixtelin.GameCaster.Host
             var data = await ViewModel.MainViewModel.Instance.ToClientStreamAuthorize(isInGame, platform);
             AzubuAuthorizationInfo info = new AzubuAuthorizationInfo();
             info.ImportData(data);
-            if (info != null)
+            if (data != null)
             {
                 CacheInfo = info;
                 return true;
@@ -147,7 +147,7 @@ namespace Ixtelin.GameCaster.Host
         {
             AzubuAuthorizationInfo platformInfo = StreamAuthorizationInfo.InputData<AzubuAuthorizationInfo>(info);
             object temp = await ViewModel.MainViewModel.Instance.ToClientStreamAccountValid(platformInfo, platform);
-            if (info != null)
+            if (temp != null)
             {
                 platformInfo = StreamAuthorizationInfo.InputData<AzubuAuthorizationInfo>(temp);
                 CacheInfo = platformInfo;
@@ -171,7 +171,7 @@ namespace Ixtelin.GameCaster.Host
             var data = await ViewModel.MainViewModel.Instance.ToClientStreamAuthorize(isInGame, platform);
             CustomAuthorizationInfo info = new CustomAuthorizationInfo();
             info.ImportData(data);
-            if (info != null)
+            if (data != null)
             {
                 CacheInfo = info;
                 return true;
@@ -193,7 +193,7 @@ namespace Ixtelin.GameCaster.Host
         {
             CustomAuthorizationInfo platformInfo = StreamAuthorizationInfo.InputData<CustomAuthorizationInfo>(info);
             object temp = await ViewModel.MainViewModel.Instance.ToClientStreamAccountValid(platformInfo, platform);
-            if (info != null)
+            if (temp != null)
             {
                 platformInfo = StreamAuthorizationInfo.InputData<CustomAuthorizationInfo>(temp);
                 CacheInfo = platformInfo;
@@ -217,7 +217,7 @@ namespace Ixtelin.GameCaster.Host
             var data = await ViewModel.MainViewModel.Instance.ToClientStreamAuthorize(isInGame, platform);
             HitboxAuthorizationInfo info = new HitboxAuthorizationInfo();
             info.ImportData(data);
-            if (info != null)
+            if (data != null)
             {
                 CacheInfo = info;
                 return true;
@@ -240,7 +240,7 @@ namespace Ixtelin.GameCaster.Host
 
             HitboxAuthorizationInfo platformInfo = StreamAuthorizationInfo.InputData<HitboxAuthorizationInfo>(info);
             var temp = await ViewModel.MainViewModel.Instance.ToClientStreamAccountValid(platformInfo, platform);
-            if (info != null)
+            if (temp != null)
             {
                 platformInfo = StreamAuthorizationInfo.InputData<HitboxAuthorizationInfo>(temp);
                 CacheInfo = platformInfo;
@@ -264,7 +264,7 @@ namespace Ixtelin.GameCaster.Host
             var data = await ViewModel.MainViewModel.Instance.ToClientStreamAuthorize(isInGame, platform);
             CustomAuthorizationInfo info = new CustomAuthorizationInfo();
             info.ImportData(data);
-            if (info != null)
+            if (data != null)
             {
                 CacheInfo = info;
                 return true;
@@ -286,7 +286,7 @@ namespace Ixtelin.GameCaster.Host
         {
             CustomAuthorizationInfo platformInfo = StreamAuthorizationInfo.InputData<CustomAuthorizationInfo>(info);
             var temp = await ViewModel.MainViewModel.Instance.ToClientStreamAccountValid(platformInfo, platform);
-            if (info != null)
+            if (temp != null)
             {
                 platformInfo = StreamAuthorizationInfo.InputData<CustomAuthorizationInfo>(temp);
                 CacheInfo = platformInfo;

@@ -227,5 +227,23 @@ namespace MelraZo.Tests.Host
                 MainViewModel.Instance = null;
             }
         }
+
+        [Fact]
+        public async Task SignInRefusedOrAccountInvalidOnTheClientIsRefusedOnTheHost()
+        {
+            // The client answers no info when its sign-in fails or the account is no longer valid.
+            MainViewModel.Instance = new ClientSide();
+            try
+            {
+                var twitch = new TwitchAuthorization();
+                Assert.False(await twitch.Authorize(false));
+                Assert.False(await twitch.IsValid(new TwitchAuthorizationInfo() { AccoutName = "caster", OauthToken = "old" }));
+                Assert.Null(twitch.CacheInfo);
+            }
+            finally
+            {
+                MainViewModel.Instance = null;
+            }
+        }
     }
 }
