@@ -108,7 +108,7 @@ namespace MelraZo.Servers
 
         private Answer Route(HttpListenerRequest request)
         {
-            var path = request.Url.AbsolutePath;
+            var path = new Uri(request.Url, request.RawUrl).AbsolutePath; // as sent: under Mono request.Url holds it unescaped
             var method = request.HttpMethod;
             switch (request.Url.Port)
             {
@@ -146,7 +146,7 @@ namespace MelraZo.Servers
         {
             if (!string.Equals(HexHmac(StatsSigningKey, Uri.UnescapeDataString(request.RawUrl)), request.Headers["Authorization"], StringComparison.Ordinal))
                 return Text(401, "Invalid signature.");
-            Append("stats/installstat.log", request.Url.Query.TrimStart('?'));
+            Append("stats/installstat.log", request.RawUrl.Substring(request.RawUrl.IndexOf('?') + 1));
             return Text(200, string.Empty);
         }
 
@@ -329,7 +329,9 @@ namespace MelraZo.Servers
                 var content = part.Substring(split + 4);
                 if (content.EndsWith("\r\n", StringComparison.Ordinal)) content = content.Substring(0, content.Length - 2);
                 var name = Regex.Match(headers, "[;\\s]name=\"?([^\";\\r\\n]*)").Groups[1].Value;
-                var fileName = Regex.Match(headers, "filename=\"?([^\";\\r\\n]*)").Groups[1].Value;
+                var fileNameStar = Regex.Match(headers, "filename\\*=utf-8''([^;\\s]*)", RegexOptions.IgnoreCase);
+                var fileName = fileNameStar.Success ? Uri.UnescapeDataString(fileNameStar.Groups[1].Value)
+                    : Regex.Match(headers, "filename=\"?([^\";\\r\\n]*)").Groups[1].Value;
                 fields[name] = new KeyValuePair<string, byte[]>(fileName, Latin1.GetBytes(content));
             }
             return fields;
