@@ -94,7 +94,8 @@ namespace MelraZo.DealsServer
                 {
                     answer = Code(CodeInvalidSignature);
                 }
-                else if (pars.ContainsKey("time") && Math.Abs(ParseLong(pars["time"]) - NowSeconds()) > AllowedTimeSkewSeconds)
+                // getServerTime is how the client recovers from 10005 (TryFixServerError), so its own "time" is not checked.
+                else if (route != "getServerTime" && pars.ContainsKey("time") && Math.Abs(ParseLong(pars["time"]) - NowSeconds()) > AllowedTimeSkewSeconds)
                 {
                     answer = Code(CodeInvalidTime);
                 }
