@@ -402,6 +402,7 @@ namespace MelraZo.Modules.Games.ViewModels
                 WorkDirectory = game.WorkDirectory;
 
                 GamepadSupported = game.GamepadSupported;
+                IsRunning = game.IsRunning;
             }
             catch(Exception e)
             {

@@ -1521,6 +1521,11 @@ namespace MelraZo.Modules.Games.ViewModels
                 Application.Current.Dispatcher.BeginInvoke((Action)(() =>
                 {
                     item.ChangeSetting(e.Game);
+                    // A game that starts or ends turns its Play button off or on again.
+                    if (e.PropertyName.Equals(Game.IsRunningPropertyName))
+                    {
+                        RaiseLaunchGameCanExecuteChanged();
+                    }
                     // The cover is pushed to the item separately from the general setting update.
                     if (e.PropertyName.Equals(Game.CoverPropertyName))
                     {
