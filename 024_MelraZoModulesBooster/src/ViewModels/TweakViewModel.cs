@@ -312,7 +312,7 @@ namespace MelraZo.Modules.Booster.ViewModels
 
 
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", Justification = "show pop up need catch common exception.")]
-        private void Export()
+        private async void Export()
         {
             FileDialogResult dialogResult = null;
             try
@@ -331,7 +331,7 @@ namespace MelraZo.Modules.Booster.ViewModels
                     return;
                 }
 
-                var r = this.service.ExportTweakConfiguration(dialogResult.Stream);
+                await this.service.ExportTweakConfiguration(dialogResult.Stream);
             }
             catch (Exception ex)
             {
