@@ -609,7 +609,7 @@ namespace MelraZo.Services.Account
                 {
                     return;
                 }
-                PrintLog("Activation Check Punish  LastCheckTime:" + activationInfo.CheckTime.ToString("yyyy,MM,ss,HH:mm:ss") + "   CurrentCheckTime:" + currentCheckTime.ToString("yyyy,MM,ss,HH:mm:ss"));
+                PrintLog("Activation Check Punish  LastCheckTime:" + activationInfo.CheckTime.ToString("yyyy,MM,dd,HH:mm:ss") + "   CurrentCheckTime:" + currentCheckTime.ToString("yyyy,MM,dd,HH:mm:ss"));
             }
 
             /// <summary>

@@ -217,15 +217,15 @@ namespace MelraZo.Services.Account
         }
 
         /// <summary>
-        /// Version is taken from CurrentVersion, not NewVersion, so the published info carries
-        /// whatever the item reports as current.
+        /// Version is the offered version, NewVersion, the one the handler above checks against
+        /// the installed version.
         /// </summary>
         private UpdateInfo UpdateItemToUpdateInfo(UpdateItem item)
         {
             UpdateInfo info = new UpdateInfo()
             {
                 Name = item.Name,
-                Version = item.CurrentVersion,
+                Version = item.NewVersion,
                 Size = item.Size,
                 Description = item.Description,
             };

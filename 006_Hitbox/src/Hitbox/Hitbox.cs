@@ -475,8 +475,8 @@ int i = 0;
 				if (!int.TryParse (durationS, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out pingDuration))
 					pingDuration = 5000;
 				
-				// If parsing fails, pingInterval is left at 0. It is not passed to the tester;
-				// Start always receives 0 as its last argument.
+				// If parsing fails, pingInterval is left at 0, which makes the tester use its own
+				// default interval.
 				int.TryParse (intervalS, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out pingInterval);
 
 				// Any timeout under one second is raised to 1000 ms, so a passed value of 200
@@ -494,7 +494,7 @@ XSplitPingTester tester = new XSplitPingTester();
 				// GetStats and Stop look the test up by this id.
 				ingestTest.id=i.ToString();
 				
-				tester.Start(ingestTest.id, ingestTest.url, pingTimeout, 0);
+				tester.Start(ingestTest.id, ingestTest.url, pingTimeout, pingInterval);
 
 				ingests.Add (ingestTest);	
 			}
