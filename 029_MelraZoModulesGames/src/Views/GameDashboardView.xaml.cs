@@ -121,11 +121,10 @@ namespace MelraZo.Modules.Games.Views
                      {
                          BitmapSource chartImage = null;
                          // A width of 0 means the chart has not been laid out yet, so a fixed
-                         // 1366x434 size is used instead. The check reads spFPSChart while the
-                         // size comes from FpsChart.
+                         // 1366x434 size is used instead.
                          if (spFPSChart.ActualWidth > 0)
                          {
-                             chartImage = FileIconHelper.RenderVisaulToBitmap(spFPSChart, (int)FpsChart.ActualWidth, (int)FpsChart.ActualHeight);
+                             chartImage = FileIconHelper.RenderVisaulToBitmap(spFPSChart, (int)spFPSChart.ActualWidth, (int)spFPSChart.ActualHeight);
                          }
                          else
                          {
