@@ -599,7 +599,7 @@ namespace Ixtelin.GameCaster
             string temp = "0.64,0.79,1,1";
             if (waterPosition != null)
             {
-                temp = $"{waterPosition.StartX},{waterPosition.StartY},{waterPosition.EndX},{waterPosition.EndY}";
+                temp = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", waterPosition.StartX, waterPosition.StartY, waterPosition.EndX, waterPosition.EndY);
             }
 
             var xml = string.Format(template, waterMarkImagePath, temp);

@@ -117,7 +117,7 @@ namespace Ixtelin.GameCaster.StreamingWrappers
 						responseConent!=null&&
 						responseConent.ToLower().Contains("access denied"))
 					{
-						return new NetworkResult<AzubuAuthorizationInfo>(null, true);
+						return new NetworkResult<AzubuAuthorizationInfo>(null, false);
 					}
 
 					return new NetworkResult<AzubuAuthorizationInfo>(info, false);

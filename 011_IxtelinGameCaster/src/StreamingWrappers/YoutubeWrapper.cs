@@ -1021,8 +1021,8 @@ namespace Ixtelin.GameCaster.StreamingWrappers
                     item["mine"] = "true";
                     item["access_token"] = accessToken;
                     item["id"] = "";
-                    item["maxResults"] = "";
-                    item["pageToken"] = "";
+                    item["maxResults"] = eachSize.ToString();
+                    item["pageToken"] = pageToken ?? "";
                     item["default"] = "";
                     XSplitServicesQuery queryResult = item.QuerySync("youtube", "ListStreams");
                     var resultString = queryResult.TryGetProperty("result_count");
