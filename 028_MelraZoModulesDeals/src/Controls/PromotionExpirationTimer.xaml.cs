@@ -141,9 +141,6 @@ namespace MelraZo.Modules.Deals.Controls
             _timer.Start();
         }
 
-		/// <summary>
-		/// IsExpired is only ever set to true here, never set back to false.
-		/// </summary>
 		private void _timer_Tick(object sender, EventArgs e)
 		{
 			var now = DateTime.Now;
@@ -160,6 +157,7 @@ namespace MelraZo.Modules.Deals.Controls
 			}
 			else
 			{
+				IsExpired = false;
 				TimeSpan span = expr - now;
 				// Each unit rounds up, so 366 days shows 2 years and 8 days shows 2 weeks.
 				if (span.TotalDays > 365)

@@ -707,7 +707,7 @@ namespace MelraZo.Modules.Deals.ViewModels
                 return "US";
             }
 
-            return addressHost.Substring(0, findIndex).ToLowerInvariant();
+            return addressHost.Substring(0, findIndex - 1).ToLowerInvariant();
         }
 
         private string CreatePageUrl(string pagePath)

@@ -151,8 +151,8 @@ namespace MelraZo.Modules.Deals.Views
                 const double itemsWidth6 = 961;
                 const double itemsWidth10 = 1288;
 
-                // Loading shows the error text together with the spinner, and the width is capped
-                // at two columns.
+                // Loading shows the spinner without the error text, and the width is capped at
+                // two columns.
                 if (_vm.Status == GameInfoWidgetStatuses.Initializing)
                 {
                     MaxWidth = largeItemsWidth;
@@ -161,11 +161,11 @@ namespace MelraZo.Modules.Deals.Views
                     Loading.Visibility = Visibility.Visible;
                     LoadingAnimatioin.Visibility = Visibility.Visible;
                     LoadingAnimatioin.IsIndeterminate = true;
-                    ErrorMessage.Visibility = Visibility.Visible;
+                    ErrorMessage.Visibility = Visibility.Collapsed;
                     return;
                 }
 
-                // The error text is shown in the loading and failed states only.
+                // The error text is shown in the failed state only.
                 if (_vm.Status == GameInfoWidgetStatuses.Initialized)
                 {
                     Loading.Visibility = Visibility.Collapsed;
