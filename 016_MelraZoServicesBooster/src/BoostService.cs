@@ -580,7 +580,7 @@ namespace MelraZo.Services.Booster
                         this.SetState(TaskStates.Restoring);
 
                         // On a native failure the state goes back to Boosted so the user can try
-                        // restoring again. The finally block still moves it to Idle afterwards.
+                        // restoring again; the finally block then leaves it there.
                         Tuple<NativeOperateResult, NativeBoostState> restoreResult = this.RestoreFromBoost();
                         if (restoreResult.Item1 != NativeOperateResult.Success)
                         {
@@ -630,8 +630,11 @@ namespace MelraZo.Services.Booster
                     {
                         // Holds the Restoring state for one second before Idle. Idle shows the
                         // main window again and re-enables the boost hotkey.
-                        await Task.Delay(1000);                        
-                        this.SetState(TaskStates.Ready);
+                        if (this.state == TaskStates.Restoring)
+                        {
+                            await Task.Delay(1000);                        
+                            this.SetState(TaskStates.Ready);
+                        }
                     }
                 }
                 else
@@ -721,13 +724,17 @@ namespace MelraZo.Services.Booster
         public void SetHotkeyLock(bool isLock)
         {
             this.isHotkeyLocked = isLock;
-            // Locking unregisters every hotkey, but unlocking does not register them again. They
-            // come back on the next ResetHotKey, for example on a state change or SetHotkey.
+            // Locking unregisters every hotkey, and unlocking registers those valid in the
+            // current state again.
             if (this.hotkeyService != null)
             {
                 if (isLock)
                 {
                     this.hotkeyService.UnregisterAllHotkey();
+                }
+                else
+                {
+                    this.ResetHotKey();
                 }
             }
         }

@@ -389,8 +389,7 @@ namespace MelraZo.Modules.Games
 
             if (size >= 1000)
             {
-                // This branch prints the kilobyte number followed by "..." rather than a unit.
-                return string.Format("{0:N1}...", (size / 1024.0));
+                return string.Format("{0:N1} KB", (size / 1024.0));
             }
 
             return string.Format("{0:0.00} bytes", size);

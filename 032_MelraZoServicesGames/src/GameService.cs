@@ -1398,7 +1398,7 @@ namespace MelraZo.Services.Games
                         throw new Exception("Add game failed: userList is null");
                     }
 
-                    GameSignature matchedGS = userList.FirstOrDefault((g) => g.LaunchExe == gs.LaunchExe || string.Equals(g.LaunchUrl, gs.LaunchUrl, StringComparison.InvariantCultureIgnoreCase));
+                    GameSignature matchedGS = userList.FirstOrDefault((g) => g.LaunchExe == gs.LaunchExe || (gs.LaunchUrl != null && string.Equals(g.LaunchUrl, gs.LaunchUrl, StringComparison.InvariantCultureIgnoreCase)));
                     if (matchedGS == null)
                     {
                         LogService.Error("Add game failed: userList does not contain the added item");
