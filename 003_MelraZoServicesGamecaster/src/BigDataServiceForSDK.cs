@@ -99,7 +99,7 @@ namespace MelraZo.Services.Gamecaster
         }
 
         /// <summary>
-        /// Only Hotkey and Webcam are mapped; every other trigger is reported as Hotkey.
+        /// Hotkey, Ingame and Webcam are mapped; every other trigger is reported as Hotkey.
         /// </summary>
         private GamecasterEventTrigger ConvertTrigger(Ixtelin.GameCaster.Common.Models.TriggerType trigger)
         {
@@ -107,6 +107,8 @@ namespace MelraZo.Services.Gamecaster
             {
                 case Ixtelin.GameCaster.Common.Models.TriggerType.Hotkey:
                     return GamecasterEventTrigger.Hotkey;
+                case Ixtelin.GameCaster.Common.Models.TriggerType.Ingame:
+                    return GamecasterEventTrigger.InGame;
                 case Ixtelin.GameCaster.Common.Models.TriggerType.Webcam:
                     return GamecasterEventTrigger.Webcam;
                 default:

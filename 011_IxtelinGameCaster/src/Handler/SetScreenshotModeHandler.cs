@@ -13,10 +13,9 @@ namespace Ixtelin.GameCaster.Handler
         protected override HandleResult DoExecute(int pid, string json)
         {
             ScreenshotMode result = ScreenshotMode.ApplyWatermarkAndOverlay;
-            // On a failed parse TryParse leaves result as default(ScreenshotMode), and the line
-            // below stores that, overwriting the assignment made in this branch.
+            // A payload that does not parse falls back to ApplyWatermarkAndOverlay.
             if (!Enum.TryParse(json, out result))
-                FPSConfigManager.AllConfig.ScreenshotConfig.Mode = ScreenshotMode.ApplyWatermarkAndOverlay;
+                result = ScreenshotMode.ApplyWatermarkAndOverlay;
 
             FPSConfigManager.AllConfig.ScreenshotConfig.Mode = result;
             return null;
