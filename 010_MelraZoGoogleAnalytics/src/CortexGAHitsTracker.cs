@@ -189,10 +189,10 @@ namespace MelraZo.GoogleAnalytics
                 description = description.Substring(0, 500);
             }
             eventParameter.Label = description;
-            // This overwrites the event parameters of the shared tracking data but leaves
-            // CustomDimensionParameters as the previous hit set them, so any game name or store
-            // from the last event goes out with this crash event.
+            // The shared tracking data is reused, so the custom dimensions of the previous hit
+            // are cleared as in GenerateEventTackingData.
             _eventTrackingData.EventTrackingParameters = eventParameter;
+            _eventTrackingData.CustomDimensionParameters = null;
             return await _hitsTracker.SendHit(SendMethod.Post, _eventTrackingData);
         }
 

@@ -1348,8 +1348,7 @@ namespace MelraZo.Services.Deals
 							break;
 						}
 					}
-					// Only the first entry matching the source currency is checked. Login appends
-					// rates on every call, so an older duplicate entry would win.
+					// Only the first entry matching the source currency is checked.
 					break;
 				}
 			}
@@ -1909,8 +1908,8 @@ namespace MelraZo.Services.Deals
 						if (exchangeRatesJson != null)
 						{
 							var exchangeRates = ModelConverter.JsonToExchangeRates(exchangeRatesJson);
-							// Rates are appended and never cleared, so repeated logins add
-							// duplicate entries. GetExchangeRate uses the first match.
+							// Each login replaces the rates, so GetExchangeRate never reads a stale entry.
+							_exchangeRates.Clear();
 							_exchangeRates.AddRange(exchangeRates);
 						}
 					});

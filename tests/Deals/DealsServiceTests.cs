@@ -71,6 +71,22 @@ namespace MelraZo.Tests.Deals
         }
 
         [Fact]
+        public async Task ASecondLoginReplacesTheExchangeRates()
+        {
+            using (var env = new DealsTestEnvironment())
+            {
+                env.Server.Data.ExchangeRates = JArray.Parse("[{\"Currency\":\"USD\",\"ExchangeRateList\":[{\"Currency\":\"EUR\",\"Rate\":0.92}]}]");
+                await env.Service.InitializeAsync();
+                Assert.Equal(0.92, env.Service.GetExchangeRate("USD", "EUR"));
+
+                env.Server.Data.ExchangeRates = JArray.Parse("[{\"Currency\":\"USD\",\"ExchangeRateList\":[{\"Currency\":\"EUR\",\"Rate\":0.85}]}]");
+                env.Service.Uninitialize();
+                await env.Service.InitializeAsync();
+                Assert.Equal(0.85, env.Service.GetExchangeRate("USD", "EUR"));
+            }
+        }
+
+        [Fact]
         public async Task InitializeWithoutUserFailsAndLeavesServiceUninitialized()
         {
             using (var env = new DealsTestEnvironment())

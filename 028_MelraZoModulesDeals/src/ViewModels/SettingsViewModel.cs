@@ -348,9 +348,8 @@ namespace MelraZo.Modules.Deals.ViewModels
         }
 
         /// <summary>
-        /// Changing this only notifies the view. Nothing in this class sends a new privacy value to
-        /// the service on its own; the current value is only included whenever another setting is
-        /// saved.
+        /// A change is saved to the service like the other settings; a failed save restores the
+        /// previous value.
         /// </summary>
         public WishlistPrivacies WishlistPrivacy
         {
@@ -359,8 +358,11 @@ namespace MelraZo.Modules.Deals.ViewModels
             {
                 if (_wishlistPrivacy != value)
                 {
+                    var oldValue = _wishlistPrivacy;
                     _wishlistPrivacy = value;
                     OnPropertyChanged(WishlistPrivacyPropertyName);
+
+                    SetWishlistPrivacyInner(value, oldValue);
                 }
             }
         }
@@ -867,6 +869,42 @@ namespace MelraZo.Modules.Deals.ViewModels
             finally
             {
                 IsWishlistNotificationSendInstantlyBusy = false;
+            }
+        }
+
+        private async void SetWishlistPrivacyInner(WishlistPrivacies value, WishlistPrivacies oldValue)
+        {
+            if (IsWishlistPrivacyBusy) return;
+
+            try
+            {
+                IsWishlistPrivacyBusy = true;
+
+                UserSettings userSettings = new UserSettings
+                {
+                    IsSubscribeNewsletter = _isSubscribeNewsletter,
+                    IsSubscribeWishlistNotification = _isSubscribeWishlistNotification,
+                    IsSubscribeWishlistNotificationDiscount = _isSubscribeWishlistNotificationDiscount,
+                    IsSubscribeWishlistNotificationPromotion = _isSubscribeWishlistNotificationPromotion,
+                    IsSubscribeWishlistNotificationGameReleased = _isSubscribeWishlistNotificationGameReleased,
+                    IsWishlistNotificationSendInstantly = _isWishlistNotificationSendInstantly,
+                    IsSyncLocalGames = false,
+                    WishlistPrivacy = value
+                };
+
+                await _dealsService.SetUserSettingsAsync(userSettings);
+            }
+            catch (Exception ex)
+            {
+                WishlistPrivacy = oldValue;
+
+                LogService.Error(ex.ToString());
+
+                MelraZoMessageBox.Show(LanguageService.GetText("FailedAndTryAgain"));
+            }
+            finally
+            {
+                IsWishlistPrivacyBusy = false;
             }
         }
 
