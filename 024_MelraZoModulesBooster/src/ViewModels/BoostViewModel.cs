@@ -1067,11 +1067,9 @@ namespace MelraZo.Modules.Booster.ViewModels
                                         {
 
                                             // On this confirmed path in recommended mode,
-                                            // recommended mode is switched off and no callback is
-                                            // passed, so the item itself is not toggled. The user
-                                            // has to click again.
+                                            // recommended mode is switched off first; the toggle
+                                            // below then waits for the forced refresh to finish.
                                             await boostService.SetRecommendedBoostEnable(false, null);
-                                            return;
                                         }
                                         IEnumerable<BoostOther> list = null;
                                         // Unlike the other paths, this wait always pauses at least
