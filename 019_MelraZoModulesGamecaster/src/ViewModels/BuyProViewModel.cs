@@ -76,6 +76,7 @@ namespace MelraZo.Modules.Gamecaster.ViewModels
                 // No equality check, so every assignment raises PropertyChanged even when the
                 // value is unchanged.
                 OnPropertyChanged(() => IsActiving);
+                ActiveCommand.RaiseCanExecuteChanged();
             }
         }
 

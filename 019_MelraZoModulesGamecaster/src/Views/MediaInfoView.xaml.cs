@@ -182,6 +182,7 @@ namespace MelraZo.Modules.Gamecaster.Views
 			this.mediaElement.Stop();
 			this.mediaElement.Close();
 			mediaElementContainer.Visibility = Visibility.Hidden;
+			isPaused = false;
 
 			this.StopMediaTimer();
 		}
