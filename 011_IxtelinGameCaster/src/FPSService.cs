@@ -484,7 +484,11 @@ namespace Ixtelin.GameCaster.Common
                 await engine.SetWebcamChromakeyEnableAsync(config.IsChromakeyEnable);
                 await engine.SetWebcamChromaThresholdAsync(config.ChromaThreshold);
                 await engine.SetWebcamChromakeyPrimaryColorAsync(config.ChromakeyPrimaryColor);
-                await engine.SetWebcamRealsensemodeAsync(config.IsRealsenseEnable);
+                // Both write camera\chromakey-enable, so RealSense off must not undo the chroma key.
+                if (config.IsRealsenseEnable)
+                {
+                    await engine.SetWebcamRealsensemodeAsync(true);
+                }
                 await engine.OpenWebcamAsyncEx();
                 return true;
             }

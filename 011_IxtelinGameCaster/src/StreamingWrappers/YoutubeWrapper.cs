@@ -130,7 +130,7 @@ namespace Ixtelin.GameCaster.StreamingWrappers
             // titles and formats agree with this value.
             var resolution_obs = resolution == Resolution.Resolution540p ? Resolution.Resolution480p : resolution;
 
-            var stream = await StartBroadcastEvent(info.AccessToken, broadcastEvent, resolution_obs, 0);
+            var stream = await StartBroadcastEvent(info.AccessToken, broadcastEvent, resolution_obs, 0, xsplitGame.wndname);
 	        if (stream == null)
 	        {
 	            return StartStreamingResult.Failure;
@@ -648,7 +648,7 @@ namespace Ixtelin.GameCaster.StreamingWrappers
             await SingletonBase<XSplitGameCasterEx>.Instance.SetGamecasterProperty("streaming\\custom\\rtmpurl", stream.ingestionAddress);
         }
         private async Task<YoutubeStream> StartBroadcastEvent(string token, YoutubeBroadcastEvent broadcastEvent,
-            Ixtelin.GameCaster.Common.Capture.Resolution resolution, int delay)
+            Ixtelin.GameCaster.Common.Capture.Resolution resolution, int delay, string gameName)
         {
             if (broadcastEvent == null)
             {
@@ -718,7 +718,7 @@ namespace Ixtelin.GameCaster.StreamingWrappers
                 // change even when starting fails.
                 GameTitleInfo currentGameInfo = FPSService.Instance.LastGameTitleInfo;
                 currentGameInfo.Status = broadcastEvent.Title;
-                await SingletonBase<FPSService>.Instance.SetStreamingTitle(currentGameInfo.GameName, currentGameInfo);
+                await SingletonBase<FPSService>.Instance.SetStreamingTitle(gameName, currentGameInfo);
                 Title = currentGameInfo;
                 await SingletonBase<FPSService>.Instance.NotifyCurrentGameTitleInfo();
                 if (result == null)
