@@ -12,8 +12,8 @@ using GameCoverTypes = MelraZo.Modules.DataTracking.S3Avro.Models.GameCoverTypes
 namespace MelraZo.Modules.DataTracking.S3Avro.Modules
 {
     /// <summary>
-    /// Maps the games library platform onto the analytics distribution platform; Unkown and any
-    /// unlisted platform are both recorded as Direct.
+    /// Maps the games library platform onto the analytics distribution platform; Unkown stays
+    /// Unkown and any unlisted platform is recorded as Direct.
     /// </summary>
     static class GameCategoryExtensions
     {
@@ -21,7 +21,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         {
             switch (category)
             {
-                case GamePlatforms.Unkown: return GameDistributionPlatforms.Direct;
+                case GamePlatforms.Unkown: return GameDistributionPlatforms.Unkown;
                 case GamePlatforms.Origin: return GameDistributionPlatforms.Origin;
                 case GamePlatforms.Steam: return GameDistributionPlatforms.Steam;
                 case GamePlatforms.GameFly: return GameDistributionPlatforms.GameFly;
