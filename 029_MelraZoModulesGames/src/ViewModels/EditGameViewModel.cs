@@ -22,8 +22,8 @@ namespace MelraZo.Modules.Games.ViewModels
 		private IGamesService gameService;
 		private GameItem item;
 		/// <summary>
-		/// The change flags are set by the setters and never cleared. Seeding the fields from the
-		/// item when the dialog opens also sets them.
+		/// The change flags are set by the setters. They are cleared only right after the fields are
+		/// seeded from the item when the dialog opens, so Save waits for an edit.
 		/// </summary>
 		private bool nameChanged;
 		private bool paramChanged;
@@ -485,12 +485,14 @@ namespace MelraZo.Modules.Games.ViewModels
 			if (editNofitication != null)
 			{   
 				item = editNofitication.Item;
-				// These assignments go through the setters, so they raise change notifications and
-				// set the change flags.
+				// These assignments go through the setters, so they raise change notifications; the
+				// change flags they set are cleared after them, as seeding is no edit.
 				Name = item.Name;
 				LaunchPath = item.LaunchPath;
 				Parameters = item.LaunchParams;
                 WorkDirectory = item.WorkDirectory;
+				nameChanged = paramChanged = workDirectoryChanged = false;
+				RaiseUpdateCanExecuteChanged();
 			}
 			else
 			{

@@ -2235,9 +2235,8 @@ namespace MelraZo.Modules.Games.ViewModels
                     string path = await GetFPSChartTempImgPath.Invoke();
                     if (!string.IsNullOrEmpty(path))
                     {
-                        // The two-argument File.Copy does not overwrite and throws if the target
-                        // exists. That exception is logged.
-                        File.Copy(path, result.FileName);
+                        // The dialog has already confirmed replacing an existing file.
+                        File.Copy(path, result.FileName, true);
                     }
                 }
             }
@@ -2619,6 +2618,7 @@ namespace MelraZo.Modules.Games.ViewModels
             FPSDatas = await gameService.GetFpsRecords(Game.Source as Game);
             if (FPSDatas == null || FPSDatas.Count == 0)
             {
+                HasFPSDatas = false;
                 return;
             }
             bool has5sData = false;
@@ -2636,14 +2636,13 @@ namespace MelraZo.Modules.Games.ViewModels
                     }
                 }
             }
+            // The chart shows the latest run only, so a later shorter or empty run hides it.
+            HasFPSDatas = has5sData;
             if (!has5sData)
             {
                 //datas need 5 seconds at least
                 return;
             }
-            // Only ever set to true here, so once a chart has been shown, a later shorter load
-            // does not hide it.
-            HasFPSDatas = true;
             var bgday = gameService.GetFPSBackground((Game.Source as Game).ID.GameGUID.ToString());
             if (bgday != null)
             {

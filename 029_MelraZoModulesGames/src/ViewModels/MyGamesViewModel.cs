@@ -1000,9 +1000,9 @@ namespace MelraZo.Modules.Games.ViewModels
                     case GameFilters.PlayedThisWeek:
                         if (item.LaunchEnabled)
                         {
-                            // Days counts whole days only, so a game last played 7 days and 23
-                            // hours ago still passes.
-                            if ((DateTime.Now - item.LastPlayedTime).Days <= 7)
+                            // Played within the last 7 days; fractional days count, so 7 days and
+                            // 23 hours ago does not pass.
+                            if ((DateTime.Now - item.LastPlayedTime).TotalDays <= 7)
                             {
                                 // Games with a total play time of 10 seconds or less are left out
                                 // even if played this week.
