@@ -2084,9 +2084,9 @@ namespace MelraZo.Services.Games
         private async Task DownloadCover(string target, string source)
         {
             WebClient webClient = new WebClient();
-            // The file is downloaded to a .tmp file and moved into place only when the download
-            // finishes, so an interrupted download never leaves a partial cover under the final
-            // name.
+            // The file is downloaded to a .tmp file and copied into place, replacing an older
+            // cover, only when the download finishes, so an interrupted download never leaves a
+            // partial cover under the final name.
             string tempPath = target + ".tmp";
             try
             {
@@ -2104,7 +2104,7 @@ namespace MelraZo.Services.Games
                 await webClient.DownloadFileTaskAsync(source, tempPath);
                 if (File.Exists(tempPath))
                 {
-                    File.Move(tempPath, target);
+                    File.Copy(tempPath, target, true);
                 }
             }
             catch (Exception e)
@@ -2113,8 +2113,8 @@ namespace MelraZo.Services.Games
             }
             finally
             {
-                // A .tmp file left after a failure, or after Move throws because the target
-                // exists, is deleted here while the exception still propagates.
+                // The .tmp file, copied over the target or left after a failure, is deleted
+                // here while any exception still propagates.
                 if (File.Exists(tempPath))
                 {
                     try

@@ -337,8 +337,8 @@ namespace MelraZo.Services.Games
         }
 
         /// <summary>
-        /// Returns early when every wanted game is already in the tray; a replaced game is not
-        /// present, so the full list is then rebuilt and sent in one SetGames call.
+        /// Unless isCheckExist is set, returns early when every wanted game is already in the tray;
+        /// a replaced game is not present, so the full list is then rebuilt and sent in one SetGames call.
         /// </summary>
         private async Task SetSystrayGames(IEnumerable<Game> games, bool isCheckExist)
         {
@@ -359,7 +359,7 @@ namespace MelraZo.Services.Games
                 }
             }
 
-            if (isAllExist)
+            if (isAllExist && !isCheckExist)
             {
                 LogService.Info("All game is exist, no need refresh systray games.");
                 return;
