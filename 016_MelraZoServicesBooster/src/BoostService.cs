@@ -330,6 +330,11 @@ namespace MelraZo.Services.Booster
                                 throw new Exception(string.Format(" SetNonWindowsServiceBoostState failed: name:{0},isboost:{1},code:{2}",
                                     target.Name, boostNeeded, result.ToString()));
                             }
+
+                            foreach (var item in temp)
+                            {
+                                item.NeedBoost = boostNeeded;
+                            }
                         }
                     }
                 }
@@ -398,7 +403,7 @@ namespace MelraZo.Services.Booster
                                     temp.ElementAt(0).Name, temp.ElementAt(0).BlackList, boostNeeded);
                             if (result != NativeOperateResult.Success)
                             {
-                                throw new Exception(string.Format(" SetOtherItemBoostState failed: name:{0},isboost:{1},code:{2}",
+                                throw new Exception(string.Format(" SetProcessBoostState failed: name:{0},isboost:{1},code:{2}",
                                     target.Name, boostNeeded, result.ToString()));
                             }
 
@@ -432,7 +437,7 @@ namespace MelraZo.Services.Booster
                             NativeOperateResult result = this.SetServiceStatus(temp.ElementAt(0).Name, false, boostNeeded);
                             if (result != NativeOperateResult.Success)
                             {
-                                throw new Exception(string.Format(" SetOtherItemBoostState failed: name:{0},isboost:{1},code:{2}",
+                                throw new Exception(string.Format(" SetServiceBoostState failed: name:{0},isboost:{1},code:{2}",
                                     target.Name, boostNeeded, result.ToString()));
                             }
 
