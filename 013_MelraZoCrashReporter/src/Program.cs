@@ -83,7 +83,7 @@ namespace MelraZo.CrashReporter
 		{
 			string exceptionDescription = string.Empty;
 			string exceptionFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log", "MelraZoCrash.log");
-			// A missing log is not an error: both hits are still sent with an empty description.
+			// A missing log is not an error: the description stays empty, and no hit is sent for it.
 			if (!File.Exists(exceptionFile))
 				return exceptionDescription;
 

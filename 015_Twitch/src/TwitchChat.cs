@@ -98,8 +98,8 @@ namespace Twitch
             client.UserMessageReceived += (s, e) => { //twitch does this
                 if (e.PrivateMessage.User.Nick == "jtv" && e.PrivateMessage.Message.Contains("SPECIALUSER"))
                 {
-                    // Splitting on double quotes needs at least three parts, or splits[2] throws.
-                    string[] splits = e.PrivateMessage.Message.Split(new char[] { '"' }); //0 = "SPECIALUSER", 1 = subscriber/whatever, 2 = " "(ie space)
+                    // "SPECIALUSER <nick> <type>": the type goes out as the data, the nick as the sender.
+                    string[] splits = e.PrivateMessage.Message.Split(new char[] { ' ' }); //0 = "SPECIALUSER", 1 = nick, 2 = subscriber/whatever
                     Callback.OnCommEvent("specialuser", splits[2], splits[1], e.PrivateMessage.Source);
                 }
             };

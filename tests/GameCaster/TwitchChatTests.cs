@@ -65,6 +65,9 @@ namespace MelraZo.Tests.GameCaster
                     writer.WriteLine(":bob!bob@bob.example PRIVMSG #caster :hello there");
                     Assert.Equal("message hello there bob #caster", Next(callback.Events));
 
+                    writer.WriteLine(":jtv!jtv@jtv.example PRIVMSG caster :SPECIALUSER bob subscriber");
+                    Assert.Equal("specialuser subscriber bob caster", Next(callback.Events));
+
                     chat.SendCommEvent("message", "hi bob", "");
                     Assert.Equal("PRIVMSG #caster :hi bob", reader.ReadLine());
                     chat.SendCommEvent("quit", "bye", "");
