@@ -139,8 +139,8 @@ namespace MelraZo.Services.Gamecaster
         }
 
         /// <summary>
-        /// Unlike GetVideos this yields every result unfiltered, including null for rejected files
-        /// and VideoFileInfo for video files found under the path.
+        /// Unlike GetVideos this also yields VideoFileInfo for video files found under the path;
+        /// files that are no media are skipped.
         /// </summary>
         private IEnumerable<MediaFileInfo> GetScreenShot(string path)
         {
@@ -152,7 +152,10 @@ namespace MelraZo.Services.Gamecaster
             foreach (var d in directories)
             {
                 var media = GetMediaFileInfo(d);
-                yield return media;
+                if (media != null)
+                {
+                    yield return media;
+                }
             }
         }
 

@@ -48,8 +48,8 @@ namespace MelraZo.Tests.Gamecaster
         [Fact]
         public void GameMediaListsScreenshotsThenVideos()
         {
-            // Files that are no media come back as null entries (the callers skip them).
-            var files = service.GetMediaFiles("Racer", MediaType.Auto).Where(m => m != null).ToList();
+            // Files that are no media (notes.txt) are not listed.
+            var files = service.GetMediaFiles("Racer", MediaType.Auto).ToList();
 
             Assert.Equal(new[] { "shot1", "shot2" }, files.Take(2).Select(m => m.Name).OrderBy(m => m).ToArray());
             Assert.Equal("clip", Assert.IsType<VideoFileInfo>(files.Last()).Name);
