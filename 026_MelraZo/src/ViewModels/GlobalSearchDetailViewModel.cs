@@ -159,8 +159,7 @@ namespace MelraZo.ViewModels
 
         #region Methods
         /// <summary>
-        /// Passes the key through unchanged to every module. Unlike the popup, it is not trimmed
-        /// here.
+        /// Passes the key through unchanged to every module. The popup sends it already trimmed.
         /// </summary>
         public void Search(string key)
         {

@@ -340,12 +340,13 @@ namespace MelraZo.ViewModels
             try
             {
                 SetIsDuringNavigateToDetail(true);
-                // A blank key does nothing. Otherwise Clear runs after navigating, so the popup
-                // closes and its cards are released.
+                // A blank key does nothing. Otherwise the key goes trimmed, as the popup searched
+                // it, and Clear runs after navigating, so the popup closes and its cards are
+                // released.
                 if (!string.IsNullOrWhiteSpace(_key))
                 {
                     var parameters = new NavigationParameters();
-                    parameters.Add(KeyPropertyName, _key);
+                    parameters.Add(KeyPropertyName, _key.Trim());
                     Common.Navigation.NavigationService.Navigate("GlobalSearch_Detail", parameters);
                     Clear();
                 }
