@@ -994,6 +994,7 @@ namespace MelraZo.Services.Deals
                     return;
                 }
 
+                _isRewardActived = true;
                 foreach (var item in _gameItems)
                 {
                     item.SessionID = Guid.NewGuid();
@@ -1021,6 +1022,7 @@ namespace MelraZo.Services.Deals
                     return;
                 }
 
+                _isRewardActived = false;
                 foreach (var item in _gameItems)
                 {
                     if (item.IsSendStartSuccessed)

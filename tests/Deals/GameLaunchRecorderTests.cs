@@ -39,6 +39,24 @@ namespace MelraZo.Tests.Deals
         }
 
         [Fact]
+        public void RewardThatStartsLaterBecomesActiveWhenItsStartTimeComes()
+        {
+            using (var env = new DealsTestEnvironment())
+            {
+                var reward = new PaidToPlayInfo { ID = 7, StartTime = DateTime.Now.AddSeconds(1), EndTime = DateTime.Now.AddDays(1) };
+                var game = new PaidGame();
+                game.GMSIDEx.Add(DealsTestEnvironment.SupportedEntry);
+                reward.SupportedGameEntries.Add(game);
+
+                env.Recorder.SetReward(reward);
+                Assert.False(env.Recorder.IsSupportedReward(DealsTestEnvironment.SupportedEntry));
+
+                // The start timer, not the next 15-minute heartbeat, activates it.
+                DealsTestEnvironment.WaitFor(() => env.Recorder.IsSupportedReward(DealsTestEnvironment.SupportedEntry), 5000);
+            }
+        }
+
+        [Fact]
         public async Task StartOfASupportedGameIsReportedAndAnotherStartSendsItsHeartbeat()
         {
             using (var env = new DealsTestEnvironment())
