@@ -897,18 +897,17 @@ namespace MelraZo.Services.Account {
 
                     RaiseLoginEvent();
                 } else if (e.Result == LoginResult.UnofficialUser) {
-                    // The old profile is kept in case the profile load fails.
+                    // The old profile is carried over to the new user object, so it stays in
+                    // place until the background load replaces it, or if that load fails.
                     UserProfile profile = (this.CurrentUser != null) ? this.CurrentUser.Profile : null;
 
                     this.CurrentUser = NatashaUtility.ToUser(this._loginResult.User);
+                    this.CurrentUser.Profile = profile;
                     LogService.Info(string.Format("Get user:{0}", this.CurrentUser));
 
                     try {
                         GetUserProfileEx();
                     } catch (Exception exc) {
-                        // Unreachable in practice, because GetUserProfileEx catches its own errors
-                        // on a worker thread.
-                        this.CurrentUser.Profile = profile;
                         LogService.Error(string.Format("GetUserProfileAsync failed.\r\n{0}", exc));
                     }
 
