@@ -12,6 +12,8 @@ using MelraZo.Common.Common;
 using MelraZo.Interfaces.Games.Events;
 using MelraZo.Modules.DataTracking;
 using MelraZo.Modules.DataTracking.S3Avro;
+using MelraZo.Modules.DataTracking.S3Avro.Interfaces;
+using MelraZo.Modules.DataTracking.S3Avro.Models;
 using Xunit;
 
 namespace MelraZo.Tests.Tracking
@@ -22,10 +24,7 @@ namespace MelraZo.Tests.Tracking
         [Fact]
         public void GameLaunchedFromTheSystrayIsRecordedAsASystrayLaunch()
         {
-            Start.StartTestLogger.EnsureInitialized();
-            StorageService.SetAppName("Ixtelin", "MelraZoTest_" + Guid.NewGuid().ToString("N"));
-            var service = new S3AvroService();
-            service.Initialize("user-8", "token-8");
+            var service = StartService("user-8");
             var module = (DataTrackingModule)FormatterServices.GetUninitializedObject(typeof(DataTrackingModule));
             typeof(DataTrackingModule).GetField("_s3AvroService", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(module, service);
 
@@ -41,6 +40,36 @@ namespace MelraZo.Tests.Tracking
             }
             service.Release();
             Assert.Equal("SystrayMiniWindow", mechanism);
+        }
+
+        [Fact]
+        public void ACompletedBoostsCountsGoIntoTheRecordItsStartAdded()
+        {
+            var service = StartService("user-9");
+            var module = service.GetDetectModule<IBoostDetectModule>();
+            module.BeginBoost("Game", "entry-1", BoostTypes.AutoViaMainUI);
+            module.RecordBoost(4, 512);
+            Assert.True(module.TrySerializeAvroDataToFileAync().Result);
+            service.Release();
+
+            var file = Directory.GetFiles(CommonPaths.S3AvroCacheFolderPath, "Boost.avro", SearchOption.AllDirectories).Single();
+            using (var reader = DataFileReader<GenericRecord>.OpenReader(file))
+            {
+                var record = reader.NextEntries.Single();
+                Assert.Equal("Game", record["GameName"]);
+                Assert.Equal(4, record["SuspendedProcessCount"]);
+                Assert.Equal(512, record["FreedRAM"]);
+            }
+        }
+
+        /// <summary>A tracking service for the user, over a storage folder of its own.</summary>
+        private static S3AvroService StartService(string uid)
+        {
+            Start.StartTestLogger.EnsureInitialized();
+            StorageService.SetAppName("Ixtelin", "MelraZoTest_" + Guid.NewGuid().ToString("N"));
+            var service = new S3AvroService();
+            service.Initialize(uid, "token-" + uid);
+            return service;
         }
 
         /// <summary>The launch mechanism in the run's LanchGame.avro, once the file is written.</summary>
