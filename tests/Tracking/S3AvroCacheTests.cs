@@ -38,7 +38,15 @@ namespace MelraZo.Tests.Tracking
         private static string[] MergedFiles()
         {
             string merged = Path.Combine(CommonPaths.S3AvroCacheFolderPath, "merged_user-7");
-            return Directory.Exists(merged) ? Directory.GetFiles(merged, "*.avro", SearchOption.AllDirectories) : new string[0];
+            try
+            {
+                return Directory.GetFiles(merged, "*.avro", SearchOption.AllDirectories);
+            }
+            catch (DirectoryNotFoundException)
+            {
+                // Not made yet, or deleted by the upload while it is read.
+                return new string[0];
+            }
         }
 
         [Fact]
