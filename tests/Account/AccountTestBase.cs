@@ -1,9 +1,6 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Ixtelin.Common.Storage;
-using MelraZo.Common.Events;
-using Microsoft.Practices.Prism.PubSubEvents;
 
 namespace MelraZo.Tests.Account
 {
@@ -27,11 +24,7 @@ namespace MelraZo.Tests.Account
         protected AccountTestBase()
         {
             Start.StartTestLogger.EnsureInitialized();
-            // Modules of other tests stay subscribed to the aggregator set first; it is kept.
-            if (typeof(EventService).GetField("_eventAggregator", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) == null)
-            {
-                EventService.Initialize(new EventAggregator());
-            }
+            Start.TestEventAggregator.EnsureInitialized();
             StorageService.SetAppName("Ixtelin", "MelraZoTest_" + Guid.NewGuid().ToString("N"));
         }
 

@@ -9,8 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Ixtelin.Common.Storage;
 using MelraZo.Common.Common;
-using MelraZo.Common.Events;
-using Microsoft.Practices.Prism.PubSubEvents;
 using MelraZo.DealsServer;
 using MelraZo.Interfaces.Account;
 using MelraZo.Interfaces.Account.Model;
@@ -33,11 +31,7 @@ namespace MelraZo.Tests.Deals
         public DealsTestEnvironment(string serverKey = MelraZo.DealsServer.DealsServer.ClientSigningKey)
         {
             StartTestLogger.EnsureInitialized();
-            // The deals service and recorder publish events; an aggregator set by another test is kept.
-            if (typeof(EventService).GetField("_eventAggregator", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null) == null)
-            {
-                EventService.Initialize(new EventAggregator());
-            }
+            TestEventAggregator.EnsureInitialized();
             StorageService.SetAppName("Ixtelin", "MelraZoTest_" + Guid.NewGuid().ToString("N"));
             ResetCacheConfig();
 

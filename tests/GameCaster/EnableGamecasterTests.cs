@@ -51,6 +51,8 @@ namespace MelraZo.Tests.Gamecaster
             finally
             {
                 gamecasterEnabled.Unsubscribe(token);
+                // The module's 2-s delayed save of the change then writes nothing into a later test's storage.
+                module.Config = null;
             }
 
             // Published once: the second call changes nothing.

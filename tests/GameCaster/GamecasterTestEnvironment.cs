@@ -1,11 +1,8 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Ixtelin.Language;
 using Ixtelin.Toolkit.Language;
-using MelraZo.Common.Events;
 using MelraZo.Services.Gamecaster;
-using Microsoft.Practices.Prism.PubSubEvents;
 
 namespace MelraZo.Tests.Gamecaster
 {
@@ -22,11 +19,8 @@ namespace MelraZo.Tests.Gamecaster
             lock (_lock)
             {
                 Start.StartTestLogger.EnsureInitialized();
-                // An aggregator or language resource set by another test is kept.
-                if (typeof(EventService).GetField("_eventAggregator", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) == null)
-                {
-                    EventService.Initialize(new EventAggregator());
-                }
+                Start.TestEventAggregator.EnsureInitialized();
+                // A language resource set by another test is kept.
                 if (!LanguageService.IsInitialized)
                 {
                     // 033 embeds 026's en.xml, as the bootstrapper's fallback reads it.

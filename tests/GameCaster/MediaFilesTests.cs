@@ -21,8 +21,10 @@ namespace MelraZo.Tests.Gamecaster
         public MediaFilesTests()
         {
             var module = GamecasterTestEnvironment.CreateModule();
-            module.Config = AllConfig.CreateDefaultConfig();
-            module.Config.CommonConfig.CaptureFileSaveDirectory = root;
+            // Set before the module watches the config: a change would save it 2 s later into another test's storage.
+            var config = AllConfig.CreateDefaultConfig();
+            config.CommonConfig.CaptureFileSaveDirectory = root;
+            module.Config = config;
             service = new GameCasterService(module);
 
             Touch("Screenshots", "Racer", "shot1.png");

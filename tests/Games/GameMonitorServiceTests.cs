@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Ixtelin.Common.Storage;
-using MelraZo.Common.Events;
 using MelraZo.Interfaces.Games.Models;
 using MelraZo.Services.Games;
-using Microsoft.Practices.Prism.PubSubEvents;
 using Xunit;
 
 namespace MelraZo.Tests.Games
@@ -25,11 +22,7 @@ namespace MelraZo.Tests.Games
         public GameMonitorServiceTests()
         {
             Start.StartTestLogger.EnsureInitialized();
-            // The monitor publishes FPS events; an aggregator set by another test is kept.
-            if (typeof(EventService).GetField("_eventAggregator", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) == null)
-            {
-                EventService.Initialize(new EventAggregator());
-            }
+            Start.TestEventAggregator.EnsureInitialized();
             StorageService.SetAppName("Ixtelin", "MelraZoTest_Games_" + Guid.NewGuid().ToString("N"));
             StorageService.SetUserAccount("gamer");
 

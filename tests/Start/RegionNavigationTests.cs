@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using MelraZo.Common.Events;
 using MelraZo.Common.Navigation;
-using Microsoft.Practices.Prism.PubSubEvents;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.ServiceLocation;
 using Xunit;
@@ -25,12 +22,7 @@ namespace MelraZo.Tests.Start
         public RegionNavigationTests()
         {
             StartTestLogger.EnsureInitialized();
-            // NavigationService publishes through the program's event aggregator; one set by
-            // another test is kept, with its subscriptions.
-            if (typeof(EventService).GetField("_eventAggregator", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) == null)
-            {
-                EventService.Initialize(new EventAggregator());
-            }
+            TestEventAggregator.EnsureInitialized();
 
             var locator = new PageLocator();
             _mainRegion = CreateRegion("Main", locator);
