@@ -66,17 +66,18 @@ namespace MelraZo.Services.Gamecaster
             try
             {
                 if (config == null) return;
+                if (lastAllConfig == null)
+                {
+                    await LoadConfigAsync();
+                }
+                if (lastAllConfig == null)
+                {
+                    lastAllConfig = AllConfig.CreateDefaultConfig();
+                }
                 string json = null;
                 switch (config.ConfigTypeName)
                 {
                     case "AllConfig":
-                        // Only the full AllConfig case creates the cache; a section save before
-                        // any load or full save hits a null lastAllConfig, and the catch below
-                        // just logs it.
-                        if (lastAllConfig == null)
-                        {
-                            lastAllConfig = new AllConfig();
-                        }
                         // Values are copied into the existing instance instead of replacing it, so
                         // holders of lastAllConfig or its sections see the update.
                         InputDataFromObj<AllConfig>(lastAllConfig, config.Config);
