@@ -163,8 +163,12 @@ namespace Ixtelin.GameCaster
                 AllConfig.CommonConfig.WaterMarkImagePath = DefaultWatermarkPath;
             }
 
+            if (AllConfig.ShortcutKeyConfig == null)
+            {
+                AllConfig.ShortcutKeyConfig = new ShortcutKeyConfig();
+            }
+
             // Self-assignments, which presumably run the property setters' side effects.
-            // ShortcutKeyConfig is not null-filled above, so a null section throws here.
             AllConfig.ShortcutKeyConfig.ScreenshotHotkey = AllConfig.ShortcutKeyConfig.ScreenshotHotkey;
             AllConfig.ShortcutKeyConfig.VideoCaptureHotKey = AllConfig.ShortcutKeyConfig.VideoCaptureHotKey;
 
