@@ -79,9 +79,9 @@ namespace Ixtelin.GameCaster.StreamingWrappers
             {
                 return StartStreamingResult.TokenExpired;
             }
-            // This runs synchronously up to its first await, so an empty ShareURL is already " "
-            // when the next line copies it into ShareLink.
-            SetStreamingInfo(param);
+            // The engine properties are written before streaming starts, and an empty ShareURL is
+            // " " by the time the next line copies it into ShareLink.
+            await SetStreamingInfo(param);
             this.ShareLink = param.ShareURL;
 
             var fpsConfigInstance = FPSConfigManager.AllConfig;
@@ -97,7 +97,7 @@ namespace Ixtelin.GameCaster.StreamingWrappers
         /// Mutates the caller's info object. Because of the " " filler, only StreamKey and RtmpURL
         /// actually gate the property writes.
         /// </summary>
-        internal async void SetStreamingInfo(CustomAuthorizationInfo info)
+        internal async Task SetStreamingInfo(CustomAuthorizationInfo info)
         {
             if (info == null)
             {
