@@ -69,6 +69,7 @@ namespace Ixtelin.GameCaster.StreamingWrappers
         {
             try
             {
+                isStart = false;
                 await Task.Run(() =>
                 {
                     _info = null;
@@ -196,72 +197,79 @@ namespace Ixtelin.GameCaster.StreamingWrappers
 
         private async void ResolveMessage(string data)
         {
-            if (String.IsNullOrEmpty(data))
-                return;
-            if (data == "1::" && isJoiningChannel == false)
+            try
             {
-                isJoiningChannel = true;
-                await JoinChannel();
-                //缓存中的信息
-                await cacheMessageSemaphore.WaitAsync();
-                while (cacheMessage.Count > 0)
+                if (String.IsNullOrEmpty(data))
+                    return;
+                if (data == "1::" && isJoiningChannel == false)
                 {
-                    var message = cacheMessage.Dequeue();
-                    await WebSocketSend("5:::" + message);
+                    isJoiningChannel = true;
+                    await JoinChannel();
+                    //缓存中的信息
+                    await cacheMessageSemaphore.WaitAsync();
+                    while (cacheMessage.Count > 0)
+                    {
+                        var message = cacheMessage.Dequeue();
+                        await WebSocketSend("5:::" + message);
+                    }
+                    cacheMessageSemaphore.Release();
                 }
-                cacheMessageSemaphore.Release();
-            }
-            else if (data == "2::")
-            {
-                lastDisconnectTime = DateTime.Now;
-            }
-            if (!data.Contains("5:::"))
-                return;
-            data = data.Substring(4);
-            var settings = new JsonSerializerSettings()
-            {
-                MissingMemberHandling = MissingMemberHandling.Ignore,
-                NullValueHandling = NullValueHandling.Ignore
-            };
-            var serverResult = JsonConvert.DeserializeObject<ServerResult>(data, settings);
-            var args = serverResult.Args;
-            foreach (var arg in args)
-            {
-
-                var method = JsonConvert.DeserializeObject<HitboxArg<object>>(arg, settings).Method;
-                switch (method)
+                else if (data == "2::")
                 {
-                    case "chatMsg":
-                        {
+                    lastDisconnectTime = DateTime.Now;
+                }
+                if (!data.Contains("5:::"))
+                    return;
+                data = data.Substring(4);
+                var settings = new JsonSerializerSettings()
+                {
+                    MissingMemberHandling = MissingMemberHandling.Ignore,
+                    NullValueHandling = NullValueHandling.Ignore
+                };
+                var serverResult = JsonConvert.DeserializeObject<ServerResult>(data, settings);
+                var args = serverResult.Args;
+                foreach (var arg in args)
+                {
 
-                            var chatmsgArg = JsonConvert.DeserializeObject<HitboxArg<HitboxchatMsg>>(arg, settings);
-                            if (chatmsgArg != null && chatmsgArg.Params != null)
+                    var method = JsonConvert.DeserializeObject<HitboxArg<object>>(arg, settings).Method;
+                    switch (method)
+                    {
+                        case "chatMsg":
                             {
-                                if (chatmsgArg.Params.isOwner == false)
+
+                                var chatmsgArg = JsonConvert.DeserializeObject<HitboxArg<HitboxchatMsg>>(arg, settings);
+                                if (chatmsgArg != null && chatmsgArg.Params != null)
                                 {
-                                    await
-                                        FPSManagerWrapper.NotifyIngameChatMessage(chatmsgArg.Params.text,
-                                                                              chatmsgArg.Params.name,
-                                                                              chatmsgArg.Params.channel,
-                                                                              chatmsgArg.Params.time);
+                                    if (chatmsgArg.Params.isOwner == false)
+                                    {
+                                        await
+                                            FPSManagerWrapper.NotifyIngameChatMessage(chatmsgArg.Params.text,
+                                                                                  chatmsgArg.Params.name,
+                                                                                  chatmsgArg.Params.channel,
+                                                                                  chatmsgArg.Params.time);
+                                    }
                                 }
                             }
-                        }
-                        break;
+                            break;
 
-                    case "loginMsg":
-                        {
-
-                            var chatmsgArg = JsonConvert.DeserializeObject<HitboxArg<HitboxLoginMsg>>(arg, settings);
-                            if (chatmsgArg != null && chatmsgArg.Params != null)
+                        case "loginMsg":
                             {
 
-                                var result = chatmsgArg.Params.name == _info.AccoutName;
-                                await SetIsConnected(result);
+                                var chatmsgArg = JsonConvert.DeserializeObject<HitboxArg<HitboxLoginMsg>>(arg, settings);
+                                if (chatmsgArg != null && chatmsgArg.Params != null)
+                                {
+
+                                    var result = chatmsgArg.Params.name == _info.AccoutName;
+                                    await SetIsConnected(result);
+                                }
                             }
-                        }
-                        break;
+                            break;
+                    }
                 }
+            }
+            catch (Exception ex)
+            {
+                SingletonBase<FPSService>.Instance.PrintLog($"HitboxChatHelper ResolveMessage Ex:{ex}", true);
             }
         }
 
