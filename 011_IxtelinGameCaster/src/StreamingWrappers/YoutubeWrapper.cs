@@ -141,10 +141,13 @@ namespace Ixtelin.GameCaster.StreamingWrappers
             // capture engine keeps its own setting.
             if (!broadcastEvent.IsDefault)
             {
-                // Transfer(string) returns null for an empty or unknown format, and .Value on that
-                // null throws. Here the stream format is expected to be one the Resolution enum
-                // can name.
+                // Transfer(string) returns null for an empty or unknown format, and the start then
+                // reports failure.
                 var transfer = Transfer(stream.format);
+                if (transfer == null)
+                {
+                    return StartStreamingResult.Failure;
+                }
                 Resolution resIn = transfer.Value;
                 // The capture resolution only goes down, when the bound stream's format is below
                 // the chosen one. It is never raised.
@@ -162,7 +165,7 @@ namespace Ixtelin.GameCaster.StreamingWrappers
 
             // The ingest URL and stream name must be written into the capture engine's
             // custom-service properties before StartStreaming reads them.
-            SetYoutubeStream(stream);
+            await SetYoutubeStream(stream);
 
             // The default broadcast has no watch id of its own, so the share link points at the
             // channel's live page.
@@ -383,8 +386,8 @@ namespace Ixtelin.GameCaster.StreamingWrappers
 
         /// <summary>
         /// This is async void on a timer thread. The timer is stopped during the tick so slow
-        /// service calls cannot overlap. Every early return after the Stop leaves the timer
-        /// stopped.
+        /// service calls cannot overlap. A failed status request restarts the timer unless a stop
+        /// was requested. The other early returns after the Stop leave the timer stopped.
         /// </summary>
         async void youtubeTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
@@ -398,7 +401,20 @@ namespace Ixtelin.GameCaster.StreamingWrappers
                 return;
             }
             youtubeTimer.Stop();
-            var status = GetEventStatus(info.AccessToken, currentBroadcastEvent.Id);
+            string status;
+            try
+            {
+                status = GetEventStatus(info.AccessToken, currentBroadcastEvent.Id);
+            }
+            catch (Exception ex)
+            {
+                FPSService.Instance.PrintLog("Youtube GetEventStatus Ex:" + ex, true);
+                if (stopTimer == false)
+                {
+                    youtubeTimer.Start();
+                }
+                return;
+            }
             // An empty status or a stop request ends polling without restarting the timer.
             if (string.IsNullOrEmpty(status) || stopTimer)
             {
@@ -637,11 +653,7 @@ namespace Ixtelin.GameCaster.StreamingWrappers
             }
             return result;
         }
-        /// <summary>
-        /// This is async void, so the caller continues before the properties are written.
-        /// StartStreamingAsync's own await on StartStreaming follows it.
-        /// </summary>
-        internal async void SetYoutubeStream(YoutubeStream stream)
+        internal async Task SetYoutubeStream(YoutubeStream stream)
         {
             await SingletonBase<XSplitGameCasterEx>.Instance.SetGamecasterProperty("streaming\\service-name", "custom");
             await SingletonBase<XSplitGameCasterEx>.Instance.SetGamecasterProperty("streaming\\custom\\streamname", stream.streamName);
