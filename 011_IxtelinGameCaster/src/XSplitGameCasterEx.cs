@@ -1395,9 +1395,9 @@ namespace Ixtelin.GameCaster
                 // Reset just before waiting so that a Set left over from an earlier capture cannot
                 // release this wait early.
                 mreSnapshot.Reset();
-                // Waits at most 10 seconds. A timeout still falls through to Success, and the file
-                // may simply not be written.
-                mreSnapshot.WaitOne(10 * 1000);
+                // Waits at most 10 seconds. A timeout is reported as Failure, since no file was
+                // written.
+                var frameSaved = mreSnapshot.WaitOne(10 * 1000);
                 xbocc.FrameCB -= cbHandle;
                 DisconnectSnapshotAsync();
                 // Zeroing the tick makes any frame still in flight fail the timestamp check.
@@ -1407,7 +1407,7 @@ namespace Ixtelin.GameCaster
                     call.Invoke();
                 }
                 isCapturing = false;
-                return CaptureResult.Success;
+                return frameSaved ? CaptureResult.Success : CaptureResult.Failure;
             }
             catch (Exception ex)
             {
@@ -2077,8 +2077,8 @@ namespace Ixtelin.GameCaster
                     return null;
                 }
                 CultureInfo culture = CultureInfo.GetCultureInfo("en");
-                var tempHeight = (int)Double.Parse(data[0], culture.NumberFormat);
-                var tempWidth = (int)Double.Parse(data[1], culture.NumberFormat);
+                var tempHeight = (int)Double.Parse(data[0].Trim().Split(' ').Last(), culture.NumberFormat);
+                var tempWidth = (int)Double.Parse(data[1].Trim().Split(' ').First(), culture.NumberFormat);
                 return new DeviceSizeData(tempHeight, tempWidth);
             }
             catch(Exception ex)
