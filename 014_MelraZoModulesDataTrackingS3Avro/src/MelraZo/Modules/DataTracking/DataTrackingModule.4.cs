@@ -186,10 +186,10 @@ namespace MelraZo.Modules.DataTracking
                 cfgDevices.IsEnableWebcam = allCfg.WebcamConfig.IsEnable;
                 cfgDevices.IsEnableMicrophoneSound = allCfg.CommonConfig.RecordMic;
                 cfgDevices.IsEnableSpeakerAudio = allCfg.CommonConfig.RecordAudio;
-                // SelectedWebcam is dereferenced without a null check. If it is null, the
-                // exception is caught below and the whole config record is dropped, with only a
-                // log entry.
-                cfgDevices.WebcamSource = allCfg.WebcamConfig.SelectedWebcam.Value;
+                // SelectedWebcam may be null when no webcam is selected, in which case
+                // WebcamSource is left at the default of the new GameCasterDevicesConfig.
+                if (allCfg.WebcamConfig.SelectedWebcam != null)
+                    cfgDevices.WebcamSource = allCfg.WebcamConfig.SelectedWebcam.Value;
                 cfgDevices.WebcamChromaKey = allCfg.WebcamConfig.ChromakeyPrimaryColor.ToString();
 
                 // RealSense background removal takes precedence over chroma key when both flags
