@@ -8,6 +8,7 @@ using System.Threading;
 using Avro.File;
 using Avro.Generic;
 using Ixtelin.Common.Storage;
+using Ixtelin.GameCaster.Common.Stream;
 using MelraZo.Common.Common;
 using MelraZo.Interfaces.Games.Events;
 using MelraZo.Modules.DataTracking;
@@ -59,6 +60,30 @@ namespace MelraZo.Tests.Tracking
                 Assert.Equal("Game", record["GameName"]);
                 Assert.Equal(4, record["SuspendedProcessCount"]);
                 Assert.Equal(512, record["FreedRAM"]);
+            }
+        }
+
+        [Fact]
+        public void RecordingStartedDuringAStreamKeepsBothSessionsApart()
+        {
+            var service = StartService("user-11");
+            var module = service.GetDetectModule<IGameCasterDetectModule>();
+            module.StartStreaming("Game", "entry-1", StreamingPlatform.Twitch, "", false);
+            module.StartRecording("Game", "entry-1", "");
+            module.StopRecording("Game", "entry-1");
+            module.StopStreaming("Game", "entry-1");
+            Assert.True(module.TrySerializeAvroDataToFileAync().Result);
+            service.Release();
+
+            var file = Directory.GetFiles(CommonPaths.S3AvroCacheFolderPath, "GameCaster.avro", SearchOption.AllDirectories).Single();
+            using (var reader = DataFileReader<GenericRecord>.OpenReader(file))
+            {
+                // Start streaming, start recording, stop recording, stop streaming.
+                var ids = reader.NextEntries.Select(r => (string)r["SessionID"]).ToArray();
+                Assert.Equal(4, ids.Length);
+                Assert.Equal(ids[0], ids[3]);
+                Assert.Equal(ids[1], ids[2]);
+                Assert.NotEqual(ids[0], ids[1]);
             }
         }
 

@@ -35,6 +35,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
     /// </summary>
     private object _syncObj = new object();
     private string _lastGuid;
+    private string _lastStreamingGuid;
     private string lastGameName;
 
     /// <summary>
@@ -132,9 +133,8 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
 
     public void StartRecording(string gameName, string gameEntryID, string deviceName)
     {
-      // One session slot is shared by recording and streaming. Starting either one replaces any
-      // unfinished session ID, so the first session's stop event will carry the second session's
-      // ID, and the following stop finds no ID.
+      // Recording and streaming each keep their own session slot, so starting one does not
+      // replace the other's unfinished session ID.
       this._lastGuid = Guid.NewGuid().ToString();
       this.StartRecordingBigData(gameName, gameEntryID, deviceName, this._lastGuid);
     }
@@ -166,8 +166,8 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
 
     public void StartStreaming(string gameName, string gameEntryID, StreamingPlatform streamingPlatform, string deviceName, bool isWinonaExist)
     {
-      this._lastGuid = Guid.NewGuid().ToString();
-      this.StartStreamingBigData(gameName, gameEntryID, streamingPlatform, deviceName, isWinonaExist, this._lastGuid);
+      this._lastStreamingGuid = Guid.NewGuid().ToString();
+      this.StartStreamingBigData(gameName, gameEntryID, streamingPlatform, deviceName, isWinonaExist, this._lastStreamingGuid);
     }
 
     private void StartStreamingBigData(string gameName, string gameEntryID, StreamingPlatform streamingPlatform, string deviceName, bool isWinonaExist, string sessionID)
@@ -204,7 +204,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
       }
       else
       {
-        // Clearing the slot first means that a second StopRecording or StopStreaming for the same
+        // Clearing the slot first means that a second StopRecording for the same
         // session hits the null branch instead of reusing the ID.
         this._lastGuid = null;
         this.StopRecordBigData(gameName, gameEntryID, lastGuid);
@@ -232,14 +232,14 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
 
     public void StopStreaming(string gameName, string gameEntryID)
     {
-      string lastGuid = this._lastGuid;
+      string lastGuid = this._lastStreamingGuid;
       if (lastGuid == null)
       {
         LogService.Error(string.Format("[GameCasterDetectModule] StopStreaming lastGuid is null, gameName:{0}", gameName));
       }
       else
       {
-        this._lastGuid = null;
+        this._lastStreamingGuid = null;
         this.StopStreamingBigData(gameName, gameEntryID, lastGuid);
       }
     }
