@@ -165,15 +165,21 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         /// </summary>
         public override void Clear()
         {
-            _lanchGames.Clear();
-            _gameInfos.Clear();
-            _distributionClientInstallations.Clear();
-            _fpsRecords.Clear();
+            lock (_syncRoot)
+            {
+                _lanchGames.Clear();
+                _gameInfos.Clear();
+                _distributionClientInstallations.Clear();
+                _fpsRecords.Clear();
+            }
         }
 
         public void AddFPSRecord(MelraZo.Modules.DataTracking.S3Avro.Models.FPSRecord record)
         {
-            _fpsRecords.Add(record);
+            lock (_syncRoot)
+            {
+                _fpsRecords.Add(record);
+            }
         }
         
         /// <summary>
