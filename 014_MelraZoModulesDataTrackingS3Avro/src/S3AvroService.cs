@@ -521,7 +521,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro
                     if (File.Exists(savePath))
                     {
                         var datas = await dcs.DeserializeAvroDataFromFile(savePath);
-                        List<Avro.Generic.GenericRecord> existingData = datas.ToList();
+                        List<Avro.Generic.GenericRecord> existingData = datas?.ToList() ?? new List<Avro.Generic.GenericRecord>();
                         existingData.AddRange(newData);
                         newData = existingData;
                     }
