@@ -534,10 +534,10 @@ namespace Twitch
             {
                 client_id = pParams["client_id"];
                 channel_name = pParams["channel_name"];
-                limit = pParams["limit"];
-                offset = pParams["offset"];
-                direction = pParams["direction"];
-                random = pParams["random"];
+                limit = pParams.TryGetProperty("limit") ?? String.Empty;
+                offset = pParams.TryGetProperty("offset") ?? String.Empty;
+                direction = pParams.TryGetProperty("direction") ?? String.Empty;
+                random = pParams.TryGetProperty("random") ?? String.Empty;
             }
             catch (Exception e)
             { }
@@ -635,9 +635,9 @@ namespace Twitch
                 access_token = pParams["access_token"];
                 client_id = pParams["client_id"];
                 channel_name = pParams["channel_name"];
-                limit = pParams["limit"];
-                offset = pParams["offset"];
-                direction = pParams["direction"];
+                limit = pParams.TryGetProperty("limit") ?? String.Empty;
+                offset = pParams.TryGetProperty("offset") ?? String.Empty;
+                direction = pParams.TryGetProperty("direction") ?? String.Empty;
             }
             catch (Exception e)
             { }
@@ -891,7 +891,7 @@ namespace Twitch
             try
             {
                 username = pParams["username"];
-                password = pParams["password"];
+                password = pParams.TryGetProperty("password") ?? String.Empty;
                 access_token = pParams["access_token"];
                 channel = pParams["channel"];
                 address = pParams["address"];
