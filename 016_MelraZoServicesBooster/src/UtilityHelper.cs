@@ -125,10 +125,12 @@ namespace MelraZo.Services.Booster
         {
             try
             {
-                FileStream fileStream = new FileStream(FilePath, FileMode.Create);
-                XmlSerializer xmlSerializer = new XmlSerializer(obj.GetType());
-                xmlSerializer.Serialize((Stream)fileStream, obj);
-                fileStream.Close();
+                using (FileStream fileStream = new FileStream(FilePath, FileMode.Create))
+                {
+                    XmlSerializer xmlSerializer = new XmlSerializer(obj.GetType());
+                    xmlSerializer.Serialize((Stream)fileStream, obj);
+                    fileStream.Close();
+                }
             }
             catch (Exception ex)
             {
@@ -147,11 +149,13 @@ namespace MelraZo.Services.Booster
                 try
                 {
                     // FileShare.Read lets other readers open the file while it is being read.
-                    FileStream fileStream = new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-                    XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
-                    object o = xmlSerializer.Deserialize((Stream)fileStream);
-                    fileStream.Close();
-                    return (T)o;
+                    using (FileStream fileStream = new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
+                    {
+                        XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
+                        object o = xmlSerializer.Deserialize((Stream)fileStream);
+                        fileStream.Close();
+                        return (T)o;
+                    }
                 }
                 catch (Exception ex)
                 {
