@@ -74,16 +74,21 @@ namespace Ixtelin.GameCaster.Common
                 }
             }
             await _semaphoreSlim.WaitAsync();
-
-            // Actions run while the semaphore is held, and each id runs at most once per batch.
-            foreach (var item in _cacheActions)
+            try
             {
-                item.Value.Invoke();
+                // Actions run while the semaphore is held, and each id runs at most once per batch.
+                foreach (var item in _cacheActions)
+                {
+                    item.Value.Invoke();
+                }
             }
-            _cacheActions.Clear();
+            finally
+            {
+                _cacheActions.Clear();
 
-            _semaphoreSlim.Release();
-            isRunning = false;
+                _semaphoreSlim.Release();
+                isRunning = false;
+            }
             return true;
         }
     }

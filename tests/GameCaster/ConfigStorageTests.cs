@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Ixtelin.Common.Storage;
+using Ixtelin.GameCaster.Common;
 using Ixtelin.GameCaster.Common.Configs;
 using Ixtelin.GameCaster.Common.Models;
 using MelraZo.Services.Gamecaster;
@@ -64,6 +65,18 @@ namespace MelraZo.Tests.Gamecaster
 
             Assert.Equal("4+81", loaded.ShortcutKeyConfig.ScreenshotHotkey);
             Assert.True(loaded.CommonConfig.IsShowOverlay);
+        }
+
+        [Fact]
+        public async Task DelayedSavesGoOnAfterOneThrows()
+        {
+            var executer = new DelayExecuter(0);
+            await Assert.ThrowsAsync<InvalidOperationException>(() => executer.Execute(() => { throw new InvalidOperationException(); }));
+
+            var saved = false;
+            var next = executer.Execute(() => saved = true);
+            Assert.Same(next, await Task.WhenAny(next, Task.Delay(5000)));
+            Assert.True(saved);
         }
 
         [Fact]
