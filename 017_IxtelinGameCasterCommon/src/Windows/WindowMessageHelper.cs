@@ -220,7 +220,7 @@ namespace Ixtelin.GameCaster.Common.Windows
             CopyDataStruct MyCds;
             MyCds.dwData = IntPtr.Zero;
             MyCds.lpData = msg;
-            MyCds.cbData = Encoding.Unicode.GetBytes(msg).Length + 1;
+            MyCds.cbData = Encoding.Default.GetByteCount(msg) + 1;
 
             int wParam = 0;
             SendMessage(hwnd, WM_COPYDATA, wParam, ref MyCds);
