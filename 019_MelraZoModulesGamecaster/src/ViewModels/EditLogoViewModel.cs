@@ -38,7 +38,7 @@ namespace MelraZo.Modules.Gamecaster.ViewModels
             var destPath = System.IO.Path.Combine(CommonPaths.CurrentUserConfigDirectory, "Logo.png");           
             try
             {
-                File.Copy(Path, destPath);
+                File.Copy(Path, destPath, true);
                 Path = destPath;
             }
             catch (Exception)
