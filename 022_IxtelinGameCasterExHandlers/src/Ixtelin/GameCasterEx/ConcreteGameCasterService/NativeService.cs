@@ -143,7 +143,7 @@ namespace Ixtelin.GameCasterEx.ConcreteGameCasterService
         
         public override Task LoginStreamingPlatformAsync(StreamingPlatform plaform)
         {
-            return Task.Run(() => { FPSService.Instance.LoginStreamingPlatformAsync(plaform, false); });
+            return Task.Run(() => FPSService.Instance.LoginStreamingPlatformAsync(plaform, false));
         }
 
         public override Task DeleteCurrentStreamingAccountAsync()
