@@ -29,9 +29,16 @@ namespace MelraZo.Interfaces.Deals
             if (request.Content is StringContent)
             {
                 // Blocks on the body read; it runs inside the constructor.
-                var content = request.Content.ReadAsStringAsync().Result;
-                strBld.Append(" BODY:");
-                strBld.Append(content);
+                // A body that was already disposed after sending is left out.
+                try
+                {
+                    var content = request.Content.ReadAsStringAsync().Result;
+                    strBld.Append(" BODY:");
+                    strBld.Append(content);
+                }
+                catch (ObjectDisposedException)
+                {
+                }
             }
             strBld.Append(" HEADER:");
             if (request.Headers != null)
