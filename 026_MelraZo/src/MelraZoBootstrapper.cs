@@ -364,7 +364,7 @@ namespace MelraZo
         return;
       foreach (IRegion oldItem in e.OldItems)
       {
-        foreach (object activeView in (IEnumerable<object>) oldItem.ActiveViews)
+        foreach (object activeView in oldItem.ActiveViews.ToArray<object>())
           oldItem.Deactivate(activeView);
         foreach (object view in oldItem.Views.ToArray<object>())
           oldItem.Remove(view);
