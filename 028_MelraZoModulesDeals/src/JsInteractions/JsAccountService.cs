@@ -222,6 +222,7 @@ namespace MelraZo.Modules.Deals.JsInteractions
                 catch (Exception exception)
                 {
                     LogService.Error(string.Format("Login Steam failed.\r\n{0}", exception));
+                    InvokeCallbackWithFailedParameters(callback);
                 }
             }
             else
