@@ -244,7 +244,7 @@ namespace MelraZo.Modules.Deals.JsInteractions
                 // Platform may come as a name (case-insensitive) or as a number; an unknown name,
                 // or a missing or other-typed token, leaves Unknown. Integers are cast without
                 // range checks.
-                if (platformToken.Type == JTokenType.String)
+                if (platformToken != null && platformToken.Type == JTokenType.String)
                 {
                     GamePlatforms platformEnum;
                     if (Enum.TryParse(platformToken.ToString(), true, out platformEnum))
@@ -252,7 +252,7 @@ namespace MelraZo.Modules.Deals.JsInteractions
                         game.BestDeal.Platform = platformEnum;
                     }
                 }
-                else if (platformToken.Type == JTokenType.Integer)
+                else if (platformToken != null && platformToken.Type == JTokenType.Integer)
                 {
                     game.BestDeal.Platform = (GamePlatforms)platformToken.ToInt();
                 }
