@@ -202,7 +202,7 @@ namespace MelraZo.Modules.Deals.ViewModels
                     }
                 }
 
-                LogService.Info(string.Format("Refresh page: {0}", newPage), "Refresh");
+                LogService.Info(string.Format("Refresh page: {0}", gameLaunch.GameWidgetUrl), "Refresh");
             }
             else
             {
