@@ -348,8 +348,8 @@ namespace MelraZo.Modules.Games.Controls
                             var time = datas[i].DateTime;
 
                             // Only the record that opens each rising, falling or flat run is kept.
-                            // The branches below move i to that run's last index, and the loop's
-                            // i++ steps past it. Each run's rise or drop is stored as a candidate
+                            // A rising or falling run's last index opens the next run; the loop's
+                            // i++ steps past a flat run's last index. Each run's rise or drop is stored as a candidate
                             // thinning threshold.
                             tempResult.Add(datas[i]);
 
@@ -368,7 +368,7 @@ namespace MelraZo.Modules.Games.Controls
 
                                 InsertInterval(intervals, datas[nextLargestIndex].Fps - datas[i].Fps);
 
-                                i = nextLargestIndex;
+                                i = nextLargestIndex - 1;
                             }
                             else if (datas[i + 1].Fps < datas[i].Fps)
                             {
@@ -380,7 +380,7 @@ namespace MelraZo.Modules.Games.Controls
 
                                 InsertInterval(intervals, datas[i].Fps - datas[nextLeastIndex].Fps);
 
-                                i = nextLeastIndex;
+                                i = nextLeastIndex - 1;
                             }
                             else
                             {
