@@ -227,7 +227,7 @@ namespace MelraZo.Modules.Games.ViewModels
             }
         }
         /// <summary>
-        /// IsDuringImgur is cleared here only on failure. On success it stays set until
+        /// IsDuringImgur is cleared here only on failure or when no image path comes back. On success it stays set until
         /// ShareCompleted fires, so the button stays disabled for the whole upload, not just until
         /// SharePicture returns.
         /// </summary>
@@ -244,6 +244,10 @@ namespace MelraZo.Modules.Games.ViewModels
                     if (!string.IsNullOrEmpty(path))
                     {
                         await _imgurShareClient.SharePicture(path, "");
+                    }
+                    else
+                    {
+                        SetIsDuringImgur(false);
                     }
                 }
             }
