@@ -2821,7 +2821,14 @@ namespace MelraZo.Modules.Games.ViewModels
             // played.
             if (Game.Source is Game && ((Game)Game.Source).ID == e.ID)
             {
-                await InitFPSDatas();
+                try
+                {
+                    await InitFPSDatas();
+                }
+                catch (Exception ex)
+                {
+                    LogService.Error("InitFPSDatas failed" + ex.Message + ex.StackTrace);
+                }
             }
         }
 
