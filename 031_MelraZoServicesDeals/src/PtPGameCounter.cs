@@ -250,63 +250,73 @@ namespace MelraZo.Services.Deals
 				return;
 			}
 
-			var again = true;
-			while (again)
+			try
 			{
-				again = false;
-
-				// Works from a snapshot of the keys; entries removed meanwhile are skipped by
-				// TryGetValue.
-				var keys = this._items.Keys;
-				foreach (Guid entryID in keys)
+				var again = true;
+				while (again)
 				{
-					PtPGameCounterItem item;
-					if (!this._items.TryGetValue(entryID, out item))
-					{
-						continue;
-					}
+					again = false;
 
-					switch (item.GetState())
+					// Works from a snapshot of the keys; entries removed meanwhile are skipped by
+					// TryGetValue.
+					var keys = this._items.Keys;
+					foreach (Guid entryID in keys)
 					{
-						case PtPGameCounterItemStates.ReadyToSendStart:
-						case PtPGameCounterItemStates.SendStartFailed:
+						PtPGameCounterItem item;
+						if (!this._items.TryGetValue(entryID, out item))
 						{
-							await this._dealsService.SendGameLaunchDataAsync(
-								item.Name,
-								item.EntryID,
-								item.GetPlatformString(),
-								item.SessionID,
-								true,
-								true);
+							continue;
 						}
-						break;
-						case PtPGameCounterItemStates.ReadyToSendEnd:
-						case PtPGameCounterItemStates.SendEndFailed:
+
+						switch (item.GetState())
 						{
-							await this._dealsService.SendGameLaunchDataAsync(
-								item.Name,
-								item.EntryID,
-								item.GetPlatformString(),
-								item.SessionID,
-								false,
-								true);
+							case PtPGameCounterItemStates.ReadyToSendStart:
+							case PtPGameCounterItemStates.SendStartFailed:
+							{
+								await this._dealsService.SendGameLaunchDataAsync(
+									item.Name,
+									item.EntryID,
+									item.GetPlatformString(),
+									item.SessionID,
+									true,
+									true);
+							}
+							break;
+							case PtPGameCounterItemStates.ReadyToSendEnd:
+							case PtPGameCounterItemStates.SendEndFailed:
+							{
+								await this._dealsService.SendGameLaunchDataAsync(
+									item.Name,
+									item.EntryID,
+									item.GetPlatformString(),
+									item.SessionID,
+									false,
+									true);
+							}
+							break;
+							case PtPGameCounterItemStates.ReadyToClaim:
+							case PtPGameCounterItemStates.ClaimFailed:
+							{
+								await this._dealsService.ClaimGameLaunchRewardAsync(
+									item.RewardID,
+									item.SessionID,
+									null,
+									item.IsClaimAsGameEnd);
+							}
+							break;
 						}
-						break;
-						case PtPGameCounterItemStates.ReadyToClaim:
-						case PtPGameCounterItemStates.ClaimFailed:
-						{
-							await this._dealsService.ClaimGameLaunchRewardAsync(
-								item.RewardID,
-								item.SessionID,
-								null,
-								item.IsClaimAsGameEnd);
-						}
-						break;
 					}
 				}
-			}
 
-			Volatile.Write(ref this._communicating, 0);
+			}
+			catch (Exception ex)
+			{
+				LogService.Warn($"Communicate to server failed: {ex}");
+			}
+			finally
+			{
+				Volatile.Write(ref this._communicating, 0);
+			}
 		}
 		#endregion
 
