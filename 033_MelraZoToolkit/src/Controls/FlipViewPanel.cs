@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -11,11 +12,16 @@ namespace MelraZo.Toolkit.Controls
     {
         protected override Size MeasureOverride(Size availableSize)
         {
+            var desired = new Size();
             foreach (UIElement child in InternalChildren)
             {
-                child?.Measure(availableSize);
+                if (child == null) continue;
+                child.Measure(availableSize);
+                desired.Width = Math.Max(desired.Width, child.DesiredSize.Width);
+                desired.Height = Math.Max(desired.Height, child.DesiredSize.Height);
             }
-            return availableSize;
+            return new Size(double.IsInfinity(availableSize.Width) ? desired.Width : availableSize.Width,
+                            double.IsInfinity(availableSize.Height) ? desired.Height : availableSize.Height);
         }
 
         protected override Size ArrangeOverride(Size finalSize)
