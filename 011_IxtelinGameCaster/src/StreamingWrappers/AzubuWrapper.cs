@@ -56,9 +56,7 @@ namespace Ixtelin.GameCaster.StreamingWrappers
 				}
 				return StartStreamingResult.TokenExpired;
 			}
-			// This async void call returns at its first await. The property writes are not awaited
-			// here, and its exceptions never reach this method.
-			SetStreamingInfo(result.Result);
+			await SetStreamingInfo(result.Result);
 			this.ShareLink = string.Format("http://www.azubu.tv/{0}", result.Result?.AccoutName);
 			
 			var fpsConfigInstance = FPSConfigManager.AllConfig;
@@ -136,7 +134,7 @@ namespace Ixtelin.GameCaster.StreamingWrappers
 			});
 		}
 
-		internal async void SetStreamingInfo(AzubuAuthorizationInfo info)
+		internal async Task SetStreamingInfo(AzubuAuthorizationInfo info)
 		{
 			if (info == null)
 			{
