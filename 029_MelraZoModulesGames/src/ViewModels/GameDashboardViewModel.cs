@@ -1791,13 +1791,18 @@ namespace MelraZo.Modules.Games.ViewModels
                 if (GetFPSChartTempImgPath != null)
                 {
                     // There is no finally here. The flag set here stays set until
-                    // _imgurShareClient_ShareCompleted clears it or an exception is caught below.
+                    // _imgurShareClient_ShareCompleted clears it, no image path comes back, or an
+                    // exception is caught below.
                     SetIsDuringImgur(true);
                     string path = await GetFPSChartTempImgPath.Invoke();
 
                     if (!string.IsNullOrEmpty(path))
                     {
                         await _imgurShareClient.SharePicture(path, string.Empty);
+                    }
+                    else
+                    {
+                        SetIsDuringImgur(false);
                     }
                 }
             }
