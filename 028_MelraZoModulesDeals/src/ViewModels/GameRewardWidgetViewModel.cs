@@ -385,10 +385,10 @@ namespace MelraZo.Modules.Deals.ViewModels
                 // Both values are Base64 of UTF-8 bytes, so they carry no raw '&' or '='. Base64
                 // may still contain '+', '/' and '=' and is not URL-encoded. An empty ID gives
                 // "Userid=".
-                string token = Convert.ToBase64String(Encoding.UTF8.GetBytes(user.ID ?? string.Empty));
-                string langauge = Convert.ToBase64String(Encoding.UTF8.GetBytes(user.Token ?? string.Empty));
+                string userIDBase64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(user.ID ?? string.Empty));
+                string ixtelinTokenBase64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(user.Token ?? string.Empty));
 
-                tokenStr = string.Format("From=cortex&Userid={0}&Token={1}", token, langauge);
+                tokenStr = string.Format("From=cortex&Userid={0}&Token={1}", userIDBase64, ixtelinTokenBase64);
             }
 
             // build the query string
