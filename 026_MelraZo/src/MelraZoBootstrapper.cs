@@ -99,18 +99,18 @@ namespace MelraZo
       }
       catch (Exception ex)
       {
-        LogService.Error(string.Format("Initialize LanguageService with local file failed. Reinitialize with embedded langauges.\r\n{0}", (object) ex), nameof (CreateShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 126);
+        LogService.Error(string.Format("Initialize LanguageService with local file failed. Reinitialize with embedded langauges.\r\n{0}", ex), nameof (CreateShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 126);
         LanguageService.Initialize("/MelraZo.Toolkit;component/Languages", LanguageLocateModes.Embedded);
       }
       string systemLangauge = LanguageTags.system;
-      LogService.Info(string.Format("Set language to system default:{0}", (object) systemLangauge), nameof (CreateShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 131);
+      LogService.Info(string.Format("Set language to system default:{0}", systemLangauge), nameof (CreateShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 131);
       if (LanguageService.IsSupported(systemLangauge))
       {
         LanguageService.SetLanguageTag(systemLangauge);
       }
       else
       {
-        LogService.Info(string.Format("System language {0} not support, set to {1}.", (object) systemLangauge, (object) "en"), nameof (CreateShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 138);
+        LogService.Info(string.Format("System language {0} not support, set to {1}.", systemLangauge, "en"), nameof (CreateShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 138);
         LanguageService.SetLanguageTag("en");
       }
       if (this.IsForceSoftwareRendering)
@@ -145,7 +145,7 @@ namespace MelraZo
         }
         catch (Exception ex)
         {
-          LogService.Error(string.Format("Login failed, shutdown.\r\n{0}", (object) ex), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 188);
+          LogService.Error(string.Format("Login failed, shutdown.\r\n{0}", ex), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 188);
           System.Windows.MessageBox.Show("Cortex start failed, please try again.", "MelraZo", MessageBoxButton.OK, MessageBoxImage.Hand);
           AppService.Shutdown();
           return;
@@ -166,72 +166,72 @@ namespace MelraZo
       AppConfig appConfig = AppConfig.Instance;
       UserConfig userConfig = UserConfig.Instance;
       string serviceLanguageTag = userConfig.Language;
-      LogService.Info(string.Format("Get language from AppConfig:{0}", (object) serviceLanguageTag), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 225);
+      LogService.Info(string.Format("Get language from AppConfig:{0}", serviceLanguageTag), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 225);
       try
       {
         serviceLanguageTag = accountService.GetServiceLanguage();
-        LogService.Info(string.Format("Get language from AccountService:{0}", (object) serviceLanguageTag), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 229);
+        LogService.Info(string.Format("Get language from AccountService:{0}", serviceLanguageTag), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 229);
       }
       catch (Exception ex)
       {
-        LogService.Error(string.Format("GetServiceLanguage failed.\r\n{0}", (object) ex), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 233);
+        LogService.Error(string.Format("GetServiceLanguage failed.\r\n{0}", ex), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 233);
       }
       string currentLanguageTag = LanguageService.Resource.CurrentLanguageTag;
       if (!string.Equals(serviceLanguageTag, currentLanguageTag, StringComparison.InvariantCultureIgnoreCase))
       {
-        LogService.Info(string.Format("Default language is:{0}, pre set language to:{1}", (object) currentLanguageTag, (object) serviceLanguageTag), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 239);
+        LogService.Info(string.Format("Default language is:{0}, pre set language to:{1}", currentLanguageTag, serviceLanguageTag), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 239);
         if (LanguageService.IsSupported(serviceLanguageTag))
         {
           LanguageService.SetLanguageTag(serviceLanguageTag);
           userConfig.Language = LanguageService.Resource.CurrentLanguageTag;
           userConfig.Save();
-          LogService.Info(string.Format("Set language success:{0}", (object) serviceLanguageTag), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 245);
+          LogService.Info(string.Format("Set language success:{0}", serviceLanguageTag), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 245);
         }
         else
-          LogService.Warn(string.Format("Language service not support:{0}", (object) serviceLanguageTag), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 249);
+          LogService.Warn(string.Format("Language service not support:{0}", serviceLanguageTag), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 249);
       }
       else
-        LogService.Info(string.Format("The language from settings is as same as default:{0}", (object) currentLanguageTag), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 254);
+        LogService.Info(string.Format("The language from settings is as same as default:{0}", currentLanguageTag), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 254);
       LogService.Info("Start initialize theme.", nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 258);
       App app = System.Windows.Application.Current as App;
-      ThemeNames themeNames1 = app.GetTheme();
-      ThemeNames themeNames2 = appConfig.Theme;
-      LogService.Info(string.Format("Get config theme:{0}", (object) themeNames2), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 262);
-      ThemeNames themeNames3 = ThemeNames.Dark;
+      ThemeNames currentTheme = app.GetTheme();
+      ThemeNames preSetTheme = appConfig.Theme;
+      LogService.Info(string.Format("Get config theme:{0}", preSetTheme), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 262);
+      ThemeNames centerTheme = ThemeNames.Dark;
       try
       {
-        themeNames3 = accountService.GetUITheme();
-        themeNames2 = themeNames3;
-        LogService.Info(string.Format("Get theme from IxtelinCenter:{0}", (object) themeNames3), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 268);
+        centerTheme = accountService.GetUITheme();
+        preSetTheme = centerTheme;
+        LogService.Info(string.Format("Get theme from IxtelinCenter:{0}", centerTheme), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 268);
       }
       catch (Exception ex)
       {
-        LogService.Warn(string.Format("Get IxtelinCenter theme failed.\r\n{0}", (object) ex), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 272);
+        LogService.Warn(string.Format("Get IxtelinCenter theme failed.\r\n{0}", ex), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 272);
       }
       if (appConfig.ForceDarkTheme)
       {
-        themeNames2 = ThemeNames.Dark;
+        preSetTheme = ThemeNames.Dark;
         appConfig.ForceDarkTheme = false;
         appConfig.Save(true);
         LogService.Info("Need force theme to Dark.", nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 282);
       }
-      if (themeNames2 != themeNames3)
+      if (preSetTheme != centerTheme)
       {
-        accountService.SetUIThemeAsync(themeNames2);
-        LogService.Info(string.Format("Set IxtelinCenter theme to {0}", (object) themeNames2), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 290);
+        accountService.SetUIThemeAsync(preSetTheme);
+        LogService.Info(string.Format("Set IxtelinCenter theme to {0}", preSetTheme), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 290);
       }
-      if (themeNames2 == themeNames1)
+      if (preSetTheme == currentTheme)
       {
-        LogService.Info(string.Format("PreSetTheme theme({0}) as same as current theme, no need change.", (object) themeNames2), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 296);
+        LogService.Info(string.Format("PreSetTheme theme({0}) as same as current theme, no need change.", preSetTheme), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 296);
       }
       else
       {
-        LogService.Info(string.Format("Set theme from {0} to PreSetTheme theme({1})", (object) themeNames1, (object) themeNames2), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 300);
-        app.SetTheme(themeNames2);
+        LogService.Info(string.Format("Set theme from {0} to PreSetTheme theme({1})", currentTheme, preSetTheme), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 300);
+        app.SetTheme(preSetTheme);
       }
-      if (themeNames2 != appConfig.Theme)
+      if (preSetTheme != appConfig.Theme)
       {
-        appConfig.Theme = themeNames2;
+        appConfig.Theme = preSetTheme;
         appConfig.Save();
       }
       EventService.GetEvent<IxtelinCenterUIThemeChangedEvent>().Subscribe(new Action<ThemeNames>(((MelraZoBootstrapper) this).OnIxtelinCenterThemeChanged), ThreadOption.UIThread);
@@ -246,40 +246,40 @@ namespace MelraZo
       Window shell = this.Shell as Window;
       System.Windows.Size shellSize = appConfig.ShellSize;
       WindowState shellState = appConfig.ShellState;
-      System.Windows.Size size1 = new System.Windows.Size(1024.0, 640.0);
-      System.Windows.Size size2 = new System.Windows.Size(1366.0, 728.0);
-      int num1 = (int) SystemParameters.PrimaryScreenWidth;
-      int num2 = (int) SystemParameters.PrimaryScreenHeight;
-      LogService.Info(string.Format("Set shell state:{0}", (object) shellState), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 332);
+      System.Windows.Size minimumShellSize = new System.Windows.Size(1024.0, 640.0);
+      System.Windows.Size largeShellSize = new System.Windows.Size(1366.0, 728.0);
+      int screenWidth = (int) SystemParameters.PrimaryScreenWidth;
+      int screenHeight = (int) SystemParameters.PrimaryScreenHeight;
+      LogService.Info(string.Format("Set shell state:{0}", shellState), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 332);
       shell.WindowState = shellState;
-      if (shellSize.Width >= size1.Width && shellSize.Height >= size1.Height && (shellSize.Width <= (double) num1 && shellSize.Height <= (double) num2))
+      if (shellSize.Width >= minimumShellSize.Width && shellSize.Height >= minimumShellSize.Height && (shellSize.Width <= screenWidth && shellSize.Height <= screenHeight))
       {
-        LogService.Info(string.Format("Set shell size to previous:{0}", (object) shellSize), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 338);
+        LogService.Info(string.Format("Set shell size to previous:{0}", shellSize), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 338);
         shell.Width = shellSize.Width;
         shell.Height = shellSize.Height;
       }
       else
       {
-        LogService.Info(string.Format("Previous size={0} not valid: screen={1}", (object) shellSize, (object) new System.Windows.Size((double) num1, (double) num2)), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 344);
-        if ((double) num1 < 1920.0)
+        LogService.Info(string.Format("Previous size={0} not valid: screen={1}", shellSize, new System.Windows.Size(screenWidth, screenHeight)), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 344);
+        if (screenWidth < 1920.0)
         {
-          LogService.Info(string.Format("Screen with={0}, set shell size to:{1}", (object) num1, (object) size1), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 348);
-          shell.Width = size1.Width;
-          shell.Height = size1.Height;
-          appConfig.ShellSize = size1;
+          LogService.Info(string.Format("Screen with={0}, set shell size to:{1}", screenWidth, minimumShellSize), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 348);
+          shell.Width = minimumShellSize.Width;
+          shell.Height = minimumShellSize.Height;
+          appConfig.ShellSize = minimumShellSize;
         }
         else
         {
-          LogService.Info(string.Format("Screen with={0}, set shell size to:{1}", (object) num1, (object) size2), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 355);
-          shell.Width = size2.Width;
-          shell.Height = size2.Height;
-          appConfig.ShellSize = size2;
+          LogService.Info(string.Format("Screen with={0}, set shell size to:{1}", screenWidth, largeShellSize), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 355);
+          shell.Width = largeShellSize.Width;
+          shell.Height = largeShellSize.Height;
+          appConfig.ShellSize = largeShellSize;
         }
         appConfig.Save();
       }
       bool isStartedWithWindow = (System.Windows.Application.Current as App).IsStartedWithWindow;
       bool isStartedFromSystray = (System.Windows.Application.Current as App).IsStartedFromSystray;
-      LogService.Info(string.Format("Show shell: IsAutoHide={0}, IsStartedWithWindow={1}", (object) appConfig.IsAutoHide, (object) isStartedWithWindow), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 367);
+      LogService.Info(string.Format("Show shell: IsAutoHide={0}, IsStartedWithWindow={1}", appConfig.IsAutoHide, isStartedWithWindow), nameof (InitializeShell), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 367);
       System.Windows.Application.Current.MainWindow = shell;
       shell.WindowStartupLocation = WindowStartupLocation.CenterScreen;
       if (appConfig.IsAutoHide & isStartedWithWindow)
@@ -334,14 +334,14 @@ namespace MelraZo
     {
       App app = (App) System.Windows.Application.Current;
       AppConfig appConfig = AppConfig.Instance;
-      ThemeNames theme1 = app.GetTheme();
-      if (theme1 == theme)
+      ThemeNames currentTheme = app.GetTheme();
+      if (currentTheme == theme)
       {
-        LogService.Info(string.Format("IxtelinCenter theme changed to {0}, as same as current theme, no need changed.", (object) theme), nameof (OnIxtelinCenterThemeChanged), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 447);
+        LogService.Info(string.Format("IxtelinCenter theme changed to {0}, as same as current theme, no need changed.", theme), nameof (OnIxtelinCenterThemeChanged), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 447);
       }
       else
       {
-        LogService.Info(string.Format("Set theme from {0} to IxtelinCenter theme({1})", (object) theme1, (object) theme), nameof (OnIxtelinCenterThemeChanged), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 451);
+        LogService.Info(string.Format("Set theme from {0} to IxtelinCenter theme({1})", currentTheme, theme), nameof (OnIxtelinCenterThemeChanged), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 451);
         app.SetTheme(theme);
         appConfig.Theme = theme;
         appConfig.Save();
@@ -354,7 +354,7 @@ namespace MelraZo
     {
       if (string.Equals(LanguageService.Resource.CurrentLanguageTag, languageTag, StringComparison.InvariantCultureIgnoreCase) || !LanguageService.IsSupported(languageTag))
         return;
-      LogService.Info(string.Format("Change language: lang={0}", (object) languageTag), nameof (OnUserLanguageChanged), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 467);
+      LogService.Info(string.Format("Change language: lang={0}", languageTag), nameof (OnUserLanguageChanged), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 467);
       LanguageService.SetLanguageTag(languageTag);
     }
 
@@ -403,7 +403,7 @@ namespace MelraZo
       }
       catch (Exception ex)
       {
-        LogService.Error(string.Format("Initialize modules failed, shutdown application.\r\n{0}", (object) ex), nameof (InitializeModulesInner), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 533);
+        LogService.Error(string.Format("Initialize modules failed, shutdown application.\r\n{0}", ex), nameof (InitializeModulesInner), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 533);
         AppService.Shutdown();
       }
     }
@@ -463,7 +463,7 @@ namespace MelraZo
       }
       catch (Exception ex)
       {
-        ((IIxtelinLogger) this.Logger).Error(string.Format("Create CefCache failed.\r\n{0}", (object) ex), nameof (InitializeCef), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 604);
+        ((IIxtelinLogger) this.Logger).Error(string.Format("Create CefCache failed.\r\n{0}", ex), nameof (InitializeCef), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 604);
       }
       CefSettings settings = new CefSettings();
 #if DEBUG
@@ -474,7 +474,7 @@ namespace MelraZo
       settings.WindowlessRenderingEnabled = true;
       settings.BrowserSubprocessPath = "CefSharp.BrowserSubprocess.exe";
       settings.SetOffScreenRenderingBestPerformanceArgs();
-      settings.UserAgent = string.Format("MelraZo PC/{0} ({1}; {2}; {3})", (object) Assembly.GetEntryAssembly().GetName().Version, (object) Environment.OSVersion.Platform.ToString(), (object) Environment.OSVersion.Version.ToString(), (object) Environment.OSVersion.VersionString);
+      settings.UserAgent = string.Format("MelraZo PC/{0} ({1}; {2}; {3})", Assembly.GetEntryAssembly().GetName().Version, Environment.OSVersion.Platform.ToString(), Environment.OSVersion.Version.ToString(), Environment.OSVersion.VersionString);
       if (!Cef.Initialize(settings, true, true))
         throw new Exception("Unable to Initialize Cef");
     }
@@ -483,23 +483,23 @@ namespace MelraZo
     {
       LogService.Info("Check and fix dll missing.", nameof (FixDllMissing), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 649);
       string directoryName = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
-      string path1 = Path.Combine(directoryName, "d3dcompiler_47.dll");
-      string path2 = Path.Combine(directoryName, "RzFpsApplet", "d3dcompiler_47.dll");
-      if (File.Exists(path1))
+      string dllPath = Path.Combine(directoryName, "d3dcompiler_47.dll");
+      string appletDllPath = Path.Combine(directoryName, "RzFpsApplet", "d3dcompiler_47.dll");
+      if (File.Exists(dllPath))
       {
-        LogService.Info(string.Format("{0} exist.", (object) path1), nameof (FixDllMissing), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 656);
+        LogService.Info(string.Format("{0} exist.", dllPath), nameof (FixDllMissing), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 656);
       }
       else
       {
-        LogService.Info(string.Format("{0} not exist.", (object) path1), nameof (FixDllMissing), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 659);
-        if (!File.Exists(path2))
+        LogService.Info(string.Format("{0} not exist.", dllPath), nameof (FixDllMissing), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 659);
+        if (!File.Exists(appletDllPath))
         {
-          LogService.Info(string.Format("{0} not exist.", (object) path2), nameof (FixDllMissing), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 660);
+          LogService.Info(string.Format("{0} not exist.", appletDllPath), nameof (FixDllMissing), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 660);
         }
         else
         {
-          File.Copy(path2, path1);
-          LogService.Info(string.Format("Copy {0} to {1}", (object) path2, (object) path1), nameof (FixDllMissing), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 664);
+          File.Copy(appletDllPath, dllPath);
+          LogService.Info(string.Format("Copy {0} to {1}", appletDllPath, dllPath), nameof (FixDllMissing), "C:\\Development\\Bitbucket\\MelraZo\\ClientNew\\MelraZo\\MelraZo\\MelraZoBootstrapper.cs", 664);
         }
       }
     }
