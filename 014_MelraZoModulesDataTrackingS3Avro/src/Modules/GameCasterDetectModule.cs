@@ -34,7 +34,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
     /// SerializeAvroDataToFileAync is still iterating the same list can break that enumeration.
     /// </summary>
     private object _syncObj = new object();
-    private string _lastGuid;
+    private string _lastRecordingGuid;
     private string _lastStreamingGuid;
     private string lastGameName;
 
@@ -50,47 +50,47 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
         // The literal file names here repeat the constants declared above, so a rename has to
         // change both places to stay in step.
         string filePath = Path.Combine(this.Directory, "GameCaster.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<GameCaster>((IEnumerable<GameCaster>) this._actions, S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<GameCaster>(this._actions, S3AvroService.Metas, filePath);
       }
       if (this._basicConfigs.Count > 0)
       {
         string filePath = Path.Combine(this.Directory, "GameCasterBasicConfig.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<GameCasterBasicConfig>((IEnumerable<GameCasterBasicConfig>) this._basicConfigs, S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<GameCasterBasicConfig>(this._basicConfigs, S3AvroService.Metas, filePath);
       }
       if (this._streamConfigs.Count > 0)
       {
         string filePath = Path.Combine(this.Directory, "GameCasterStreamConfig.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<GameCasterStreamConfig>((IEnumerable<GameCasterStreamConfig>) this._streamConfigs, S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<GameCasterStreamConfig>(this._streamConfigs, S3AvroService.Metas, filePath);
       }
       if (this._captureConfigs.Count > 0)
       {
         string filePath = Path.Combine(this.Directory, "GameCasterCaptureConfig.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<GameCasterCaptureConfig>((IEnumerable<GameCasterCaptureConfig>) this._captureConfigs, S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<GameCasterCaptureConfig>(this._captureConfigs, S3AvroService.Metas, filePath);
       }
       if (this._devicesConfigs.Count > 0)
       {
         string filePath = Path.Combine(this.Directory, "GameCasterDevicesConfig.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<GameCasterDevicesConfig>((IEnumerable<GameCasterDevicesConfig>) this._devicesConfigs, S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<GameCasterDevicesConfig>(this._devicesConfigs, S3AvroService.Metas, filePath);
       }
       if (this._fpsConfigs.Count > 0)
       {
         string filePath = Path.Combine(this.Directory, "GameCasterFPSConfig.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<GameCasterFPSConfig>((IEnumerable<GameCasterFPSConfig>) this._fpsConfigs, S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<GameCasterFPSConfig>(this._fpsConfigs, S3AvroService.Metas, filePath);
       }
       if (this._shortcutKeyConfigs.Count > 0)
       {
         string filePath = Path.Combine(this.Directory, "GameCasterShortcutKeysConfig.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<GameCasterShortcutKeyConfig>((IEnumerable<GameCasterShortcutKeyConfig>) this._shortcutKeyConfigs, S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<GameCasterShortcutKeyConfig>(this._shortcutKeyConfigs, S3AvroService.Metas, filePath);
       }
       if (this._simbaConfigs.Count > 0)
       {
         string filePath = Path.Combine(this.Directory, "GameCasterSimbaConfig.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<GameCasterSimbaConfig>((IEnumerable<GameCasterSimbaConfig>) this._simbaConfigs, S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<GameCasterSimbaConfig>(this._simbaConfigs, S3AvroService.Metas, filePath);
       }
       if (this._simbaPlugEvents.Count > 0)
       {
         string filePath = Path.Combine(this.Directory, "SimbaPlugEvent.avro");
-        await this.dcsService.SerializeAvroDataToFileAync<SimbaPlugEvent>((IEnumerable<SimbaPlugEvent>) this._simbaPlugEvents, S3AvroService.Metas, filePath);
+        await this.dcsService.SerializeAvroDataToFileAync<SimbaPlugEvent>(this._simbaPlugEvents, S3AvroService.Metas, filePath);
       }
     }
 
@@ -135,8 +135,8 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
     {
       // Recording and streaming each keep their own session slot, so starting one does not
       // replace the other's unfinished session ID.
-      this._lastGuid = Guid.NewGuid().ToString();
-      this.StartRecordingBigData(gameName, gameEntryID, deviceName, this._lastGuid);
+      this._lastRecordingGuid = Guid.NewGuid().ToString();
+      this.StartRecordingBigData(gameName, gameEntryID, deviceName, this._lastRecordingGuid);
     }
 
     private void StartRecordingBigData(string gameName, string gameEntryID, string deviceName, string sessionID)
@@ -197,7 +197,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
       // A stop with no pending session (a double stop, or a stop before any start) is logged and
       // writes no record. Nulling the slot before writing means each session ID appears in at most
       // one stop record.
-      string lastGuid = this._lastGuid;
+      string lastGuid = this._lastRecordingGuid;
       if (lastGuid == null)
       {
         LogService.Error(string.Format("[GameCasterDetectModule] StopRecording lastGuid is null, gameName:{0}", gameName));
@@ -206,7 +206,7 @@ namespace MelraZo.Modules.DataTracking.S3Avro.Modules
       {
         // Clearing the slot first means that a second StopRecording for the same
         // session hits the null branch instead of reusing the ID.
-        this._lastGuid = null;
+        this._lastRecordingGuid = null;
         this.StopRecordBigData(gameName, gameEntryID, lastGuid);
       }
     }
