@@ -55,7 +55,7 @@ namespace MelraZo.Services.Booster
                 XmlSerializer serializer = new XmlSerializer(typeof(T));
                 try
                 {
-                    serializer.Serialize((Stream)memoryStream, (object)obj);
+                    serializer.Serialize(memoryStream, obj);
                 }
                 catch (InvalidOperationException)
                 {
@@ -66,7 +66,7 @@ namespace MelraZo.Services.Booster
                 memoryStream.Position = 0L;
                 // StreamReader detects the encoding the serializer wrote, which is UTF-8 by
                 // default.
-                StreamReader streamReader = new StreamReader((Stream)memoryStream);
+                StreamReader streamReader = new StreamReader(memoryStream);
                 string end = streamReader.ReadToEnd();
                 streamReader.Dispose();
                 memoryStream.Dispose();
@@ -128,13 +128,13 @@ namespace MelraZo.Services.Booster
                 using (FileStream fileStream = new FileStream(FilePath, FileMode.Create))
                 {
                     XmlSerializer xmlSerializer = new XmlSerializer(obj.GetType());
-                    xmlSerializer.Serialize((Stream)fileStream, obj);
+                    xmlSerializer.Serialize(fileStream, obj);
                     fileStream.Close();
                 }
             }
             catch (Exception ex)
             {
-                throw new Exception(string.Format("FileSerialize failed :{0}", (object)FilePath), ex);
+                throw new Exception(string.Format("FileSerialize failed :{0}", FilePath), ex);
             }
         }
 
@@ -152,14 +152,14 @@ namespace MelraZo.Services.Booster
                     using (FileStream fileStream = new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
                         XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
-                        object o = xmlSerializer.Deserialize((Stream)fileStream);
+                        object o = xmlSerializer.Deserialize(fileStream);
                         fileStream.Close();
                         return (T)o;
                     }
                 }
                 catch (Exception ex)
                 {
-                    throw new Exception(string.Format("FileDeSerialize failed :{0}", (object)FilePath), ex);
+                    throw new Exception(string.Format("FileDeSerialize failed :{0}", FilePath), ex);
                 }
             }
             else
