@@ -1,5 +1,5 @@
-// Stand-in for the maker's launcher (CortexLauncher.exe), which Start with Windows ("-autorun", 002 AppConfig) and the
-// tray's relaunch ("-systray", 030 IxtelinCenterService) start: it starts MelraZo.exe from its own folder with the
+// Stand-in for the maker's launcher (CortexLauncher.exe), which Start with Windows ("-autorun", MelraZo.Common AppConfig) and the
+// tray's relaunch ("-systray", MelraZo.Services.Account IxtelinCenterService) start: it starts MelraZo.exe from its own folder with the
 // arguments it got.
 using System;
 using System.Diagnostics;

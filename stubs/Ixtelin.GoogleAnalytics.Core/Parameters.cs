@@ -1,6 +1,6 @@
 // Stand-in for the parameter classes of Ixtelin.GoogleAnalytics.Core (the maker's analytics library, not
 // shipped). Each group yields the Measurement Protocol fields it stands for; written from its callers in
-// MelraZo.GoogleAnalytics, 013 and 018.
+// MelraZo.GoogleAnalytics, MelraZo.CrashReporter and Ixtelin.Evnelia.InstallStats.
 using System.Collections.Generic;
 using System.Linq;
 

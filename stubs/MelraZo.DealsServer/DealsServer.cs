@@ -1,4 +1,4 @@
-// Stand-in for the deals web API server that 031 DealsService calls (GET <server>?r=api_{version}/{route}&...).
+// Stand-in for the deals web API server that MelraZo.Services.Deals DealsService calls (GET <server>?r=api_{version}/{route}&...).
 // Every request must carry the HMAC-SHA256 "Authorization" header computed the way the client computes it
 // (keys sorted with OrderBy, "k=v&k=v" of the unencoded values); answers come from DealsServerData.
 using System;
@@ -15,7 +15,7 @@ namespace MelraZo.DealsServer
 {
     public class DealsServer : IDisposable
     {
-        /// <summary>The key the client (031 DealsService.CreateRequest) signs its requests with.</summary>
+        /// <summary>The key the client (MelraZo.Services.Deals DealsService.CreateRequest) signs its requests with.</summary>
         public const string ClientSigningKey = "<HMAC_KEY>";
 
         public const int CodeOK = 1;
@@ -322,7 +322,7 @@ namespace MelraZo.DealsServer
 
                 case "getAllGames":
                     {
-                        // The client encodes the key once more than the query (031 DealsService.GetGamesAsync).
+                        // The client encodes the key once more than the query (MelraZo.Services.Deals DealsService.GetGamesAsync).
                         var key = Uri.UnescapeDataString(Get(p, "key"));
                         var games = Data.Games.Where(g => g["ParentId"] == null &&
                             ((string)g["ItemTitle"] ?? string.Empty).IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0);

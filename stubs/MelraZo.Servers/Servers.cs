@@ -1,8 +1,8 @@
 // Stand-in for the maker's servers that the settings point at this machine, other than the deals API (MelraZo.DealsServer):
 // the analytics collector (GoogleAnalyticsEndpoint, 8791), install statistics (StatsBaseURL, 8792), social uploads
-// (SNS.UploadServer, 8793), the data capture upload (014 S3AvroUploadHost, 8794: token, upload address, file), the Pro
-// channel controller (030 ProChannelServer, 8621), the account service's server for the encoder components (030 Server,
-// 8622) and the installer's manifest server (008 ManifestServerUrl, 8765). Only the routes the clients call. What arrives
+// (SNS.UploadServer, 8793), the data capture upload (MelraZo.Modules.DataTracking.S3Avro S3AvroUploadHost, 8794: token, upload address, file), the Pro
+// channel controller (MelraZo.Services.Account ProChannelServer, 8621), the account service's server for the encoder components (MelraZo.Services.Account Server,
+// 8622) and the installer's manifest server (Ixtelin.DalveLioApp ManifestServerUrl, 8765). Only the routes the clients call. What arrives
 // is kept under the folder given; answers come from what arrived or what the folder holds. Signed requests (install
 // statistics, components list) must carry the HMAC-SHA256 the client computes.
 using System;
@@ -22,18 +22,18 @@ namespace MelraZo.Servers
 {
     public class Servers : IDisposable
     {
-        /// <summary>The key 018 Program.SendStatsRequest signs the statistics path with.</summary>
+        /// <summary>The key Ixtelin.Evnelia.InstallStats Program.SendStatsRequest signs the statistics path with.</summary>
         public const string StatsSigningKey = "HMAC_KEY_PLACEHOLDER";
-        /// <summary>The key 030 ComponentService.CreateRequest signs its parameters with.</summary>
+        /// <summary>The key MelraZo.Services.Account ComponentService.CreateRequest signs its parameters with.</summary>
         public const string ComponentsSigningKey = "<hmac-key>";
-        /// <summary>The client credentials 014 S3AvroService hands the data capture service.</summary>
+        /// <summary>The client credentials MelraZo.Modules.DataTracking.S3Avro S3AvroService hands the data capture service.</summary>
         public const string TrackingClientId = "<CLIENT_ID>";
         public const string TrackingClientSecret = "<CLIENT_SECRET>";
 
         public const int AnalyticsPort = 8791, StatsPort = 8792, SocialPort = 8793, TrackingPort = 8794;
         public const int ProChannelPort = 8621, AccountPort = 8622, InstallerPort = 8765;
 
-        /// <summary>The components 030 ComponentService reads from the list; Openh264 is downloaded as bzip2.</summary>
+        /// <summary>The components MelraZo.Services.Account ComponentService reads from the list; Openh264 is downloaded as bzip2.</summary>
         private static readonly string[] ComponentKeys = { "Openh264", "X264", "X264_64" };
         private static readonly string[] Sites = { "youtube", "facebook", "twitter", "imgur" };
         private static readonly string[] SocialKinds = { "picture", "video", "text" };
@@ -237,7 +237,7 @@ namespace MelraZo.Servers
         }
 
         /// <summary>
-        /// GET /?r=api_{v}/getDependencyList&amp;..., signed like 030 ComponentService signs: the components held under
+        /// GET /?r=api_{v}/getDependencyList&amp;..., signed like MelraZo.Services.Account ComponentService signs: the components held under
         /// components/&lt;Openh264|X264|X264_64&gt;/ (one DLL each), with their MD5, file version and download address.
         /// </summary>
         private Answer Components(HttpListenerRequest request)

@@ -10,7 +10,7 @@ using Xunit;
 namespace MelraZo.Tests.Deals
 {
     /// <summary>
-    /// 031 DealsService against the deals server stand-in on loopback.
+    /// MelraZo.Services.Deals DealsService against the deals server stand-in on loopback.
     /// </summary>
     [Collection("StorageService")]
     public class DealsServiceTests

@@ -19,7 +19,7 @@ using Newtonsoft.Json.Linq;
 namespace MelraZo.Tests.Deals
 {
     /// <summary>
-    /// A deals server stand-in on a free loopback port, 031's settings pointed at it, and storage in a fresh folder.
+    /// A deals server stand-in on a free loopback port, MelraZo.Services.Deals's settings pointed at it, and storage in a fresh folder.
     /// The recorder's periodic heartbeat/claim timer stays off (interval 0): its claim loop reads AppConfig, which
     /// does not load under Mono (no WPF).
     /// </summary>

@@ -14,9 +14,9 @@ using GamePlatforms = MelraZo.Interfaces.Games.Models.GamePlatforms;
 namespace MelraZo.Tests.Deals
 {
     /// <summary>
-    /// 031 GameLaunchRecorder (play-to-earn sessions) with the deals server stand-in.
+    /// MelraZo.Services.Deals GameLaunchRecorder (play-to-earn sessions) with the deals server stand-in.
     /// Not covered here: the claim loop (DoClaim: game-end claim, retry, split on resume), which reads
-    /// 002 AppConfig; AppConfig has a WPF-typed field and does not load under Mono.
+    /// MelraZo.Common AppConfig; AppConfig has a WPF-typed field and does not load under Mono.
     /// </summary>
     [Collection("StorageService")]
     public class GameLaunchRecorderTests
@@ -86,7 +86,7 @@ namespace MelraZo.Tests.Deals
         [Fact]
         public async Task HeartbeatOneIntervalAfterThePreviousLessItsRequestTimeMarksTheSessionEarning()
         {
-            // The interval the program runs with (026 App.config, next to the tests) and 031's default.
+            // The interval the program runs with (MelraZo App.config, next to the tests) and MelraZo.Services.Deals's default.
             var config = XDocument.Load(Path.Combine(Path.GetDirectoryName(typeof(GameLaunchRecorderTests).Assembly.Location), "Start", "MelraZo.exe.config"));
             var interval = (int)config.Descendants("setting").Single(p => (string)p.Attribute("name") == "GameLaunchHeartbeatInvertal").Element("value");
             var setting = typeof(DealsService).Assembly.GetType("MelraZo.Services.Deals.Properties.Settings").GetProperty("GameLaunchHeartbeatInvertal");

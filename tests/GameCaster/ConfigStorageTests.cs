@@ -10,7 +10,7 @@ using Xunit;
 namespace MelraZo.Tests.Gamecaster
 {
     /// <summary>
-    /// 003's config manager keeps the gamecaster config as one JSON file in the roaming storage.
+    /// MelraZo.Services.Gamecaster's config manager keeps the gamecaster config as one JSON file in the roaming storage.
     /// </summary>
     [Collection("StorageService")]
     public class ConfigStorageTests : IDisposable

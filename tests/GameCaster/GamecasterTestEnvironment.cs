@@ -7,8 +7,8 @@ using MelraZo.Services.Gamecaster;
 namespace MelraZo.Tests.Gamecaster
 {
     /// <summary>
-    /// Logger, event aggregator and language (026's en.xml, embedded in 033) that the gamecaster service needs, and a
-    /// module over 003's own config manager.
+    /// Logger, event aggregator and language (MelraZo's en.xml, embedded in MelraZo.Toolkit) that the gamecaster service needs, and a
+    /// module over MelraZo.Services.Gamecaster's own config manager.
     /// </summary>
     internal static class GamecasterTestEnvironment
     {
@@ -23,7 +23,7 @@ namespace MelraZo.Tests.Gamecaster
                 // A language resource set by another test is kept.
                 if (!LanguageService.IsInitialized)
                 {
-                    // 033 embeds 026's en.xml, as the bootstrapper's fallback reads it.
+                    // MelraZo.Toolkit embeds MelraZo's en.xml, as the bootstrapper's fallback reads it.
                     typeof(MelraZo.Toolkit.Converters.HotKeyConverter).Assembly.GetName();
                     LanguageService.Initialize("/MelraZo.Toolkit;component/Languages", LanguageLocateModes.Embedded);
                     LanguageService.SetLanguageTag("en");

@@ -22,8 +22,8 @@ using Xunit;
 namespace MelraZo.Tests.Host
 {
     /// <summary>
-    /// The link between the main program (022's InterProcessService and handlers) and the host
-    /// process (025). WindowMessageHelper itself names WPF types and does not load under Mono, so
+    /// The link between the main program (Ixtelin.GameCasterEx.Handlers's InterProcessService and handlers) and the host
+    /// process (Ixtelin.GameCaster.Host). WindowMessageHelper itself names WPF types and does not load under Mono, so
     /// the host's messages are taken where they leave and reach the host's view model.
     /// </summary>
     [Collection("GameCaster")]

@@ -7,7 +7,7 @@ using Xunit;
 namespace MelraZo.Tests.Language
 {
     /// <summary>
-    /// 004's language lookup on real XML files: a key, a key referring to another key, a missing key,
+    /// Ixtelin.Language's language lookup on real XML files: a key, a key referring to another key, a missing key,
     /// the primary-tag fallback and a language switch.
     /// </summary>
     public class LanguageResourceTests : IDisposable

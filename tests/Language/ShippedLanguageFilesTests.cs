@@ -8,7 +8,7 @@ using Xunit;
 namespace MelraZo.Tests.Language
 {
     /// <summary>
-    /// The language files 026 ships (copied next to the tests as Start/Languages), read as CreateShell
+    /// The language files MelraZo ships (copied next to the tests as Start/Languages), read as CreateShell
     /// reads them: the folder, else the copy embedded in MelraZo.Toolkit.
     /// </summary>
     public class ShippedLanguageFilesTests

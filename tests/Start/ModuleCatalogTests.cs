@@ -7,7 +7,7 @@ using Xunit;
 namespace MelraZo.Tests.Start
 {
     /// <summary>
-    /// The module list of MelraZo.exe.config (026 App.config, copied next to the tests as
+    /// The module list of MelraZo.exe.config (MelraZo App.config, copied next to the tests as
     /// Start/MelraZo.exe.config) read by the catalog the bootstrapper creates.
     /// </summary>
     public class ModuleCatalogTests

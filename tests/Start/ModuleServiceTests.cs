@@ -10,7 +10,7 @@ using Xunit;
 namespace MelraZo.Tests.Start
 {
     /// <summary>
-    /// 026 ModuleService, the module orchestration the start and shutdown run through. It is a
+    /// MelraZo ModuleService, the module orchestration the start and shutdown run through. It is a
     /// single instance for the process, so the whole life of the modules is one test.
     /// </summary>
     public class ModuleServiceTests

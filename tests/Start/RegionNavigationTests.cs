@@ -10,8 +10,8 @@ namespace MelraZo.Tests.Start
 {
     /// <summary>
     /// Page navigation with back/forward as the program sets it up: the static NavigationService
-    /// (002) over a main region whose navigation service keeps 002's journal, with the Prism
-    /// stand-in and a region made in code. 002's content loaders name FrameworkElement, which does
+    /// (MelraZo.Common) over a main region whose navigation service keeps MelraZo.Common's journal, with the Prism
+    /// stand-in and a region made in code. MelraZo.Common's content loaders name FrameworkElement, which does
     /// not load under Mono, so the stand-in's default loader makes the pages here.
     /// </summary>
     [Collection("NavigationService")]

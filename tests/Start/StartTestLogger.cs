@@ -5,7 +5,7 @@ using MelraZo.Common.Logging;
 namespace MelraZo.Tests.Start
 {
     /// <summary>
-    /// LogService needs a logger before 002's and 026's code logs; this one drops the lines.
+    /// LogService needs a logger before MelraZo.Common's and MelraZo's code logs; this one drops the lines.
     /// </summary>
     internal class StartTestLogger : IxtelinLogger
     {

@@ -13,7 +13,7 @@ namespace MelraZo.Tests.Tracking
         {
             using (var collector = new LoopbackRecorder())
             {
-                string dir = LoopbackRecorder.CopyOutput("013_MelraZoCrashReporter", "*", LoopbackRecorder.For(8791, collector));
+                string dir = LoopbackRecorder.CopyOutput("MelraZo.CrashReporter", "*", LoopbackRecorder.For(8791, collector));
                 File.Copy(Path.Combine(dir, "MelraZo.GoogleAnalytics.dll"), Path.Combine(dir, "MelraZo.exe"));
                 Directory.CreateDirectory(Path.Combine(dir, "Log"));
                 File.WriteAllText(Path.Combine(dir, "Log", "MelraZoCrash.log"), "NullReferenceException at Shell");
@@ -35,7 +35,7 @@ namespace MelraZo.Tests.Tracking
         {
             using (var collector = new LoopbackRecorder())
             {
-                string dir = LoopbackRecorder.CopyOutput("013_MelraZoCrashReporter", "*", LoopbackRecorder.For(8791, collector));
+                string dir = LoopbackRecorder.CopyOutput("MelraZo.CrashReporter", "*", LoopbackRecorder.For(8791, collector));
                 File.Copy(Path.Combine(dir, "MelraZo.GoogleAnalytics.dll"), Path.Combine(dir, "MelraZo.exe"));
 
                 LoopbackRecorder.Run(Path.Combine(dir, "MelraZo.CrashReporter.exe"), "", dir);

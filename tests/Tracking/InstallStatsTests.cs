@@ -39,7 +39,7 @@ namespace MelraZo.Tests.Tracking
             using (var collector = new LoopbackRecorder())
             {
                 // Alone in a folder: the analytics assemblies must come from the exe's own resources.
-                string dir = LoopbackRecorder.CopyOutput("018_IxtelinEvneliaInstallStats", "CortexInstallStats.exe*", LoopbackRecorder.For(8792, stats), LoopbackRecorder.For(8791, collector));
+                string dir = LoopbackRecorder.CopyOutput("Ixtelin.Evnelia.InstallStats", "CortexInstallStats.exe*", LoopbackRecorder.For(8792, stats), LoopbackRecorder.For(8791, collector));
                 LoopbackRecorder.Run(Path.Combine(dir, "CortexInstallStats.exe"), "", dir);
 
                 string path = "/installstat?action=" + actionType.ToLower() + "&oldversion=1.5&version=2.0&uuid=6f9619ff-8b86";
@@ -59,7 +59,7 @@ namespace MelraZo.Tests.Tracking
             using (var stats = new LoopbackRecorder())
             using (var collector = new LoopbackRecorder())
             {
-                string dir = LoopbackRecorder.CopyOutput("018_IxtelinEvneliaInstallStats", "CortexInstallStats.exe*", LoopbackRecorder.For(8792, stats), LoopbackRecorder.For(8791, collector));
+                string dir = LoopbackRecorder.CopyOutput("Ixtelin.Evnelia.InstallStats", "CortexInstallStats.exe*", LoopbackRecorder.For(8792, stats), LoopbackRecorder.For(8791, collector));
                 LoopbackRecorder.Run(Path.Combine(dir, "CortexInstallStats.exe"), "", dir);
 
                 Assert.Empty(stats.Requests);
