@@ -464,6 +464,10 @@ namespace MelraZo.Services.Account {
                         this._accountManagerClient.StartSync(folders, this._accountManagerClient_SyncProgressHandler, this._accountManagerClient_SyncCompleteHandler);
                     });
                 } catch (Exception e) {
+                    // The gate is set again on failure, as for a login; else every later sync would
+                    // wait forever.
+                    this._syncResetEvent.Set();
+
                     StringBuilder sBuilder = new StringBuilder();
 
                     // The folder list in the message starts with a comma, for example ",a,b" for

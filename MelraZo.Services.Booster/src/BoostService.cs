@@ -229,7 +229,12 @@ namespace MelraZo.Services.Booster
                 if (initResult)
                 {
                     await this.RefreshBoostItems(false);
-                    return this.nonWindowsServices;
+                    // A copy taken under itemsObj, so a later refresh cannot change it while the
+                    // caller reads it.
+                    lock (this.itemsObj)
+                    {
+                        return this.nonWindowsServices.ToList();
+                    }
                 }
 
                 throw new Exception(" service not init");
@@ -244,7 +249,10 @@ namespace MelraZo.Services.Booster
                 if (initResult)
                 {
                     await this.RefreshBoostItems(false);
-                    return this.others;
+                    lock (this.itemsObj)
+                    {
+                        return this.others.ToList();
+                    }
                 }
 
                 throw new Exception(" service not init");
@@ -259,7 +267,10 @@ namespace MelraZo.Services.Booster
                 if (initResult)
                 {
                     await this.RefreshBoostItems(false);
-                    return this.processes;
+                    lock (this.itemsObj)
+                    {
+                        return this.processes.ToList();
+                    }
                 }
 
                 throw new Exception(" service not init");
@@ -274,7 +285,10 @@ namespace MelraZo.Services.Booster
                 if (initResult)
                 {
                     await this.RefreshBoostItems(false);
-                    return this.services;
+                    lock (this.itemsObj)
+                    {
+                        return this.services.ToList();
+                    }
                 }
 
                 throw new Exception(" service not init");
@@ -910,7 +924,9 @@ namespace MelraZo.Services.Booster
         {
             await Application.Current.Dispatcher.BeginInvoke(new Action(async () =>
             {
-                if (this.boostConfig != null)
+                // Before InitHotkey has made the hotkey service there is nothing to register; it
+                // calls this again once the service exists.
+                if (this.boostConfig != null && this.hotkeyService != null)
                 {
                     // All hotkeys are removed first, and then only those valid in the current
                     // state are added. The boost key is active only while Idle; the restore and

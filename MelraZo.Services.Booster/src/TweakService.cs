@@ -617,14 +617,15 @@ namespace MelraZo.Services.Booster
         /// </summary>
         private void InnerGetTweakItems()
         {
-            // The list is cleared before the native read and outside itemsObj. If LibGetTweakItems
-            // fails, the service is left with an empty list and this method throws.
-            this.items.Clear();
+            // The list is cleared inside itemsObj, as it is refilled, so no reader sees it half
+            // done. If LibGetTweakItems fails, the service is left with an empty list and this
+            // method throws.
             Tuple<NativeOperateResult, TweakCollection> tweaks = this.LibGetTweakItems();
             if (tweaks.Item1 == NativeOperateResult.Success)
             {
                 lock (itemsObj)
                 {
+                    this.items.Clear();
                     (from ti in tweaks.Item2 orderby ti.HasBeenTweaked ascending select ti)
                     .ToList().ForEach(t =>
                     {
@@ -660,6 +661,10 @@ namespace MelraZo.Services.Booster
             }
             else
             {
+                lock (itemsObj)
+                {
+                    this.items.Clear();
+                }
                 throw new Exception("LibGetTweakItems failed" + tweaks.Item1.ToString());
             }
         }

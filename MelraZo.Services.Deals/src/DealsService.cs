@@ -365,6 +365,10 @@ namespace MelraZo.Services.Deals
 			else//不需要反序列化下拉语言列表地域列表什么的，保留下来重用就可以，所以不能直接赋值
 			{
 				_currentUserSettings.IsSubscribeWishlistNotification = userSettings.IsSubscribeWishlistNotification;
+				_currentUserSettings.IsSubscribeWishlistNotificationDiscount = userSettings.IsSubscribeWishlistNotificationDiscount;
+				_currentUserSettings.IsSubscribeWishlistNotificationPromotion = userSettings.IsSubscribeWishlistNotificationPromotion;
+				_currentUserSettings.IsSubscribeWishlistNotificationGameReleased = userSettings.IsSubscribeWishlistNotificationGameReleased;
+				_currentUserSettings.IsWishlistNotificationSendInstantly = userSettings.IsWishlistNotificationSendInstantly;
 				_currentUserSettings.IsSubscribeNewsletter = userSettings.IsSubscribeNewsletter;
 				_currentUserSettings.IsSyncLocalGames = userSettings.IsSyncLocalGames;
 				_currentUserSettings.WishlistPrivacy = userSettings.WishlistPrivacy;

@@ -259,8 +259,8 @@ namespace MelraZo.Services.Games
                 try
                 {
                     await this.RemoveGame(game);
-                    // After removal, the game is marked as owned in the deals service only when
-                    // that service exists and is initialized; otherwise this just logs and
+                    // After removal, the game is marked as not owned in the deals service only
+                    // when that service exists and is initialized; otherwise this just logs and
                     // returns.
                     if (dealsService == null || dealsService.Status != DealsServiceStatuses.Initialized)
                     {
@@ -271,7 +271,7 @@ namespace MelraZo.Services.Games
                     Interfaces.Deals.Modes.Game gameInPupu = await dealsService.GetGameByNameAsync(game.Name);
                     if (gameInPupu != null)
                     {
-                        await dealsService.SetGameIsUserOwnedAsync(gameInPupu, true);
+                        await dealsService.SetGameIsUserOwnedAsync(gameInPupu, false);
                     }
                 }
                 catch (Exception ex)
@@ -1065,9 +1065,9 @@ namespace MelraZo.Services.Games
             var isPaidGame = false;
             lock (this.paidGameSyncObj)
             {
-                // This runs only after GetZSilverLabel has assigned paidGames; if the deals
-                // service or its list is null, the loop throws.
-                foreach (var paidGame in paidGames)
+                // This runs only after GetZSilverLabel has assigned paidGames; with no deals
+                // service or no list, no game is a paid game.
+                foreach (var paidGame in paidGames ?? new List<PtPGameInfo>())
                 {
                     if (paidGame.EntryID.Equals(game.ID.GameGUID))
                     {

@@ -383,11 +383,13 @@ namespace Twitch
             {
                 return HRESULT.E_INVALIDARG;
             }
-            // These three values are read outside the try block, so a missing key here is not
-            // caught and the exception reaches the caller.
-            String channel_status = pParams["status"];
-            String channel_game = pParams["game"];
-            String channel_delay = pParams["delay"];
+            // Each of these three may be missing; a missing one stays empty and is not sent.
+            String channel_status = String.Empty;
+            String channel_game = String.Empty;
+            String channel_delay = String.Empty;
+            try { channel_status = pParams["status"]; } catch (Exception e) { }
+            try { channel_game = pParams["game"]; } catch (Exception e) { }
+            try { channel_delay = pParams["delay"]; } catch (Exception e) { }
             //Generate post data
             String post0 = "";
             // Only fields with a value are sent, and '&' is added only between fields already

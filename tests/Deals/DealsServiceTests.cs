@@ -58,6 +58,8 @@ namespace MelraZo.Tests.Deals
                 settings.IsSubscribeNewsletter = true;
                 settings.WishlistPrivacy = WishlistPrivacies.Public;
                 await env.Service.SetUserSettingsAsync(settings);
+                Assert.False(env.Service.CurrentUserSettings.IsSubscribeWishlistNotificationDiscount);
+                Assert.False(env.Service.CurrentUserSettings.IsWishlistNotificationSendInstantly);
 
                 var read = await env.Service.GetUserSettingsAsync();
                 Assert.True(read.IsSubscribeWishlistNotification);

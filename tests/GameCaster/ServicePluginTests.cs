@@ -56,6 +56,11 @@ namespace MelraZo.Tests.GameCaster
                 Assert.True(result.Result);
                 Assert.Equal("PUT /kraken/channels/caster cid", server.Requests.Single());
                 Assert.Equal("channel[status]=Night%20run&channel[game]=Quake", server.Bodies.Single());
+
+                // A query with only a status sends only the status.
+                var answer = Call(new global::Twitch.XSplitService(), "twitch", "UpdateChannel", "access_token", "tok", "client_id", "cid", "channel_name", "caster", "status", "Day run");
+                Assert.Equal("OK", answer["responseCode"]);
+                Assert.Equal("channel[status]=Day%20run", server.Bodies.Last());
             }
         }
 

@@ -305,7 +305,7 @@ namespace Ixtelin.GameCaster.StreamingWrappers
             {
                 return false;
             }
-            var websocketServer = $"ws://{serverIP[0].ServerIp}/socket.io/1/websocket/{websocketId}";
+            var websocketServer = $"wss://{serverIP[0].ServerIp}/socket.io/1/websocket/{websocketId}";
             try
             {
                 if (_ws != null)

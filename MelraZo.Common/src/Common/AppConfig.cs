@@ -84,10 +84,10 @@ namespace MelraZo.Common.Common
 					const string regKeyName = "MelraZo";
 					if (value)
 					{
-						// For example, a base directory of C:\App\ stores
-						// "C:\App\CortexLauncher.exe -autorun". The path is not quoted, so a
-						// directory containing spaces is written exactly as it stands.
-						string strInit = string.Format("{0} -autorun", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CortexLauncher.exe"));
+						// For example, a base directory of C:\My App\ stores
+						// "C:\My App\CortexLauncher.exe" -autorun. The path is quoted, so a
+						// directory containing spaces is not cut at its first space.
+						string strInit = string.Format("\"{0}\" -autorun", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CortexLauncher.exe"));
 
 						localMachine64.SetValue(
 							regKeyName,

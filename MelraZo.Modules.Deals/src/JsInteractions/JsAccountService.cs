@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using System.Text.RegularExpressions;
 using System.Windows;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -255,8 +256,18 @@ namespace MelraZo.Modules.Deals.JsInteractions
             InvokeCallback(callback, @"{ ""isSuccess"":false }");
         }
 
+        /// <summary>
+        /// A callback the page names, such as "done" or "auth.done"; any other text is not run.
+        /// </summary>
+        internal const string CallbackNamePattern = @"^[A-Za-z_$][\w$]*(\.[A-Za-z_$][\w$]*)*\z";
+
         private void InvokeCallback(string callback, string parameters)
         {
+            if (!Regex.IsMatch(callback, CallbackNamePattern))
+            {
+                LogService.Error(string.Format("callback is not a function name, callback={0}", callback));
+                return;
+            }
             string script = callback + "(" + parameters + ");";
             if (_browser != null)
             {

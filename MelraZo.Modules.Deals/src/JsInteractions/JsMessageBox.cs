@@ -6,6 +6,7 @@ using MelraZo.Common.Logging;
 using MelraZo.Toolkit.Controls;
 using MelraZo.Toolkit.Interactivity;
 using System;
+using System.Text.RegularExpressions;
 using System.Windows.Threading;
 
 namespace MelraZo.Modules.Deals.JsInteractions
@@ -67,8 +68,8 @@ namespace MelraZo.Modules.Deals.JsInteractions
                     dynamic obj = JObject.Parse(args);
                     notification.Title = obj.title ?? string.Empty;
                     notification.Content = obj.content ?? string.Empty;
-                    // An absent callback becomes empty, which makes the script call invalid; its
-                    // failure is only logged.
+                    // An absent callback becomes empty, which names no function; the call is
+                    // only logged.
                     callback = obj.callback ?? string.Empty;
                 }
                 catch (Exception ex)
@@ -93,8 +94,12 @@ namespace MelraZo.Modules.Deals.JsInteractions
 
         private void InvokeCallback(string callback, string parameters)
         {
-            // The callback text is inserted as-is, so it must name a script function reachable
-            // from the page's global scope.
+            // The callback text is inserted as-is, so only a script function's name is run.
+            if (!Regex.IsMatch(callback, JsAccountService.CallbackNamePattern))
+            {
+                LogService.Error($"callback is not a function name, callback={callback}");
+                return;
+            }
             var js = $"{callback}({parameters});";
             // With no browser the answer is dropped silently.
             if (_browser != null)

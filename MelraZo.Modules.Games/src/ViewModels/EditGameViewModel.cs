@@ -347,8 +347,16 @@ namespace MelraZo.Modules.Games.ViewModels
 						   // If the user declines, nothing is removed and the dialog stays open.
 						   if (c.Confirmed)
 						   {
-							   await gameService.RemoveGameAsync(game);
-							   CloseEditDialog(true);
+							   try
+							   {
+								   await gameService.RemoveGameAsync(game);
+								   CloseEditDialog(true);
+							   }
+							   catch (Exception ex)
+							   {
+								   LogService.Error("Remove Game Failed:" + ex.Message + ex.StackTrace);
+								   CloseEditDialog(false);
+							   }
 						   }
 					   });
 				}
