@@ -47,6 +47,11 @@ namespace MelraZo.Services.Account
         /// </summary>
         private ManualResetEventSlim _loginResetEvent;
         /// <summary>
+        /// The account whose login is in flight. Read and written under connectObj, together with
+        /// the login and refresh handles.
+        /// </summary>
+        private Ixtelin.AccountManager.ConnectedAccount _loginAccount;
+        /// <summary>
         /// Written only by the ConnectComplete handler and cleared when a new login starts.
         /// </summary>
         private ConnectCompletedEventArgs _loginResult;
@@ -57,6 +62,9 @@ namespace MelraZo.Services.Account
         /// reports token renewal through that event too.
         /// </summary>
         private ConnectCompletedEventArgs _refreshTokenResult;
+        private Ixtelin.AccountManager.ConnectedAccount _refreshTokenAccount;
+
+        private readonly object connectObj = new object();
 
 
         private ManualResetEventSlim _logoutResetEvent;
@@ -302,15 +310,24 @@ namespace MelraZo.Services.Account
 
             // Only the first concurrent caller resets the handle and starts the connect. Later
             // callers skip straight to the shared wait below.
-            if (_loginResetEvent.IsSet)
+            Ixtelin.AccountManager.ConnectedAccount accountType = NatashaUtility.ToPlatform(platform);
+            bool start;
+            lock (connectObj)
             {
-                _loginResetEvent.Reset();
-                // Cleared so that a result left over from an earlier connect cannot be mistaken
-                // for this one.
-                _loginResult = null;
+                start = _loginResetEvent.IsSet;
+                if (start)
+                {
+                    _loginResetEvent.Reset();
+                    // Cleared so that a result left over from an earlier connect cannot be mistaken
+                    // for this one.
+                    _loginResult = null;
+                    _loginAccount = accountType;
+                }
+            }
+            if (start)
+            {
                 try
                 {
-                    Ixtelin.AccountManager.ConnectedAccount accountType = NatashaUtility.ToPlatform(platform);
                     await Task.Run(() => connectedAccountClient.StartConnect(accountType, Permissions[platform], true));
                 }
                 catch (Exception ex)
@@ -328,13 +345,26 @@ namespace MelraZo.Services.Account
                 // handler sets the handle.
                 _loginResetEvent.Wait();
             });
-            // A null result means the handle was set without this request producing a result.
-            if (_loginResult != null)
+            ConnectCompletedEventArgs loginResult;
+            Ixtelin.AccountManager.ConnectedAccount pendingAccount;
+            lock (connectObj)
             {
-                LogService.Info(string.Format("paltform:{0}  ", platform) + "Thirdpart account StartLogin complete, result : " + _loginResult.Result);
-                if (_loginResult.Result != LoginResult.Success)
+                loginResult = _loginResult;
+                pendingAccount = _loginAccount;
+            }
+            // The connect waited on, or the one started since, is another platform's, so this
+            // platform's own starts now, or its linked account is read.
+            if (pendingAccount != accountType)
+            {
+                return await Login(platform);
+            }
+            // A null result means the handle was set without this request producing a result.
+            if (loginResult != null)
+            {
+                LogService.Info(string.Format("paltform:{0}  ", platform) + "Thirdpart account StartLogin complete, result : " + loginResult.Result);
+                if (loginResult.Result != LoginResult.Success)
                     throw new Exception("Login failed");
-                return NatashaUtility.ToThirdpartAccount(_loginResult.Credentals);
+                return NatashaUtility.ToThirdpartAccount(loginResult.Credentals);
             }
             else
             {
@@ -474,14 +504,23 @@ namespace MelraZo.Services.Account
                                     refreshToken);
             }
 
-            // This uses the same single-request scheme as Login, so overlapping refreshes share
-            // one SDK call.
-            if (_refreshTokenResetEvent.IsSet)
+            // This uses the same single-request scheme as Login, so overlapping refreshes of one
+            // account share one SDK call.
+            bool start;
+            lock (connectObj)
             {
-                _refreshTokenResetEvent.Reset();
-                // Cleared so that only a ConnectComplete arriving after this point counts as the
-                // refresh result.
-                _refreshTokenResult = null;
+                start = _refreshTokenResetEvent.IsSet;
+                if (start)
+                {
+                    _refreshTokenResetEvent.Reset();
+                    // Cleared so that only a ConnectComplete arriving after this point counts as the
+                    // refresh result.
+                    _refreshTokenResult = null;
+                    _refreshTokenAccount = accountType;
+                }
+            }
+            if (start)
+            {
                 try
                 {
                     await Task.Run(() => connectedAccountClient.StartRefreshToken(accountType, refreshToken));
@@ -499,12 +538,25 @@ namespace MelraZo.Services.Account
             {
                 _refreshTokenResetEvent.Wait();
             });
-            if (_refreshTokenResult != null)
+            ConnectCompletedEventArgs refreshTokenResult;
+            Ixtelin.AccountManager.ConnectedAccount pendingAccount;
+            lock (connectObj)
             {
-                LogService.Info("refresh token complete, result : " + _refreshTokenResult.Result);
-                if (_refreshTokenResult.Result != LoginResult.Success)
+                refreshTokenResult = _refreshTokenResult;
+                pendingAccount = _refreshTokenAccount;
+            }
+            // The refresh waited on, or the one started since, is another account's, so this
+            // account's own starts now.
+            if (pendingAccount != accountType)
+            {
+                return await RefreshToken(accountType, refreshToken);
+            }
+            if (refreshTokenResult != null)
+            {
+                LogService.Info("refresh token complete, result : " + refreshTokenResult.Result);
+                if (refreshTokenResult.Result != LoginResult.Success)
                     throw new Exception("refresh token failed");
-                return NatashaUtility.ToThirdpartAccount(_refreshTokenResult.Credentals);
+                return NatashaUtility.ToThirdpartAccount(refreshTokenResult.Credentals);
             }
             else
             {
@@ -549,28 +601,32 @@ namespace MelraZo.Services.Account
         }
 
         /// <summary>
-        /// One event completes both a login and a token refresh. Both result fields are set before
-        /// either handle is released, so a waiter never reads a stale result.
+        /// One event completes both a login and a token refresh. The result goes to the request
+        /// for the account it names; a result without credentials goes to both. Each result field
+        /// is set before its handle is released, so a waiter never reads a stale result.
         /// </summary>
         private void ConnectedAccountClient_ConnectComplete(object sender, ConnectCompletedEventArgs e)
         {
-            _loginResult = e;
-            _refreshTokenResult = e;
             // Every successful connect, whether a login or a refresh, is published as a sign-in.
             if (e.Result == LoginResult.Success)
             {
-                var account = NatashaUtility.ToThirdpartAccount(_loginResult.Credentals);
+                var account = NatashaUtility.ToThirdpartAccount(e.Credentals);
                 RaiseThirdpartAccountLoggedInEvent(account);
             }
             // The IsSet check means an event with no request outstanding leaves the idle handles
             // unchanged.
-            if (!_loginResetEvent.IsSet)
+            lock (connectObj)
             {
-                _loginResetEvent.Set();
-            }
-            if (!_refreshTokenResetEvent.IsSet)
-            {
-                _refreshTokenResetEvent.Set();
+                if (!_loginResetEvent.IsSet && (e.Credentals == null || e.Credentals.Account == _loginAccount))
+                {
+                    _loginResult = e;
+                    _loginResetEvent.Set();
+                }
+                if (!_refreshTokenResetEvent.IsSet && (e.Credentals == null || e.Credentals.Account == _refreshTokenAccount))
+                {
+                    _refreshTokenResult = e;
+                    _refreshTokenResetEvent.Set();
+                }
             }
         }
 

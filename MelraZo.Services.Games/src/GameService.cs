@@ -1311,12 +1311,15 @@ namespace MelraZo.Services.Games
             // A game counts as already added when an existing entry has the same launch path and
             // work directory, compared case-insensitively, so the same exe in two folders gives
             // two entries.
-            exist = this.games.FirstOrDefault((g) => string.Equals(g.LaunchPath, game.LaunchPath, StringComparison.InvariantCultureIgnoreCase) && string.Equals(g.WorkDirectory, game.WorkDirectory, StringComparison.InvariantCultureIgnoreCase));
-            // Steam URL games may have launch paths that differ from the cached ones, so when the
-            // path check finds nothing a steam: launch URL is matched as a second key.
-            if (exist == null && !string.IsNullOrEmpty(game.LaunchUrl) && game.LaunchUrl.ToLower().StartsWith("steam:"))
+            lock (this.gamesInitSyncObj)
             {
-                exist = this.games.FirstOrDefault((g) => string.Equals(g.LaunchUrl, game.LaunchUrl, StringComparison.InvariantCultureIgnoreCase));
+                exist = this.games.FirstOrDefault((g) => string.Equals(g.LaunchPath, game.LaunchPath, StringComparison.InvariantCultureIgnoreCase) && string.Equals(g.WorkDirectory, game.WorkDirectory, StringComparison.InvariantCultureIgnoreCase));
+                // Steam URL games may have launch paths that differ from the cached ones, so when the
+                // path check finds nothing a steam: launch URL is matched as a second key.
+                if (exist == null && !string.IsNullOrEmpty(game.LaunchUrl) && game.LaunchUrl.ToLower().StartsWith("steam:"))
+                {
+                    exist = this.games.FirstOrDefault((g) => string.Equals(g.LaunchUrl, game.LaunchUrl, StringComparison.InvariantCultureIgnoreCase));
+                }
             }
 
             if (exist == null)
@@ -2702,7 +2705,14 @@ namespace MelraZo.Services.Games
                 // Download covers for all the games.
                 if (this.games != null)
                 {
-                    foreach (var game in this.games)
+                    // The list is copied under its lock, as the scan and list updates add to it
+                    // on other threads.
+                    List<Game> tmpGameLst;
+                    lock (this.gamesInitSyncObj)
+                    {
+                        tmpGameLst = this.games.ToList();
+                    }
+                    foreach (var game in tmpGameLst)
                     {
                         // If the default cover does not exist, download it from maxine.
                         if (string.IsNullOrEmpty(game.Cover.DefaultCover))

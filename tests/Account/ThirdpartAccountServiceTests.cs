@@ -58,6 +58,27 @@ namespace MelraZo.Tests.Account
         }
 
         /// <summary>
+        /// Two sites linked at the same time: each login gets its own site's account, not the
+        /// other's, however the two connects overlap.
+        /// </summary>
+        [Fact]
+        public async Task Logins_for_two_sites_at_once_each_get_their_own_account()
+        {
+            await SignedIn(async () =>
+            {
+                for (var i = 0; i < 50; i++)
+                {
+                    var imgur = Task.Run(() => _service.LoginAsync(ThirdpartPlatforms.Imgur));
+                    var twitter = Task.Run(() => _service.LoginAsync(ThirdpartPlatforms.Twitter));
+                    Assert.Equal(ThirdpartPlatforms.Imgur, (await imgur).Platform);
+                    Assert.Equal(ThirdpartPlatforms.Twitter, (await twitter).Platform);
+                    await _service.LogoutAsync(ThirdpartPlatforms.Imgur);
+                    await _service.LogoutAsync(ThirdpartPlatforms.Twitter);
+                }
+            });
+        }
+
+        /// <summary>
         /// With nobody signed in the account manager refuses the connect: the login fails and
         /// leaves the next login free to start; no call waits forever.
         /// </summary>

@@ -568,7 +568,7 @@ namespace MelraZo.Modules.Booster.ViewModels
                 if (e != null)
                 {
                     // The dialog callback runs after the user answers. The service call is awaited
-                    // there, so it is not covered by this try or catch. The finally block below
+                    // there, so it has its own try and catch. The finally block below
                     // clears IsDuringRemove when the dialog returns, before the deletion itself
                     // finishes. A null item does nothing.
                     MelraZoMessageBox.Show(new Confirmation()
@@ -581,7 +581,14 @@ namespace MelraZo.Modules.Booster.ViewModels
                         // list is left to the DefragItemDeletedEvent handler.
                         if (c.Confirmed)
                         {
-                            await this.service.DeleteDefragItem(e);
+                            try
+                            {
+                                await this.service.DeleteDefragItem(e);
+                            }
+                            catch (Exception ex)
+                            {
+                                LogService.Error(string.Format("Remove failed:{0}{1}", ex.Message, ex.StackTrace), "Remove");
+                            }
                         }
                     });
                 }
