@@ -73,7 +73,14 @@ namespace MelraZo.Tests.Tracking
 
                 server.StatusCode = 200;
                 var third = StartRun("Deals", "Deals_Featured");
-                WaitFor(() => server.Requests.Any(r => r.StartsWith("PUT /store/NavigationBar.avro")) && MergedFiles().Length == 0);
+                // The recorder adds under this lock while the upload is still sending.
+                WaitFor(() =>
+                {
+                    lock (server.Requests)
+                        if (!server.Requests.Any(r => r.StartsWith("PUT /store/NavigationBar.avro")))
+                            return false;
+                    return MergedFiles().Length == 0;
+                });
                 third.Release();
 
                 Assert.Contains("client_id=", server.Requests[1]);
